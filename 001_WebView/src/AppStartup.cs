@@ -1,0 +1,56 @@
+using System.Collections;
+using System.Collections.Generic;
+using Classplash;
+using SubtitleReader;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class AppStartup : MonoBehaviour
+{
+	private void Start()
+	{
+		base.StartCoroutine(this.LateStartup());
+		Screen.fullScreen = true;
+	}
+
+	/// <summary>
+	/// Pressing A loads language setup at any time during startup.
+	/// </summary>
+	private void OnGUI()
+	{
+		if (Event.current.isKey && Event.current.keyCode == KeyCode.A)
+		{
+			SceneManager.LoadScene("Setup Language");
+		}
+	}
+
+	/// <summary>
+	/// Waits 1 s, then opens Splash if a saved profile loads, otherwise language setup.
+	/// </summary>
+	private IEnumerator LateStartup()
+	{
+		yield return new WaitForSeconds(1f);
+		if (AppMode.isZalnoRixVersion)
+		{
+			SceneManager.LoadScene("JP Splash");
+		}
+		else
+		{
+			this.profileHandler.LoadData();
+			if (ProfileHandler.loadedProfileData != null)
+			{
+				SceneManager.LoadScene("Splash");
+				Debug.Log("Loading Splash!!");
+			}
+			else
+			{
+				SceneManager.LoadScene("Setup Language");
+				Debug.Log("Here");
+			}
+		}
+		yield break;
+	}
+
+	[SerializeField]
+	private ProfileHandler profileHandler;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CheckSoundState : MonoBehaviour
+{
+	/// <summary>
+	/// Reapplies the sound profile when this object starts.
+	/// </summary>
+	void Start() {
+		SoundProfileController.CheckSoundProfileState();
+	}
+}

@@ -1,0 +1,53 @@
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+
+/* this code controls window credits animation */
+
+public class CreditsDialogAnimation : DialogAnimation
+	{
+		/// <summary>
+		/// The background fade runs from alpha 0 to 0 and is paused until PlayOpen, which calls
+		/// OnEndOpenAnimation when it finishes.
+		/// </summary>
+		public override void SetupAnimations(System.Action onEndOpenAnimation, System.Action onEndCloseAnimation)
+		{
+			this.onEndOpenAnimation = onEndOpenAnimation;
+			this.onEndCloseAnimation = onEndCloseAnimation;
+
+			alphaTween = BackgroundImage.DOFade(0, alphaAnimationTime)
+				.From(0)
+				.SetEase(Ease.InSine)
+				.SetAutoKill();
+
+			openAnimation = DOTween.Sequence()
+				.Join(alphaTween)
+				.SetAutoKill()
+				.Pause()
+				.OnComplete(OnEndOpenAnimation);
+		}
+
+		public override void PlayOpen(bool isInstant = false)
+		{
+			// Restart with delay included replays the open from the beginning on each call.
+			openAnimation.Restart(true);
+			if (isInstant)
+				openAnimation.Complete();
+		}
+
+		public override void PlayClose(bool isInstant = false)
+		{
+			openAnimation.Pause();
+
+			// The close fade lasts half of the open fade's elapsed time; for example, 0.4 seconds
+			// of opening gives a 0.2 second close.
+			var closeAnimation = DOTween.Sequence()
+				.Join(BackgroundImage
+					.DOFade(0, (float) alphaTween.Elapsed(true) * 0.5f)
+					.SetEase(Ease.InSine))
+				.OnComplete(OnEndCloseAnimation);
+
+			if (isInstant)
+				closeAnimation.Complete();
+		}
+	}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Opens the drum sequencer panel from its prefab. The component does nothing beyond creating it.
+/// </summary>
+public class DrumsSequencerDialog : Dialog
+{
+    [Header("Global Objects")]
+    [SerializeField] GameObject dialogBase;
+
+    public static DrumsSequencerDialog Create(System.Action onExit = null)
+    {
+        DrumsSequencerDialog dialog = (DrumsSequencerDialog)Dialog.Create("Dialogs/MiniApps/DrumsSequencer", onExit);
+
+        return dialog;
+    }
+}

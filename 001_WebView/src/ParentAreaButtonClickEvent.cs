@@ -1,0 +1,6 @@
+/// <summary>
+/// No members; the type carries no data.
+/// </summary>
+public class ParentAreaButtonClickEvent 
+{
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Opens the percussion library panel from its prefab. The component does nothing beyond creating
+/// it.
+/// </summary>
+public class PercussionLibraryDialog : Dialog
+{
+    [Header("Global Objects")]
+    [SerializeField] GameObject dialogBase;
+
+    public static PercussionLibraryDialog Create(System.Action onExit = null)
+    {
+        PercussionLibraryDialog dialog = (PercussionLibraryDialog)Dialog.Create("Dialogs/MiniApps/PercussionLibrary", onExit);
+
+        return dialog;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// None means the column is not sorted.
+/// </summary>
+public enum SortType
+{
+    None,
+    Ascending,
+    Descending
+}
