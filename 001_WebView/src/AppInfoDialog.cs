@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using TMPro;
-using Cyrolia.SceneTransition;
 
 /// <summary>
 /// Info dialog for one app in the hub. The app is picked by its display name, so the switches below

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Cyrolia.CyroliaCore.CustomButton;
 using System.Text.RegularExpressions;
 using UnityEngine.Video;
 using static InternetConnectionCheck;

@@ -1,9 +1,7 @@
-using MHLab.Patch.Core.Utilities;
 using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using YoutubePlayer;
 
 /// <summary>
 /// Prefab-backed dialog that previews one companion app by its display name, then launches it or
@@ -238,7 +236,7 @@ public class AppPreDialog : Dialog
                     // Invoking the close button also runs the blocker listener added above.
                     dialog.closeButton.onClick.Invoke();
 
-                    st.ExitSceneTo(false, inputTransition: GameObject.Find("Controller").GetComponent<WorldSceneController>().whiteOverlay, newScenePath: "Main/Scenes/Embedded/AstroWhacker");
+                    st.ExitSceneTo(false, null, GameObject.Find("Controller").GetComponent<WorldSceneController>().whiteOverlay, "Main/Scenes/Embedded/AstroWhacker");
                     break;
             }
 

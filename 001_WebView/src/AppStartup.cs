@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Classplash;
-using SubtitleReader;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -25,7 +23,7 @@ public class AppStartup : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Waits 1 s, then opens Splash if a saved profile loads, otherwise language setup.
+	/// Waits 1 s, then opens Splash if the saved profile finished setup, otherwise language setup.
 	/// </summary>
 	private IEnumerator LateStartup()
 	{
@@ -37,7 +35,7 @@ public class AppStartup : MonoBehaviour
 		else
 		{
 			this.profileHandler.LoadData();
-			if (ProfileHandler.loadedProfileData != null)
+			if (ProfileHandler.loadedProfileData.isProfileCreated)
 			{
 				SceneManager.LoadScene("Splash");
 				Debug.Log("Loading Splash!!");

@@ -100,9 +100,9 @@ public class AudioRecordingController : MonoBehaviour
     private static string getSavePath_StandaloneFileBrowser(string suggestedFileName){
         string[] audioFileTypes = new string[] {"mp3", "wav" };
 
-        ExtensionFilter[] filters = new ExtensionFilter[audioFileTypes.Length];
+        SFB.ExtensionFilter[] filters = new SFB.ExtensionFilter[audioFileTypes.Length];
         for(int i = 0; i < audioFileTypes.Length; i++){
-            filters[i] = new ExtensionFilter(Language.Get(audioFileTypes[i]) + " ", new string[] { audioFileTypes[i] });
+            filters[i] = new SFB.ExtensionFilter(Language.Get(audioFileTypes[i]) + " ", new string[] { audioFileTypes[i] });
         }
 
         var path = StandaloneFileBrowser.SaveFilePanel(Language.Get("title-export-file"), string.Empty, suggestedFileName, filters);

@@ -1,17 +1,14 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using AdsCore;
-
 using Vuplex.WebView;
 using TMPro;
 using System.Collections;
 using System.Collections.Generic;
-using Classplash;
-using YouTubePlayer;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Vuplex.WebView.Internal;
+
 
 /// <summary>
 /// Hosts a single web view showing a shared document, with popups opened in a second web view

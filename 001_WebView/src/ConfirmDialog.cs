@@ -15,7 +15,7 @@ public class ConfirmDialog : Dialog
     /// </summary>
     public static ConfirmDialog Create(string messageText, Action onConfirm = null)
     {
-        ConfirmDialog dialog = (ConfirmDialog)Create("Dialogs/ConfirmDialog", onConfirm);
+        ConfirmDialog dialog = (ConfirmDialog)Dialog.Create("Dialogs/ConfirmDialog", onConfirm);
         dialog.messageTextObject.text = messageText;
 
         return dialog;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 
-public class GameController : MonoBehaviour
+public partial class GameController : MonoBehaviour
 {
     [SerializeField] private UnityEngine.UI.Button[] buttonTubes;
     [SerializeField] private TextMeshProUGUI[] buttonTubesKeys;

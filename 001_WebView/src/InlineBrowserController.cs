@@ -1,17 +1,14 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using AdsCore;
-
 using Vuplex.WebView;
 using TMPro;
 using System.Collections;
 using System.Collections.Generic;
-using Classplash;
-using YouTubePlayer;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Vuplex.WebView.Internal;
+
 
 /// <summary>
 /// Lesson browser for one of four levels, with back, home and fullscreen controls over a main view

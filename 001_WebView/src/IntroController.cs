@@ -59,8 +59,8 @@ public class IntroController : MonoBehaviour
 		if (isNewUserSettings) {
 			hasBackedOutOfUnlockScreen = false;
 			UnlockFullVersionChecks.CheckFullVersion(
-				isFirstTime: true,
-				hideLineArtSelectionIfNotUnlocked: false,
+				isStartOfGame: true,
+				showChildProofDialog: false,
 				onContinue: onExitUnlockFullVersionDialog,
 				onCancel: onExitUnlockFullVersionDialog,
 				onShowUnlockFullVersionDialog: onShowUnlockFullVersionDialog
@@ -68,8 +68,8 @@ public class IntroController : MonoBehaviour
 		}
 		else {
 			UnlockFullVersionChecks.CheckFullVersion(
-				isFirstTime: true,
-				hideLineArtSelectionIfNotUnlocked: true,
+				isStartOfGame: true,
+				showChildProofDialog: false,
 				onContinue: preAskMicrophonePermission,
 				onCancel: preAskMicrophonePermission
 			);
@@ -82,7 +82,7 @@ public class IntroController : MonoBehaviour
 	/// </summary>
 	private void onShowUnlockFullVersionDialog (UnlockFullVersionDialogBase dialog) {
 		AnchoringPanelController.ShowBackButton(
-			onClickAction: () => {
+			onButtonPress: () => {
 				hasBackedOutOfUnlockScreen = true;
 				dialog.OnCancelButtonClick();
 			}
@@ -98,7 +98,7 @@ public class IntroController : MonoBehaviour
 		}
 		else {
 			InstrumentDialog.Create(
-				message: Language.Get("choose-instrument"),
+				text: Language.Get("choose-instrument"),
 				onConfirm: preAskMicrophonePermission
 			);
 		}
@@ -191,7 +191,6 @@ public class IntroController : MonoBehaviour
 	private void goToNextScene () {
 		var fadeInDuration = 0.15f;
 		var fadeOutDuration = 0.4f;
-		bool screenFlashWhite = false;
-		SceneTransitioner.LoadLevel("Game", fadeInDuration, fadeOutDuration, screenFlashWhite);
+		SceneTransitioner.LoadLevel("Game", fadeInDuration, fadeOutDuration);
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
-using AdsCore;
 
 public class LessonsLevelsController : MonoBehaviour {
 	[SerializeField] ExtraToolsController ExtraToolsController;

@@ -14,7 +14,7 @@ public class MessageDialog : Dialog
     /// </summary>
     public static MessageDialog Create(string messageText, Action onExit = null)
     {
-        MessageDialog dialog = (MessageDialog)Create("Dialogs/MessageDialog", onExit);
+        MessageDialog dialog = (MessageDialog)Dialog.Create("Dialogs/MessageDialog", onExit);
         dialog.messageTextObject.text = messageText;
 
         return dialog;

@@ -1,4 +1,4 @@
-using NAudio.MidiSources;
+using NAudio.Midi;
 using System;
 using System.Collections.Generic;
 using System.IO;

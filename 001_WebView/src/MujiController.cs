@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MujiController : MonoBehaviour
+public partial class MujiController : MonoBehaviour
 {
     #region Private Fields
     private Animator MujiAnimator;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Audio;
-using WellFired.Shared;
 
 public class MusicController : MonoBehaviour
 {

@@ -42,11 +42,11 @@ public class ParentsAreaController : MonoBehaviour
 		// cancels.
 		ChildProofSystemDialog dialog = null;
 		dialog = ChildProofSystemDialog.Create(
-			title: Language.Get("unlock-parent-area-question"),
-			leftAction: () => AnchoringPanelController.ShowBackButton(OnBackButtonClick),
-			rightAction: () => SceneTransitioner.LoadLevel("Game")
+			text: Language.Get("unlock-parent-area-question"),
+			onConfirm: () => AnchoringPanelController.ShowBackButton(OnBackButtonClick),
+			onCancel: () => SceneTransitioner.LoadLevel("Game")
 		);
-		// While the dialog is up, the back button cancels it. The dialog's left action swaps the
+		// While the dialog is up, the back button cancels it. The dialog's confirm action swaps the
 		// back button to OnBackButtonClick once it closes.
 		AnchoringPanelController.ShowBackButton(() => { AnchoringPanelController.HideBackButton(); dialog.OnCancel?.Invoke(); });
 

@@ -13,8 +13,7 @@ This script creates or loads older Profile that contains:
 public class ProfileHandler : MonoBehaviour
 {
     /// <summary>
-    /// Shared static profile; it stays null until some instance has run LoadData and found an
-    /// existing file.
+    /// Shared static profile; it stays null until some instance has run LoadData.
     /// </summary>
     public static ProfileData loadedProfileData;
     private static string jsonFile;
@@ -84,11 +83,10 @@ public class ProfileHandler : MonoBehaviour
         }
         else
         { //Does not have a file Profile, a new one shall be created
-            // A new default file is written but loadedProfileData is left null here, so callers
-            // must not read it on a first run.
             ProfileData profileData = new ProfileData();
             string json = JsonUtility.ToJson(profileData, true);
             File.WriteAllText(jsonFile, json);
+            loadedProfileData = profileData;
         }
     }
     /// <summary>

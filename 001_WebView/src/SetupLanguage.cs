@@ -39,8 +39,6 @@ public class SetupLanguage : MonoBehaviour
             Obj.AddComponent<ProfileHandler>();
         }
         ProfileHandler = GameObject.Find("Profile").GetComponent<ProfileHandler>();
-        // On a first run LoadData only writes the default file and leaves loadedProfileData null,
-        // so SetLanguage would then fail when it sets the language.
         ProfileHandler.LoadData();
     }
 

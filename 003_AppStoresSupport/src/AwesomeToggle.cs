@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Add eh Toggle to a column in order to awesome this toggle. Use sprites only for add a new aweomse looking to your Toggle.
 /// </summary>
 [RequireComponent(typeof(Image))]
-public class AwesomeToggle : Selectable, IToggle, IPointerClickHandler, ISubmitHandler
+public partial class AwesomeToggle : Selectable, IToggle, IPointerClickHandler, ISubmitHandler
 {
     #region SHOW_ONLY_AT_INSPECTOR
     /// <summary>

@@ -29,19 +29,51 @@ public class Dialog : MonoBehaviour {
 
     protected bool destroyOnEnd = true;
 
+    private Action<bool> backButtonAnimationCallback;
+    private Action<bool> exitButtonAnimationCallback;
+
+    /// <summary>
+    /// The public form of create, for callers outside the dialog classes.
+    /// </summary>
+    public static Dialog Create(string prefabPath, Action onConfirm = null, Action onCancel = null, bool doAutoAnimate = true, int nFramesToWait = 1)
+    {
+        return create(prefabPath, onConfirm, onCancel, doAutoAnimate, nFramesToWait);
+    }
+
+    public static T Create<T>(string prefabPath, Action onConfirm = null, Action onCancel = null, bool doAutoAnimate = true, int nFramesToWait = 1) where T : Dialog
+    {
+        return (T)create(prefabPath, onConfirm, onCancel, doAutoAnimate, nFramesToWait);
+    }
+
     /// <summary>
     /// Loads the prefab from Resources, wires callbacks and builds the paused entrance sequence. By
-    /// default the sequence plays after nFramesToWait frames rather than in the creating frame.
+    /// default the sequence plays after nFramesToWait frames rather than in the creating frame. With
+    /// isBlockingBackground the background takes every click, so nothing behind the dialog can be
+    /// pressed while it is open.
     /// </summary>
-    protected static Dialog create(string prefabPath, Action onConfirm = null, Action onCancel = null, bool doAutoAnimate = true, int nFramesToWait = 1)
+    protected static Dialog create(string prefabPath, Action onConfirm = null, Action onCancel = null, bool doAutoAnimate = true, int nFramesToWait = 1, bool isBlockingBackground = false)
     {
         Dialog prefab = Resources.Load<Dialog>(prefabPath);
         Dialog dialog = Instantiate(prefab);
         dialog.graphicRaycaster = dialog.GetComponentInChildren<CustomGraphicRaycaster>();
+        if (isBlockingBackground)
+            dialog.BackgroundImage.raycastTarget = true;
         dialog.setupActions(onConfirm, onCancel);
         dialog.createForwardsAnimation();
         if (doAutoAnimate)
             dialog.StartCoroutine(dialog.delayPlayAnimation(nFramesToWait));
+        return dialog;
+    }
+
+    /// <summary>
+    /// The back and exit callbacks get true when the dialog animates in and false when it animates
+    /// out, to show and hide those buttons with it.
+    /// </summary>
+    protected static Dialog create(string prefabPath, Action onConfirm, Action onCancel, Action<bool> backButtonAnimationCallback, Action<bool> exitButtonAnimationCallback, bool doAutoAnimate = true, int nFramesToWait = 1)
+    {
+        Dialog dialog = create(prefabPath, onConfirm, onCancel, doAutoAnimate, nFramesToWait);
+        dialog.backButtonAnimationCallback = backButtonAnimationCallback;
+        dialog.exitButtonAnimationCallback = exitButtonAnimationCallback;
         return dialog;
     }
 
@@ -92,6 +124,24 @@ public class Dialog : MonoBehaviour {
     }
 
     /// <summary>
+    /// Closes the dialog as a confirm does; with false the confirm callback is left out, for
+    /// callers that run their own after closing.
+    /// </summary>
+    public void Close(bool invokeOnConfirm = true)
+    {
+        if (!isInteractive)
+            return;
+        completionReason = DialogCompletionReason.Confirm;
+        animateBackwards();
+        if (invokeOnConfirm)
+            OnConfirm?.Invoke();
+    }
+
+    protected virtual void OnDestroy()
+    {
+    }
+
+    /// <summary>
     /// Ignored until the entrance starts and after any close begins, so a double click cannot
     /// confirm twice. The close animation starts before the callback runs.
     /// </summary>
@@ -117,6 +167,7 @@ public class Dialog : MonoBehaviour {
     {
         isInteractive = false;
         forwardsAnimationImplementation();
+        playButtonsAnimations(true);
         isInteractive = true;
     }
 
@@ -126,6 +177,13 @@ public class Dialog : MonoBehaviour {
         // Blocks further clicks for the rest of the closing fade.
         graphicRaycaster.enabled = false;
         backwardsAnimationImplementation();
+        playButtonsAnimations(false);
+    }
+
+    private void playButtonsAnimations(bool isForwardAnimation)
+    {
+        backButtonAnimationCallback?.Invoke(isForwardAnimation);
+        exitButtonAnimationCallback?.Invoke(isForwardAnimation);
     }
 
     protected virtual void createForwardsAnimation() 
@@ -199,6 +257,7 @@ public class Dialog : MonoBehaviour {
         }
         isInteractive = false;
         forwardsAnimationImplementation();
+        playButtonsAnimations(true);
         isInteractive = true;
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Recolours a note's sprite groups and its particle system from its MujiType; the type must be set
 /// before InitializeMujiSprites runs.
 /// </summary>
-public class MujiController : MonoBehaviour {
+public partial class MujiController : MonoBehaviour {
     [System.NonSerialized]
     public MujiType mujiType;
     [SerializeField]
@@ -14,9 +14,6 @@ public class MujiController : MonoBehaviour {
     private SpriteRenderer[] renderersForSecondaryColor;
     [SerializeField]
     private SpriteRenderer[] renderersForTerciaryColor;
-
-    [SerializeField]
-    private ParticleSystem mujiParticleSystem;
 
     public void SetMujiType(MujiType mujiType) {
         this.mujiType = mujiType;

@@ -25,6 +25,14 @@ public class MujiPool : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Initialises the pool in the scene (or kept across scenes), for callers without a reference
+    /// to it.
+    /// </summary>
+    public static void InitializeMujiPool() {
+        FindObjectOfType<MujiPool>().InitializePool();
+    }
+
     public MujiController GetFromPool(MujiType mujiType, Transform newParent) {
         MujiController noteComponent = null;
 

@@ -249,10 +249,71 @@ public static class MujiTypeExtensionMethods
 
 
 
+    /// <summary>
+    /// The main colour with the given alpha; with none, fully opaque.
+    /// </summary>
+    public static Color MujiTypeToColor(this MujiType type, float alpha = 1f)
+    {
+        Color color = type.ToMainColor();
+        color.a = alpha;
+        return color;
+    }
+
+    public static string MujiTypeToLocalizedName(this MujiType type, NoteNamesType noteNames)
+    {
+        return type.ToLocalizedName(noteNames);
+    }
+
+    public static Color[] MujiTypeToComplemetaryColors(this MujiType type)
+    {
+        return type.ToComplementaryColors();
+    }
+
+    /// <summary>
+    /// Where the note name and its particles sit, from the Muji's toggle: above it, the same for
+    /// every Muji.
+    /// </summary>
+    public static Vector2 MujiTypeToTextDisplacement(this MujiType type)
+    {
+        return new Vector2(0f, 100f);
+    }
+
+    /// <summary>
+    /// The name of the Muji's song, as the karaoke sheet lists it: the Muji's own name.
+    /// </summary>
+    public static string MujiTypeToSongName(this MujiType type)
+    {
+        return type.ToString();
+    }
+
+    /// <summary>
+    /// The song's intro, played once before the loop, beside the idle music ("Audio/Music/Music
+    /// Idle").
+    /// </summary>
+    public static string StartClipPath(this MujiType type)
+    {
+        return "Audio/Music/Music " + type.MujiTypeToSongName() + " Start";
+    }
+
+    public static string LoopClipPath(this MujiType type)
+    {
+        return "Audio/Music/Music " + type.MujiTypeToSongName() + " Loop";
+    }
+
+    /// <summary>
+    /// The normalized times of the awakening animation at which the microphone bar reaches its two
+    /// separators. They are the separators' own heights, so the bar fills at an even pace with the
+    /// animation.
+    /// </summary>
+    public static float[] MujiAwakeningAnimationPhasesTimes(this MujiType type)
+    {
+        return (float[])BarsController.microphoneSeparatorLocations.Clone();
+    }
+
     public static Color ToMainColor(this MujiType type)
     {
         UserSettings settings = UserSettings.Active;
-        ColorsOptions colorsPreset = settings.NoteColorsPreset;
+        NoteColorsPreset colorsPreset = settings.NoteColorsPreset;
         // Indexed by the raw enum value, not the base index, so each octave reads its own entry
         // from the user's preset.
         return colorsPreset.ToColorArray((int)type).Main;
@@ -261,14 +322,14 @@ public static class MujiTypeExtensionMethods
     public static Color ToSecondaryColor(this MujiType type)
     {
         UserSettings settings = UserSettings.Active;
-        ColorsOptions colorsPreset = settings.NoteColorsPreset;
+        NoteColorsPreset colorsPreset = settings.NoteColorsPreset;
         return colorsPreset.ToColorArray((int)type).Secondary;
     }
 
     public static Color[] ToComplementaryColors(this MujiType type)
     {
         UserSettings settings = UserSettings.Active;
-        ColorsOptions colorsPreset = settings.NoteColorsPreset;
+        NoteColorsPreset colorsPreset = settings.NoteColorsPreset;
         return colorsPreset.ToColorArray((int)type).Complementary;
     }
 

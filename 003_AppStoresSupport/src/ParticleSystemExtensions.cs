@@ -16,4 +16,13 @@ public static class ParticleSystemExtensions
         var main = particleSystem.main;
         main.startColor = new ParticleSystem.MinMaxGradient(gradient);
     }
+
+    /// <summary>
+    /// Sets how many particles the system emits per second.
+    /// </summary>
+    public static void SetEmissionRate(this ParticleSystem particleSystem, float rate)
+    {
+        var emission = particleSystem.emission;
+        emission.rateOverTime = rate;
+    }
 }

@@ -7,7 +7,7 @@ using UnityEngine.Audio;
 /// <summary>
 /// A single static instance plays clips on a growing pool of AudioSources on its own GameObject.
 /// </summary>
-public class SoundsPlayer : MonoBehaviour {
+public partial class SoundsPlayer : MonoBehaviour {
     private static SoundsPlayer instance;
 
     public AudioMixerGroup MixerGroup;
@@ -52,7 +52,7 @@ public class SoundsPlayer : MonoBehaviour {
         });
     }
 
-    public static void FadeSoundWithId(string id, float volumeTarget, float duration) {
+    public static void FadeSoundsWithId(string id, float volumeTarget, float duration) {
         foreach (var audioSourceWithID in instance.audioSources) {
             if (audioSourceWithID.ID == id && audioSourceWithID.AudioSource.isPlaying) {
                 // The routine is stored so Stop can cancel it; a new fade starts without stopping
@@ -109,7 +109,10 @@ public class SoundsPlayer : MonoBehaviour {
         });
     }
 
-    public static void ChangeMixerGroupOfSources(AudioMixerGroup newMixerGroup) {
+    /// <summary>
+    /// With no group, the sources play straight to the output, past any mixer.
+    /// </summary>
+    public static void ChangeMixerGroupOfSources(AudioMixerGroup newMixerGroup = null) {
         instance.MixerGroup = newMixerGroup;
 
         foreach (var audioSourceWithID in instance.audioSources) {

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Ookii.Dialogs;
 using System.Text;
 using System.Security.Cryptography;
 
@@ -279,7 +278,7 @@ public class UnlockFullVersionChecks
             {
                 if (showChildProofDialog)
                 {
-                    ChildProofSystemDialog.Create(Language.Get("unlock-area-question"), onContinue: () =>
+                    ChildProofSystemDialog.Create(Language.Get("unlock-area-question"), onConfirm: () =>
                     {
                         showUnlockFullVersionDialog(isStartOfGame, onContinue, onCancel, onShowUnlockFullVersionDialog); // confirm starts at child proof
                     });

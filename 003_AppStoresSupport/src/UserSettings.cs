@@ -6,6 +6,7 @@ using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnifiedIO;
+using System.Collections.Generic;
 
 public class VolumeChangeEvent {
 	public float Volume;
@@ -50,6 +51,14 @@ public class UserSettings {
 	private NoteColorsPreset noteColorsPreset;
 
 	private NoteNamesType noteNames;
+
+	private Instrument instrument;
+
+	[JsonProperty(PropertyName = "SensitivityPerInstrument")]
+	private Dictionary<Instrument, float> sensitivityPerInstrument = new Dictionary<Instrument, float>();
+
+	[JsonProperty(PropertyName = "CustomSongPaths")]
+	private Dictionary<MujiType, string> customSongPaths = new Dictionary<MujiType, string>();
 
 	[JsonProperty(PropertyName = "CustomNoteColors")]
 	private string[] customMainNoteColorStrings;
@@ -101,6 +110,14 @@ public class UserSettings {
 		set => noteNames = value;
 	}
 
+	public Instrument Instrument {
+		get => instrument;
+		set {
+			instrument = value;
+			Events.Raise(new InstrumentChangeEvent { Value = value });
+		}
+	}
+
 	public float EffectsVolume {
 		get => effectsVolume;
 		set {
@@ -115,6 +132,32 @@ public class UserSettings {
 			microphoneSensitivity = value;
 			Events.Raise(new MicrophoneSensitivityChangeEvent { Value = value });
 		}
+	}
+
+	/// <summary>
+	/// The microphone sensitivity of the current instrument; MicrophoneSensitivity until one is set
+	/// for it.
+	/// </summary>
+	public float GetSensitivityForInstrument() {
+		float sensitivity;
+		return sensitivityPerInstrument.TryGetValue(instrument, out sensitivity) ? sensitivity : MicrophoneSensitivity;
+	}
+
+	public void SetSensitivityForInstrument(float sensitivity) {
+		sensitivityPerInstrument[instrument] = sensitivity;
+		Events.Raise(new MicrophoneSensitivityChangeEvent { Value = sensitivity });
+	}
+
+	/// <summary>
+	/// The file chosen as the Muji's song; null for the Muji's own song.
+	/// </summary>
+	public string GetCustomSongPathForMuji(MujiType mujiType) {
+		string path;
+		return customSongPaths.TryGetValue(mujiType, out path) ? path : null;
+	}
+
+	public void SetCustomSongPathForMuji(MujiType mujiType, string path) {
+		customSongPaths[mujiType] = path;
 	}
 
 	public static bool Initialize(bool doSave = true) {
@@ -137,6 +180,7 @@ public class UserSettings {
 		 BackingTrack = BackingTrackType.Random;
 		 Voice = VoiceType.Glockenspiel;
 		 MicrophoneSensitivity = 0.75f;
+		 sensitivityPerInstrument.Clear();
 		 NoteColorsPreset = NoteColorsPreset.Cyrolia;
 
 		 ResetCustomNoteColors();

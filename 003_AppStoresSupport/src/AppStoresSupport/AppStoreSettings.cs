@@ -1,9 +1,10 @@
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.Store;
 
 namespace AppStoresSupport
 {
+    using AppInfo = UnityEngine.Store.AppInfo;
+
     /// 관리할 앱스토어가 많을 수 있으므로 각 앱스토어의 설정값들을 확장가능하도록 관리한다.
     [System.Serializable]
     public class AppStoreSettings : ScriptableObject

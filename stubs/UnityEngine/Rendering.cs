@@ -1,0 +1,344 @@
+// Stand-in for Unity's rendering types: Renderer and SpriteRenderer (sprite, colour, flip, size,
+// sorting; bounds from the sprite's size and the transform), Camera (main is the enabled camera
+// tagged MainCamera; orthographic or perspective projection between screen and world points),
+// Material, Shader, RenderTexture and Cursor. Nothing is drawn. Part of the Unity stand-in (see
+// README, "Stand-ins").
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>Base of the renderers; its own enabled flag (a Renderer is no Behaviour).</summary>
+    [DefaultPlaceholder(typeof(SpriteRenderer))]
+    public abstract class Renderer : Component
+    {
+        [SerializeField] bool m_RendererEnabled = true;
+        [SerializeField] Material m_SharedMaterial;
+        [SerializeField] int m_SortingOrder;
+        [SerializeField] string m_SortingLayerName = "Default";
+        Material m_instanceMaterial;
+
+        public bool enabled { get => m_RendererEnabled; set => m_RendererEnabled = value; }
+
+        /// <summary>Enabled, on an active object and with something to draw (no culling here).</summary>
+        public bool isVisible => m_RendererEnabled && gameObject != null && gameObject.activeInHierarchy;
+
+        public Material sharedMaterial { get => m_SharedMaterial; set { m_SharedMaterial = value; m_instanceMaterial = null; } }
+
+        /// <summary>The renderer's own copy of its shared material, made on first use, as Unity does.</summary>
+        public Material material
+        {
+            get
+            {
+                if (m_instanceMaterial == null)
+                {
+                    m_instanceMaterial = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material(Shader.Find("Sprites/Default"));
+                    m_instanceMaterial.name = (m_SharedMaterial != null ? m_SharedMaterial.name : "Default") + " (Instance)";
+                    m_SharedMaterial = m_instanceMaterial;
+                }
+                return m_instanceMaterial;
+            }
+            set { m_SharedMaterial = value; m_instanceMaterial = value; }
+        }
+
+        public Material[] materials { get => new[] { material }; set => material = value != null && value.Length > 0 ? value[0] : null; }
+
+        public Material[] sharedMaterials { get => new[] { m_SharedMaterial }; set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
+
+        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
+
+        public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
+
+        public int sortingLayerID { get; set; }
+
+        /// <summary>World-space box around what the renderer draws.</summary>
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+
+        /// <summary>The axis-aligned world box of a local box under the transform (rotation and scale included).</summary>
+        internal static Bounds WorldBox(Transform t, Vector3 localCenter, Vector3 localSize)
+        {
+            var e = localSize * 0.5f;
+            Vector3 min = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
+            Vector3 max = new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
+            for (int i = 0; i < 8; i++)
+            {
+                var corner = localCenter + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
+                var w = t.TransformPoint(corner);
+                min = Vector3.Min(min, w);
+                max = Vector3.Max(max, w);
+            }
+            return new Bounds((min + max) * 0.5f, max - min);
+        }
+    }
+
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] bool m_FlipX, m_FlipY;
+        [SerializeField] Vector2 m_Size = Vector2.one;
+        [SerializeField] SpriteDrawMode m_DrawMode;
+
+        public Sprite sprite
+        {
+            get => m_Sprite;
+            set
+            {
+                m_Sprite = value;
+                if (value != null && m_DrawMode == SpriteDrawMode.Simple) m_Size = value.bounds.size;
+            }
+        }
+
+        public Color color { get => m_Color; set => m_Color = value; }
+        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
+        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
+        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
+
+        /// <summary>The drawn size in local units: the sprite's in Simple mode, else as set.</summary>
+        public Vector2 size
+        {
+            get => m_DrawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size;
+            set => m_Size = value;
+        }
+
+        /// <summary>The sprite's box (its pivot offset and size, flipped as drawn) under the transform; empty without a sprite.</summary>
+        public override Bounds bounds
+        {
+            get
+            {
+                if (m_Sprite == null) return new Bounds(transform.position, Vector3.zero);
+                var local = m_Sprite.bounds;
+                var center = local.center;
+                if (m_FlipX) center.x = -center.x;
+                if (m_FlipY) center.y = -center.y;
+                Vector3 sz = m_DrawMode == SpriteDrawMode.Simple ? local.size : (Vector3)m_Size;
+                if (m_DrawMode != SpriteDrawMode.Simple) center = Vector3.zero;
+                return WorldBox(transform, center, sz);
+            }
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+
+        public static Shader Find(string name)
+        {
+            if (!shaders.TryGetValue(name, out var s)) shaders[name] = s = new Shader { name = name };
+            return s;
+        }
+
+        public static int PropertyToID(string name) => name.GetHashCode();
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+        public Shader shader { get; set; }
+
+        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+
+        public Material(Material source)
+        {
+            shader = source.shader; name = source.name;
+            foreach (var p in source.colors) colors[p.Key] = p.Value;
+            foreach (var p in source.floats) floats[p.Key] = p.Value;
+            foreach (var p in source.textures) textures[p.Key] = p.Value;
+        }
+
+        Material() : this(Shader.Find("Standard")) { }
+
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public int renderQueue { get; set; } = 2000;
+
+        public void SetColor(string name, Color value) => colors[name] = value;
+        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : name == "_Color" ? Color.white : default;
+        public void SetFloat(string name, float value) => floats[name] = value;
+        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
+        public void SetInt(string name, int value) => floats[name] = value;
+        public int GetInt(string name) => (int)GetFloat(name);
+        public void SetTexture(string name, Texture value) => textures[name] = value;
+        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
+        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name) || name == "_Color" || name == "_MainTex";
+
+        internal override Object CloneAsset() => new Material(this);
+    }
+
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9 }
+
+    /// <summary>A render target: its size, and whether it holds a created surface (Create/Release).</summary>
+    public class RenderTexture : Texture
+    {
+        bool m_created;
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+        public static RenderTexture active { get; set; }
+
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        {
+            this.width = width; this.height = height; this.depth = depth; this.format = format;
+        }
+
+        RenderTexture() : this(256, 256, 24) { }
+
+        public bool Create() { m_created = true; return true; }
+        public bool IsCreated() => m_created;
+        public void Release() => m_created = false;
+        public void DiscardContents() { }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
+        public static void ReleaseTemporary(RenderTexture temp) => temp?.Release();
+    }
+
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public sealed class Camera : Behaviour
+    {
+        [SerializeField] bool m_Orthographic = true;
+        [SerializeField] float m_OrthographicSize = 5f;
+        [SerializeField] float m_FieldOfView = 60f;
+        [SerializeField] float m_NearClipPlane = 0.3f;
+        [SerializeField] float m_FarClipPlane = 1000f;
+        [SerializeField] Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        [SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
+        [SerializeField] float m_Depth;
+        [SerializeField] int m_CullingMask = -1;
+        [SerializeField] RenderTexture m_TargetTexture;
+        float? m_aspect;
+
+        /// <summary>The first enabled camera tagged MainCamera, or null.</summary>
+        public static Camera main =>
+            World.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+
+        public static Camera[] allCameras => World.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
+
+        public static int allCamerasCount => allCameras.Length;
+
+        public static Camera current => null;
+
+        /// <summary>Orthographic by default here: every camera of these 2D apps is.</summary>
+        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
+        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
+        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
+        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
+        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
+        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
+        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
+        public Rect rect { get => m_Rect; set => m_Rect = value; }
+        public float depth { get => m_Depth; set => m_Depth = value; }
+        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
+        public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
+
+        public Rect pixelRect
+        {
+            get
+            {
+                float w = m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
+                float h = m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
+                return new Rect(m_Rect.x * w, m_Rect.y * h, m_Rect.width * w, m_Rect.height * h);
+            }
+        }
+
+        public int pixelWidth => (int)pixelRect.width;
+        public int pixelHeight => (int)pixelRect.height;
+        public int scaledPixelWidth => pixelWidth;
+        public int scaledPixelHeight => pixelHeight;
+
+        /// <summary>Width over height of the camera's pixels (the screen's unless set).</summary>
+        public float aspect
+        {
+            get => m_aspect ?? (pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f);
+            set => m_aspect = value;
+        }
+
+        public void ResetAspect() => m_aspect = null;
+
+        /// <summary>Half the view's height and width at a distance in front of the camera.</summary>
+        void HalfExtents(float distance, out float halfW, out float halfH)
+        {
+            halfH = m_Orthographic ? m_OrthographicSize : distance * Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
+            halfW = halfH * aspect;
+        }
+
+        /// <summary>Screen pixels (z = distance in front of the camera) to a world point.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            var px = pixelRect;
+            float nx = px.width > 0 ? (position.x - px.x) / px.width * 2f - 1f : 0f;
+            float ny = px.height > 0 ? (position.y - px.y) / px.height * 2f - 1f : 0f;
+            HalfExtents(position.z, out float hw, out float hh);
+            var local = new Vector3(nx * hw, ny * hh, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        /// <summary>A world point to screen pixels; z is its distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            HalfExtents(local.z, out float hw, out float hh);
+            var px = pixelRect;
+            float nx = hw != 0 ? local.x / hw : 0f;
+            float ny = hh != 0 ? local.y / hh : 0f;
+            return new Vector3(px.x + (nx + 1f) * 0.5f * px.width, px.y + (ny + 1f) * 0.5f * px.height, local.z);
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 position)
+        {
+            var px = pixelRect;
+            return new Vector3(px.width > 0 ? (position.x - px.x) / px.width : 0f, px.height > 0 ? (position.y - px.y) / px.height : 0f, position.z);
+        }
+
+        public Vector3 ViewportToScreenPoint(Vector3 position)
+        {
+            var px = pixelRect;
+            return new Vector3(px.x + position.x * px.width, px.y + position.y * px.height, position.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(ViewportToScreenPoint(position));
+
+        public Vector3 WorldToViewportPoint(Vector3 position) => ScreenToViewportPoint(WorldToScreenPoint(position));
+
+        public void Render() { }
+    }
+
+    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
+
+    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+
+    /// <summary>The mouse cursor: the texture and hotspot last set, visibility and lock (nothing is drawn).</summary>
+    public static class Cursor
+    {
+        static Cursor() { World.Resetting += Reset; }
+
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+
+        internal static Texture2D texture { get; private set; }
+        internal static Vector2 hotspot { get; private set; }
+        internal static CursorMode mode { get; private set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+            Cursor.texture = texture; Cursor.hotspot = hotspot; mode = cursorMode;
+        }
+
+        static void Reset()
+        {
+            visible = true; lockState = CursorLockMode.None; texture = null; hotspot = default; mode = CursorMode.Auto;
+        }
+    }
+}

@@ -1,0 +1,61 @@
+// The host's part (not Unity API) for audio: the microphone devices and their input (a WAV file or
+// a clip the host sets; it plays from its start while anything records), the devices' rate range,
+// the output rate, audio mixers and test tones. A fresh world (Reset) puts all of it back to the
+// defaults: one device "Host Microphone", no input (silence), any rate, 48000 Hz output.
+using System;
+using UnityEngine;
+using UnityEngine.Audio;
+
+public static partial class UnityHost
+{
+    /// <summary>Microphone.devices; an empty array means the machine has no microphone.</summary>
+    public static string[] MicrophoneDevices
+    {
+        get => Microphone.devices;
+        set => Microphone.hostDevices = value == null ? Array.Empty<string>() : (string[])value.Clone();
+    }
+
+    /// <summary>What Microphone.GetDeviceCaps reports for every device (0 and 0: any rate).</summary>
+    public static void SetMicrophoneCaps(int minFrequency, int maxFrequency)
+    {
+        Microphone.minFrequency = minFrequency;
+        Microphone.maxFrequency = maxFrequency;
+    }
+
+    /// <summary>The microphone hears this WAV file from its start (then silence, or again if it loops).</summary>
+    public static void SetMicrophoneInput(string wavPath, bool loop = false) => Microphone.SetInput(wavPath, loop);
+
+    /// <summary>The microphone hears this clip (channels mixed to mono) from its start.</summary>
+    public static void SetMicrophoneInput(AudioClip clip, bool loop = false) => Microphone.SetInput(clip, loop);
+
+    /// <summary>The microphone hears silence.</summary>
+    public static void ClearMicrophoneInput() => Microphone.SetInput((AudioClip)null, false);
+
+    /// <summary>AudioSettings.outputSampleRate, the rate of the mix handed to OnAudioFilterRead.</summary>
+    public static int AudioOutputSampleRate
+    {
+        get => AudioSettings.outputSampleRate;
+        set { AudioEngine.Ensure(); AudioEngine.outputRate = value; }
+    }
+
+    /// <summary>Frames per block handed to OnAudioFilterRead (two channels each).</summary>
+    public static int AudioBlockFrames
+    {
+        get => AudioEngine.blockFrames;
+        set { AudioEngine.Ensure(); AudioEngine.blockFrames = value; }
+    }
+
+    /// <summary>A mixer asset (as Resources or a scene would give one) with a Master group and the given group paths under it.</summary>
+    public static AudioMixer CreateAudioMixer(string name, params string[] groupPaths) => AudioMixer.Create(name, groupPaths);
+
+    /// <summary>A mono sine clip: a test tone for the microphone or a source.</summary>
+    public static AudioClip CreateToneClip(float frequency, float seconds, int sampleRate = 44100, float amplitude = 0.5f)
+    {
+        int n = Math.Max(1, (int)Math.Round(seconds * sampleRate));
+        var clip = AudioClip.Create("Tone " + frequency + " Hz", n, 1, sampleRate, false);
+        var data = new float[n];
+        for (int i = 0; i < n; i++) data[i] = amplitude * (float)Math.Sin(2 * Math.PI * frequency * i / sampleRate);
+        clip.SetData(data, 0);
+        return clip;
+    }
+}
