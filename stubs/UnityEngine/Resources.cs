@@ -155,7 +155,8 @@ namespace UnityEngine
     /// Builds a prefab (a template that never wakes) from its JSON: {"name", "components":[type
     /// names], "children":[same shape], "active", "tag", "fields":{"Type.field": value}}. A field
     /// of an object type takes a path from the prefab's root ("" or "." for the root itself), or
-    /// "@path" for a Resources asset.
+    /// "@path" for a Resources asset; an event field (e.g. "Button.onClick") takes the calls the
+    /// prefab wires: [{"target": path, "method": "Type.Method", "argument": optional}].
     /// </summary>
     internal static class PrefabLoader
     {
@@ -231,6 +232,18 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var item in items) list.Add(Convert(item, type.GetGenericArguments()[0], root));
                 return list;
+            }
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) && value is JArray wired)
+            {
+                var ev = (Events.UnityEventBase)Activator.CreateInstance(type);
+                foreach (JObject call in wired)
+                {
+                    string method = (string)call["method"];
+                    int dot = method.LastIndexOf('.');
+                    var target = ((Transform)Convert(call["target"] ?? "", typeof(Transform), root)).GetComponent(FindType(method.Substring(0, dot)));
+                    ev.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = method.Substring(dot + 1), argument = (string)call["argument"] });
+                }
+                return ev;
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
