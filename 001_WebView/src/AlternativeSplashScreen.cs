@@ -19,15 +19,15 @@ public class AlternativeSplashScreen : MonoBehaviour
     {
         yield return new WaitForSeconds(2f);
 
-        // A null profile means no profile file existed when loading ran, so the user is sent to
-        // setup instead.
-        if (ProfileHandler.loadedProfileData != null)
+        // A profile that is not loaded, or whose setup was never finished, sends the user to setup
+        // instead.
+        if (ProfileHandler.loadedProfileData != null && ProfileHandler.loadedProfileData.isProfileCreated)
         {
             SceneTransitions.ExitSceneTo(false, null, whiteOverlay, "WorldOfMusic");
         }
         else
         {
-            SceneTransitions.ExitSceneTo(false, null, whiteOverlay, "Setup Name");
+            SceneTransitions.ExitSceneTo(false, null, whiteOverlay, "Setup Name Role");
         }
     }
 }

@@ -34,7 +34,7 @@ public class AvatarStudioController : MonoBehaviour
         // a profile must already be loaded when this scene starts.
         baloonTitle.text = string.Format(Language.Get("welcome-user"), ProfileHandler.loadedProfileData.Name);
 
-        if(SceneSave.lastLoadedScene != "Setup Name")
+        if(SceneSave.lastLoadedScene != "Setup Name Role")
         {
             balloonAvatar.SetActive(true);
             balloonGenericFace.SetActive(false);

@@ -65,6 +65,7 @@ public class SetupNameRoleController : MonoBehaviour
 			// for the avatar scene.
 			if(inputName.text.Length >= 1)
 			{
+				ProfileHandler.SaveDataToJson();
 				SceneTransitions.ExitSceneTo(false, null, whiteOverlay, "Avatar Studio");
 			}
 			else 

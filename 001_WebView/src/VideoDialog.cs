@@ -227,8 +227,8 @@ public class VideoDialog : Dialog {
 
     private void SetTimeText(double secondsLeft) {
         // Shows minutes and rounded-up seconds, e.g. 125.3 s left gives "2:06".
-        float minutes = Mathf.Floor((float)secondsLeft / 60);
-        float seconds = Mathf.Ceil((float)secondsLeft % 60);
+        float minutes = Mathf.Floor(Mathf.Ceil((float)secondsLeft) / 60);
+        float seconds = Mathf.Ceil((float)secondsLeft) % 60;
 
         timeText.text = minutes + ":" + seconds.ToString("00");
     }
