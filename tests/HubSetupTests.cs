@@ -33,28 +33,6 @@ public class HubSetupTests : HostTest
 
     // ---- building what a scene holds ----
 
-    static GameObject Ui(string name, Transform parent, params Type[] components)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent, false);
-        foreach (var t in components) go.AddComponent(t);
-        return go;
-    }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        for (var t = type; t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(type.Name, name);
-    }
-
-    static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
-
-    static T Get<T>(object target, string field) => (T)Field(target.GetType(), field).GetValue(target);
-
     /// <summary>An inactive scene root holding the scene's SceneTransitions and its white overlay.</summary>
     static GameObject SceneRoot(string name, out SceneTransitions transitions, out GameObject overlay)
     {
@@ -155,18 +133,6 @@ public class HubSetupTests : HostTest
         Set(splash, "pressAnywhereText", pressAnywhere.GetComponent<TextMeshProUGUI>());
         root.SetActive(true);
     }
-
-    /// <summary>Clicks the field, waits for its focus, then types.</summary>
-    static void Type(GameObject field, string text)
-    {
-        UnityHost.Click(field);
-        UnityHost.Step();
-        UnityHost.TypeText(text);
-        UnityHost.Step();
-    }
-
-    static void BootHub() =>
-        UnityHost.Boot(typeof(AppStartup).Assembly, "AppStartup", () => new GameObject("AppStartup").AddComponent<AppStartup>());
 
     // ---- W1 profile store ----
 

@@ -5,9 +5,6 @@ using Xunit;
 
 public class StartTests : HostTest
 {
-    static void BootHub() =>
-        UnityHost.Boot(typeof(AppStartup).Assembly, "AppStartup", () => new GameObject("AppStartup").AddComponent<AppStartup>());
-
     [Fact]
     public void P1_HubFirstRunGoesToLanguageSetup()
     {
