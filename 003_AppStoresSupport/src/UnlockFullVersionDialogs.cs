@@ -439,7 +439,7 @@ public abstract class UnlockFullVersionDialogBase : Dialog
             fadeDialogsBehindUpperMostDialog(() =>
             {
                 animateBackwards(); // play backwards animation for Play and Purchase dialog
-                dialog.OnBackButtonClick(); // cleanup Activate full game key dialog
+                dialog.Close(false); // cleanup Activate full game key dialog
                 Events.Raise(new FullGameUnlockEvent());
             }, buildFullVersionUnlockedText(), OnConfirm);
 

@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The support layer (B1-B15): the Muji app's start makes [Application] (licence data, sounds,
+/// screen, the back and exit buttons) and the Scene Transitioner; dialogs open through their
+/// Create, and the test acts as the user. The licence stays unbought: a licence server stand-in on
+/// this machine refuses every key.
+/// </summary>
+public class SupportLayerTests : HostTest
+{
+    static string UserdataPath => Path.Combine(UnityHost.DataFolder, "Internal", "userdata");
+
+    /// <summary>Starts the Muji app as the player does, up to its first scene, with the user's settings.</summary>
+    static void BootMuji()
+    {
+        UnityHost.Boot(typeof(InitialSetup).Assembly, "InitialSetup", () => new GameObject("InitialSetup").AddComponent<InitialSetup>());
+        UnityHost.RunFrames(2);
+        UserSettings.Initialize();
+    }
+
+    static GameObject Find(Component dialog, string path) => dialog.transform.Find(path).gameObject;
+
+    static string TextOf(Component dialog, string path) => dialog.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
+
+    static T Only<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Single();
+
+    static Button BackButton => GameObject.Find("[Application]").transform.Find("Anchoring Panel/Back Button").GetComponent<Button>();
+
+    /// <summary>The parental gate answered as an adult does: the shapes pressed in the order it names.</summary>
+    static void AnswerGate(ChildProofSystemDialog gate, bool right = true)
+    {
+        var shapes = TextOf(gate, "Sequence").Split(',').Select(s => s.Trim()).ToList();
+        if (!right) shapes[0] = shapes[0] == "star" ? "square" : "star";
+        foreach (var shape in shapes)
+            UnityHost.Click(Find(gate, "Figures/" + char.ToUpper(shape[0]) + shape.Substring(1)));
+    }
+
+    /// <summary>A licence server on this machine that refuses every key, recording what it was sent.</summary>
+    sealed class RefusingServer : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        public readonly List<string> Requests = new List<string>();
+        public readonly string Url;
+
+        public RefusingServer(string reply = "{\"Result\":\"DoesNotExist\"}")
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); } catch (Exception) { return; }
+                    using (var body = new StreamReader(context.Request.InputStream))
+                        lock (Requests) Requests.Add(context.Request.Url.AbsolutePath + "?" + body.ReadToEnd());
+                    var bytes = Encoding.UTF8.GetBytes(reply);
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => listener.Close();
+    }
+
+    /// <summary>Points the app's licence URLs (the [Application] settings) at a server.</summary>
+    static void PointLicenceUrlsAt(string url)
+    {
+        var data = Only<ProtectedData>();
+        Set(data, "webserverCheckURL", url + "license/check");
+        Set(data, "webserverConfirmURL", url + "license/confirm");
+    }
+
+    static InsertLicenseDialog TypeLicence(string id, string key)
+    {
+        var dialog = InsertLicenseDialog.Create();
+        UnityHost.RunFrames(2);
+        Type(Find(dialog, "ID Input"), id);
+        Type(Find(dialog, "Key Input"), key);
+        return dialog;
+    }
+
+    // ---- B1 licence store ----
+
+    [Fact]
+    public void B1_TheAppStartsInDemoWithAnObfuscatedLicenceFileThatLoadsBack()
+    {
+        BootMuji();
+
+        Assert.False(Userdata.HasFullVersion());
+        Assert.Equal(10003, Userdata.Instance.AppVersion);
+        string saved = File.ReadAllText(UserdataPath);
+        Assert.DoesNotContain("LicenseID", saved);
+        Userdata.Instance = null;
+        Assert.True(Userdata.Load());
+        Assert.Null(Userdata.Instance.LicenseKey);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void B1_ExpiryComesFromTheDate_AndAnUnreadableFileIsReplacedByTheDefault()
+    {
+        BootMuji();
+        Userdata.Instance.LicenseExpirationDate = DateTime.UtcNow.AddDays(-1);
+        Assert.True(Userdata.HasLicenseExpired());
+        Assert.False(Userdata.HasFullVersion());
+        Userdata.Instance.LicenseExpirationDate = DateTime.UtcNow.AddDays(1);
+        Assert.False(Userdata.HasLicenseExpired());
+        Assert.False(Userdata.HasFullVersion());
+
+        File.WriteAllText(UserdataPath, "not the app's file");
+        Userdata.Initialize();
+        Assert.Null(Userdata.Instance.LicenseExpirationDate);
+        Assert.Single(UnityHost.Errors);
+        Assert.True(Userdata.Load());
+    }
+
+    // ---- B2 licence activation ----
+
+    [Fact]
+    public void B2_TheLicenceServerRefusesTheKey_TheDialogSaysSoAndNothingIsStored()
+    {
+        BootMuji();
+        using var server = new RefusingServer();
+        PointLicenceUrlsAt(server.Url);
+        byte[] before = File.ReadAllBytes(UserdataPath);
+
+        var dialog = TypeLicence(" ana ", "ABCD-1234");
+        Assert.Equal("Enter your licence key:", TextOf(dialog, "Description"));
+        UnityHost.Click(Find(dialog, "Confirm Button"));
+        Assert.Equal("Connecting...", TextOf(dialog, "Status"));
+        Assert.True(UnityHost.RunUntil(() => TextOf(dialog, "Status") != "Connecting...", 5f));
+
+        Assert.Equal("This licence key is not valid.", TextOf(dialog, "Status"));
+        Assert.Equal(Color.red, dialog.transform.Find("Status").GetComponent<TextMeshProUGUI>().color);
+        Assert.True(Find(dialog, "Confirm Button/Check").GetComponent<Image>().enabled);
+        var request = server.Requests.Single();
+        Assert.StartsWith("/license/check?UserId=ana&UserKey=ABCD-1234&LanguageZone=en-GB&ProductVersion=10003&Platform=Windows", request);
+        Assert.Matches("DeviceId=[0-9a-f]{10}$", request);
+        Assert.Null(Userdata.Instance.LicenseID);
+        Assert.False(Userdata.HasFullVersion());
+        Assert.Equal(before, File.ReadAllBytes(UserdataPath));
+    }
+
+    [Fact]
+    public void B2_NoServer_AnUnreadableAnswer_OrAnEmptyField()
+    {
+        BootMuji();
+        PointLicenceUrlsAt("http://127.0.0.1:9/");
+        var dialog = TypeLicence("ana", "key");
+        UnityHost.Click(Find(dialog, "Confirm Button"));
+        Assert.True(UnityHost.RunUntil(() => TextOf(dialog, "Status") != "Connecting...", 5f));
+        Assert.StartsWith("The licence key could not be checked. Please check your internet connection.\nError: ", TextOf(dialog, "Status"));
+
+        using var server = new RefusingServer("<html>busy</html>");
+        PointLicenceUrlsAt(server.Url);
+        UnityHost.Click(Find(dialog, "Confirm Button"));
+        Assert.True(UnityHost.RunUntil(() => TextOf(dialog, "Status") != "Connecting...", 5f));
+        Assert.Equal("The server's answer could not be read. Please try again later.", TextOf(dialog, "Status"));
+
+        Type(Find(dialog, "Key Input"), "\b\b\b");
+        UnityHost.Click(Find(dialog, "Confirm Button"));
+        UnityHost.RunFrames(3);
+        Assert.Single(server.Requests);
+        Assert.Null(Userdata.Instance.LicenseID);
+    }
+
+    // ---- B3 unlock flow ----
+
+    [Fact]
+    public void B3_GateThenUnlockOffer_UnlockOpensTheKeyDialog_BackReturns_TrialCancels()
+    {
+        BootMuji();
+        int continued = 0, cancelled = 0;
+        UnlockFullVersionChecks.CheckFullVersion(false, true, () => continued++, () => cancelled++);
+        UnityHost.RunFrames(2);
+        var gate = Only<ChildProofSystemDialog>();
+        Assert.Equal("Ask an adult to unlock the full version: press the shapes in this order.", TextOf(gate, "Text"));
+
+        AnswerGate(gate);
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(gate == null);
+        var offer = Only<UnlockFullVersionDialog>();
+        Assert.StartsWith("How to unlock ", TextOf(offer, "Title"));
+        Assert.Equal("Play the trial version", TextOf(offer, "Trial Button/Text"));
+        Assert.False(Find(offer, "Purchase").activeSelf);
+        Assert.False(Find(offer, "Restore Button").activeSelf);
+
+        UnityHost.Click(Find(offer, "Unlock Button"));
+        UnityHost.RunFrames(2);
+        Assert.NotNull(Only<InsertLicenseDialog>());
+        Assert.True(UnityHost.Click(BackButton.gameObject));
+        UnityHost.RunSeconds(0.5f);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<InsertLicenseDialog>());
+        Assert.True(offer != null);
+
+        UnityHost.Click(Find(offer, "Trial Button"));
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal((0, 1), (continued, cancelled));
+        Assert.True(offer == null);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void B3_AWrongSequenceStartsOver_AnExpiredLicenceIsToldFirst_AtTheStartTrialContinues()
+    {
+        BootMuji();
+        Userdata.Instance.LicenseExpirationDate = new DateTime(2020, 5, 1);
+        int continued = 0;
+        UnlockFullVersionChecks.CheckFullVersion(true, true, () => continued++);
+        UnityHost.RunFrames(2);
+        var info = Only<InformationDialog>();
+        Assert.Equal("This licence expired on 2020/05/01.", TextOf(info, "Text"));
+        UnityHost.Click(Find(info, "Button"));
+        UnityHost.RunFrames(2);
+
+        var gate = Only<ChildProofSystemDialog>();
+        string sequence = TextOf(gate, "Sequence");
+        AnswerGate(gate, right: false);
+        UnityHost.RunFrames(2);
+        Assert.Equal(new Color32(233, 11, 41, 255), (Color32)gate.transform.Find("Sequence").GetComponent<TextMeshProUGUI>().color);
+        UnityHost.RunSeconds(0.6f);
+        Assert.Equal(sequence, TextOf(gate, "Sequence"));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<UnlockFullVersionDialog>());
+
+        AnswerGate(gate);
+        UnityHost.RunFrames(3);
+        UnityHost.Click(Find(Only<UnlockFullVersionDialog>(), "Trial Button"));
+        Assert.Equal(1, continued);
+    }
+
+    [Fact]
+    public void B3_FeaturesDialogLeadsThroughTheGate_BackCancelsAndHidesTheButton()
+    {
+        BootMuji();
+        int cancelled = 0;
+        var features = FullGameFeaturesDialog.Create(onCancel: () => cancelled++);
+        UnityHost.RunFrames(2);
+        UnityHost.Click(Find(features, "Unlock Button"));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(features == null);
+        Assert.NotNull(Only<ChildProofSystemDialog>());
+        Assert.True(BackButton.gameObject.activeSelf);
+
+        UnityHost.Click(BackButton.gameObject);
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(1, cancelled);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChildProofSystemDialog>());
+        Assert.False(BackButton.gameObject.activeSelf);
+    }
+
+    // ---- B4 dialogs ----
+
+    [Fact]
+    public void B4_ConfirmationAsksYesNo_NoCancelsOnceAndTheDialogFadesAway()
+    {
+        BootMuji();
+        int confirmed = 0, cancelled = 0, ended = 0;
+        var dialog = ConfirmationDialog.Create("Delete it?", () => confirmed++, () => cancelled++);
+        dialog.OnEndAnimationAfterCancel = () => ended++;
+        var group = dialog.GetComponent<CanvasGroup>();
+        UnityHost.RunFrames(1);
+        Assert.Equal(("Delete it?", "Yes", "No"), (TextOf(dialog, "Question"), TextOf(dialog, "Yes Button/Text"), TextOf(dialog, "No Button/Text")));
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1f, group.alpha);
+
+        UnityHost.Click(Find(dialog, "No Button"));
+        UnityHost.Click(Find(dialog, "No Button"));
+        UnityHost.Click(Find(dialog, "Yes Button"));
+        UnityHost.RunSeconds(0.1f);
+        Assert.InRange(group.alpha, 0.2f, 0.5f);
+        UnityHost.RunSeconds(0.1f);
+        Assert.True(dialog == null);
+        Assert.Equal((0, 1, 1), (confirmed, cancelled, ended));
+    }
+
+    [Fact]
+    public void B4_ClosingMidEntranceFadesOnlyWhatHadAppeared_HiddenDialogsShowAgain()
+    {
+        BootMuji();
+        var dialog = InformationDialog.Create("Saved.", "Fine");
+        UnityHost.RunFrames(1);
+        UnityHost.RunSeconds(0.05f);
+        UnityHost.Click(Find(dialog, "Button"));
+        UnityHost.RunSeconds(0.07f);
+        Assert.True(dialog == null);
+
+        int confirmed = 0, ended = 0;
+        var tap = InformationDialog.Create("Tap anywhere", onConfirm: () => confirmed++, fadeOutDialog: false, disableConfirmationButton: true);
+        tap.OnEndAnimationAfterConfirm = () => ended++;
+        UnityHost.RunFrames(2);
+        Assert.False(Find(tap, "Button").activeSelf);
+        UnityHost.Click(Find(tap, "Background"));
+        Assert.Equal(1, confirmed);
+        tap.Hide();
+        UnityHost.RunSeconds(0.3f);
+        Assert.False(tap.gameObject.activeSelf);
+        Assert.Equal(1, ended);
+        tap.Show();
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(1f, tap.GetComponent<CanvasGroup>().alpha);
+        UnityHost.Click(Find(tap, "Background"));
+        Assert.Equal(2, confirmed);
+    }
+}
