@@ -317,4 +317,70 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(Find(tap, "Background"));
         Assert.Equal(2, confirmed);
     }
+
+    // ---- B5 language dialog ----
+
+    [Fact]
+    public void B5_EachLanguageAsksInItsOwnWords_AClickSetsAndLoadsIt()
+    {
+        BootMuji();
+        int confirmed = 0;
+        var dialog = LanguageDialog.Create(() => confirmed++);
+        UnityHost.RunFrames(2);
+
+        Assert.Equal(new[] { "Choose your language", "Wähle deine Sprache", "Elige tu idioma", "Scegli la tua lingua" },
+            dialog.transform.Find("Texts").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+        var buttons = dialog.transform.Find("Buttons").GetComponentsInChildren<Button>();
+        Assert.Equal(new[] { "English (en-GB)", "Deutsch (de-DE)", "Español (es-ES)", "Italiano (it-IT)" },
+            buttons.Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text));
+
+        UnityHost.Click(buttons[2].gameObject);
+        Assert.Equal(1, confirmed);
+        Assert.Equal(LanguageType.Spanish, UserSettings.Active.Language);
+        Assert.Equal("es-ES", Language.Zone);
+        Assert.Equal("Sí", Language.Get("yes"));
+    }
+
+    // ---- B6 instrument dialog ----
+
+    [Fact]
+    public void B6_OneButtonAnInstrument_AClickSetsItAndTellsTheListeners()
+    {
+        BootMuji();
+        var heard = new List<Instrument>();
+        Events.AddListener<InstrumentChangeEvent>(e => heard.Add(e.Value));
+        int confirmed = 0;
+        var dialog = InstrumentDialog.Create("Choose your instrument", () => confirmed++);
+        UnityHost.RunFrames(2);
+
+        Assert.Equal("Choose your instrument", TextOf(dialog, "Text"));
+        var rows = dialog.transform.Find("Buttons").Cast<Transform>().ToArray();
+        Assert.Equal(new[] { "Claves", "Drum", "Handclaps", "Maracas", "Tambourine" }, rows.Select(r => r.Find("Name").GetComponent<TextMeshProUGUI>().text));
+        Assert.Equal("maracas", rows[3].Find("Button/Icon").GetComponent<Image>().sprite.name);
+
+        UnityHost.Click(rows[1].Find("Button").gameObject);
+        Assert.Equal(Instrument.Drum, UserSettings.Active.Instrument);
+        Assert.Equal(new[] { Instrument.Drum }, heard);
+        Assert.Equal(1, confirmed);
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(dialog == null);
+        Assert.False(UnityHost.QuitRequested);
+    }
+
+    [Fact]
+    public void B6_ExitQuitsAfterTheDialogCloses_TheBackAndExitCallbacksFollowIt()
+    {
+        BootMuji();
+        var shown = new List<bool>();
+        var dialog = InstrumentDialog.Create("?", backButtonAnimationCallback: shown.Add, exitButtonAnimationCallback: shown.Add);
+        UnityHost.RunFrames(2);
+        Assert.Equal(new[] { true, true }, shown);
+
+        UnityHost.Click(Find(dialog, "Exit Button"));
+        Assert.Equal(new[] { true, true, false, false }, shown);
+        Assert.False(UnityHost.QuitRequested);
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(UnityHost.QuitRequested);
+        Assert.Equal(Instrument.Claves, UserSettings.Active.Instrument);
+    }
 }
