@@ -383,4 +383,68 @@ public class SupportLayerTests : HostTest
         Assert.True(UnityHost.QuitRequested);
         Assert.Equal(Instrument.Claves, UserSettings.Active.Instrument);
     }
+
+    // ---- B7 note colours ----
+
+    [Fact]
+    public void B7_DemoLocksThreeNotes_CustomPresetLetsANoteTakeANewColour()
+    {
+        BootMuji();
+        var dialog = ChooseInstrumentColorsDialog.Create();
+        UnityHost.RunFrames(3);
+        Assert.True(Find(dialog, "Locked Warning").activeSelf);
+        var display = dialog.GetComponentInChildren<NoteColorsDisplay>();
+        var notes = display.transform.Find("Notes").GetComponentsInChildren<Button>();
+        Assert.Equal(new[] { "Do", "Re", "Mi", "Fa", "Sol", "La", "Si", "Do" }, notes.Select(b => b.name));
+        Assert.Equal(new[] { 340f, 200f }, new[] { notes[0], notes[7] }.Select(b => b.GetComponent<LayoutElement>().preferredHeight));
+        Assert.Equal("Re Outline", notes[1].transform.GetChild(0).GetComponent<Image>().sprite.name);
+        Assert.Equal("lock", notes[3].transform.GetChild(0).GetComponent<Image>().sprite.name);
+        Assert.Equal(NoteColors.Colors[1].Main, notes[1].targetGraphic.color);
+        Assert.Equal(new Color(0, 0, 0, 10f / 255), notes[6].targetGraphic.color);
+        Assert.Equal("Cyrolia", TextOf(display, "Preset/Value"));
+        Assert.False(notes[1].interactable);
+
+        UnityHost.Click(Find(display, "Preset/Previous"));
+        Assert.Equal(NoteColorsPreset.Custom, UserSettings.Active.NoteColorsPreset);
+        Assert.Equal("Custom", TextOf(display, "Preset/Value"));
+        UnityHost.Click(notes[1].gameObject);
+        UnityHost.RunFrames(2);
+        var change = Only<ChangeCustomColorsDialog>();
+        Assert.Equal("Re", TextOf(change, "Note"));
+        var colours = change.transform.Find("Colors").GetComponentsInChildren<Button>();
+        Assert.Equal(NoteColors.Colors.Select(c => c.Main), colours.Select(b => b.targetGraphic.color));
+        Assert.Equal(NoteColors.Colors[1].Main, change.GetComponentInChildren<SpriteRenderer>().color);
+
+        UnityHost.Click(colours[9].gameObject);
+        Assert.Equal(9, UserSettings.Active.CustomNoteColorsIndexes[1]);
+        Assert.Equal(NoteColors.Colors[9].Main, notes[1].targetGraphic.color);
+        Assert.Equal(NoteColors.Colors[9].Main, change.GetComponentInChildren<SpriteRenderer>().color);
+        UnityHost.Click(BackButton.gameObject);
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(change == null);
+        Assert.False(BackButton.gameObject.activeSelf);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void B7_ALockedNoteSaysSo_PresetsCycleBothWays()
+    {
+        BootMuji();
+        var display = ChooseInstrumentColorsDialog.Create().GetComponentInChildren<NoteColorsDisplay>();
+        UnityHost.RunFrames(3);
+        var notes = display.transform.Find("Notes").GetComponentsInChildren<Button>();
+        UnityHost.Click(Find(display, "Preset/Next"));
+        UnityHost.Click(Find(display, "Preset/Next"));
+        Assert.Equal("Lanvelio 2", TextOf(display, "Preset/Value"));
+        Assert.Equal(NoteColors.Colors[0].Main, notes[2].targetGraphic.color);
+        UnityHost.Click(Find(display, "Preset/Next"));
+        UnityHost.Click(Find(display, "Preset/Next"));
+        Assert.Equal(NoteColorsPreset.Cyrolia, UserSettings.Active.NoteColorsPreset);
+
+        UnityHost.Click(Find(display, "Preset/Previous"));
+        notes[3].onClick.Invoke();
+        UnityHost.RunFrames(2);
+        Assert.Equal("This note is locked in the trial version.", TextOf(Only<InformationDialog>(), "Text"));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChangeCustomColorsDialog>());
+    }
 }
