@@ -447,4 +447,54 @@ public class SupportLayerTests : HostTest
         Assert.Equal("This note is locked in the trial version.", TextOf(Only<InformationDialog>(), "Text"));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChangeCustomColorsDialog>());
     }
+
+    // ---- B8 user settings ----
+
+    static string SettingsPath(string user) => Path.Combine(UnityHost.DataFolder, "Users", user, "settings.json");
+
+    [Fact]
+    public void B8_CreateLoadSaveDeleteUsers_TheLastUserComesBackNextTime()
+    {
+        BootMuji();
+        var ana = UserSettings.Create("Ana", LanguageType.German);
+        Assert.Null(UserSettings.Create("Ana", LanguageType.English));
+        Assert.Equal(new[] { "Ana", "Default" }, UserSettings.GetUsernames().OrderBy(n => n));
+
+        Assert.True(UserSettings.Load("Ana"));
+        UserSettings.Active.Instrument = Instrument.Maracas;
+        UserSettings.Active.NoteColorsPreset = NoteColorsPreset.Custom;
+        UserSettings.Active.CustomNoteColorsIndexes[2] = 8;
+        UserSettings.Active.SetSensitivityForInstrument(0.4f);
+        Assert.True(UserSettings.Active.Save());
+        Assert.Contains("\"#AA602EFF\"", File.ReadAllText(SettingsPath("Ana")));
+
+        UnityHost.Reset(UnityHost.DataFolder);
+        Assert.True(UserSettings.LoadLastUser());
+        var loaded = UserSettings.Active;
+        Assert.Equal(("Ana", LanguageType.German, Instrument.Maracas, NoteColorsPreset.Custom), (loaded.Name, loaded.Language, loaded.Instrument, loaded.NoteColorsPreset));
+        Assert.Equal(new[] { 0, 1, 8, 3, 4, 5, 6, 0 }, loaded.CustomNoteColorsIndexes);
+        Assert.Equal(0.4f, loaded.GetSensitivityForInstrument());
+        Assert.Equal(NoteColors.Colors[8].Main, MujiType.Mi.ToMainColor());
+        Assert.Equal("de-DE", Language.Zone);
+
+        Assert.True(UserSettings.Delete("Ana"));
+        Assert.False(UserSettings.Delete("Ana"));
+        Assert.Equal(new[] { "Default" }, UserSettings.GetUsernames());
+    }
+
+    [Fact]
+    public void B8_AFileWithoutCustomColoursLoadsAndSaves_AnUnreadableOneGivesTheDefaults()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(SettingsPath("Default")));
+        File.WriteAllText(SettingsPath("Default"), "{\"Name\":\"Default\",\"Instrument\":\"Drum\"}");
+        Assert.True(UserSettings.Initialize());
+        Assert.Equal(Instrument.Drum, UserSettings.Active.Instrument);
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6, 0 }, UserSettings.Active.CustomNoteColorsIndexes);
+        Assert.True(UserSettings.Active.Save());
+
+        File.WriteAllText(SettingsPath("Default"), "{ broken");
+        Assert.False(UserSettings.Initialize(false));
+        Assert.Equal(("Default", 1f, VoiceType.Glockenspiel), (UserSettings.Active.Name, UserSettings.Active.EffectsVolume, UserSettings.Active.Voice));
+        Assert.Equal("{ broken", File.ReadAllText(SettingsPath("Default")));
+    }
 }

@@ -161,8 +161,7 @@ public class UserSettings {
 	}
 
 	public static bool Initialize(bool doSave = true) {
-		if (Exists(DEFAULT_USER_NAME)) {
-			Load(DEFAULT_USER_NAME);
+		if (Exists(DEFAULT_USER_NAME) && Load(DEFAULT_USER_NAME)) {
 			return true;
 		}
 
@@ -210,7 +209,7 @@ public class UserSettings {
 	public static string[] GetUsernames() {
 		if (Directory.Exists(USERS_FOLDER)) {
 			string[] folders = Directory.GetDirectories(USERS_FOLDER);
-			return folders.Where((name) => File.Exists($"{USERS_FOLDER}/{name}/profile.json")).ToArray();
+			return folders.Where((name) => File.Exists($"{USERS_FOLDER}/{name}/{USER_FILE}")).ToArray();
 		} else {
 			return new string[0];
 		}
@@ -300,7 +299,10 @@ public class UserSettings {
 
 	[OnDeserialized]
 	private void OnDeserialized(StreamingContext context) {
-		if (customMainNoteColorStrings == null) return;
+		if (customMainNoteColorStrings == null) {
+			ResetCustomNoteColors();
+			return;
+		}
 
 		if (CustomNoteColorsIndexes == null) {
 			CustomNoteColorsIndexes = new int[8];
