@@ -497,4 +497,122 @@ public class SupportLayerTests : HostTest
         Assert.Equal(("Default", 1f, VoiceType.Glockenspiel), (UserSettings.Active.Name, UserSettings.Active.EffectsVolume, UserSettings.Active.Voice));
         Assert.Equal("{ broken", File.ReadAllText(SettingsPath("Default")));
     }
+
+    // ---- B9 file browser ----
+
+    static readonly ExtensionFilter[] SoundFilters = { new ExtensionFilter("Sounds", "wav", ".mp3"), new ExtensionFilter("All files") };
+
+    /// <summary>A folder of songs: a subfolder, two sounds, a text file and a hidden sound.</summary>
+    static string SongsFolder()
+    {
+        string root = Path.Combine(UnityHost.DataFolder, "Songs");
+        Directory.CreateDirectory(Path.Combine(root, "Old"));
+        File.WriteAllBytes(Path.Combine(root, "b.mp3"), new byte[3000]);
+        File.WriteAllBytes(Path.Combine(root, "a.wav"), new byte[10]);
+        File.WriteAllText(Path.Combine(root, "notes.txt"), "");
+        File.WriteAllText(Path.Combine(root, ".hidden.wav"), "");
+        return root;
+    }
+
+    static FileBrowserLine[] Lines(FileBrowserDialog dialog) =>
+        dialog.transform.Find("Viewport/Content").GetComponentsInChildren<FileBrowserLine>();
+
+    static string[] Names(FileBrowserDialog dialog) => Lines(dialog).Select(l => TextOf(l, "Name")).ToArray();
+
+    [Fact]
+    public void B9_ImportListsFoldersAndSoundsAndConfirmsTheChosenFile()
+    {
+        BootMuji();
+        string root = SongsFolder(), chosen = null;
+        var dialog = FileBrowserDialog.Create(false, (path, done) => { chosen = path; done(true); }, startingPath: root, extensionFilters: SoundFilters);
+        UnityHost.RunFrames(2);
+
+        Assert.Equal(root, dialog.transform.Find("Path Input").GetComponent<TMP_InputField>().text);
+        Assert.Equal(new[] { "Old", "a.wav", "b.mp3" }, Names(dialog));
+        Assert.Equal("2KB", TextOf(Lines(dialog)[2], "Size"));
+        Assert.False(Lines(dialog)[0].transform.Find("Size").GetComponent<TextMeshProUGUI>().enabled);
+
+        UnityHost.RunSeconds(0.5f);
+        UnityHost.Click(Lines(dialog)[1].gameObject);
+        Assert.True(Lines(dialog)[1].IsSelected);
+        Assert.Equal("a.wav", dialog.transform.Find("File Name Input").GetComponent<TMP_InputField>().text);
+        UnityHost.Click(Find(dialog, "Confirm Button"));
+        Assert.Equal(Path.Combine(root, "a.wav"), chosen);
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(dialog == null);
+    }
+
+    [Fact]
+    public void B9_KeysBrowseFoldersAndHistory_FiltersAndSortChangeTheList()
+    {
+        BootMuji();
+        string root = SongsFolder();
+        int cancelled = 0;
+        var dialog = FileBrowserDialog.Create(false, (path, done) => done(true), () => cancelled++, startingPath: root, extensionFilters: SoundFilters);
+        var pathInput = dialog.transform.Find("Path Input").GetComponent<TMP_InputField>();
+        UnityHost.RunFrames(2);
+
+        UnityHost.PressKey(KeyCode.DownArrow);
+        UnityHost.RunFrames(2);
+        Assert.True(Lines(dialog)[0].IsSelected);
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.RunFrames(2);
+        Assert.Equal(Path.Combine(root, "Old"), pathInput.text);
+        Assert.Empty(Names(dialog));
+        UnityHost.PressKey(KeyCode.Backspace);
+        UnityHost.RunFrames(2);
+        Assert.Equal(root, pathInput.text);
+        UnityHost.HoldKey(KeyCode.LeftAlt);
+        UnityHost.PressKey(KeyCode.LeftArrow);
+        UnityHost.RunFrames(2);
+        UnityHost.ReleaseKey(KeyCode.LeftAlt);
+        Assert.Equal(Path.Combine(root, "Old"), pathInput.text);
+        Assert.True(Find(dialog, "Forward Button").GetComponent<Button>().interactable);
+        UnityHost.Click(Find(dialog, "Forward Button"));
+        Assert.Equal(root, pathInput.text);
+
+        UnityHost.ChooseOption(Find(dialog, "File Types"), 1);
+        Assert.Equal(new[] { "Old", "a.wav", "b.mp3", "notes.txt" }, Names(dialog));
+        UnityHost.Click(Find(dialog, "Header/Name"));
+        Assert.Equal(new[] { "notes.txt", "b.mp3", "a.wav", "Old" }, Names(dialog));
+        UnityHost.Click(Find(dialog, "Header/Size"));
+        Assert.Equal(new[] { "Old", "notes.txt", "a.wav", "b.mp3" }, Names(dialog));
+        Assert.False(dialog.transform.Find("Header/Name/Arrow").gameObject.activeSelf);
+
+        File.WriteAllText(Path.Combine(root, "c.wav"), "new");
+        for (int i = 0; i < 100 && Names(dialog).Length == 4; i++) { Thread.Sleep(20); UnityHost.Step(); }
+        Assert.Contains("c.wav", Names(dialog));
+
+        UnityHost.PressKey(KeyCode.Escape);
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(1, cancelled);
+        Assert.True(dialog == null);
+    }
+
+    [Fact]
+    public void B9_ExportAsksBeforeReplacingAFile_AFailedSaveKeepsTheDialog_SizesStopAtTerabytes()
+    {
+        BootMuji();
+        string root = SongsFolder();
+        var saves = new List<string>();
+        var dialog = FileBrowserDialog.Create(true, (path, done) => { saves.Add(path); done(false); }, startingPath: root, extensionFilters: SoundFilters);
+        UnityHost.RunFrames(2);
+        var name = dialog.transform.Find("File Name Input").GetComponent<TMP_InputField>();
+        Assert.Equal("New file.wav", name.text);
+
+        Type(name.gameObject, new string('\b', 12) + "a.wav");
+        UnityHost.Click(Find(dialog, "Confirm Button"));
+        UnityHost.RunFrames(2);
+        var ask = Only<ConfirmationDialog>();
+        Assert.Equal("\"a.wav\" already exists. Do you want to replace it?", TextOf(ask, "Question"));
+        Assert.Empty(saves);
+        UnityHost.Click(Find(ask, "Yes Button"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(new[] { Path.Combine(root, "a.wav") }, saves);
+        Assert.True(dialog != null && dialog.gameObject.activeSelf);
+
+        Assert.Equal("1024B", FileBrowserColumn_Text.BytesToReadableString(1024));
+        Assert.Equal("3GB", FileBrowserColumn_Text.BytesToReadableString(3L << 30));
+        Assert.Equal("2048TB", FileBrowserColumn_Text.BytesToReadableString(2L << 50));
+    }
 }

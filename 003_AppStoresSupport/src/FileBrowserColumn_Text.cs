@@ -124,7 +124,7 @@ public class FileBrowserColumn_Text : FileBrowserColumn
 		int prefixCounter = 0;
 
 		// Shrink value until its size matches one of the supported suffixes (b, kb, mb, gb, tb)
-		while (sizeInBytes > 1024)
+		while (sizeInBytes > 1024 && prefixCounter < 4)
 		{
 			sizeInBytes /= 1024;
 			prefixCounter++;

@@ -79,7 +79,7 @@ public class FileBrowserDialogInputManager : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (!FocusSystem.IsFocusedObject(focusedParent))
+        if (!FocusSystem.IsFocusedObject(focusedParent.gameObject))
         {
             return;
         }

@@ -28,12 +28,6 @@ public class FileBrowserLine : MonoBehaviour
 	private float doubleClickTime = 0.5f;
 
 	/// <summary>
-	/// This should be get automatically when the game starts.
-	/// </summary>
-	[HideInInspector]
-	public new GameObject gameObject;
-
-	/// <summary>
 	/// Starts at zero, so a click within doubleClickTime of startup counts as a double click.
 	/// </summary>
 	private float lastClickTimestamp;

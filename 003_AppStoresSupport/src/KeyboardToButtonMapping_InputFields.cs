@@ -41,7 +41,7 @@ public class KeyboardToButtonMapping_InputFields : MonoBehaviour
 
     private void Update()
     {
-        if (FocusSystem.IsFocusedObject(focusedParent) && !isInputFieldSelected)
+        if (FocusSystem.IsFocusedObject(focusedParent.gameObject) && !isInputFieldSelected)
         {
             // No break, so several listed keys going down in one frame submit once for each key.
             foreach (KeyCode key in keys)
