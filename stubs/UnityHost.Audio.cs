@@ -15,6 +15,13 @@ public static partial class UnityHost
         set => Microphone.hostDevices = value == null ? Array.Empty<string>() : (string[])value.Clone();
     }
 
+    /// <summary>False: the devices start recording but hand over nothing, so the record position stays 0.</summary>
+    public static bool MicrophoneAnswers
+    {
+        get => Microphone.hostDeviceAnswers;
+        set => Microphone.hostDeviceAnswers = value;
+    }
+
     /// <summary>What Microphone.GetDeviceCaps reports for every device (0 and 0: any rate).</summary>
     public static void SetMicrophoneCaps(int minFrequency, int maxFrequency)
     {

@@ -615,4 +615,73 @@ public class SupportLayerTests : HostTest
         Assert.Equal("3GB", FileBrowserColumn_Text.BytesToReadableString(3L << 30));
         Assert.Equal("2048TB", FileBrowserColumn_Text.BytesToReadableString(2L << 50));
     }
+
+    // ---- B10 microphone ----
+
+    static MicrophoneManager Microphone(MicrophoneManager.MicrophoneStartupWaitType wait = MicrophoneManager.MicrophoneStartupWaitType.WhileTrue)
+    {
+        var go = new GameObject("Microphone");
+        go.SetActive(false);
+        var manager = go.AddComponent<MicrophoneManager>();
+        Set(manager, "microphoneStartupWaitType", wait);
+        go.SetActive(true);
+        return manager;
+    }
+
+    [Fact]
+    public void B10_StartsTheMicrophone_UpdatesWhileListening_PauseResumeStop()
+    {
+        BootMuji();
+        UnityHost.SetMicrophoneCaps(8000, 16000);
+        var mic = Microphone();
+        int started = 0, updates = 0;
+        mic.OnUpdate += () => updates++;
+        mic.StartListening(null, () => started++, e => throw new Exception(e.ToString()));
+        UnityHost.RunFrames(8);
+
+        Assert.Equal(1, started);
+        Assert.True(mic.IsListening);
+        Assert.True(mic.AudioSource.isPlaying);
+        Assert.Equal(16000, mic.InputSampleRate);
+        Assert.True(UnityEngine.Microphone.IsRecording(null));
+        Assert.InRange(updates, 1, 2);
+
+        mic.PauseListening();
+        UnityHost.RunFrames(3);
+        Assert.InRange(updates, 1, 2);
+        mic.ResumeListening();
+        UnityHost.RunFrames(3);
+        Assert.InRange(updates, 4, 5);
+        mic.StopListening();
+        Assert.False(UnityEngine.Microphone.IsRecording(null));
+        Assert.False(mic.AudioSource.isPlaying);
+    }
+
+    [Fact]
+    public void B10_NoMicrophoneOffersARetry_ATimeoutStopsTheMicrophoneAndGivingUpIsTold()
+    {
+        BootMuji();
+        UnityHost.MicrophoneDevices = new string[0];
+        var mic = Microphone(MicrophoneManager.MicrophoneStartupWaitType.Yield);
+        int started = 0;
+        var errors = new List<MicrophoneManager.StartListeningError>();
+        mic.StartListening("USB Mic", () => started++, errors.Add);
+        UnityHost.RunFrames(2);
+        var ask = Only<ConfirmationDialog>();
+        Assert.Equal("No microphone was found.\n\nDo you want to try again?", TextOf(ask, "Question"));
+
+        UnityHost.MicrophoneDevices = new[] { "Built-in", "USB Mic" };
+        UnityHost.MicrophoneAnswers = false;
+        UnityHost.Click(Find(ask, "Yes Button"));
+        UnityHost.RunSeconds(4.5f);
+        Assert.True(UnityEngine.Microphone.IsRecording("USB Mic"));
+        UnityHost.RunSeconds(1f);
+        Assert.False(UnityEngine.Microphone.IsRecording("USB Mic"));
+        Assert.Equal(0, started);
+        ask = Only<ConfirmationDialog>();
+        Assert.StartsWith("The microphone did not answer in time.", TextOf(ask, "Question"));
+        UnityHost.Click(Find(ask, "No Button"));
+        Assert.Equal(new[] { MicrophoneManager.StartListeningError.ErrorTimeout }, errors);
+        Assert.False(mic.IsInitialized);
+    }
 }

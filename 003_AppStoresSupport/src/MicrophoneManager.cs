@@ -256,6 +256,7 @@ public class MicrophoneManager : MonoBehaviour
         if (Microphone.GetPosition(activeMicrophoneName) <= 0)
         {
             StopListening();
+            Microphone.End(activeMicrophoneName);
             ShowErrorMessage(StartListeningError.ErrorTimeout);
             yield break;
         }

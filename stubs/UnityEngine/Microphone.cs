@@ -74,7 +74,7 @@ namespace UnityEngine
             var clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
             var rec = new Recording { clip = clip, loop = loop, frequency = frequency, inputStart = inputTime };
             recordings[device] = rec;
-            Write(device, rec, FirstBlock(frequency));
+            if (hostDeviceAnswers) Write(device, rec, FirstBlock(frequency));
             return clip;
         }
 
@@ -118,7 +118,7 @@ namespace UnityEngine
         /// <summary>Records the frame's time on every device (unscaled; called by the audio engine).</summary>
         internal static void Advance(float dt)
         {
-            if (recordings.Count == 0) return;
+            if (recordings.Count == 0 || !hostDeviceAnswers) return;
             inputTime += dt;
             foreach (var pair in recordings.ToArray())
             {
@@ -183,8 +183,12 @@ namespace UnityEngine
             SetInput(clip, loop);
         }
 
+        // A device that starts but hands over nothing (UnityHost.MicrophoneAnswers).
+        internal static bool hostDeviceAnswers = true;
+
         static void Reset()
         {
+            hostDeviceAnswers = true;
             recordings.Clear();
             hostDevices = DefaultDevices;
             minFrequency = maxFrequency = 0;
