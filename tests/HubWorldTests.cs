@@ -24,6 +24,43 @@ public class HubWorldTests : HostTest
         UnityHost.Step();
     }
 
+    static readonly string HostPath = Environment.GetEnvironmentVariable("PATH");
+
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("PATH", HostPath);
+        base.Dispose();
+    }
+
+    /// <summary>
+    /// The programs started (their path and arguments), as the stand-in programs note them; an
+    /// explorer.exe stand-in (a copy of one) is put on the PATH first.
+    /// </summary>
+    static Func<string[]> RecordLaunches()
+    {
+        string log = Path.Combine(UnityHost.DataFolder, "launched.txt"), host = Path.Combine(UnityHost.DataFolder, "host");
+        Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", log);
+        Directory.CreateDirectory(host);
+        File.Copy(Path.Combine(Application.streamingAssetsPath, "cyrolia-apps", "hello-music", "Hello Music.exe"), Path.Combine(host, "explorer.exe"));
+        Environment.SetEnvironmentVariable("PATH", host + Path.PathSeparator + HostPath);
+        return () =>
+        {
+            for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
+            System.Threading.Thread.Sleep(100);
+            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        };
+    }
+
+    /// <summary>Opens an app's preview from the world map and waits for it to take clicks.</summary>
+    static AppPreDialog Preview(string button)
+    {
+        UnityHost.Click(GameObject.Find(button));
+        UnityHost.RunFrames(2);
+        return UnityEngine.Object.FindObjectsOfType<AppPreDialog>().Last();
+    }
+
+    static void Play(Dialog dialog) => UnityHost.Click(dialog.transform.Find("Play Now Button").gameObject);
+
     static TextMeshProUGUI Text(Component dialog, string field) => Get<TextMeshProUGUI>(dialog, field);
 
     static string[] AppButtons = { "buttonBabyComposer", "buttonHelloMusic", "buttonRhythmicVillage", "buttonFluteMaster",
@@ -33,6 +70,14 @@ public class HubWorldTests : HostTest
     /// The world map: its controller on "Controller", the app buttons, the notifications (welcome
     /// and the balloon), the click blocker, the planets, the tour and the countdown.
     /// </summary>
+    static WorldSceneController OpenWorld()
+    {
+        UnityHost.RegisterScene("WorldOfMusic", () => BuildWorld());
+        UnityEngine.SceneManagement.SceneManager.LoadScene("WorldOfMusic");
+        UnityHost.RunFrames(2);
+        return UnityEngine.Object.FindObjectOfType<WorldSceneController>();
+    }
+
     static WorldSceneController BuildWorld()
     {
         var root = Ui("WorldOfMusic", null, typeof(Canvas));
@@ -74,8 +119,7 @@ public class HubWorldTests : HostTest
     public void W8_AppButtonOpensPreDialogWithNotificationAndBlocker()
     {
         LoadProfile("{\"Name\":\"Ana\",\"userType\":\"Student\",\"isProfileCreated\":true}");
-        var world = BuildWorld();
-        UnityHost.RunFrames(2);
+        var world = OpenWorld();
 
         UnityHost.Click(GameObject.Find("buttonBabyComposer"));
 
@@ -121,11 +165,125 @@ public class HubWorldTests : HostTest
         UnityHost.Reset();
         AppMode.isZalnoRixVersion = true;
         LoadProfile("{\"userType\":\"Student\"}");
-        world = BuildWorld();
-        UnityHost.RunFrames(2);
+        world = OpenWorld();
         Assert.False(world.buttonBehaviourGoodPlanet.interactable || world.buttonBehaviourGoodPlanet.GetComponent<ButtonAddons>().enabled);
         Assert.False(Get<GameObject>(world, "educatorTourObj").activeSelf);
         UnityHost.Click(GameObject.Find("buttonLinkZalnorix"));
         Assert.Equal(new[] { "https://www.partner-site.example/" }, UnityHost.OpenedUrls);
+    }
+
+    // ---- W9 launching a companion app ----
+
+    [Fact]
+    public void W9_PlayStartsTheBundledApp()
+    {
+        var launched = RecordLaunches();
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+
+        Play(Preview("buttonRhythmicVillage"));
+
+        var line = Assert.Single(launched());
+        Assert.EndsWith(Path.Combine("cyrolia-apps", "rhythmic-village", "Rhythmic Village.exe"), line.Trim());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W9_StoreBuildsStartThroughExplorer_EducatorsGetTheSchoolsEdition()
+    {
+        var launched = RecordLaunches();
+        LoadProfile("{\"userType\":\"Educator\",\"educatorSeenTour\":true,\"buildTypeBC\":\"UWP\",\"buildTypeCC\":\"UWP\"}");
+        OpenWorld();
+
+        Play(Preview("buttonBabyComposer"));
+        Play(Preview("buttonCorneliusComposer"));
+
+        Assert.Equal(new[] { "shell:AppsFolder\\Cyrolia.BabyComposer-Becomethenextmusicprodigy_avrvw92ebwzvp!App",
+            "shell:AppsFolder\\Cyrolia.CorneliusComposerforSchools_avrvw92ebwzvp!App" },
+            launched().Select(l => l.Substring(l.IndexOf("explorer.exe ") + 13)));
+    }
+
+    [Fact]
+    public void W9_AstroWhackerClosesThePreviewAndGoesToItsEmbeddedScene()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+        var dialog = Preview("buttonAstroWhack");
+        Assert.True(Get<GameObject>(dialog, "betaStamp").activeSelf);
+
+        Play(dialog);
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(dialog == null);
+        Assert.Null(GameObject.Find("Wom Click Blocker"));
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.LastOrDefault() == "Main/Scenes/Embedded/AstroWhacker", 1f));
+        Assert.Equal("WorldOfMusic", SceneSave.lastLoadedScene);
+    }
+
+    [Fact]
+    public void W9_InfoDialogLoadsTheTrailerAndPlaysIt()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+        UnityHost.Click(Preview("buttonFluteMaster").transform.Find("expandButton").gameObject);
+
+        Assert.Equal("Dialogs/App Info Dialog", UnityHost.Instantiated.Last());
+        var info = UnityEngine.Object.FindObjectOfType<AppInfoDialogController>();
+        var spinner = info.loadingImage.gameObject;
+        var playVideo = Get<Button>(info, "videoPlayButton").gameObject;
+        UnityHost.RunFrames(1);
+        Assert.Equal(Language.Get("fm-description"), Text(info, "appDescriptionText").text);
+        Assert.Equal("https://studio.example/redirect/product-trailer-flute-master", info.GetComponentInChildren<YouTubePlayer>().VideoUrl);
+        Assert.Same(Resources.Load<Sprite>("Trailer Thumbnails/Flute Master"), Get<Image>(info, "trailerThumbnailAlternative").sprite);
+        Assert.Null(GameObject.Find("Wom Click Blocker"));
+        UnityHost.RunFrames(3);
+        Assert.False(spinner.activeSelf);
+        Assert.True(playVideo.activeSelf);
+        Assert.True(info.transform.Find("Internet Connection Required").gameObject.activeSelf);
+
+        UnityHost.Click(playVideo);
+        Assert.Same(Get<Sprite>(info, "videoPlayButtonPauseSprite"), playVideo.GetComponent<Image>().sprite);
+        Assert.False(playVideo.activeSelf);
+        UnityHost.Click(info.transform.Find("videoLessonsButton").gameObject);
+        Assert.Equal(new[] { "http://www.studio-lessons.example/videolessons-flutemaster" }, UnityHost.OpenedUrls);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W9_DeepLinkUnansweredForThreeSecondsOffersTheAppsOwnDownload()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+        var dialog = Preview("buttonRhythmicVillage");
+
+        dialog.StartCoroutine(dialog.HandleMobileAppOpening(AppName.RhythmicVillage));
+        Assert.Equal(new[] { "rhythmicvillage://" }, UnityHost.OpenedUrls);
+        UnityHost.RunSeconds(2.9f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>());
+        UnityHost.RunSeconds(0.2f);
+        var confirm = UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>();
+        Assert.Equal(Language.Get("no-internet-app-not-installed"), confirm.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+        UnityHost.RunFrames(2);
+        UnityHost.Click(confirm.transform.Find("Confirm Button").gameObject);
+        Assert.Equal("https://rv.applinks.example/download", UnityHost.OpenedUrls.Last());
+    }
+
+    [Fact]
+    public void W9_InstallLookupReadsTheRegistry_StoreRedirects()
+    {
+        LoadProfile("{\"userType\":\"Educator\"}");
+        UnityHost.SetRegistryValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{D89189A3-8740-4931-B6CB-3EEE78A8790A}_is1",
+            "InstallLocation", @"C:\Apps\Flute Master\");
+        var found = Assert.IsType<WindowsAppInstallInfo>(AppExecutor.SearchAppInstallInfo(AppName.FluteMaster, AppInstallType.WindowsStandalone));
+        Assert.True(found.IsInstalled);
+        Assert.Equal(@"C:\Apps\Flute Master\", found.InstallPath);
+        Assert.False(AppExecutor.SearchAppInstallInfo(AppName.HelloMusic, AppInstallType.WindowsStandalone).IsInstalled);
+        Assert.False(AppExecutor.SearchAppInstallInfo(AppName.HarmonyCity, AppInstallType.UWPNormal).IsInstalled);
+        Assert.Throws<Exception>(() => AppExecutor.ExecuteApp(AppName.FluteMaster, AppInstallType.MacAppStoreSchool));
+
+        // Not in /Applications: the store page, the schools listing for an educator.
+        AppExecutor.ExecuteApp(AppName.CorneliusComposer, AppInstallType.MacAppStore);
+        typeof(AppExecutor).GetMethod("RedirectToLinkInstallVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .Invoke(null, new object[] { AppName.HelloMusic, AppInstallType.UWPNormal });
+        Assert.Equal(new[] { "https://apps.apple.com/app/apple-store-id/id1483073255", "ms-windows-store://pdp/?PFN=Cyrolia.HelloMusic_avrvw92ebwzvp" }, UnityHost.OpenedUrls);
     }
 }

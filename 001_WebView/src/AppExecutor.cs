@@ -324,14 +324,14 @@ public static class AppExecutor
             case AppInstallType.UWPNormal:
                 if (appInfo.UWPNormalVersionId != null)
                 {
-                    Application.OpenURL("ms-windows-store://pdp/?PFN= " + appInfo.UWPNormalVersionId);
+                    Application.OpenURL("ms-windows-store://pdp/?PFN=" + appInfo.UWPNormalVersionId);
                 }
                 break;
 
             case AppInstallType.UWPSchools:
                 if (appInfo.UWPSchoolVersionId != null)
                 {
-                    Application.OpenURL("ms-windows-store://pdp/?PFN= " + appInfo.UWPSchoolVersionId);
+                    Application.OpenURL("ms-windows-store://pdp/?PFN=" + appInfo.UWPSchoolVersionId);
                 }
                 break;
 

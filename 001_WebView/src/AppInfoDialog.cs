@@ -202,7 +202,7 @@ public class AppInfoDialog : Dialog
                     }
                     else
                     {
-                        installType = AppInstallType.UWPNormal;
+                        installType = ProfileHandler.loadedProfileData.userType == "Educator" ? AppInstallType.UWPSchools : AppInstallType.UWPNormal;
                     }
 
                     AppExecutor.ExecuteApp(AppName.CorneliusComposer, installType);

@@ -118,9 +118,7 @@ public class AppInfoDialogController : MonoBehaviour
             }
         });
 
-        // Setup is an async void method, not an IEnumerator, so starting it as a coroutine by name
-        // is relied on here for it to run.
-        StartCoroutine("Setup");
+        Setup();
     }
 
     private void Update()

@@ -145,7 +145,7 @@ public class AppPreDialog : Dialog
         }
 
         // The handler captures appName, so it works from the name given at creation. Any build
-        // type other than "Standalone" maps to UWPNormal.
+        // type other than "Standalone" maps to UWPNormal (UWPSchools for an educator's Cornelius Composer).
         dialog.playNowButton.onClick.AddListener(delegate
         {
 
@@ -209,7 +209,7 @@ public class AppPreDialog : Dialog
                     }
                     else
                     {
-                        installType = AppInstallType.UWPNormal;
+                        installType = ProfileHandler.loadedProfileData.userType == "Educator" ? AppInstallType.UWPSchools : AppInstallType.UWPNormal;
                     }
 
                     AppExecutor.ExecuteApp(AppName.CorneliusComposer, installType);
@@ -355,7 +355,7 @@ public class AppPreDialog : Dialog
                 dynamicLink = "https://hm.applinks.example/download";
                 break;
             case AppName.RhythmicVillage:
-                dynamicLink = "https://fm.applinks.example/download";
+                dynamicLink = "https://rv.applinks.example/download";
                 break;
             // For an unlisted app, dynamicLink keeps its previous value, which may still be null.
             default:
