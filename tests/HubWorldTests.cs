@@ -70,9 +70,13 @@ public class HubWorldTests : HostTest
     /// The world map: its controller on "Controller", the app buttons, the notifications (welcome
     /// and the balloon), the click blocker, the planets, the tour and the countdown.
     /// </summary>
-    static WorldSceneController OpenWorld()
+    static WorldSceneController OpenWorld(bool withSidebar = false)
     {
-        UnityHost.RegisterScene("WorldOfMusic", () => BuildWorld());
+        UnityHost.RegisterScene("WorldOfMusic", () =>
+        {
+            BuildWorld();
+            if (withSidebar) BuildSidebar();
+        });
         UnityEngine.SceneManagement.SceneManager.LoadScene("WorldOfMusic");
         UnityHost.RunFrames(2);
         return UnityEngine.Object.FindObjectOfType<WorldSceneController>();
@@ -111,6 +115,72 @@ public class HubWorldTests : HostTest
         Set(world, "countdownObj", countdown);
         root.SetActive(true);
         return world;
+    }
+
+    /// <summary>
+    /// The sidebar beside the world map: options, search and exit buttons, the extra-tools panel
+    /// (a "Tuner" button with its label), the search bar (the world's app buttons in search
+    /// order) and the exit slider (its On Value Changed calls BlackOutFade).
+    /// </summary>
+    static void BuildSidebar()
+    {
+        var world = UnityEngine.Object.FindObjectOfType<WorldSceneController>();
+        var bar = Ui("Sidebar", null, typeof(Canvas));
+        bar.SetActive(false);
+        var sidebar = bar.AddComponent<SidebarController>();
+        foreach (var flag in new[] { "isoptionsVisible", "isSearchButtonVisible", "isExitButtonVisible" })
+            Set(sidebar, flag, true);
+        GameObject Labelled(string name, Transform parent, params Type[] components)
+        {
+            var button = Ui(name, parent, components.Concat(new[] { typeof(Image), typeof(Button) }).ToArray());
+            var label = Ui("Label", button.transform, typeof(TextMeshProUGUI));
+            label.tag = "Label";
+            Set(button.AddComponent<ButtonLabelController>(), "buttonLabel", label.GetComponent<TextMeshProUGUI>());
+            return label;
+        }
+        var labels = Ui("Labels", bar.transform, typeof(LabelsController)).GetComponent<LabelsController>();
+        Set(sidebar, "mainControllerObject", labels.gameObject);
+        Set(labels, "labelsMain", new[] { Labelled("Options", bar.transform, typeof(ObjectPoppingAnimation)), Labelled("Search", bar.transform), Labelled("Exit", bar.transform) });
+        GameObject Child(string name) => bar.transform.Find(name).gameObject;
+        Set(sidebar, "options", Child("Options"));
+        Set(sidebar, "optionsButton", Child("Options").GetComponent<Button>());
+        Set(sidebar, "exit", Child("Exit"));
+        Set(sidebar, "exitButton", Child("Exit").GetComponent<Button>());
+        Set(sidebar, "searchButton", Child("Search").GetComponent<Button>());
+        Set(sidebar, "buttonToggleExtraTools", Ui("Extra Tools Button", bar.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        foreach (var field in new[] { "digitalInstrumentsButton", "lessonsLevelsButton" })
+            Set(sidebar, field, Ui(field, bar.transform, typeof(Image)));
+        var tools = Ui("Extra Tools", bar.transform);
+        tools.SetActive(false);
+        var extraTools = tools.AddComponent<ExtraToolsController>();
+        extraTools.digitalInstruments = Ui("Digital Instruments Window", tools.transform);
+        extraTools.lessonsLevels = Ui("Lessons Levels", tools.transform);
+        Set(sidebar, "sideBarExtraTools", tools);
+        Set(sidebar, "digitalInstrumentsWindow", extraTools.digitalInstruments);
+        Set(sidebar, "lessonsLevels", extraTools.lessonsLevels);
+        Set(labels, "labelsTools", new[] { Labelled("Tuner", tools.transform) });
+
+        var search = Ui("Search Bar", bar.transform);
+        search.SetActive(false);
+        var searchController = search.AddComponent<SearchController>();
+        Set(searchController, "searchInput", Ui("Search Input", search.transform, typeof(Image), typeof(TMP_InputField)).GetComponent<TMP_InputField>());
+        Set(searchController, "appButtons", AppButtons.Select(f => Get<Button>(world, f)).ToArray());
+        Set(sidebar, "sideBarSearch", search);
+
+        var exitBar = Ui("Exit Slider", bar.transform);
+        exitBar.SetActive(false);
+        var exitController = exitBar.AddComponent<SidebarExitController>();
+        var slider = Ui("Slider", exitBar.transform, typeof(Slider)).GetComponent<Slider>();
+        ((RectTransform)slider.transform).sizeDelta = new Vector2(300, 40);
+        slider.onValueChanged.AddListener(_ => exitController.BlackOutFade());
+        Set(exitController, "sliderExit", slider);
+        Set(exitController, "audioClipShutdown", UnityHost.CreateToneClip(440, 1));
+        Set(exitController, "audioSource", Ui("Shutdown Sound", null, typeof(AudioSource)).GetComponent<AudioSource>());
+        var blackOverlay = Ui("Black Overlay", bar.transform, typeof(Image));
+        blackOverlay.SetActive(false);
+        Set(exitController, "blackOverlay", blackOverlay);
+        Set(sidebar, "sideBarExit", exitBar);
+        bar.SetActive(true);
     }
 
     // ---- W8 world map ----
@@ -285,5 +355,151 @@ public class HubWorldTests : HostTest
         typeof(AppExecutor).GetMethod("RedirectToLinkInstallVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
             .Invoke(null, new object[] { AppName.HelloMusic, AppInstallType.UWPNormal });
         Assert.Equal(new[] { "https://apps.apple.com/app/apple-store-id/id1483073255", "ms-windows-store://pdp/?PFN=Cyrolia.HelloMusic_avrvw92ebwzvp" }, UnityHost.OpenedUrls);
+    }
+
+    // ---- W10 sidebar ----
+
+    [Fact]
+    public void W10_CtrlFSearchOpensTheAppFound_ExitSliderGoesToGoodbye()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        var sidebar = UnityEngine.Object.FindObjectOfType<SidebarController>();
+
+        UnityHost.PressKey(KeyCode.F, EventModifiers.Control);
+        UnityHost.Step();
+        Assert.True(sidebar.isSearchBarVisible);
+        UnityHost.Step();
+        UnityHost.TypeText("flute");
+        UnityHost.Step();
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.Step();
+        var preview = UnityEngine.Object.FindObjectOfType<AppPreDialog>();
+        Assert.Equal("Flute Master", Text(preview, "appNameText").text);
+        Assert.Null(GameObject.Find("Search Bar"));
+        Assert.False(sidebar.isSearchBarVisible);
+        UnityHost.RunFrames(2);
+        UnityHost.Click(preview.transform.Find("Close Button").gameObject);
+        UnityHost.RunSeconds(0.5f);
+
+        UnityHost.Click(GameObject.Find("Exit"));
+        Assert.True(sidebar.isExitSliderVisible);
+        UnityHost.PointerDown(GameObject.Find("Sidebar/Exit Slider/Slider"));
+        UnityHost.PointerMove(new Vector2(2000, 0));
+        UnityHost.Step();
+        Assert.True(GameObject.Find("Shutdown Sound").GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(0.5f, GameObject.Find("Black Overlay").GetComponent<Image>().color.a, 3);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Last() == "Goodbye", 1f));
+    }
+
+    [Fact]
+    public void W10_SearchOpensTheFirstMatchOfThreeLettersOrMore()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        var balloon = GameObject.Find("Notification Balloon").GetComponent<NotificationBalloonsController>();
+        void Search(string term)
+        {
+            UnityHost.Click(GameObject.Find("Sidebar/Search"));
+            UnityHost.Step();
+            UnityHost.TypeText(new string('\b', 9) + term);
+            UnityHost.Step();
+            UnityHost.Click(GameObject.Find("Sidebar/Search Bar/searchButton"));
+        }
+
+        Search("co");
+        Assert.Equal(Language.Get("search-nothing-found"), balloon.messageText.text);
+        Search("kazoo");
+        Assert.Empty(UnityHost.Instantiated);
+        Assert.Null(GameObject.Find("Sidebar/Search Bar"));
+        Search("com");
+        Assert.Equal("Baby Composer", Text(UnityEngine.Object.FindObjectOfType<AppPreDialog>(), "appNameText").text);
+        Assert.Equal(Language.Get("notification-game-bc").Replace("<br>", "\n"), balloon.messageText.text);
+    }
+
+    [Fact]
+    public void W10_PanelsAreExclusive_ExtraToolsSlideInWithTheirLabels_ExitSnapsBack()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        var sidebar = UnityEngine.Object.FindObjectOfType<SidebarController>();
+        var tools = GameObject.Find("Sidebar").transform.Find("Extra Tools");
+        var tunerLabel = tools.Find("Tuner/Label").GetComponent<TextMeshProUGUI>();
+        float closedX = tools.position.x;
+
+        UnityHost.Click(GameObject.Find("Sidebar/Extra Tools Button"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(closedX + 150, tools.position.x, 3);
+        Assert.Equal(1f, tunerLabel.color.a);
+        Assert.False(GameObject.Find("Sidebar/Search/Label") != null);
+
+        UnityHost.Click(GameObject.Find("Sidebar/Search"));
+        Assert.False(tools.gameObject.activeSelf || sidebar.isExtraToolsVisible);
+        Assert.True(sidebar.isSearchBarVisible);
+        UnityHost.Click(GameObject.Find("Sidebar/Exit"));
+        Assert.False(sidebar.isSearchBarVisible);
+        Assert.Null(GameObject.Find("Sidebar/Search Bar"));
+
+        var slider = GameObject.Find("Sidebar/Exit Slider/Slider").GetComponent<Slider>();
+        UnityHost.Step();
+        UnityHost.PointerDown(slider.gameObject);
+        UnityHost.PointerMove(new Vector2(100, 0));
+        UnityHost.Step();
+        Assert.InRange(slider.value, 0.6f, 0.97f);
+        UnityHost.PointerUp();
+        UnityHost.Step();
+        Assert.Equal(0f, slider.value);
+        Assert.Null(GameObject.Find("Sidebar/Black Overlay"));
+        UnityHost.RunSeconds(1f);
+        Assert.Empty(UnityHost.ScenesLoaded.Where(s => s == "Goodbye"));
+    }
+
+    [Fact]
+    public void W10_HoverShowsOneLabelAndFadesTheOthers()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        TextMeshProUGUI Label(string button) => GameObject.Find("Sidebar/" + button + "/Label").GetComponent<TextMeshProUGUI>();
+        Assert.Equal(1f, Label("Exit").color.a);
+        UnityHost.RunSeconds(2.6f);
+        Assert.True(Label("Exit").color.a <= 0);
+
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Exit"));
+        UnityHost.Step();
+        Assert.Equal(1f, Label("Exit").color.a);
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(1f, Label("Options").color.a);
+        Assert.InRange(Label("Exit").color.a, 0.01f, 0.5f);
+        UnityHost.PointerExit(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunSeconds(0.6f);
+        Assert.True(Label("Options").color.a <= 0 && Label("Exit").color.a <= 0);
+    }
+
+    [Fact]
+    public void W10_ViewOptionsCycleWhatTheAppButtonsShowAndSaveIt()
+    {
+        LoadProfile();
+        var apps = Ui("Bubble", null);
+        apps.tag = "AppButtons";
+        foreach (var part in new[] { "Title", "Base", "Icon", "App Name" })
+            Ui(part, apps.transform);
+        var root = Ui("View Options", null);
+        root.SetActive(false);
+        var view = root.AddComponent<ViewOptions>();
+        foreach (var field in new[] { "buttonLeft", "buttonRight" })
+            Set(view, field, Ui(field, root.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        root.SetActive(true);
+        UnityHost.Step();
+        string Shown() => string.Join(",", apps.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name));
+        var text = Get<TextMeshProUGUI>(view, "viewStateText");
+
+        UnityHost.Click(GameObject.Find("View Options/buttonRight"));
+        Assert.Equal(("Base,Icon", Language.Get("view-icons"), 2), (Shown(), text.text, Saved.appViewOptions));
+        UnityHost.Click(GameObject.Find("View Options/buttonRight"));
+        UnityHost.Click(GameObject.Find("View Options/buttonRight"));
+        Assert.Equal(("", Language.Get("view-nothing"), 0), (Shown(), text.text, Saved.appViewOptions));
+        UnityHost.Click(GameObject.Find("View Options/buttonLeft"));
+        Assert.Equal(("App Name", Language.Get("view-names"), 3), (Shown(), text.text, Saved.appViewOptions));
     }
 }
