@@ -1,0 +1,505 @@
+using System;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The hub's world map and what it opens (W8-W13): the scene's controllers are built as the scene
+/// holds them, the dialogs open through their Create, and the test acts as the user.
+/// </summary>
+public class HubWorldTests : HostTest
+{
+    static string ProfilePath => Path.Combine(UnityHost.DataFolder, "Profile.json");
+
+    static ProfileHandler.ProfileData Saved => JsonUtility.FromJson<ProfileHandler.ProfileData>(File.ReadAllText(ProfilePath));
+
+    /// <summary>The scene's "Profile" object loads the saved profile (written first if given).</summary>
+    static void LoadProfile(string json = null)
+    {
+        if (json != null) File.WriteAllText(ProfilePath, json);
+        new GameObject("Profile").AddComponent<ProfileHandler>();
+        UnityHost.Step();
+    }
+
+    static readonly string HostPath = Environment.GetEnvironmentVariable("PATH");
+
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("PATH", HostPath);
+        base.Dispose();
+    }
+
+    /// <summary>
+    /// The programs started (their path and arguments), as the stand-in programs note them; an
+    /// explorer.exe stand-in (a copy of one) is put on the PATH first.
+    /// </summary>
+    static Func<string[]> RecordLaunches()
+    {
+        string log = Path.Combine(UnityHost.DataFolder, "launched.txt"), host = Path.Combine(UnityHost.DataFolder, "host");
+        Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", log);
+        Directory.CreateDirectory(host);
+        File.Copy(Path.Combine(Application.streamingAssetsPath, "cyrolia-apps", "hello-music", "Hello Music.exe"), Path.Combine(host, "explorer.exe"));
+        Environment.SetEnvironmentVariable("PATH", host + Path.PathSeparator + HostPath);
+        return () =>
+        {
+            for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
+            System.Threading.Thread.Sleep(100);
+            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        };
+    }
+
+    /// <summary>Opens an app's preview from the world map and waits for it to take clicks.</summary>
+    static AppPreDialog Preview(string button)
+    {
+        UnityHost.Click(GameObject.Find(button));
+        UnityHost.RunFrames(2);
+        return UnityEngine.Object.FindObjectsOfType<AppPreDialog>().Last();
+    }
+
+    static void Play(Dialog dialog) => UnityHost.Click(dialog.transform.Find("Play Now Button").gameObject);
+
+    static TextMeshProUGUI Text(Component dialog, string field) => Get<TextMeshProUGUI>(dialog, field);
+
+    static string[] AppButtons = { "buttonBabyComposer", "buttonHelloMusic", "buttonRhythmicVillage", "buttonFluteMaster",
+        "buttonCorneliusComposer", "buttonHarmonyCity", "buttonAstroWhack" };
+
+    /// <summary>
+    /// The world map: its controller on "Controller", the app buttons, the notifications (welcome
+    /// and the balloon), the click blocker, the planets, the tour and the countdown.
+    /// </summary>
+    static WorldSceneController OpenWorld(bool withSidebar = false)
+    {
+        UnityHost.RegisterScene("WorldOfMusic", () =>
+        {
+            BuildWorld();
+            if (withSidebar) BuildSidebar();
+        });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("WorldOfMusic");
+        UnityHost.RunFrames(2);
+        return UnityEngine.Object.FindObjectOfType<WorldSceneController>();
+    }
+
+    static WorldSceneController BuildWorld()
+    {
+        var root = Ui("WorldOfMusic", null, typeof(Canvas));
+        root.SetActive(false);
+        var transitions = root.AddComponent<SceneTransitions>();
+        var world = Ui("Controller", root.transform).AddComponent<WorldSceneController>();
+        Set(world, "SceneTransitions", transitions);
+        Set(world, "whiteOverlay", Ui("White Overlay", root.transform, typeof(Image)));
+        foreach (var field in AppButtons.Concat(new[] { "buttonLinkZalnorix", "buttonPortal", "buttonYoutube" }))
+            Set(world, field, Ui(field, root.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        foreach (var field in new[] { "buttonBehaviourGoodPlanet", "buttonBehaviourBadPlanet" })
+            Set(world, field, Ui(field, root.transform, typeof(Image), typeof(Button), typeof(ButtonAddons)).GetComponent<Button>());
+
+        var notifications = Ui("Notifications", root.transform);
+        notifications.SetActive(false);
+        Ui("Welcome Balloon", notifications.transform);
+        var balloon = Ui("Notification Balloon", notifications.transform);
+        balloon.SetActive(false);
+        var tour = Ui("Educator Tour", root.transform);
+        tour.SetActive(false);
+        Set(balloon.AddComponent<NotificationBalloonsController>(), "educatorTour", tour.AddComponent<EducatorTour>());
+        Set(world, "notifications", notifications);
+        Set(world, "notificationBalloonsController", balloon.GetComponent<NotificationBalloonsController>());
+        Set(world, "educatorTourObj", tour);
+        Set(world, "ambienceSound", Ui("Ambience Sound", null, typeof(AudioSource)));
+        var blocker = Ui("Wom Click Blocker", root.transform, typeof(Image), typeof(Button));
+        blocker.SetActive(false);
+        Set(world, "womClickBlocker", blocker);
+        var countdown = Ui("Countdown", root.transform);
+        countdown.SetActive(false);
+        Set(world, "countdownObj", countdown);
+        root.SetActive(true);
+        return world;
+    }
+
+    /// <summary>
+    /// The sidebar beside the world map: options, search and exit buttons, the extra-tools panel
+    /// (a "Tuner" button with its label), the search bar (the world's app buttons in search
+    /// order) and the exit slider (its On Value Changed calls BlackOutFade).
+    /// </summary>
+    static void BuildSidebar()
+    {
+        var world = UnityEngine.Object.FindObjectOfType<WorldSceneController>();
+        var bar = Ui("Sidebar", null, typeof(Canvas));
+        bar.SetActive(false);
+        var sidebar = bar.AddComponent<SidebarController>();
+        foreach (var flag in new[] { "isoptionsVisible", "isSearchButtonVisible", "isExitButtonVisible" })
+            Set(sidebar, flag, true);
+        GameObject Labelled(string name, Transform parent, params Type[] components)
+        {
+            var button = Ui(name, parent, components.Concat(new[] { typeof(Image), typeof(Button) }).ToArray());
+            var label = Ui("Label", button.transform, typeof(TextMeshProUGUI));
+            label.tag = "Label";
+            Set(button.AddComponent<ButtonLabelController>(), "buttonLabel", label.GetComponent<TextMeshProUGUI>());
+            return label;
+        }
+        var labels = Ui("Labels", bar.transform, typeof(LabelsController)).GetComponent<LabelsController>();
+        Set(sidebar, "mainControllerObject", labels.gameObject);
+        Set(labels, "labelsMain", new[] { Labelled("Options", bar.transform, typeof(ObjectPoppingAnimation)), Labelled("Search", bar.transform), Labelled("Exit", bar.transform) });
+        GameObject Child(string name) => bar.transform.Find(name).gameObject;
+        Set(sidebar, "options", Child("Options"));
+        Set(sidebar, "optionsButton", Child("Options").GetComponent<Button>());
+        Set(sidebar, "exit", Child("Exit"));
+        Set(sidebar, "exitButton", Child("Exit").GetComponent<Button>());
+        Set(sidebar, "searchButton", Child("Search").GetComponent<Button>());
+        Set(sidebar, "buttonToggleExtraTools", Ui("Extra Tools Button", bar.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        foreach (var field in new[] { "digitalInstrumentsButton", "lessonsLevelsButton" })
+            Set(sidebar, field, Ui(field, bar.transform, typeof(Image)));
+        var tools = Ui("Extra Tools", bar.transform);
+        tools.SetActive(false);
+        var extraTools = tools.AddComponent<ExtraToolsController>();
+        extraTools.digitalInstruments = Ui("Digital Instruments Window", tools.transform);
+        extraTools.lessonsLevels = Ui("Lessons Levels", tools.transform);
+        Set(sidebar, "sideBarExtraTools", tools);
+        Set(sidebar, "digitalInstrumentsWindow", extraTools.digitalInstruments);
+        Set(sidebar, "lessonsLevels", extraTools.lessonsLevels);
+        Set(labels, "labelsTools", new[] { Labelled("Tuner", tools.transform) });
+
+        var search = Ui("Search Bar", bar.transform);
+        search.SetActive(false);
+        var searchController = search.AddComponent<SearchController>();
+        Set(searchController, "searchInput", Ui("Search Input", search.transform, typeof(Image), typeof(TMP_InputField)).GetComponent<TMP_InputField>());
+        Set(searchController, "appButtons", AppButtons.Select(f => Get<Button>(world, f)).ToArray());
+        Set(sidebar, "sideBarSearch", search);
+
+        var exitBar = Ui("Exit Slider", bar.transform);
+        exitBar.SetActive(false);
+        var exitController = exitBar.AddComponent<SidebarExitController>();
+        var slider = Ui("Slider", exitBar.transform, typeof(Slider)).GetComponent<Slider>();
+        ((RectTransform)slider.transform).sizeDelta = new Vector2(300, 40);
+        slider.onValueChanged.AddListener(_ => exitController.BlackOutFade());
+        Set(exitController, "sliderExit", slider);
+        Set(exitController, "audioClipShutdown", UnityHost.CreateToneClip(440, 1));
+        Set(exitController, "audioSource", Ui("Shutdown Sound", null, typeof(AudioSource)).GetComponent<AudioSource>());
+        var blackOverlay = Ui("Black Overlay", bar.transform, typeof(Image));
+        blackOverlay.SetActive(false);
+        Set(exitController, "blackOverlay", blackOverlay);
+        Set(sidebar, "sideBarExit", exitBar);
+        bar.SetActive(true);
+    }
+
+    // ---- W8 world map ----
+
+    [Fact]
+    public void W8_AppButtonOpensPreDialogWithNotificationAndBlocker()
+    {
+        LoadProfile("{\"Name\":\"Ana\",\"userType\":\"Student\",\"isProfileCreated\":true}");
+        var world = OpenWorld();
+
+        UnityHost.Click(GameObject.Find("buttonBabyComposer"));
+
+        Assert.Equal(new[] { "Dialogs/App Pre Dialog" }, UnityHost.Instantiated);
+        var dialog = UnityEngine.Object.FindObjectOfType<AppPreDialog>();
+        var tags = Language.Get("bc-tags").Split('/');
+        Assert.Equal("Baby Composer", Text(dialog, "appNameText").text);
+        Assert.Equal(Language.Get("bc-tagline"), Text(dialog, "appTaglineText").text);
+        Assert.Equal((tags[0], tags[1], tags[2]), (Text(dialog, "appTag1Text").text, Text(dialog, "appTag2Text").text, Text(dialog, "appTag3Text").text));
+        Assert.Equal(new Vector3(100, 200, 0), Get<GameObject>(dialog, "dialogBase").transform.localPosition);
+        Assert.Same(world.iconBC, Get<Image>(dialog, "appIconImage").sprite);
+        Assert.Equal(Language.Get("play-now"), dialog.transform.Find("Play Now Button/Button Text").GetComponent<TextMeshProUGUI>().text);
+        Assert.True(GameObject.Find("Wom Click Blocker").activeSelf);
+        var balloon = GameObject.Find("Notification Balloon").GetComponent<NotificationBalloonsController>();
+        Assert.Equal(Language.Get("notification-game-bc").Replace("<br>", "\n"), balloon.messageText.text);
+
+        UnityHost.RunFrames(2);
+        UnityHost.Click(dialog.transform.Find("Close Button").gameObject);
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(dialog == null);
+        Assert.Null(GameObject.Find("Wom Click Blocker"));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W8_PlanetsAndTourOnlyForEducators_LinksAndCountdown()
+    {
+        LoadProfile("{\"userType\":\"Educator\"}");
+        var world = BuildWorld();
+        var countdown = Get<GameObject>(world, "countdownObj");
+        UnityHost.RunFrames(2);
+        Assert.True(world.buttonBehaviourBadPlanet.interactable && world.buttonBehaviourBadPlanet.GetComponent<ButtonAddons>().enabled);
+        Assert.True(Get<GameObject>(world, "educatorTourObj").activeSelf);
+        Assert.False(GameObject.Find("buttonLinkZalnorix") != null);
+        Assert.Equal(Vector3.zero, countdown.transform.localScale);
+        UnityHost.RunSeconds(0.8f);
+        Assert.True(countdown.activeSelf);
+        Assert.Equal(Vector3.one, countdown.transform.localScale);
+        UnityHost.Click(GameObject.Find("buttonYoutube"));
+        Assert.Equal(new[] { "https://www.youtube.com/c/ExampleMusicChannel" }, UnityHost.OpenedUrls);
+
+        // A student in the partner edition: no planets, no tour, the partner link shows.
+        UnityHost.Reset();
+        AppMode.isZalnoRixVersion = true;
+        LoadProfile("{\"userType\":\"Student\"}");
+        world = OpenWorld();
+        Assert.False(world.buttonBehaviourGoodPlanet.interactable || world.buttonBehaviourGoodPlanet.GetComponent<ButtonAddons>().enabled);
+        Assert.False(Get<GameObject>(world, "educatorTourObj").activeSelf);
+        UnityHost.Click(GameObject.Find("buttonLinkZalnorix"));
+        Assert.Equal(new[] { "https://www.partner-site.example/" }, UnityHost.OpenedUrls);
+    }
+
+    // ---- W9 launching a companion app ----
+
+    [Fact]
+    public void W9_PlayStartsTheBundledApp()
+    {
+        var launched = RecordLaunches();
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+
+        Play(Preview("buttonRhythmicVillage"));
+
+        var line = Assert.Single(launched());
+        Assert.EndsWith(Path.Combine("cyrolia-apps", "rhythmic-village", "Rhythmic Village.exe"), line.Trim());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W9_StoreBuildsStartThroughExplorer_EducatorsGetTheSchoolsEdition()
+    {
+        var launched = RecordLaunches();
+        LoadProfile("{\"userType\":\"Educator\",\"educatorSeenTour\":true,\"buildTypeBC\":\"UWP\",\"buildTypeCC\":\"UWP\"}");
+        OpenWorld();
+
+        Play(Preview("buttonBabyComposer"));
+        Play(Preview("buttonCorneliusComposer"));
+
+        Assert.Equal(new[] { "shell:AppsFolder\\Cyrolia.BabyComposer-Becomethenextmusicprodigy_avrvw92ebwzvp!App",
+            "shell:AppsFolder\\Cyrolia.CorneliusComposerforSchools_avrvw92ebwzvp!App" },
+            launched().Select(l => l.Substring(l.IndexOf("explorer.exe ") + 13)));
+    }
+
+    [Fact]
+    public void W9_AstroWhackerClosesThePreviewAndGoesToItsEmbeddedScene()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+        var dialog = Preview("buttonAstroWhack");
+        Assert.True(Get<GameObject>(dialog, "betaStamp").activeSelf);
+
+        Play(dialog);
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(dialog == null);
+        Assert.Null(GameObject.Find("Wom Click Blocker"));
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.LastOrDefault() == "Main/Scenes/Embedded/AstroWhacker", 1f));
+        Assert.Equal("WorldOfMusic", SceneSave.lastLoadedScene);
+    }
+
+    [Fact]
+    public void W9_InfoDialogLoadsTheTrailerAndPlaysIt()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+        UnityHost.Click(Preview("buttonFluteMaster").transform.Find("expandButton").gameObject);
+
+        Assert.Equal("Dialogs/App Info Dialog", UnityHost.Instantiated.Last());
+        var info = UnityEngine.Object.FindObjectOfType<AppInfoDialogController>();
+        var spinner = info.loadingImage.gameObject;
+        var playVideo = Get<Button>(info, "videoPlayButton").gameObject;
+        UnityHost.RunFrames(1);
+        Assert.Equal(Language.Get("fm-description"), Text(info, "appDescriptionText").text);
+        Assert.Equal("https://studio.example/redirect/product-trailer-flute-master", info.GetComponentInChildren<YouTubePlayer>().VideoUrl);
+        Assert.Same(Resources.Load<Sprite>("Trailer Thumbnails/Flute Master"), Get<Image>(info, "trailerThumbnailAlternative").sprite);
+        Assert.Null(GameObject.Find("Wom Click Blocker"));
+        UnityHost.RunFrames(3);
+        Assert.False(spinner.activeSelf);
+        Assert.True(playVideo.activeSelf);
+        Assert.True(info.transform.Find("Internet Connection Required").gameObject.activeSelf);
+
+        UnityHost.Click(playVideo);
+        Assert.Same(Get<Sprite>(info, "videoPlayButtonPauseSprite"), playVideo.GetComponent<Image>().sprite);
+        Assert.False(playVideo.activeSelf);
+        UnityHost.Click(info.transform.Find("videoLessonsButton").gameObject);
+        Assert.Equal(new[] { "http://www.studio-lessons.example/videolessons-flutemaster" }, UnityHost.OpenedUrls);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W9_DeepLinkUnansweredForThreeSecondsOffersTheAppsOwnDownload()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld();
+        var dialog = Preview("buttonRhythmicVillage");
+
+        dialog.StartCoroutine(dialog.HandleMobileAppOpening(AppName.RhythmicVillage));
+        Assert.Equal(new[] { "rhythmicvillage://" }, UnityHost.OpenedUrls);
+        UnityHost.RunSeconds(2.9f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>());
+        UnityHost.RunSeconds(0.2f);
+        var confirm = UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>();
+        Assert.Equal(Language.Get("no-internet-app-not-installed"), confirm.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+        UnityHost.RunFrames(2);
+        UnityHost.Click(confirm.transform.Find("Confirm Button").gameObject);
+        Assert.Equal("https://rv.applinks.example/download", UnityHost.OpenedUrls.Last());
+    }
+
+    [Fact]
+    public void W9_InstallLookupReadsTheRegistry_StoreRedirects()
+    {
+        LoadProfile("{\"userType\":\"Educator\"}");
+        UnityHost.SetRegistryValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{D89189A3-8740-4931-B6CB-3EEE78A8790A}_is1",
+            "InstallLocation", @"C:\Apps\Flute Master\");
+        var found = Assert.IsType<WindowsAppInstallInfo>(AppExecutor.SearchAppInstallInfo(AppName.FluteMaster, AppInstallType.WindowsStandalone));
+        Assert.True(found.IsInstalled);
+        Assert.Equal(@"C:\Apps\Flute Master\", found.InstallPath);
+        Assert.False(AppExecutor.SearchAppInstallInfo(AppName.HelloMusic, AppInstallType.WindowsStandalone).IsInstalled);
+        Assert.False(AppExecutor.SearchAppInstallInfo(AppName.HarmonyCity, AppInstallType.UWPNormal).IsInstalled);
+        Assert.Throws<Exception>(() => AppExecutor.ExecuteApp(AppName.FluteMaster, AppInstallType.MacAppStoreSchool));
+
+        // Not in /Applications: the store page, the schools listing for an educator.
+        AppExecutor.ExecuteApp(AppName.CorneliusComposer, AppInstallType.MacAppStore);
+        typeof(AppExecutor).GetMethod("RedirectToLinkInstallVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .Invoke(null, new object[] { AppName.HelloMusic, AppInstallType.UWPNormal });
+        Assert.Equal(new[] { "https://apps.apple.com/app/apple-store-id/id1483073255", "ms-windows-store://pdp/?PFN=Cyrolia.HelloMusic_avrvw92ebwzvp" }, UnityHost.OpenedUrls);
+    }
+
+    // ---- W10 sidebar ----
+
+    [Fact]
+    public void W10_CtrlFSearchOpensTheAppFound_ExitSliderGoesToGoodbye()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        var sidebar = UnityEngine.Object.FindObjectOfType<SidebarController>();
+
+        UnityHost.PressKey(KeyCode.F, EventModifiers.Control);
+        UnityHost.Step();
+        Assert.True(sidebar.isSearchBarVisible);
+        UnityHost.Step();
+        UnityHost.TypeText("flute");
+        UnityHost.Step();
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.Step();
+        var preview = UnityEngine.Object.FindObjectOfType<AppPreDialog>();
+        Assert.Equal("Flute Master", Text(preview, "appNameText").text);
+        Assert.Null(GameObject.Find("Search Bar"));
+        Assert.False(sidebar.isSearchBarVisible);
+        UnityHost.RunFrames(2);
+        UnityHost.Click(preview.transform.Find("Close Button").gameObject);
+        UnityHost.RunSeconds(0.5f);
+
+        UnityHost.Click(GameObject.Find("Exit"));
+        Assert.True(sidebar.isExitSliderVisible);
+        UnityHost.PointerDown(GameObject.Find("Sidebar/Exit Slider/Slider"));
+        UnityHost.PointerMove(new Vector2(2000, 0));
+        UnityHost.Step();
+        Assert.True(GameObject.Find("Shutdown Sound").GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(0.5f, GameObject.Find("Black Overlay").GetComponent<Image>().color.a, 3);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Last() == "Goodbye", 1f));
+    }
+
+    [Fact]
+    public void W10_SearchOpensTheFirstMatchOfThreeLettersOrMore()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        var balloon = GameObject.Find("Notification Balloon").GetComponent<NotificationBalloonsController>();
+        void Search(string term)
+        {
+            UnityHost.Click(GameObject.Find("Sidebar/Search"));
+            UnityHost.Step();
+            UnityHost.TypeText(new string('\b', 9) + term);
+            UnityHost.Step();
+            UnityHost.Click(GameObject.Find("Sidebar/Search Bar/searchButton"));
+        }
+
+        Search("co");
+        Assert.Equal(Language.Get("search-nothing-found"), balloon.messageText.text);
+        Search("kazoo");
+        Assert.Empty(UnityHost.Instantiated);
+        Assert.Null(GameObject.Find("Sidebar/Search Bar"));
+        Search("com");
+        Assert.Equal("Baby Composer", Text(UnityEngine.Object.FindObjectOfType<AppPreDialog>(), "appNameText").text);
+        Assert.Equal(Language.Get("notification-game-bc").Replace("<br>", "\n"), balloon.messageText.text);
+    }
+
+    [Fact]
+    public void W10_PanelsAreExclusive_ExtraToolsSlideInWithTheirLabels_ExitSnapsBack()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        var sidebar = UnityEngine.Object.FindObjectOfType<SidebarController>();
+        var tools = GameObject.Find("Sidebar").transform.Find("Extra Tools");
+        var tunerLabel = tools.Find("Tuner/Label").GetComponent<TextMeshProUGUI>();
+        float closedX = tools.position.x;
+
+        UnityHost.Click(GameObject.Find("Sidebar/Extra Tools Button"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(closedX + 150, tools.position.x, 3);
+        Assert.Equal(1f, tunerLabel.color.a);
+        Assert.False(GameObject.Find("Sidebar/Search/Label") != null);
+
+        UnityHost.Click(GameObject.Find("Sidebar/Search"));
+        Assert.False(tools.gameObject.activeSelf || sidebar.isExtraToolsVisible);
+        Assert.True(sidebar.isSearchBarVisible);
+        UnityHost.Click(GameObject.Find("Sidebar/Exit"));
+        Assert.False(sidebar.isSearchBarVisible);
+        Assert.Null(GameObject.Find("Sidebar/Search Bar"));
+
+        var slider = GameObject.Find("Sidebar/Exit Slider/Slider").GetComponent<Slider>();
+        UnityHost.Step();
+        UnityHost.PointerDown(slider.gameObject);
+        UnityHost.PointerMove(new Vector2(100, 0));
+        UnityHost.Step();
+        Assert.InRange(slider.value, 0.6f, 0.97f);
+        UnityHost.PointerUp();
+        UnityHost.Step();
+        Assert.Equal(0f, slider.value);
+        Assert.Null(GameObject.Find("Sidebar/Black Overlay"));
+        UnityHost.RunSeconds(1f);
+        Assert.Empty(UnityHost.ScenesLoaded.Where(s => s == "Goodbye"));
+    }
+
+    [Fact]
+    public void W10_HoverShowsOneLabelAndFadesTheOthers()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        OpenWorld(withSidebar: true);
+        TextMeshProUGUI Label(string button) => GameObject.Find("Sidebar/" + button + "/Label").GetComponent<TextMeshProUGUI>();
+        Assert.Equal(1f, Label("Exit").color.a);
+        UnityHost.RunSeconds(2.6f);
+        Assert.True(Label("Exit").color.a <= 0);
+
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Exit"));
+        UnityHost.Step();
+        Assert.Equal(1f, Label("Exit").color.a);
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(1f, Label("Options").color.a);
+        Assert.InRange(Label("Exit").color.a, 0.01f, 0.5f);
+        UnityHost.PointerExit(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunSeconds(0.6f);
+        Assert.True(Label("Options").color.a <= 0 && Label("Exit").color.a <= 0);
+    }
+
+    [Fact]
+    public void W10_ViewOptionsCycleWhatTheAppButtonsShowAndSaveIt()
+    {
+        LoadProfile();
+        var apps = Ui("Bubble", null);
+        apps.tag = "AppButtons";
+        foreach (var part in new[] { "Title", "Base", "Icon", "App Name" })
+            Ui(part, apps.transform);
+        var root = Ui("View Options", null);
+        root.SetActive(false);
+        var view = root.AddComponent<ViewOptions>();
+        foreach (var field in new[] { "buttonLeft", "buttonRight" })
+            Set(view, field, Ui(field, root.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        root.SetActive(true);
+        UnityHost.Step();
+        string Shown() => string.Join(",", apps.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name));
+        var text = Get<TextMeshProUGUI>(view, "viewStateText");
+
+        UnityHost.Click(GameObject.Find("View Options/buttonRight"));
+        Assert.Equal(("Base,Icon", Language.Get("view-icons"), 2), (Shown(), text.text, Saved.appViewOptions));
+        UnityHost.Click(GameObject.Find("View Options/buttonRight"));
+        UnityHost.Click(GameObject.Find("View Options/buttonRight"));
+        Assert.Equal(("", Language.Get("view-nothing"), 0), (Shown(), text.text, Saved.appViewOptions));
+        UnityHost.Click(GameObject.Find("View Options/buttonLeft"));
+        Assert.Equal(("App Name", Language.Get("view-names"), 3), (Shown(), text.text, Saved.appViewOptions));
+    }
+}
