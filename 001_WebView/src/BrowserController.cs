@@ -50,6 +50,8 @@ public class BrowserController : MonoBehaviour
     }
 
 	void Start() {
+		StartCoroutine(HideLabels());
+
 		// The web view is created in code and stretched to fill its parent: zero offsets on both
 		// corners make it match the parent rect exactly.
 		mainWebViewPrefab = CanvasWebViewPrefab.Instantiate();
