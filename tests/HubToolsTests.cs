@@ -149,4 +149,135 @@ public class HubToolsTests : HostTest
         Assert.Empty(UnityHost.WebViews);
         Assert.Empty(UnityHost.Errors);
     }
+
+    // ---- W15 class countdown ----
+
+    /// <summary>
+    /// The world map's countdown canvas (tagged CountdownCanvas): the clock, its buttons, the timer
+    /// input whose On Value Changed calls SetSelectedTimer, and the small clock.
+    /// </summary>
+    static void BuildCountdown()
+    {
+        var canvas = Ui("Countdown Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
+        canvas.SetActive(false);
+        canvas.tag = "CountdownCanvas";
+        var countdown = canvas.AddComponent<ClassCountdownController>();
+        Set(countdown, "canvasParent", canvas);
+        Set(countdown, "clockObj", Ui("Clock", canvas.transform, typeof(Image)));
+        Set(countdown, "audioClock", UnityHost.CreateToneClip(800, 0.5f));
+        Set(countdown, "audioClockFinish", UnityHost.CreateToneClip(600, 2f));
+        var startStop = Ui("Start Stop", canvas.transform, typeof(Image), typeof(Button));
+        Ui("Text", startStop.transform, typeof(TextMeshProUGUI));
+        Set(countdown, "buttonStartStop", startStop.GetComponent<Button>());
+        Set(countdown, "allTimerButtons", new[] { 30, 45, 60 }.Select(m =>
+        {
+            var button = Ui("Timer " + m, canvas.transform, typeof(Image), typeof(Button));
+            Set(countdown, "buttonSetTimer" + m, button.GetComponent<Button>());
+            return button;
+        }).ToArray());
+        var input = Ui("Timer Input", canvas.transform, typeof(Image), typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+        input.onValueChanged.AddListener(countdown.SetSelectedTimer);
+        Set(countdown, "inputSelectedTimer", input);
+        canvas.SetActive(true);
+    }
+
+    [Fact]
+    public void W15_AOneMinuteCountdownRunsAcrossScenesTicksAndRingsAtZero()
+    {
+        UnityHost.FrameTime = 0.05f;
+        UnityHost.RegisterScene("WorldOfMusic", BuildCountdown);
+        SceneManager.LoadScene("WorldOfMusic");
+        UnityHost.RunFrames(2);
+        var countdown = UnityEngine.Object.FindObjectOfType<ClassCountdownController>();
+        var input = Get<TMP_InputField>(countdown, "inputSelectedTimer");
+        var startStop = ButtonOf(countdown, "buttonStartStop");
+        var audio = Get<AudioSource>(countdown, "audioSource");
+        Assert.Equal("30", input.text);
+
+        UnityHost.Click(ButtonOf(countdown, "buttonMain").gameObject);
+        Assert.True(Get<GameObject>(countdown, "optionsObj").activeSelf);
+        Type(input.gameObject, "\b\b1");
+        UnityHost.Click(startStop.gameObject);
+        Assert.Equal("Stop", startStop.GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.False(Get<GameObject>(countdown, "optionsObj").activeSelf);
+        Assert.False(input.interactable);
+        UnityHost.RunSeconds(5f);
+        Assert.Equal("00:00:55", Get<TextMeshProUGUI>(countdown, "countdownText").text);
+
+        // Elsewhere only the small clock shows, and the canvas takes no clicks.
+        SceneManager.LoadScene("Avatar Studio");
+        UnityHost.RunFrames(2);
+        Assert.True(countdown != null);
+        Assert.True(Get<GameObject>(countdown, "smallCountdownObj").activeSelf);
+        Assert.False(countdown.GetComponent<GraphicRaycaster>().enabled);
+        Assert.True(UnityHost.RunUntil(() => audio.isPlaying, 50f));
+        Assert.Equal("00:00:09", Get<TextMeshProUGUI>(countdown, "smallCountdownText").text);
+        Assert.Same(Get<AudioClip>(countdown, "audioClock"), audio.clip);
+
+        Assert.True(UnityHost.RunUntil(() => audio.clip == Get<AudioClip>(countdown, "audioClockFinish"), 11f));
+        Assert.Same(Get<Sprite>(countdown, "clockShake"), Get<GameObject>(countdown, "clockObj").GetComponent<Image>().sprite);
+        Assert.False(ButtonOf(countdown, "buttonMain").interactable);
+        UnityHost.RunSeconds(5.1f);
+        Assert.Equal("Start", startStop.GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.True(ButtonOf(countdown, "buttonMain").interactable);
+        Assert.Same(Get<Sprite>(countdown, "clockNormal"), Get<GameObject>(countdown, "clockObj").GetComponent<Image>().sprite);
+        Assert.False(audio.isPlaying);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W15_StopAsksFirst_ANewStartTicksAgain_AndTheWorldKeepsTheRunningClock()
+    {
+        UnityHost.RegisterScene("WorldOfMusic", BuildCountdown);
+        SceneManager.LoadScene("WorldOfMusic");
+        UnityHost.RunFrames(2);
+        var countdown = UnityEngine.Object.FindObjectOfType<ClassCountdownController>();
+        var startStop = ButtonOf(countdown, "buttonStartStop").gameObject;
+        var text = Get<TextMeshProUGUI>(countdown, "countdownText");
+        var audio = Get<AudioSource>(countdown, "audioSource");
+
+        UnityHost.Click(ButtonOf(countdown, "buttonSetTimer45").gameObject);
+        UnityHost.Click(startStop);
+        UnityHost.Step();
+        Assert.StartsWith("00:44:59", text.text);
+
+        // Stop asks; cancel keeps it running, confirm stops it.
+        UnityHost.Click(startStop);
+        UnityHost.RunFrames(2);
+        var dialog = UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>();
+        Assert.Equal("Are you sure you want to stop?", dialog.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+        UnityHost.Click(dialog.transform.Find("Cancel Button").gameObject);
+        UnityHost.RunSeconds(1f);
+        Assert.StartsWith("00:44:58", text.text);
+
+        // Back in the world, the scene's own copy of the canvas goes and the running one stays.
+        SceneManager.LoadScene("WorldOfMusic");
+        UnityHost.RunFrames(3);
+        Assert.Same(countdown, UnityEngine.Object.FindObjectsOfType<ClassCountdownController>().Single());
+        Assert.True(countdown.GetComponent<GraphicRaycaster>().enabled);
+        SceneManager.LoadScene("Avatar Studio");
+        UnityHost.RunFrames(2);
+        SceneManager.LoadScene("WorldOfMusic");
+        UnityHost.RunFrames(3);
+
+        // A stop in the last ten seconds leaves the next run ticking at its end too.
+        UnityHost.FrameTime = 0.05f;
+        UnityHost.Click(startStop);
+        UnityHost.RunFrames(2);
+        UnityHost.Click(UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>().transform.Find("Confirm Button").gameObject);
+        Assert.Equal("Start", startStop.GetComponentInChildren<TextMeshProUGUI>().text);
+        Type(Get<TMP_InputField>(countdown, "inputSelectedTimer").gameObject, "\b\b\b1");
+        for (int run = 0; run < 2; run++)
+        {
+            UnityHost.RunSeconds(0.5f);
+            UnityHost.Click(startStop);
+            Assert.True(UnityHost.RunUntil(() => audio.isPlaying, 52f));
+            Assert.Equal("00:00:09", text.text);
+            UnityHost.Click(startStop);
+            UnityHost.RunFrames(2);
+            UnityHost.Click(UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>().transform.Find("Confirm Button").gameObject);
+            Assert.False(audio.isPlaying);
+        }
+        Assert.Empty(UnityHost.Errors);
+    }
 }

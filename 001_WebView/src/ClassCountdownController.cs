@@ -63,6 +63,11 @@ public class ClassCountdownController : MonoBehaviour
         CheckCoundownByScene();
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     // Start is called before the first frame update
     void Start()
     {
@@ -298,6 +303,7 @@ public class ClassCountdownController : MonoBehaviour
         timerValue = selectedTimerValue;
 
         isCountdownRunning = false;
+        startedClockTicking = false;
 
         countdownText.text = "00:00:00";
 
