@@ -280,4 +280,169 @@ public class HubToolsTests : HostTest
         }
         Assert.Empty(UnityHost.Errors);
     }
+
+    // ---- W16 behaviour stars, alarm and crash ----
+
+    /// <summary>Five objects under a layout row, each with its sound and the given graphic.</summary>
+    static GameObject[] Row(string name, Transform parent, Type graphic)
+    {
+        var row = Ui(name, parent, typeof(HorizontalLayoutGroup));
+        return Enumerable.Range(0, 5).Select(i => Ui(name + " " + i, row.transform, graphic, typeof(AudioSource))).ToArray();
+    }
+
+    /// <summary>
+    /// The world map's behaviour controller: stars on the root, the alarm (active, as the scene
+    /// starts it) and the crash under it, the planets, bars and ship damage.
+    /// </summary>
+    static StarsController BuildBehaviour()
+    {
+        var root = Ui("Behaviour Controller", null, typeof(Canvas));
+        root.SetActive(false);
+        var stars = root.AddComponent<StarsController>();
+        var alarmObj = Ui("Alarm", root.transform);
+        var alarm = alarmObj.AddComponent<AlarmController>();
+        var explode = Ui("Explode", root.transform).AddComponent<ExplodeShip>();
+        var transitions = root.AddComponent<SceneTransitions>();
+        var barTop = Ui("Bar Top", root.transform);
+        var barBottom = Ui("Bar Bottom", root.transform);
+        var broken = Ui("Screen Broken", root.transform, typeof(AudioSource), typeof(ObjectOrbiting));
+        broken.SetActive(false);
+        Set(stars, "alarmObj", alarmObj);
+        Set(stars, "alarmController", alarm);
+        Set(stars, "starObjs", Row("Star", root.transform, typeof(Image)));
+        var orbiting = Row("Orbiting Star", root.transform, typeof(Image));
+        foreach (var star in orbiting) star.SetActive(false);
+        Set(stars, "orbitingStars", orbiting);
+        var win = Ui("Stars Win", root.transform);
+        win.SetActive(false);
+        Set(stars, "starsWinObj", win);
+        Set(stars, "barTop", barTop);
+        Set(stars, "barBottom", barBottom);
+        Set(alarm, "starsController", stars);
+        Set(alarm, "explodeShip", explode);
+        Set(alarm, "barTop", barTop);
+        Set(alarm, "barBottom", barBottom);
+        Set(alarm, "starsObjs", Row("Alarm Star", alarmObj.transform, typeof(Image)).Select(g => g.GetComponent<Image>()).ToArray());
+        Set(alarm, "screenBroken", broken);
+        Set(explode, "screenBroken", broken);
+        Set(explode, "sceneTransitions", transitions);
+        Set(explode, "blackOverlay", Ui("Black Overlay", root.transform, typeof(Image)));
+        Set(explode, "exitSound", new GameObject("Exit Sound").AddComponent<AudioSource>());
+        Set(explode, "planetWom", Ui("Planet", root.transform).AddComponent<ObjectOrbiting>());
+        root.SetActive(true);
+        return stars;
+    }
+
+    static float DamagePadding(StarsController stars) => Get<AlarmController>(stars, "alarmController").shipDamageMask.padding.w;
+
+    [Fact]
+    public void W16_AGoodChoiceEarnsAStarABadOneTakesItAndThreeMoreCrashTheShip()
+    {
+        UnityHost.FrameTime = 0.05f;
+        LoadProfile();
+        var stars = BuildBehaviour();
+        UnityHost.Step();
+        var alarmObj = Get<GameObject>(stars, "alarmObj");
+
+        UnityHost.Click(stars.buttonGoodPlanet.gameObject);
+        Assert.True(Get<GameObject>(stars, "starsWinObj").activeSelf);
+        UnityHost.RunSeconds(7.6f);
+        Assert.Equal((2, 2), (stars.starsConquered, BehaviourState.starsConquered));
+        Assert.True(Get<GameObject[]>(stars, "orbitingStars")[0].activeSelf);
+        Assert.False(Get<GameObject>(stars, "starsWinObj").activeSelf);
+
+        // With a star in hand, a bad choice takes the star and does no damage.
+        UnityHost.Click(stars.buttonBadPlanet.gameObject);
+        Assert.True(alarmObj.activeSelf);
+        UnityHost.RunSeconds(2.1f);
+        Assert.Equal((1, 0), (BehaviourState.starsConquered, BehaviourState.alarmCount));
+        Assert.False(Get<GameObject[]>(stars, "orbitingStars")[0].activeSelf);
+        UnityHost.RunSeconds(8f);
+        Assert.False(alarmObj.activeSelf);
+
+        // With none, each bad choice damages the ship more; the third crashes it.
+        foreach (var padding in new[] { 160f, 70f })
+        {
+            UnityHost.Click(stars.buttonBadPlanet.gameObject);
+            UnityHost.RunSeconds(3.1f);
+            Assert.Equal(padding, DamagePadding(stars));
+            UnityHost.RunSeconds(7f);
+        }
+        Assert.False(Get<GameObject>(Get<AlarmController>(stars, "alarmController"), "screenBroken").activeSelf);
+        UnityHost.Click(stars.buttonBadPlanet.gameObject);
+        UnityHost.RunSeconds(6.1f);
+        Assert.Equal(3, BehaviourState.alarmCount);
+        Assert.False(stars.buttonGoodPlanet.gameObject.activeSelf);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Crash Shutdown", 4f));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W16_AGoodChoiceRepairsLinkedDamage_KeptForTheNextScene()
+    {
+        LoadProfile();
+        BehaviourState.alarmCount = 2;
+        var stars = BuildBehaviour();
+        UnityHost.Step();
+        Assert.Equal(70f, DamagePadding(stars));
+
+        UnityHost.Click(stars.buttonGoodPlanet.gameObject);
+        Assert.Equal(160f, DamagePadding(stars));
+        Assert.False(Get<GameObject>(stars, "starsWinObj").activeSelf);
+        Assert.Equal(1, stars.starsConquered);
+
+        UnityEngine.Object.DestroyImmediate(stars.gameObject);
+        stars = BuildBehaviour();
+        UnityHost.Step();
+        Assert.Equal(160f, DamagePadding(stars));
+    }
+
+    [Fact]
+    public void W16_UnlinkedRatingsKeepStars_AndWithoutDestroyTheFourthAlarmStillShowsFullDamage()
+    {
+        UnityHost.FrameTime = 0.05f;
+        LoadProfile("{\"behaviourControllerInterlinkedRatings\":false,\"behaviourControllerDestroy\":false}");
+        BehaviourState.starsConquered = 3;
+        BehaviourState.alarmCount = 3;
+        var stars = BuildBehaviour();
+        UnityHost.Step();
+        Assert.Equal(new[] { true, true, false }, Get<GameObject[]>(stars, "orbitingStars").Take(3).Select(o => o.activeSelf));
+        Assert.Equal(0f, DamagePadding(stars));
+
+        UnityHost.Click(stars.buttonBadPlanet.gameObject);
+        UnityHost.RunSeconds(3.1f);
+        Assert.Equal((4, 3), (BehaviourState.alarmCount, stars.starsConquered));
+        Assert.Equal(0f, DamagePadding(stars));
+        UnityHost.RunSeconds(7f);
+        Assert.True(stars.buttonBadPlanet.gameObject.activeSelf);
+        Assert.Empty(UnityHost.ScenesLoaded);
+
+        // Unlinked, a good choice earns a star even with the ship damaged.
+        UnityHost.Click(stars.buttonGoodPlanet.gameObject);
+        UnityHost.RunSeconds(7.6f);
+        Assert.Equal((4, 4), (BehaviourState.starsConquered, BehaviourState.alarmCount));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W16_BadFeedbackShakesTheAreaAndFlashesTheOverlayOnce()
+    {
+        var root = Ui("Tube", null);
+        root.SetActive(false);
+        var feedback = root.AddComponent<BadFeedbackOverlay>();
+        root.SetActive(true);
+        var overlay = Get<Image>(feedback, "imageOverlay");
+        var area = Get<GameObject>(feedback, "anchoringArea").transform;
+        overlay.color = new Color(1, 0, 0, 0);
+
+        feedback.StartCoroutine(feedback.BadFeedback());
+        UnityHost.RunSeconds(0.25f);
+        Assert.NotEqual(Vector3.zero, area.localPosition);
+        UnityHost.RunSeconds(0.25f);
+        Assert.Equal(1f, overlay.color.a, 2);
+        UnityHost.RunSeconds(0.55f);
+        Assert.False(overlay.gameObject.activeSelf);
+        Assert.Equal(0f, overlay.color.a, 2);
+        Assert.Equal(Vector3.zero, area.localPosition);
+    }
 }

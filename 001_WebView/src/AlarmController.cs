@@ -13,8 +13,8 @@ public class AlarmController : MonoBehaviour
 	private void Start()
 	{
 		this.alarmCount = BehaviourState.alarmCount;
-		// Counts 1 to 3 map to a mask bottom padding of 160, 70 and 0, so more alarms reveal more
-		// of the damage image; any other count uses 300.
+		// Counts 1, 2 and 3 or more map to a mask bottom padding of 160, 70 and 0, so more alarms
+		// reveal more of the damage image; a count of 0 uses 300.
 		if (this.alarmCount >= 1)
 		{
 			this.shipDamage.SetActive(true);
@@ -28,7 +28,7 @@ public class AlarmController : MonoBehaviour
 				this.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 70f);
 				return;
 			}
-			if (this.alarmCount == 3)
+			if (this.alarmCount >= 3)
 			{
 				this.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 0f);
 				return;
@@ -129,7 +129,7 @@ public class AlarmController : MonoBehaviour
 		{
 			this.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 70f);
 		}
-		else if (this.alarmCount == 3)
+		else if (this.alarmCount >= 3)
 		{
 			this.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 0f);
 		}

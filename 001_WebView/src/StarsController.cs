@@ -70,9 +70,10 @@ public class StarsController : MonoBehaviour
 						this.audioSource.clip = this.audioRestoreShort;
 						this.audioSource.Play();
 					}
-					// The padding values match AlarmController: 1 to 160, 2 to 70, 3 to 0, any
-					// other value to 300.
+					// The padding values match AlarmController: 1 to 160, 2 to 70, 3 or more to 0,
+					// 0 to 300.
 					this.alarmController.alarmCount--;
+					BehaviourState.alarmCount = this.alarmController.alarmCount;
 					if (this.alarmController.alarmCount == 1)
 					{
 						this.alarmController.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 160f);
@@ -83,7 +84,7 @@ public class StarsController : MonoBehaviour
 						this.alarmController.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 70f);
 						return;
 					}
-					if (this.alarmController.alarmCount == 3)
+					if (this.alarmController.alarmCount >= 3)
 					{
 						this.alarmController.shipDamageMask.padding = new Vector4(0f, 0f, 0f, 0f);
 						return;
