@@ -445,4 +445,132 @@ public class HubToolsTests : HostTest
         Assert.Equal(0f, overlay.color.a, 2);
         Assert.Equal(Vector3.zero, area.localPosition);
     }
+
+    // ---- W17 educator tour and notifications ----
+
+    /// <summary>
+    /// The world map's notification balloon (under Notifications) and, inactive, the educator tour
+    /// with the planets, the stars and the ship damage it highlights; the world activates the tour.
+    /// </summary>
+    static EducatorTour BuildTourAndBalloon(out NotificationBalloonsController balloon)
+    {
+        var world = Ui("World", null, typeof(Canvas));
+        var tourObj = Ui("Educator Tour", world.transform);
+        tourObj.SetActive(false);
+        var tour = tourObj.AddComponent<EducatorTour>();
+        var notifications = Ui("Notifications", world.transform);
+        notifications.SetActive(false);
+        balloon = Ui("Notification Balloon", notifications.transform).AddComponent<NotificationBalloonsController>();
+        Set(balloon, "educatorTour", tour);
+        Set(balloon, "confirmButton", Ui("Confirm", balloon.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        Set(balloon, "soundMessageOpen", UnityHost.CreateToneClip(500, 0.3f));
+        Set(balloon, "notificationsPositionReference", Ui("Shown", world.transform).GetComponent<RectTransform>());
+        Get<RectTransform>(balloon, "notificationsPositionReference").position = new Vector3(0, 300, 0);
+        Set(balloon, "notificationPositionOriginal", Ui("Hidden", world.transform).GetComponent<RectTransform>());
+
+        var planets = Ui("Planets", world.transform);
+        foreach (var planet in new[] { "planetGood", "planetBad" })
+            Set(tour, planet, Ui(planet, planets.transform, typeof(Image), typeof(Button)));
+        var starsObj = Ui("Stars", Ui("Stars Parent", world.transform).transform, typeof(ObjectPoppingAnimation));
+        starsObj.SetActive(false);
+        Set(tour, "starsObj", starsObj);
+        Set(tour, "stars", Enumerable.Range(0, 3).Select(i => Ui("Star " + i, starsObj.transform, typeof(Image))).ToArray());
+        var damage = Ui("Ship Damage", Ui("Ship", world.transform).transform, typeof(ObjectPoppingAnimation));
+        Ui("Mask", damage.transform, typeof(RectMask2D));
+        damage.SetActive(false);
+        Set(tour, "shipDamage", damage);
+        Set(tour, "notificationBalloonsController", balloon);
+        notifications.SetActive(true);
+        return tour;
+    }
+
+    /// <summary>Clicks the balloon, then waits for the next message to slide in.</summary>
+    static void ClickBalloon(NotificationBalloonsController balloon)
+    {
+        Assert.True(UnityHost.Click(Get<Button>(balloon, "confirmButton").gameObject));
+        UnityHost.RunSeconds(1.3f);
+    }
+
+    [Fact]
+    public void W17_AnEducatorClicksThroughTheSevenPartTourAndItIsSavedAsSeen()
+    {
+        UnityHost.FrameTime = 0.05f;
+        LoadProfile();
+        var tour = BuildTourAndBalloon(out var balloon);
+        UnityHost.Step();
+        tour.gameObject.SetActive(true);
+        UnityHost.RunSeconds(1.6f);
+        Assert.True(Get<GameObject>(tour, "blocker").activeSelf);
+        Assert.Same(tour.transform, balloon.transform.parent);
+        Assert.Equal(Language.Get("educator-tour-phrase1"), balloon.messageText.text);
+        Assert.Same(Get<AudioClip>(balloon, "soundMessageOpen"), Get<AudioSource>(balloon, "audioSource").clip);
+
+        var planetGood = Get<GameObject>(tour, "planetGood");
+        for (int part = 2; part <= 7; part++)
+        {
+            ClickBalloon(balloon);
+            Assert.Equal(Language.Get("educator-tour-phrase" + part), balloon.messageText.text);
+            if (part == 2) Assert.False(planetGood.GetComponent<Button>().enabled);
+            if (part == 3) Assert.True(Get<GameObject>(tour, "starsObj").activeSelf);
+        }
+        Assert.True(planetGood.GetComponent<Button>().enabled);
+        Assert.Same(GameObject.Find("Planets").transform, planetGood.transform.parent);
+        UnityHost.RunSeconds(1.8f);
+        Assert.False(tour.gameObject.activeSelf);
+        Assert.True(Saved.educatorSeenTour);
+        Assert.Equal(Language.Get("default-notification1"), balloon.messageText.text);
+        Assert.Same(GameObject.Find("Notifications").transform, balloon.transform.parent);
+
+        // Outside the tour, the balloon goes by itself after ten seconds.
+        UnityHost.RunSeconds(10.6f);
+        Assert.False(balloon.gameObject.activeSelf);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W17_AStudentGetsTheDefaultMessageSilently_AndAClickHidesIt()
+    {
+        LoadProfile("{\"userType\":\"Student\",\"soundEffects\":false}");
+        BuildTourAndBalloon(out var balloon);
+        UnityHost.Step();
+        Assert.Equal("Hello!\nChoose a planet to start playing.", balloon.messageText.text);
+        Assert.Null(Get<AudioSource>(balloon, "audioSource").clip);
+        Assert.False(Get<Button>(balloon, "confirmButton").enabled);
+        UnityHost.RunSeconds(0.55f);
+        Assert.Equal(new Vector3(0, 300, 0), balloon.transform.position);
+
+        // A new message gets its own full ten seconds.
+        UnityHost.RunSeconds(8f);
+        balloon.ShowNotification("Rhythmic Village");
+        UnityHost.RunSeconds(8f);
+        Assert.True(balloon.gameObject.activeSelf);
+        UnityHost.Click(Get<Button>(balloon, "confirmButton").gameObject);
+        UnityHost.RunSeconds(0.55f);
+        Assert.False(balloon.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void W17_TheShipDamageUncoversStepByStep_AndASkipInTheLastPartEndsTheTour()
+    {
+        UnityHost.FrameTime = 0.05f;
+        LoadProfile();
+        var tour = BuildTourAndBalloon(out var balloon);
+        tour.gameObject.SetActive(true);
+        UnityHost.RunSeconds(1.6f);
+        for (int part = 2; part <= 5; part++) ClickBalloon(balloon);
+        var mask = Get<GameObject>(tour, "shipDamage").GetComponentInChildren<RectMask2D>();
+        Assert.Equal(230f, mask.padding.w);
+        UnityHost.RunSeconds(2f);
+        Assert.Equal(70f, mask.padding.w);
+
+        ClickBalloon(balloon);
+        ClickBalloon(balloon);
+        Assert.True(tour.gameObject.activeSelf);
+        ClickBalloon(balloon);
+        Assert.False(tour.gameObject.activeSelf);
+        Assert.False(Get<GameObject>(tour, "shipDamage").activeSelf);
+        Assert.Equal(300f, mask.padding.w);
+        Assert.True(Saved.educatorSeenTour);
+        Assert.Empty(UnityHost.Errors);
+    }
 }
