@@ -573,4 +573,127 @@ public class HubToolsTests : HostTest
         Assert.True(Saved.educatorSeenTour);
         Assert.Empty(UnityHost.Errors);
     }
+
+    // ---- W18 banner and special offer ----
+
+    /// <summary>
+    /// The user's AppData (Roaming beside LocalLow), as the host provides it: the hub's own folder
+    /// under LocalLow/Tonebridge and, for each app given, its folder with Internal/userdata.
+    /// </summary>
+    static void AppData(params string[] appsWithUserData)
+    {
+        var appData = Path.Combine(UnityHost.DataFolder, "AppData");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+        Directory.CreateDirectory(Path.Combine(appData, "LocalLow", "Tonebridge", "World of Music"));
+        foreach (var app in appsWithUserData)
+        {
+            var folder = Path.Combine(appData, "LocalLow", "Tonebridge", app, "Internal");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "userdata"), "");
+        }
+    }
+
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+        base.Dispose();
+    }
+
+    static BannerController BuildBanner()
+    {
+        var root = Ui("Banner Controller", null);
+        root.SetActive(false);
+        var banner = root.AddComponent<BannerController>();
+        var bannerObj = Ui("Banner", root.transform);
+        bannerObj.SetActive(false);
+        bannerObj.transform.position = new Vector3(0, 700, 0);
+        Set(banner, "bannerObj", bannerObj);
+        Set(banner, "buttonOk", Ui("OK", bannerObj.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        Set(banner, "buttonBanner", Ui("Banner Button", bannerObj.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        root.SetActive(true);
+        return banner;
+    }
+
+    [Fact]
+    public void W18_WithNoFullAppTheBannerSlidesInLinksToSubscriptionsAndOkClosesIt()
+    {
+        AppData("Hello Music");
+        LoadProfile();
+        var banner = BuildBanner();
+        UnityHost.Step();
+        var bannerObj = Get<GameObject>(banner, "bannerObj");
+        Assert.True(bannerObj.activeSelf);
+        UnityHost.RunSeconds(0.55f);
+        Assert.Equal(Get<Transform>(banner, "positionBanner").position.y, bannerObj.transform.position.y);
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeBannerShowed);
+        Assert.False(Saved.foundFullVersion);
+
+        UnityHost.Click(GameObject.Find("Banner Button"));
+        Assert.Equal(new[] { "https://www.tonebridge.example/wom/jpik_subscriptions" }, UnityHost.OpenedUrls);
+        UnityHost.Click(GameObject.Find("OK"));
+        UnityHost.RunSeconds(0.55f);
+        Assert.False(bannerObj.activeSelf);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W18_TheBannerComesBackOnlyAfter28Days_AndAFullAppHidesIt()
+    {
+        AppData();
+        foreach (var (daysAgo, shown) in new[] { (27, false), (28, true) })
+        {
+            UnityHost.Reset(UnityHost.DataFolder);
+            var date = DateTime.Now.AddDays(-daysAgo).ToString("yyyy/MM/dd");
+            LoadProfile("{\"dateLastTimeBannerShowed\":\"" + date + "\"}");
+            var shownBanner = BuildBanner();
+            UnityHost.Step();
+            Assert.Equal(shown, Get<GameObject>(shownBanner, "bannerObj").activeSelf);
+            Assert.Equal(shown ? DateTime.Now.ToString("yyyy/MM/dd") : date, Saved.dateLastTimeBannerShowed);
+        }
+
+        UnityHost.Reset(UnityHost.DataFolder);
+        AppData("Baby Composer", "Rhythmic Village");
+        LoadProfile("{}");
+        var banner = BuildBanner();
+        UnityHost.Step();
+        Assert.False(Get<GameObject>(banner, "bannerObj").activeSelf);
+        Assert.True(Saved.foundFullVersion);
+        Assert.Equal("2000/01/01", Saved.dateLastTimeBannerShowed);
+    }
+
+    static void EnterWorldAsEducator(int specialOfferCounter)
+    {
+        File.WriteAllText(ProfilePath, "{\"specialOfferCounter\":" + specialOfferCounter + "}");
+        var root = new GameObject("Special Offer");
+        root.SetActive(false);
+        Set(root.AddComponent<SpecialOfferTeachersNotification>(), "profileHandler", new GameObject("Profile").AddComponent<ProfileHandler>());
+        root.SetActive(true);
+        UnityHost.RunFrames(2);
+    }
+
+    [Fact]
+    public void W18_TheThirdVisitOffersTheSchoolEditionAndItsButtonOpensTheOffer()
+    {
+        EnterWorldAsEducator(3);
+        Assert.Equal(new[] { "Dialogs/AppMessageDialog" }, UnityHost.Instantiated);
+        var dialog = UnityEngine.Object.FindObjectOfType<AppMessageDialog>();
+        Assert.Equal(Language.Get("teachers-special-offer"), dialog.transform.Find("Message").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("See the offer", dialog.transform.Find("Button/Text").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal(4, Saved.specialOfferCounter);
+
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { "https://www.music-publisher.example/worldofmusicforschools" }, UnityHost.OpenedUrls);
+    }
+
+    [Fact]
+    public void W18_TheOfferShowsOnVisitsThreeTenAndEveryTwentieth()
+    {
+        foreach (var (visit, offered) in new[] { (1, false), (4, false), (10, true), (20, true), (30, false), (40, true) })
+        {
+            UnityHost.Reset(UnityHost.DataFolder);
+            EnterWorldAsEducator(visit);
+            Assert.Equal(offered, UnityHost.Instantiated.Count == 1);
+            Assert.Equal(visit + 1, Saved.specialOfferCounter);
+        }
+    }
 }
