@@ -549,8 +549,9 @@ public class AppController : MonoBehaviour
     {
         loadingOverlay.SetActive(true);
 
-        // An import resets channel, speed, transposition and library index to defaults, so
+        // An import resets part, channel, speed, transposition and library index to defaults, so
         // settings from the previous song are not carried over into the reload.
+        MidiValues.trackNumber = 1;
         MidiValues.channelNumber = 1;
         AppConfig.speedMultiplier = 1.00f;
         AppConfig.transposeValue = 0;
@@ -685,11 +686,13 @@ public class AppController : MonoBehaviour
 
 
         imagePlayPauseButton.sprite = spritePlayButton;
+        // A stop in the lead-in ends PlayDelayedSequencers above, which would enable Play again.
+        buttonPlay.interactable = true;
 
         // Score
         if (AppConfig.gameMode && GameConfig.gameScore > 0)
         {
-            gameController.ShowScore();
+            StartCoroutine(gameController.ShowScore());
         }
 
         SetSideBarAlpha(false, 1f);

@@ -14,7 +14,6 @@ public class GameFinishController : MonoBehaviour
 
     void Start()
     {
-        mainSceneImportTrackButton = GameObject.Find("Button Change/Import Track").GetComponent<Button>();
         buttonPlayPause = GameObject.Find("Button Play Pause").GetComponent<Button>();
         int scorePercentage = GameObject.Find("Game Controller").GetComponent<GameController>().scorePercentage;
 

@@ -185,10 +185,9 @@ public class MidiNotesCheck : MonoBehaviour
             // MidiValues.trackNumber is used directly as a zero-based index. An index outside the
             // track list throws and lands in the catch below.
             sequencer = new MidiTrackSequencer(song.tracks[MidiValues.trackNumber], song.division, MidiNotesCheck.sequenceBpm);
-            DispatchEvents(sequencer.Start(startTime));
-            // This is set only after the first DispatchEvents call. That call therefore starts
-            // CheckNullEventsTrack but records no notes from the events at start time.
+            // Set before the first DispatchEvents call, so the notes at start time are recorded too.
             isSequencerReady = true;
+            DispatchEvents(sequencer.Start(startTime));
         }
         catch
         {
@@ -228,28 +227,31 @@ public class MidiNotesCheck : MonoBehaviour
     }
 
     /// <summary>
-    /// Every call starts a fresh CheckNullEventsTrack and AddNotes coroutine, and Update calls this
-    /// once per frame. The pitch buckets are therefore rebuilt again and again as notes build up.
+    /// Update calls this once per frame while the track is scanned. The call that reaches the end
+    /// of the track starts CheckNullEventsTrack and AddNotes, once, on the whole scan.
     /// </summary>
     private void DispatchEvents(List<MidiEvent> events)
     {
-        StartCoroutine(CheckNullEventsTrack());
+        if (!sequencer.Playing)
+            StartCoroutine(CheckNullEventsTrack());
 
         if (events != null && isSequencerReady)
         {
-            StartCoroutine(AddNotes());
+            if (!sequencer.Playing)
+                StartCoroutine(AddNotes());
             foreach (MidiEvent @event in events)
             {
                 int data = @event.data1;
                 // The low nibble, which is the channel, is masked off, so note-ons on any channel
-                // count. 144 is 0x90, note-on. A note-on with velocity 0 is still added.
+                // count. 144 is 0x90, note-on; one with velocity 0 ends a note and is not added.
                 switch ((int)(@event.status & 0xF0u))
                 {
                     case 144:
                         // Notes are stored after transposition, so pitch-class matching uses the
                         // shifted pitch. For example, note 60 with transpose 2 is stored as 62 and
                         // lands in D.
-                        songNotes.Add(data + AppConfig.transposeValue);
+                        if (@event.data2 > 0)
+                            songNotes.Add(data + AppConfig.transposeValue);
                         break;
                 }
             }
@@ -265,9 +267,8 @@ public class MidiNotesCheck : MonoBehaviour
         yield return new WaitForSeconds(2f);
         if (songNotes.Count == 0)
         {
-            // This holds whenever trackNumber is at most Count - 1, which is every valid index.
-            // The next branch is reached only when the index is already past the end.
-            if (song.tracks.Count >= MidiValues.trackNumber + 1)
+            // A next track exists while trackNumber + 1 is still an index of the track list.
+            if (song.tracks.Count > MidiValues.trackNumber + 1)
             {
                 MidiValues.trackNumber++;
                 AppMessageDialog.Create(Language.Get("error-midi-track-zero-notes-next"), null, delegate

@@ -40,11 +40,12 @@ public class MidiPropertiesGetter : MonoBehaviour
     {
         bool strictParsing = false;
         MidiFile midiF = new MidiFile(File.OpenRead(midiFile), strictParsing);
+        trackName = "";
 
         try
         {
             // The first SequenceTrackName text is used. Any exception gives "notrack", and a track
-            // without a name returns the value stored earlier.
+            // without a name gives "".
             foreach (var midiEvent in midiF.Events.GetTrackEvents(trackId))
             {
                 if (midiEvent.CommandCode == MidiCommandCode.MetaEvent)
@@ -109,10 +110,11 @@ public class MidiPropertiesGetter : MonoBehaviour
             foreach (var midiEvent in midiF.Events.GetTrackEvents(trackIndex))
             {
                 // The channel of the first note-on becomes the track channel and is also written
-                // to MidiValues.channelNumber.
+                // to MidiValues.channelNumber, numbered 0 to 15 as the MIDI players number them
+                // (NAudio numbers them 1 to 16).
                 if (midiEvent.CommandCode == MidiCommandCode.NoteOn)
                 {
-                    trackChannel = midiEvent.Channel;
+                    trackChannel = midiEvent.Channel - 1;
                     MidiValues.channelNumber = trackChannel;
                     break;
                 }

@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using MidiPlayerTK;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The MIDI play-along scene (A1-A7), built as the scene holds it: the controller, the two song
+/// players, the note scan, the tubes and their falling-note references, the inspector's calls
+/// (speed dropdown, seek slider); the test acts as the user.
+/// </summary>
+public class PlayAlongTests : HostTest
+{
+    const string SceneName = "Main/Scenes/Embedded/AstroWhacker";
+    static readonly string[] Classes = { "C", "CSharp", "D", "DSharp", "E", "F", "FSharp", "G", "GSharp", "A", "ASharp", "B" };
+
+    static string Track(int n) => Path.Combine(Application.streamingAssetsPath, "Astro Whacker", "Tracks", n + ".mid");
+
+    static AppController App => UnityEngine.Object.FindObjectOfType<AppController>();
+    static TracksController Tracks => UnityEngine.Object.FindObjectOfType<TracksController>();
+
+    static GameObject Of(string field) => Field(typeof(AppController), field).GetValue(App) is Component c ? c.gameObject : (GameObject)Field(typeof(AppController), field).GetValue(App);
+
+    static void Click(string appField) => Assert.True(UnityHost.Click(Of(appField)));
+
+    static GameObject Box(string name, Transform parent, float x, float y, float w, float h, params Type[] components)
+    {
+        var go = Ui(name, parent, components);
+        go.transform.localPosition = new Vector3(x, y, 0);
+        var box = go.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(w, h);
+        return go;
+    }
+
+    /// <summary>
+    /// The scene: tubes (row 1 at x 0..1100, row 2 from 1200) in "Instrument" at y 0, their
+    /// references 1540 above (a note falls 350 a second, so it reaches a tube's top 4 s after it
+    /// appears, when the audible player sounds it), the Play Collider over the tube row.
+    /// </summary>
+    static void BuildScene()
+    {
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var root = Ui("AstroWhacker", null, typeof(Canvas));
+        root.SetActive(false);
+
+        var controller = Ui("Controller", root.transform, typeof(AudioSource));
+        var app = controller.AddComponent<AppController>();
+        var song = Ui("Song Midi Player", root.transform).AddComponent<MidiExternalPlayer>();
+        var balls = Ui("Song Note Balls", root.transform).AddComponent<MidiExternalPlayer>();
+        Ui("Midi Stream Player", root.transform, typeof(MidiStreamPlayer));
+        var loading = Ui("Loading", root.transform);
+        var score = Ui("Score", root.transform, typeof(ScoreSpriteBounce));
+        var points = Ui("Points", score.transform, typeof(Text));
+        var percentage = Ui("Percentage", score.transform, typeof(TextMeshProUGUI));
+
+        var tc = Ui("Tracks Controller", root.transform).AddComponent<TracksController>();
+        tc.enabled = false;
+        var slider = Ui("Slider Progress", root.transform, typeof(Slider), typeof(EventTrigger));
+        var trigger = slider.GetComponent<EventTrigger>();
+        foreach (var (id, call) in new (EventTriggerType, Action)[] { (EventTriggerType.PointerDown, app.SliderPointerDown), (EventTriggerType.PointerUp, app.StartSeek) })
+        {
+            var entry = new EventTrigger.Entry { eventID = id };
+            entry.callback.AddListener(_ => call());
+            trigger.triggers.Add(entry);
+        }
+        var check = Ui("Midi Notes Check", root.transform).AddComponent<MidiNotesCheck>();
+
+        var instrument = Ui("Instrument", root.transform, typeof(XyloColors));
+        var references = Ui("References", root.transform);
+        Box("Play Collider", instrument.transform, 1150, 0, 2400, 200);
+        var game = Ui("Game Controller", root.transform).AddComponent<GameController>();
+        var tubes = new GameObject[24];
+        var refs = new GameObject[24];
+        for (int i = 0; i < 24; i++)
+        {
+            string name = Classes[i % 12] + (i < 12 ? "" : "2");
+            float x = i * 100;
+            tubes[i] = Box(name, instrument.transform, x, 0, 80, 200, typeof(Image));
+            tubes[i].tag = "TubeButton";
+            Ui("Key", tubes[i].transform, typeof(Image));
+            var hit = tubes[i].AddComponent<TubeHit>();
+            Set(hit, "textScore", points.GetComponent<Text>());
+            Set(hit, "textPercentage", percentage.GetComponent<TextMeshProUGUI>());
+            hit.tubeKey = KeyCode.A + i;
+            tubes[i].SetActive(false);
+            refs[i] = Ui("Ref " + name, references.transform);
+            refs[i].transform.localPosition = new Vector3(x, -535, 0);
+            refs[i].SetActive(false);
+            Set(tc, "ref" + name, refs[i]);
+        }
+        Set(instrument.GetComponent<XyloColors>(), "XyloKeys", tubes.Select(t => t.GetComponent<Image>()).ToArray());
+        Set(instrument.GetComponent<XyloColors>(), "ColorsXylo", tubes.Select((t, i) => (Color32)Color.HSVToRGB(i % 12 / 12f, 1, 1)).ToArray());
+        Set(check, "tubeObjects", tubes);
+        Set(check, "referenceObjects", refs);
+        Set(check, "tracksController", tc.gameObject);
+
+        var note = Box("Note", prefabs.transform, 0, 0, 80, 80, typeof(Image));
+        note.tag = "MidiNoteBall";
+        var glow = Ui("Glow", note.transform, typeof(Image));
+        var noteBase = Ui("Base", note.transform, typeof(Image));
+        var noteName = Ui("Name", note.transform, typeof(TextMeshProUGUI));
+        var noteController = note.AddComponent<NoteController>();
+        Set(noteController, "imageNoteGlow", glow.GetComponent<Image>());
+        Set(noteController, "imageNoteBase", noteBase.GetComponent<Image>());
+        Set(noteController, "noteName", noteName);
+        Set(noteController, "pointsObj", Ui("Points Up", prefabs.transform, typeof(TextMeshProUGUI), typeof(PointsUp)));
+        Set(tc, "notePrefab", note);
+        Set(tc, "notesParent", Ui("Notes", root.transform));
+        foreach (var (field, value) in new (string, object)[] { ("songMidiPlayer", song), ("songNoteBalls", balls), ("sliderProgress", slider.GetComponent<Slider>()), ("loadingOverlay", loading) })
+            Set(tc, field, value);
+
+        var overlay = Ui("Bad Feedback", root.transform, typeof(BadFeedbackOverlay));
+        overlay.SetActive(false);
+        foreach (var (field, value) in new (string, object)[] { ("scoreObj", score), ("textScore", points.GetComponent<Text>()), ("textPercentage", percentage.GetComponent<TextMeshProUGUI>()), ("badFeedbackOverlayObj", overlay) })
+            Set(game, field, value);
+
+        var trackList = Ui("Track List", root.transform).AddComponent<TrackListController>();
+        trackList.gameObject.SetActive(false);
+        var trackButton = Ui("Track Button", prefabs.transform, typeof(Image), typeof(Button));
+        var file = trackButton.AddComponent<AstroTrackFile>();
+        file.buttonTrack = trackButton.GetComponent<Button>();
+        file.trackTitle = Ui("Title", trackButton.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        Set(trackList, "trackButtonObj", trackButton);
+        Set(trackList, "tracksContentObj", Ui("Content", trackList.transform).transform);
+
+        var speed = Ui("Speed Dropdown", root.transform).AddComponent<TMP_Dropdown>();
+        speed.AddOptions(new[] { "0.25", "0.5", "0.75", "1", "1.25", "1.5", "1.75", "2" }.ToList());
+        speed.value = 3;
+        speed.onValueChanged.AddListener(_ => tc.SetSpeed());
+        var sidebar = Ui("Sidebar", root.transform);
+        Ui("Sidebar Base", sidebar.transform, typeof(Image));
+        var gameButton = Ui("Button Game", sidebar.transform, typeof(Image), typeof(Button));
+        var playButton = Ui("Button Play Pause", root.transform, typeof(Image), typeof(Button));
+        var background = Ui("buttonImportBackground", root.transform, typeof(Button));
+        background.SetActive(false);
+        foreach (var (field, value) in new (string, object)[] {
+            ("songMidiPlayer", song), ("songNoteBalls", balls), ("loadingOverlay", loading), ("speedDropdown", speed),
+            ("tracklistObj", trackList.gameObject), ("buttonImportBackground", background.GetComponent<Button>()),
+            ("buttonKeysSwitch", Ui("Button Keys", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>()),
+            ("buttonGameMode", gameButton.GetComponent<Button>()), ("scoreObj", score),
+            ("buttonPlay", playButton.GetComponent<Button>()), ("imagePlayPauseButton", playButton.GetComponent<Image>()),
+            ("buttonOptions", Ui("Button Options", root.transform, typeof(Button), typeof(ButtonAddons)).GetComponent<Button>()),
+            ("transformInstrument", instrument.transform), ("transformReferences", references.transform), ("sidebarObj", sidebar) })
+            Set(app, field, value);
+        root.SetActive(true);
+    }
+
+    /// <summary>Starts the hub, enters the scene (the welcome splash already seen) and waits for the scan to set the tubes up.</summary>
+    static void Enter()
+    {
+        AppConfig.showedSplashScreen = true;
+        BootHub();
+        UnityHost.RegisterScene(SceneName, BuildScene);
+        SceneManager.LoadScene(SceneName);
+        Assert.True(UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled && !Of("loadingOverlay").activeSelf, 3f));
+    }
+
+    static string[] ActiveTubes() => UnityEngine.Object.FindObjectOfType<MidiNotesCheck>().tubeObjects.Where(t => t.activeSelf).Select(t => t.name).ToArray();
+
+    // ---- A1 play with falling notes ----
+
+    [Fact]
+    public void A1_PlayDropsTheMelodyOnItsTubesAndSoundsItFourSecondsLater()
+    {
+        Enter();
+        Assert.Equal(new[] { "C", "E", "DSharp", "G", "C2" }.OrderBy(n => n), ActiveTubes().OrderBy(n => n));
+        Assert.Equal(6, GameConfig.hitOnTime.Count);
+
+        Click("buttonPlay");
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal("Note0", GameObject.FindGameObjectsWithTag("MidiNoteBall").Single().name);
+        Assert.DoesNotContain(UnityHost.MidiNotesPlayed, n => n.Player == "Song Midi Player");
+        UnityHost.RunSeconds(3.6f);
+        var sounded = UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player").ToList();
+        Assert.Equal(60, sounded.Single().Note);
+        Assert.Empty(UnityHost.Errors);
+    }
+}
