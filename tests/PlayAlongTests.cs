@@ -155,13 +155,45 @@ public class PlayAlongTests : HostTest
     }
 
     /// <summary>Starts the hub, enters the scene (the welcome splash already seen) and waits for the scan to set the tubes up.</summary>
-    static void Enter()
+    static void Enter(bool scanned = true)
     {
         AppConfig.showedSplashScreen = true;
         BootHub();
         UnityHost.RegisterScene(SceneName, BuildScene);
         SceneManager.LoadScene(SceneName);
-        Assert.True(UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled && !Of("loadingOverlay").activeSelf, 3f));
+        Assert.True(!scanned || UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled && !Of("loadingOverlay").activeSelf, 3f));
+    }
+
+    /// <summary>
+    /// Writes a format-1 file into the data folder: track 0 the tempo (120) and time signature,
+    /// then one named track per part (channel 1..16 as NAudio numbers them), a note a beat from
+    /// beat `start`; with `zeroOff` the notes end with velocity-0 note-ons.
+    /// </summary>
+    static string Midi(string file, params (string name, int channel, int start, int[] notes)[] parts) => Midi(file, false, parts);
+
+    static string Midi(string file, bool zeroOff, params (string name, int channel, int start, int[] notes)[] parts)
+    {
+        var events = new NAudio.Midi.MidiEventCollection(1, 480);
+        var conductor = events.AddTrack();
+        conductor.Add(new NAudio.Midi.TimeSignatureEvent(0, 3, 3, 24, 8));
+        conductor.Add(new NAudio.Midi.TempoEvent(500000, 0));
+        conductor.Add(new NAudio.Midi.MetaEvent(NAudio.Midi.MetaEventType.EndTrack, 0, 0));
+        foreach (var (name, channel, start, notes) in parts)
+        {
+            var track = events.AddTrack();
+            if (name != null) track.Add(new NAudio.Midi.TextEvent(name, NAudio.Midi.MetaEventType.SequenceTrackName, 0));
+            long t = start * 480;
+            foreach (int n in notes)
+            {
+                track.Add(new NAudio.Midi.NoteOnEvent(t, channel, n, 100, 480));
+                track.Add(zeroOff ? new NAudio.Midi.NoteEvent(t + 480, channel, NAudio.Midi.MidiCommandCode.NoteOn, n, 0) : new NAudio.Midi.NoteEvent(t + 480, channel, NAudio.Midi.MidiCommandCode.NoteOff, n, 0));
+                t += 480;
+            }
+            track.Add(new NAudio.Midi.MetaEvent(NAudio.Midi.MetaEventType.EndTrack, 0, t));
+        }
+        string path = Path.Combine(UnityHost.DataFolder, file);
+        NAudio.Midi.MidiFile.Export(path, events);
+        return path;
     }
 
     static string[] ActiveTubes() => UnityEngine.Object.FindObjectOfType<MidiNotesCheck>().tubeObjects.Where(t => t.activeSelf).Select(t => t.name).ToArray();
@@ -183,5 +215,60 @@ public class PlayAlongTests : HostTest
         var sounded = UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player").ToList();
         Assert.Equal(60, sounded.Single().Note);
         Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void A1_PauseHoldsBothPlayers_StopRewindsAndClearsTheNotes_EvenInTheLeadIn()
+    {
+        Enter();
+        var song = Get<MidiExternalPlayer>(App, "songMidiPlayer");
+        var balls = Get<MidiExternalPlayer>(App, "songNoteBalls");
+        var play = Of("buttonPlay").GetComponent<Button>();
+
+        Click("buttonPlay");
+        UnityHost.RunSeconds(1f);
+        Assert.False(play.interactable);
+        Click("buttonStop");
+        UnityHost.RunSeconds(4f);
+        Assert.True(play.interactable);
+        Assert.False(song.MPTK_IsPlaying);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("MidiNoteBall"));
+
+        Click("buttonPlay");
+        UnityHost.RunSeconds(4.6f);
+        Click("buttonPlay");
+        Assert.True(AppConfig.isSongPaused);
+        double at = song.MPTK_Position, ballsAt = balls.MPTK_Position;
+        var y = GameObject.FindGameObjectsWithTag("MidiNoteBall").Select(n => n.transform.position.y).ToArray();
+        UnityHost.RunSeconds(1f);
+        Assert.Equal((at, ballsAt), (song.MPTK_Position, balls.MPTK_Position));
+        Assert.Equal(y, GameObject.FindGameObjectsWithTag("MidiNoteBall").Select(n => n.transform.position.y).ToArray());
+        Click("buttonPlay");
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(song.MPTK_Position > at + 400);
+
+        Click("buttonStop");
+        UnityHost.Step();
+        Assert.Equal((0d, 0d), (song.MPTK_Position, balls.MPTK_Position));
+        Assert.Empty(GameObject.FindGameObjectsWithTag("MidiNoteBall"));
+        Assert.Equal("00:00", Tracks.sliderProgressTime.text);
+    }
+
+    [Fact]
+    public void A1_TheScanCountsNoteOnsOfTheTrack_NotTheirVelocityZeroEnds_AndSkipsAnEmptyTrackOnce()
+    {
+        AppConfig.importedFilePath = Midi("zero.mid", true, ("Tune", 1, 0, new[] { 60, 62, 64, 65, 67, 69, 71, 72, 74, 76, 77, 79, 81 }));
+        Enter();
+        Assert.Equal(new[] { "C", "D", "E", "F", "G", "A", "B" }, ActiveTubes());
+        Assert.Equal(14, GameConfig.hitOnTime.Count);
+        Assert.Equal(13 * GameConfig.pointsIncrease, GameConfig.maxScore);
+
+        UnityHost.Reset();
+        AppConfig.importedFilePath = Midi("empty.mid", ("Silence", 1, 0, new int[0]), ("Tune", 2, 0, new[] { 60 }), ("Bass", 3, 0, new[] { 40 }));
+        Enter(false);
+        UnityHost.RunSeconds(2.5f);
+        Assert.Equal(new[] { "Dialogs/AppMessageDialog" }, UnityHost.Instantiated.Where(p => p.StartsWith("Dialogs/")));
+        Assert.Equal("This track has no notes. The next track will be played.", UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal(2, MidiValues.trackNumber);
     }
 }
