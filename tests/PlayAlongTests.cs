@@ -271,4 +271,41 @@ public class PlayAlongTests : HostTest
         Assert.Equal("This track has no notes. The next track will be played.", UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
         Assert.Equal(2, MidiValues.trackNumber);
     }
+
+    // ---- A2 library tracks ----
+
+    static string FileNameText => Get<TextMeshProUGUI>(App, "textFileName").text;
+
+    [Fact]
+    public void A2_TheTrackListOffersTheTenLibrarySongsAndPlaysTheOneClicked()
+    {
+        Enter();
+        Assert.Equal("<i>Now playing:</i> <b>A Space Odissey - Richard Strauss</b>", FileNameText);
+        Click("buttonChangeTrack");
+        UnityHost.RunFrames(2);
+        var buttons = Of("tracklistObj").GetComponentsInChildren<AstroTrackFile>();
+        Assert.Equal(AstroTracks.Tracks, buttons.Select(b => b.trackTitle.text));
+        Assert.Equal(10, AstroTracks.Tracks.Count);
+
+        Assert.True(UnityHost.Click(buttons[4].gameObject));
+        Assert.Equal("<i>Importing file...</i>", FileNameText);
+        UnityHost.RunSeconds(2.1f);
+        Assert.True(UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled, 2f));
+        Assert.Equal("<i>Now playing:</i> <b>Canon in D - J. Pachelbel</b>", FileNameText);
+        Assert.Equal(new[] { "CSharp", "D", "E", "FSharp", "A", "B" }, ActiveTubes());
+        Assert.Equal(5, AppConfig.libraryFileNumber);
+    }
+
+    [Fact]
+    public void A2_EveryLibraryTrackHasAMelodyPartOnTrackOne()
+    {
+        var getter = new GameObject("Getter").AddComponent<MidiPropertiesGetter>();
+        for (int n = 1; n <= 10; n++)
+        {
+            var file = new NAudio.Midi.MidiFile(Track(n), false);
+            Assert.Equal(2, file.Tracks);
+            Assert.Equal("Melody", getter.GetTrackName(Track(n), 1));
+            Assert.True(file.Events[1].OfType<NAudio.Midi.NoteOnEvent>().Count() >= 5);
+        }
+    }
 }
