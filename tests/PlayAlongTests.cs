@@ -308,4 +308,88 @@ public class PlayAlongTests : HostTest
             Assert.True(file.Events[1].OfType<NAudio.Midi.NoteOnEvent>().Count() >= 5);
         }
     }
+
+    // ---- A3 import a MIDI file and a background ----
+
+    static void Import(string path)
+    {
+        UnityHost.AnswerFileDialog(path);
+        Click("buttonImportFile");
+        UnityHost.RunSeconds(2.1f);
+        Assert.True(UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled, 2f));
+    }
+
+    static string Png(int width, int height)
+    {
+        string path = Path.Combine(UnityHost.DataFolder, "sky.png");
+        var bytes = new byte[33];
+        new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(bytes, 0);
+        bytes[18] = (byte)(width >> 8); bytes[19] = (byte)width; bytes[22] = (byte)(height >> 8); bytes[23] = (byte)height;
+        File.WriteAllBytes(path, bytes);
+        return path;
+    }
+
+    [Fact]
+    public void A3_AnImportedFileAndBackgroundReplaceTheSongAndTheSceneArt()
+    {
+        Enter();
+        Import(Midi("my song.mid", ("Lead", 1, 0, new[] { 60, 64, 67 })));
+        Assert.Equal(new[] { "mid" }, UnityHost.FileDialogsShown.Single().Extensions);
+        Assert.Equal("Import a MIDI file", UnityHost.FileDialogsShown.Single().Title);
+        Assert.Equal("<i>Now playing:</i> <b>my song.mid</b>", FileNameText);
+        Assert.Equal(new[] { "C", "E", "G" }, ActiveTubes());
+
+        UnityHost.PressKey(KeyCode.I, EventModifiers.Alt);
+        UnityHost.Step();
+        UnityHost.AnswerFileDialog(Png(1920, 1080));
+        Click("buttonImportBackground");
+        var custom = Get<Image>(App, "customBackgroundImage");
+        Assert.True(custom.gameObject.activeSelf);
+        Assert.Equal(1920, custom.sprite.texture.width);
+        Assert.False(Of("backgroundImage").activeSelf);
+
+        UnityHost.PressKey(KeyCode.X);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Count == 3 && Tracks != null && Tracks.isActiveAndEnabled, 3f));
+        Assert.Equal(1080, Get<Image>(App, "customBackgroundImage").sprite.texture.height);
+        Assert.Equal("<i>Now playing:</i> <b>my song.mid</b>", FileNameText);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void A3_ANewFileStartsOnItsFirstPart_ACancelKeepsTheSong()
+    {
+        AppConfig.importedFilePath = Midi("trio.mid", ("One", 1, 0, new[] { 60 }), ("Two", 2, 0, new[] { 62 }), ("Three", 3, 0, new[] { 64 }));
+        MidiValues.trackNumber = 3;
+        Enter();
+        Assert.Equal(new[] { "E" }, ActiveTubes());
+
+        UnityHost.AnswerFileDialog();
+        Click("buttonImportFile");
+        UnityHost.RunSeconds(2.5f);
+        Assert.Single(UnityHost.ScenesLoaded.Where(s => s == SceneName));
+
+        Import(Midi("duo.mid", ("Lead", 1, 0, new[] { 67 }), ("Bass", 2, 0, new[] { 43 })));
+        Assert.Equal(1, MidiValues.trackNumber);
+        Assert.Equal(new[] { "G" }, ActiveTubes());
+        Assert.DoesNotContain("Dialogs/AppMessageDialog", UnityHost.Instantiated);
+    }
+
+    [Fact]
+    public void A3_AFileThatIsNoMidiIsRefused_AndTheSceneGoesBackToTheFirstLibraryTrack()
+    {
+        Enter();
+        string path = Path.Combine(UnityHost.DataFolder, "notes.mid");
+        File.WriteAllText(path, "not a MIDI file");
+        UnityHost.AnswerFileDialog(path);
+        Click("buttonImportFile");
+        UnityHost.RunSeconds(2.5f);
+        var dialog = UnityEngine.Object.FindObjectOfType<AppMessageDialog>();
+        Assert.Equal("This MIDI file is not supported.", dialog.GetComponentInChildren<TextMeshProUGUI>().text);
+
+        dialog.OnConfirmButtonClick();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Count == 4 && Tracks != null && Tracks.isActiveAndEnabled, 3f));
+        Assert.Single(UnityHost.OpenedUrls);
+        Assert.Equal(Track(1), AppConfig.midiFile);
+        Assert.Equal("<i>Now playing:</i> <b>A Space Odissey - Richard Strauss</b>", FileNameText);
+    }
 }
