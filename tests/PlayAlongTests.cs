@@ -161,7 +161,7 @@ public class PlayAlongTests : HostTest
         BootHub();
         UnityHost.RegisterScene(SceneName, BuildScene);
         SceneManager.LoadScene(SceneName);
-        Assert.True(!scanned || UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled && !Of("loadingOverlay").activeSelf, 3f));
+        Assert.True(!scanned || UnityHost.RunUntil(Scanned, 3f));
     }
 
     /// <summary>
@@ -195,6 +195,9 @@ public class PlayAlongTests : HostTest
         NAudio.Midi.MidiFile.Export(path, events);
         return path;
     }
+
+    /// <summary>The scan has set the tubes up and the tracks controller has started (it hides the loading overlay).</summary>
+    static bool Scanned() => Tracks != null && Tracks.isActiveAndEnabled && !Of("loadingOverlay").activeSelf;
 
     static string[] ActiveTubes() => UnityEngine.Object.FindObjectOfType<MidiNotesCheck>().tubeObjects.Where(t => t.activeSelf).Select(t => t.name).ToArray();
 
@@ -290,7 +293,7 @@ public class PlayAlongTests : HostTest
         Assert.True(UnityHost.Click(buttons[4].gameObject));
         Assert.Equal("<i>Importing file...</i>", FileNameText);
         UnityHost.RunSeconds(2.1f);
-        Assert.True(UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled, 2f));
+        Assert.True(UnityHost.RunUntil(Scanned, 2f));
         Assert.Equal("<i>Now playing:</i> <b>Canon in D - J. Pachelbel</b>", FileNameText);
         Assert.Equal(new[] { "CSharp", "D", "E", "FSharp", "A", "B" }, ActiveTubes());
         Assert.Equal(5, AppConfig.libraryFileNumber);
@@ -316,7 +319,7 @@ public class PlayAlongTests : HostTest
         UnityHost.AnswerFileDialog(path);
         Click("buttonImportFile");
         UnityHost.RunSeconds(2.1f);
-        Assert.True(UnityHost.RunUntil(() => Tracks != null && Tracks.isActiveAndEnabled, 2f));
+        Assert.True(UnityHost.RunUntil(Scanned, 2f));
     }
 
     static string Png(int width, int height)
@@ -349,7 +352,8 @@ public class PlayAlongTests : HostTest
         Assert.False(Of("backgroundImage").activeSelf);
 
         UnityHost.PressKey(KeyCode.X);
-        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Count == 3 && Tracks != null && Tracks.isActiveAndEnabled, 3f));
+        UnityHost.RunSeconds(1f);
+        Assert.True(Scanned());
         Assert.Equal(1080, Get<Image>(App, "customBackgroundImage").sprite.texture.height);
         Assert.Equal("<i>Now playing:</i> <b>my song.mid</b>", FileNameText);
         Assert.Empty(UnityHost.Errors);
@@ -387,9 +391,107 @@ public class PlayAlongTests : HostTest
         Assert.Equal("This MIDI file is not supported.", dialog.GetComponentInChildren<TextMeshProUGUI>().text);
 
         dialog.OnConfirmButtonClick();
-        Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Count == 4 && Tracks != null && Tracks.isActiveAndEnabled, 3f));
+        Reloaded(4);
         Assert.Single(UnityHost.OpenedUrls);
         Assert.Equal(Track(1), AppConfig.midiFile);
         Assert.Equal("<i>Now playing:</i> <b>A Space Odissey - Richard Strauss</b>", FileNameText);
+    }
+
+    // ---- A4 part, speed, transpose and seek ----
+
+    static GameObject TracksDropdown => Get<TMP_Dropdown>(Tracks, "tracksDropdown").gameObject;
+
+    static void Reloaded(int scenes) => Assert.True(UnityHost.RunUntil(() => UnityHost.ScenesLoaded.Count == scenes && Scanned(), 3f));
+
+    [Fact]
+    public void A4_PartSpeedAndTransposeReloadTheSongAsChosen()
+    {
+        AppConfig.importedFilePath = Midi("duo.mid", ("Lead", 1, 0, new[] { 60, 64, 67 }), ("Bass", 2, 0, new[] { 36, 43 }));
+        Enter();
+        Assert.Equal(new[] { "Lead", "Bass" }, Get<TMP_Dropdown>(Tracks, "tracksDropdown").options.Select(o => o.text));
+
+        Assert.True(UnityHost.ChooseOption(TracksDropdown, 1));
+        Reloaded(3);
+        Assert.Equal(1, Get<TMP_Dropdown>(Tracks, "tracksDropdown").value);
+        Assert.Equal(new[] { "C", "G" }, ActiveTubes());
+
+        Click("buttonTransposeIncrease");
+        Assert.Equal("+1", Get<TextMeshProUGUI>(App, "transposeValueText").text);
+        Reloaded(4);
+        Assert.Equal(new[] { "CSharp", "GSharp" }, ActiveTubes());
+        Assert.Equal(1, Get<MidiExternalPlayer>(App, "songMidiPlayer").transpose);
+        Assert.Equal("+1", Get<TextMeshProUGUI>(App, "transposeValueText").text);
+
+        Assert.True(UnityHost.ChooseOption(Of("speedDropdown"), 1));
+        Reloaded(5);
+        Assert.Equal(0.5f, Get<MidiExternalPlayer>(App, "songMidiPlayer").MPTK_Speed);
+        Assert.Equal(0.5f, Get<MidiExternalPlayer>(App, "songNoteBalls").MPTK_Speed);
+        Assert.Equal(1, Get<TMP_Dropdown>(App, "speedDropdown").value);
+    }
+
+    [Fact]
+    public void A4_SeekMovesBothPlayersAndSoundsOnFromThereAfterTheLeadIn()
+    {
+        Enter();
+        Click("buttonGameMode");
+        Click("buttonPlay");
+        UnityHost.RunSeconds(4.5f);
+        var slider = Tracks.sliderProgress;
+        Assert.Equal(6000f, slider.maxValue);
+        Assert.True(UnityHost.PointerDown(slider.gameObject));
+        Assert.True(AppConfig.isSongSeeking);
+        UnityHost.PointerUp();
+        UnityHost.RunSeconds(0.2f);
+        var song = Get<MidiExternalPlayer>(App, "songMidiPlayer");
+        Assert.InRange(song.MPTK_Position, 3000, 3001);
+        Assert.InRange(Get<MidiExternalPlayer>(App, "songNoteBalls").MPTK_Position, 3000, 3300);
+        int heard = UnityHost.MidiNotesPlayed.Count(n => n.Player == "Song Midi Player");
+        UnityHost.RunSeconds(3.8f);
+        Assert.Equal(heard, UnityHost.MidiNotesPlayed.Count(n => n.Player == "Song Midi Player"));
+        UnityHost.RunSeconds(1.2f);
+        Assert.Equal(76, UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player").Skip(heard).First().Note);
+        Assert.False(AppConfig.isSongSeeking);
+    }
+
+    [Fact]
+    public void A4_TransposeStopsAtAnOctave_AndGameModeBlocksSeeking()
+    {
+        AppConfig.transposeValue = 12;
+        Enter();
+        Click("buttonTransposeIncrease");
+        UnityHost.RunSeconds(0.5f);
+        Assert.Single(UnityHost.ScenesLoaded.Where(s => s == SceneName));
+        Assert.Equal(12, AppConfig.transposeValue);
+
+        UnityHost.Reset();
+        AppConfig.transposeValue = -12;
+        Enter();
+        Assert.Equal("-12", Get<TextMeshProUGUI>(App, "transposeValueText").text);
+        Click("buttonTransposeDecrease");
+        Reloaded(3);
+        Assert.Equal(-12, AppConfig.transposeValue);
+
+        Assert.True(AppConfig.gameMode);
+        App.SliderPointerDown();
+        Assert.False(AppConfig.isSongSeeking);
+    }
+
+    [Fact]
+    public void A4_ThePartsChannelIsMutedInAGameAndLoudOtherwise_TheOthersStayLow()
+    {
+        AppConfig.importedFilePath = Midi("late.mid", ("Lead", 1, 10, new[] { 72 }), ("Bass", 2, 0, new[] { 36, 38, 40, 41, 43, 45, 47, 48, 50, 52, 53, 55 }));
+        Enter();
+        Click("buttonPlay");
+        UnityHost.RunSeconds(10f);
+        var heard = UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player").ToList();
+        Assert.Equal((0, 0f), (heard.Single(n => n.Note == 72).Channel, heard.Single(n => n.Note == 72).Volume));
+        Assert.All(heard.Where(n => n.Note != 72), n => Assert.Equal((1, 0.3f, 100), (n.Channel, n.Volume, n.Velocity)));
+
+        Click("buttonGameMode");
+        UnityHost.Step();
+        Click("buttonPlay");
+        UnityHost.RunSeconds(10f);
+        var lead = UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player" && n.Note == 72).Last();
+        Assert.Equal((1f, 127), (lead.Volume, lead.Velocity));
     }
 }
