@@ -21,6 +21,7 @@ public class AudiofileLister : MonoBehaviour
         // The folder is read once at Start. A change of folder only takes effect because the
         // dialog gets recreated.
         pathRecordings = System.IO.Path.Combine(ProfileHandler.loadedProfileData.recordingsPath);
+        Directory.CreateDirectory(pathRecordings);
 
         InstantiateAudioFiles(false);
     }
