@@ -25,7 +25,15 @@ public class ExtraToolsTests : HostTest
 
     static Button Button(object owner, string field) => Get<Button>(owner, field);
 
-    static void Click(object owner, string field) => Assert.True(UnityHost.Click(Button(owner, field).gameObject));
+    static void Click(object owner, string field) => Press(Button(owner, field).gameObject);
+
+    /// <summary>A click as a hand makes it: down in one frame, up in the next.</summary>
+    static void Press(GameObject target)
+    {
+        Assert.True(UnityHost.PointerDown(target));
+        UnityHost.Step();
+        UnityHost.PointerUp(target);
+    }
 
     // ---- T1 ----
 
@@ -112,4 +120,113 @@ public class ExtraToolsTests : HostTest
         Assert.False(tools.gameObject.activeSelf);
         Assert.Empty(UnityHost.Errors);
     }
+
+    // ---- T2 ----
+
+    static AudioRecorderController OpenRecorder()
+    {
+        AudioRecorderDialog.Create();
+        UnityHost.Step();
+        return UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Last();
+    }
+
+    static AudioFileController[] Rows(AudioRecorderController recorder) =>
+        Get<GameObject>(Get<AudiofileLister>(recorder, "audiofileLister"), "parentObject").GetComponentsInChildren<AudioFileController>();
+
+    /// <summary>Records a tone for the given time with the Rec button, then waits for the list.</summary>
+    static void Record(AudioRecorderController recorder, float seconds)
+    {
+        UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 5), loop: true);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(seconds);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(1.6f);
+    }
+
+    [Fact]
+    public void T2_RecordsTheMicrophoneToAWavThatTheListShowsAndPlays()
+    {
+        BootWorld();
+        var recorder = OpenRecorder();
+        UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 5), loop: true);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(2.1f);
+        Assert.Equal("00:02", Get<TextMeshProUGUI>(recorder, "audioTimeText").text);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(1.6f);
+
+        var file = Assert.Single(Directory.GetFiles(Recordings));
+        Assert.Equal(recorder.pathSave + ".wav", file);
+        var row = Assert.Single(Rows(recorder));
+        Assert.Equal(Path.GetFileName(file), row.textFilename.text);
+        Assert.Same(Get<Sprite>(Get<AudiofileLister>(recorder, "audiofileLister"), "uiBaseHightlight"), row.transform.Find("Base").GetComponent<Image>().sprite);
+        var clip = Get<AudioClip>(row, "audioClip");
+        Assert.InRange(clip.length, 2.1f, 2.15f);
+        var samples = new float[clip.samples];
+        clip.GetData(samples, 0);
+        Assert.InRange(samples.Max(), 0.49f, 0.51f);
+
+        Click(row, "buttonPlay");
+        UnityHost.RunSeconds(1.05f);
+        Assert.True(Get<AudioSource>(row, "audioSource").isPlaying);
+        Assert.InRange(Get<Slider>(row, "progressBar").value, 0.45f, 0.52f);
+        UnityHost.RunSeconds(1.2f);
+        Assert.False(row.isThisAudioPlaying);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void DeletingARecordingAsksFirstThenEmptiesTheList()
+    {
+        BootWorld();
+        var recorder = OpenRecorder();
+        Record(recorder, 0.5f);
+        var row = Assert.Single(Rows(recorder));
+
+        Click(row, "buttonDeleteFile");
+        UnityHost.Step();
+        var confirm = UnityEngine.Object.FindObjectOfType<ConfirmDialog>();
+        Assert.Equal("Do you want to delete this recording?", Get<TextMeshProUGUI>(confirm, "messageTextObject").text);
+        Press(confirm.transform.Find("Cancel").gameObject);
+        Assert.Single(Directory.GetFiles(Recordings));
+
+        Click(row, "buttonDeleteFile");
+        UnityHost.Step();
+        Press(UnityEngine.Object.FindObjectsOfType<ConfirmDialog>().Last().transform.Find("Confirm").gameObject);
+        UnityHost.RunSeconds(1.2f);
+        Assert.Empty(Directory.GetFiles(Recordings));
+        Assert.Empty(Rows(recorder));
+        Assert.Equal(1f, GameObject.Find("EmptyList").transform.localScale.x);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ChoosingAFolderSavesItAndReopensTheRecorderOnIt()
+    {
+        BootWorld();
+        ProfileHandler.loadedProfileData.showedRecorderWarning = false;
+        var recorder = OpenRecorder();
+        Assert.True(Get<GameObject>(recorder, "infoMessage").activeSelf);
+        Click(recorder, "buttonMessageOk");
+        Assert.False(Get<GameObject>(recorder, "infoMessage").activeSelf);
+
+        Click(recorder, "buttonSetRecordingFolder");
+        Assert.Equal(1, UnityHost.Instantiated.Count(p => p == "Dialogs/MiniApps/AudioRecorder"));
+
+        string other = Path.Combine(UnityHost.DataFolder, "Other");
+        UnityHost.AnswerFileDialog(other);
+        Click(recorder, "buttonSetRecordingFolder");
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(UnityHost.FileDialogKind.OpenFolder, UnityHost.FileDialogsShown.Last().Kind);
+        Assert.Equal(2, UnityHost.Instantiated.Count(p => p == "Dialogs/MiniApps/AudioRecorder"));
+        var saved = JsonUtility.FromJson<ProfileHandler.ProfileData>(File.ReadAllText(Path.Combine(UnityHost.DataFolder, "Profile.json")));
+        Assert.Equal(other, saved.recordingsPath);
+        Assert.True(saved.showedRecorderWarning);
+
+        Record(OpenRecorderAgainFound(), 0.3f);
+        Assert.Single(Directory.GetFiles(other));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    static AudioRecorderController OpenRecorderAgainFound() => UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Single();
 }
