@@ -229,4 +229,91 @@ public class ExtraToolsTests : HostTest
     }
 
     static AudioRecorderController OpenRecorderAgainFound() => UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Single();
+
+    // ---- T3 ----
+
+    /// <summary>The scene's camera with its listener, and the export's controller with its inspector-wired buttons.</summary>
+    static AudioRecordingController BuildExport(out Button start, out Button stop, out Button export)
+    {
+        new GameObject("Main Camera").AddComponent<AudioListener>();
+        var root = Ui("Export", null, typeof(Canvas));
+        var controller = root.AddComponent<AudioRecordingController>();
+        start = Ui("Start", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        stop = Ui("Stop", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        export = Ui("Export", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        start.onClick.AddListener(controller.StartRecording);
+        stop.onClick.AddListener(controller.StopRecording);
+        export.onClick.AddListener(controller.Export);
+        return controller;
+    }
+
+    /// <summary>Records what the app sounds for the time (a tone played half a second in, if any), then exports to the path.</summary>
+    static byte[] Export(string fileName, float seconds, float tone)
+    {
+        BuildExport(out var start, out var stop, out var export);
+        var source = new GameObject("Tone").AddComponent<AudioSource>();
+        if (tone > 0) source.clip = UnityHost.CreateToneClip(440, tone, 48000);
+        Press(start.gameObject);
+        UnityHost.RunSeconds(0.5f);
+        source.Play();
+        UnityHost.RunSeconds(seconds);
+        Press(stop.gameObject);
+        string path = Path.Combine(UnityHost.DataFolder, fileName);
+        UnityHost.AnswerFileDialog(path);
+        Press(export.gameObject);
+        UnityHost.Step();
+        // Another extension than mp3 or wav gets ".wav" added.
+        return File.ReadAllBytes(path.EndsWith(".mp3") || path.EndsWith(".wav") ? path : path + ".wav");
+    }
+
+    static string InformationText => Get<TextMeshProUGUI>(UnityEngine.Object.FindObjectOfType<InformationDialog>(), "dialogText").text;
+
+    [Fact]
+    public void T3_ExportsTheAppsSoundTrimmedToMp3()
+    {
+        BootWorld();
+        var mp3 = Export("take.mp3", 1.5f, 1f);
+
+        // Frames of 1152 stereo samples at 48 kHz, 160 kbps: 480 bytes each, the flushed tail included.
+        Assert.Equal(new byte[] { 0xFF, 0xFB, 0xA4 }, mp3.Take(3));
+        Assert.Equal((48000 + 1151) / 1152 * 480, mp3.Length);
+        Assert.Equal("The file was exported.", InformationText);
+        var dialog = UnityHost.FileDialogsShown.Single();
+        Assert.Equal(UnityHost.FileDialogKind.SaveFile, dialog.Kind);
+        Assert.Equal(new[] { "mp3", "wav" }, dialog.Extensions);
+        Assert.Equal(1f, AudioListener.volume);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ExportWritesWavAndKeepsAnAllSilentTake()
+    {
+        BootWorld();
+        var wav = Export("take.wav", 1.5f, 1f);
+        Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
+        // A second of stereo 16-bit, less the tone's first frame (a zero, trimmed with the silence).
+        Assert.Equal((48000 - 1) * 2 * 2, BitConverter.ToInt32(wav, 40));
+
+        UnityHost.Reset();
+        BootWorld();
+        wav = Export("silence.ogg", 1f, 0);
+        Assert.Equal(2, BitConverter.ToInt32(wav, 40));
+        Assert.Equal("The file was exported.", InformationText);
+
+        UnityHost.Reset();
+        BootWorld();
+        Assert.Equal(480, Export("silence.mp3", 1f, 0).Length);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void CancellingTheExportWritesNothing()
+    {
+        BootWorld();
+        BuildExport(out _, out _, out var export);
+        Press(export.gameObject);
+        UnityHost.Step();
+        Assert.Empty(Directory.GetFiles(UnityHost.DataFolder, "*.wav"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<InformationDialog>());
+    }
 }

@@ -164,8 +164,8 @@ public class AudioRecordingController : MonoBehaviour
                 IsFloatingPoint = false,
             };
             // The output buffer is as large as the PCM input, which is enough room because the
-            // encoded MP3 is smaller at 160 kbps.
-            byte[] buffer = new byte[samplesAsBytes.Length];
+            // encoded MP3 is smaller at 160 kbps, plus LAME's 7200 bytes for the flushed last frame.
+            byte[] buffer = new byte[samplesAsBytes.Length + 7200];
                 
             bool jointStereo = false;
             int quality = -1;
@@ -174,6 +174,8 @@ public class AudioRecordingController : MonoBehaviour
 
             Mp3Encoder e = new Mp3Encoder(fmt, bitRate, quality, vbr, jointStereo);
             int bytesLength = e.EncodeBuffer(samplesAsBytes, 0, samplesAsBytes.Length, buffer);
+            stream.Write(buffer, 0, bytesLength);
+            bytesLength = e.EncodeFlush(buffer);
             e.Close();
 
             // Only the byte count returned by the encoder is written.
@@ -227,6 +229,7 @@ public class AudioRecordingController : MonoBehaviour
                 break;
             }
         }
+        if (firstNonSilenceIndex > lastNonSilenceIndex) firstNonSilenceIndex = 0;
         int trimmedSamplesSize = 1 + lastNonSilenceIndex - firstNonSilenceIndex;
         float[] trimmedSamples = new float[trimmedSamplesSize];
         try{

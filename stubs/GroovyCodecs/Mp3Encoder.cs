@@ -130,6 +130,22 @@ namespace GroovyCodecs.Mp3
             return written;
         }
 
+        /// <summary>
+        /// Encodes the samples still waiting (padded with silence to a whole frame) into output
+        /// (from index 0); returns the bytes written.
+        /// </summary>
+        public int EncodeFlush(byte[] output)
+        {
+            if (closed) throw new ObjectDisposedException(nameof(Mp3Encoder));
+            if (pending[0].Count == 0) return 0;
+            foreach (var p in pending) p.AddRange(new float[SamplesPerFrame - p.Count]);
+            nextChannel = 0;
+            byte[] frame = EncodeFrame();
+            if (frame.Length > output.Length) throw new ArgumentException("The output buffer is too small for the encoded frames.", nameof(output));
+            Buffer.BlockCopy(frame, 0, output, 0, frame.Length);
+            return frame.Length;
+        }
+
         public void Close()
         {
             closed = true;
