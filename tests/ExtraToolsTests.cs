@@ -1,0 +1,319 @@
+using System;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The hub's extra tools (T1-T8, C5): the menus built as the sidebar holds them, each tool opened
+/// through its Create from its prefab, and the user's clicks, keys and microphone input.
+/// </summary>
+public class ExtraToolsTests : HostTest
+{
+    static string Recordings => Path.Combine(UnityHost.DataFolder, "Recordings");
+
+    /// <summary>The world scene with its profile (recordings under the data folder) loaded.</summary>
+    static void BootWorld(string tuner = "Ukulele")
+    {
+        var profile = new ProfileHandler.ProfileData { recordingsPath = Recordings, tuner = tuner, showedRecorderWarning = true };
+        File.WriteAllText(Path.Combine(UnityHost.DataFolder, "Profile.json"), JsonUtility.ToJson(profile));
+        UnityHost.Boot(typeof(AppStartup).Assembly, "WorldOfMusic", () => new GameObject("Profile").AddComponent<ProfileHandler>());
+        UnityHost.Step();
+    }
+
+    static Button Button(object owner, string field) => Get<Button>(owner, field);
+
+    static void Click(object owner, string field) => Press(Button(owner, field).gameObject);
+
+    /// <summary>A click as a hand makes it: down in one frame, up in the next.</summary>
+    static void Press(GameObject target)
+    {
+        Assert.True(UnityHost.PointerDown(target));
+        UnityHost.Step();
+        UnityHost.PointerUp(target);
+    }
+
+    // ---- T1 ----
+
+    /// <summary>The sidebar's extra tools panel with its two submenus, as the world scene holds them.</summary>
+    static ExtraToolsController BuildExtraTools(out DigitalInstrumentsController instruments, out GameObject lessons)
+    {
+        var root = Ui("Sidebar", null, typeof(Canvas));
+        root.SetActive(false);
+        var sidebar = root.AddComponent<SidebarController>();
+        // The world map's own controller (not these tools') stays asleep.
+        var world = Ui("Controller", null);
+        world.SetActive(false);
+        Set(sidebar, "worldSceneController", world.AddComponent<WorldSceneController>());
+        var panel = Ui("Extra Tools", root.transform);
+        var tools = panel.AddComponent<ExtraToolsController>();
+        var instrumentsWindow = Ui("Digital Instruments Window", root.transform);
+        instrumentsWindow.SetActive(false);
+        instruments = instrumentsWindow.AddComponent<DigitalInstrumentsController>();
+        lessons = Ui("Lessons Levels", root.transform);
+        lessons.SetActive(false);
+        lessons.AddComponent<LessonsLevelsController>();
+        foreach (var (field, name) in new[] { ("buttonDigitalInstruments", "Digital Instruments"), ("buttonLessons", "Lessons") })
+        {
+            var button = Ui(name, panel.transform, typeof(Image), typeof(Button));
+            Set(tools, field, button.GetComponent<Button>());
+            Set(sidebar, field == "buttonLessons" ? "lessonsLevelsButton" : "digitalInstrumentsButton", button);
+        }
+        Set(tools, "digitalInstruments", instrumentsWindow);
+        Set(tools, "lessonsLevels", lessons);
+        Set(tools, "SidebarController", sidebar);
+        Set(sidebar, "sideBarExtraTools", panel);
+        Set(sidebar, "digitalInstrumentsWindow", instrumentsWindow);
+        Set(sidebar, "lessonsLevels", lessons);
+        root.SetActive(true);
+        UnityHost.Step();
+        return tools;
+    }
+
+    [Fact]
+    public void T1_ToolButtonsOpenTheirDialogsAndOneSubmenuAtATime()
+    {
+        BootWorld();
+        var tools = BuildExtraTools(out var instruments, out var lessons);
+
+        Click(tools, "buttonDigitalInstruments");
+        Assert.True(instruments.gameObject.activeSelf);
+        Assert.Equal(0.5f, Button(tools, "buttonDigitalInstruments").GetComponent<Image>().color.a);
+        UnityHost.Step();
+        Click(instruments, "drumsSequencerButton");
+        Click(tools, "buttonLessons");
+        Assert.False(instruments.gameObject.activeSelf);
+        Assert.True(lessons.activeSelf);
+        Assert.Equal(1f, Button(tools, "buttonDigitalInstruments").GetComponent<Image>().color.a);
+        Click(tools, "buttonMetronome");
+        Click(tools, "buttonAudioRecorder");
+        Click(tools, "buttonTuner");
+        UnityHost.Step();
+
+        Assert.Equal(new[] { "Dialogs/MiniApps/DrumsSequencer", "Dialogs/MiniApps/Metronome", "Dialogs/MiniApps/AudioRecorder", "Dialogs/MiniApps/Tuner Dialog" },
+            UnityHost.Instantiated.Where(p => p.StartsWith("Dialogs/MiniApps/") && !p.EndsWith("Microphone")));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void SubmenuBlockersCloseThemAndResetTheSidebarButtons()
+    {
+        BootWorld();
+        var tools = BuildExtraTools(out var instruments, out var lessons);
+        Click(tools, "buttonDigitalInstruments");
+        UnityHost.Step();
+        Click(instruments, "blocker");
+        Assert.False(instruments.gameObject.activeSelf);
+        Assert.False(tools.digitalInstrumentsSwitch);
+        Assert.Equal(1f, Button(tools, "buttonDigitalInstruments").GetComponent<Image>().color.a);
+
+        Click(tools, "buttonLessons");
+        UnityHost.Step();
+        Assert.True(tools.isLessonsBarVisible);
+        Click(lessons.GetComponent<LessonsLevelsController>(), "blocker");
+        Assert.False(lessons.activeSelf);
+        Assert.False(tools.isLessonsBarVisible);
+
+        Click(tools, "blocker");
+        Assert.False(tools.gameObject.activeSelf);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    // ---- T2 ----
+
+    static AudioRecorderController OpenRecorder()
+    {
+        AudioRecorderDialog.Create();
+        UnityHost.Step();
+        return UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Last();
+    }
+
+    static AudioFileController[] Rows(AudioRecorderController recorder) =>
+        Get<GameObject>(Get<AudiofileLister>(recorder, "audiofileLister"), "parentObject").GetComponentsInChildren<AudioFileController>();
+
+    /// <summary>Records a tone for the given time with the Rec button, then waits for the list.</summary>
+    static void Record(AudioRecorderController recorder, float seconds)
+    {
+        UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 5), loop: true);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(seconds);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(1.6f);
+    }
+
+    [Fact]
+    public void T2_RecordsTheMicrophoneToAWavThatTheListShowsAndPlays()
+    {
+        BootWorld();
+        var recorder = OpenRecorder();
+        UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 5), loop: true);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(2.1f);
+        Assert.Equal("00:02", Get<TextMeshProUGUI>(recorder, "audioTimeText").text);
+        Click(recorder, "buttonRec");
+        UnityHost.RunSeconds(1.6f);
+
+        var file = Assert.Single(Directory.GetFiles(Recordings));
+        Assert.Equal(recorder.pathSave + ".wav", file);
+        var row = Assert.Single(Rows(recorder));
+        Assert.Equal(Path.GetFileName(file), row.textFilename.text);
+        Assert.Same(Get<Sprite>(Get<AudiofileLister>(recorder, "audiofileLister"), "uiBaseHightlight"), row.transform.Find("Base").GetComponent<Image>().sprite);
+        var clip = Get<AudioClip>(row, "audioClip");
+        Assert.InRange(clip.length, 2.1f, 2.15f);
+        var samples = new float[clip.samples];
+        clip.GetData(samples, 0);
+        Assert.InRange(samples.Max(), 0.49f, 0.51f);
+
+        Click(row, "buttonPlay");
+        UnityHost.RunSeconds(1.05f);
+        Assert.True(Get<AudioSource>(row, "audioSource").isPlaying);
+        Assert.InRange(Get<Slider>(row, "progressBar").value, 0.45f, 0.52f);
+        UnityHost.RunSeconds(1.2f);
+        Assert.False(row.isThisAudioPlaying);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void DeletingARecordingAsksFirstThenEmptiesTheList()
+    {
+        BootWorld();
+        var recorder = OpenRecorder();
+        Record(recorder, 0.5f);
+        var row = Assert.Single(Rows(recorder));
+
+        Click(row, "buttonDeleteFile");
+        UnityHost.Step();
+        var confirm = UnityEngine.Object.FindObjectOfType<ConfirmDialog>();
+        Assert.Equal("Do you want to delete this recording?", Get<TextMeshProUGUI>(confirm, "messageTextObject").text);
+        Press(confirm.transform.Find("Cancel").gameObject);
+        Assert.Single(Directory.GetFiles(Recordings));
+
+        Click(row, "buttonDeleteFile");
+        UnityHost.Step();
+        Press(UnityEngine.Object.FindObjectsOfType<ConfirmDialog>().Last().transform.Find("Confirm").gameObject);
+        UnityHost.RunSeconds(1.2f);
+        Assert.Empty(Directory.GetFiles(Recordings));
+        Assert.Empty(Rows(recorder));
+        Assert.Equal(1f, GameObject.Find("EmptyList").transform.localScale.x);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ChoosingAFolderSavesItAndReopensTheRecorderOnIt()
+    {
+        BootWorld();
+        ProfileHandler.loadedProfileData.showedRecorderWarning = false;
+        var recorder = OpenRecorder();
+        Assert.True(Get<GameObject>(recorder, "infoMessage").activeSelf);
+        Click(recorder, "buttonMessageOk");
+        Assert.False(Get<GameObject>(recorder, "infoMessage").activeSelf);
+
+        Click(recorder, "buttonSetRecordingFolder");
+        Assert.Equal(1, UnityHost.Instantiated.Count(p => p == "Dialogs/MiniApps/AudioRecorder"));
+
+        string other = Path.Combine(UnityHost.DataFolder, "Other");
+        UnityHost.AnswerFileDialog(other);
+        Click(recorder, "buttonSetRecordingFolder");
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(UnityHost.FileDialogKind.OpenFolder, UnityHost.FileDialogsShown.Last().Kind);
+        Assert.Equal(2, UnityHost.Instantiated.Count(p => p == "Dialogs/MiniApps/AudioRecorder"));
+        var saved = JsonUtility.FromJson<ProfileHandler.ProfileData>(File.ReadAllText(Path.Combine(UnityHost.DataFolder, "Profile.json")));
+        Assert.Equal(other, saved.recordingsPath);
+        Assert.True(saved.showedRecorderWarning);
+
+        Record(OpenRecorderAgainFound(), 0.3f);
+        Assert.Single(Directory.GetFiles(other));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    static AudioRecorderController OpenRecorderAgainFound() => UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Single();
+
+    // ---- T3 ----
+
+    /// <summary>The scene's camera with its listener, and the export's controller with its inspector-wired buttons.</summary>
+    static AudioRecordingController BuildExport(out Button start, out Button stop, out Button export)
+    {
+        new GameObject("Main Camera").AddComponent<AudioListener>();
+        var root = Ui("Export", null, typeof(Canvas));
+        var controller = root.AddComponent<AudioRecordingController>();
+        start = Ui("Start", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        stop = Ui("Stop", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        export = Ui("Export", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        start.onClick.AddListener(controller.StartRecording);
+        stop.onClick.AddListener(controller.StopRecording);
+        export.onClick.AddListener(controller.Export);
+        return controller;
+    }
+
+    /// <summary>Records what the app sounds for the time (a tone played half a second in, if any), then exports to the path.</summary>
+    static byte[] Export(string fileName, float seconds, float tone)
+    {
+        BuildExport(out var start, out var stop, out var export);
+        var source = new GameObject("Tone").AddComponent<AudioSource>();
+        if (tone > 0) source.clip = UnityHost.CreateToneClip(440, tone, 48000);
+        Press(start.gameObject);
+        UnityHost.RunSeconds(0.5f);
+        source.Play();
+        UnityHost.RunSeconds(seconds);
+        Press(stop.gameObject);
+        string path = Path.Combine(UnityHost.DataFolder, fileName);
+        UnityHost.AnswerFileDialog(path);
+        Press(export.gameObject);
+        UnityHost.Step();
+        // Another extension than mp3 or wav gets ".wav" added.
+        return File.ReadAllBytes(path.EndsWith(".mp3") || path.EndsWith(".wav") ? path : path + ".wav");
+    }
+
+    static string InformationText => Get<TextMeshProUGUI>(UnityEngine.Object.FindObjectOfType<InformationDialog>(), "dialogText").text;
+
+    [Fact]
+    public void T3_ExportsTheAppsSoundTrimmedToMp3()
+    {
+        BootWorld();
+        var mp3 = Export("take.mp3", 1.5f, 1f);
+
+        // Frames of 1152 stereo samples at 48 kHz, 160 kbps: 480 bytes each, the flushed tail included.
+        Assert.Equal(new byte[] { 0xFF, 0xFB, 0xA4 }, mp3.Take(3));
+        Assert.Equal((48000 + 1151) / 1152 * 480, mp3.Length);
+        Assert.Equal("The file was exported.", InformationText);
+        var dialog = UnityHost.FileDialogsShown.Single();
+        Assert.Equal(UnityHost.FileDialogKind.SaveFile, dialog.Kind);
+        Assert.Equal(new[] { "mp3", "wav" }, dialog.Extensions);
+        Assert.Equal(1f, AudioListener.volume);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ExportWritesWavAndKeepsAnAllSilentTake()
+    {
+        BootWorld();
+        var wav = Export("take.wav", 1.5f, 1f);
+        Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
+        // A second of stereo 16-bit, less the tone's first frame (a zero, trimmed with the silence).
+        Assert.Equal((48000 - 1) * 2 * 2, BitConverter.ToInt32(wav, 40));
+
+        UnityHost.Reset();
+        BootWorld();
+        wav = Export("silence.ogg", 1f, 0);
+        Assert.Equal(2, BitConverter.ToInt32(wav, 40));
+        Assert.Equal("The file was exported.", InformationText);
+
+        UnityHost.Reset();
+        BootWorld();
+        Assert.Equal(480, Export("silence.mp3", 1f, 0).Length);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void CancellingTheExportWritesNothing()
+    {
+        BootWorld();
+        BuildExport(out _, out _, out var export);
+        Press(export.gameObject);
+        UnityHost.Step();
+        Assert.Empty(Directory.GetFiles(UnityHost.DataFolder, "*.wav"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<InformationDialog>());
+    }
+}
