@@ -43,6 +43,62 @@ public class MujiAppTests : HostTest
         UnityHost.RunSeconds(0.5f);
     }
 
+    static readonly MujiType[] Mujis = { MujiType.Do, MujiType.Re, MujiType.Mi, MujiType.Fa, MujiType.Sol, MujiType.La, MujiType.Si, MujiType.Do2 };
+
+    static GameObject Toggle(MujiType muji) => GameObject.Find("Game/Toggles/" + muji);
+
+    /// <summary>
+    /// The Game scene: the selector (a toggle per Muji, in enum order), the bars, the music and
+    /// the karaoke; the Muji comes from the pool.
+    /// </summary>
+    static void BuildGame()
+    {
+        var root = Ui("Game", null, typeof(Canvas));
+        root.SetActive(false);
+        var ui = root.AddComponent<UIController>();
+        var toggles = Ui("Toggles", root.transform, typeof(CanvasGroup));
+        foreach (var muji in Mujis)
+        {
+            var toggle = Ui(muji.ToString(), toggles.transform, typeof(Image), typeof(AwesomeToggle), typeof(ButtonScale));
+            toggle.GetComponent<AwesomeToggle>().targetGraphic = toggle.GetComponent<Image>();
+        }
+        Set(ui, "togglesParent", toggles.GetComponent<RectTransform>());
+        Set(ui, "canvasGroup", toggles.GetComponent<CanvasGroup>());
+        Set(ui, "togglesParticleSystem", Ui("Toggles Particles", root.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+        var parents = Ui("Parents Area Button", root.transform, typeof(Image), typeof(Button));
+        parents.SetActive(false);
+        parents.GetComponent<Button>().onClick.AddListener(ui.OnParentsAreaButtonClick);
+        Set(ui, "parentsAreaButton", parents.GetComponent<Button>());
+        root.AddComponent<BarsController>();
+        var music = root.AddComponent<MusicController>();
+        root.SetActive(true);
+        // The scene's toggles are in no group: UIController switches them itself.
+        foreach (var toggle in toggles.GetComponentsInChildren<AwesomeToggle>())
+            Set(toggle, "_group", null);
+        Get<AudioSource>(music, "dancingMusicSourceLoop").loop = true;
+        Get<AudioSource>(music, "idleMusicSource").loop = true;
+    }
+
+    /// <summary>A returning user through the intro (demo offer: trial, logos skipped) into Game.</summary>
+    static void ToGame()
+    {
+        ReturningUser();
+        UnityHost.RegisterScene("Game", BuildGame);
+        BootMuji();
+        UnityHost.RunSeconds(0.5f);
+        Find<UnlockFullVersionDialog>().transform.Find("Trial/Button").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(1f);
+        for (int i = 0; i < 3; i++)
+        {
+            UnityHost.PressKey(KeyCode.Space);
+            UnityHost.RunFrames(2);
+        }
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
+        UnityHost.RunSeconds(0.5f);
+    }
+
+    static MujiController Muji => UnityEngine.Object.FindObjectsOfType<MujiController>().Single(m => m.transform.parent == null);
+
     static void BootMuji()
     {
         UnityHost.RegisterScene("Intro", BuildIntro);
@@ -138,5 +194,55 @@ public class MujiAppTests : HostTest
         Assert.Null(Find<UnlockFullVersionDialog>());
         Assert.True(Find<LanguageDialog>().gameObject.activeSelf);
         Assert.Null(Find<InstrumentDialog>());
+    }
+
+    // ---- H2 selector ----
+
+    [Fact]
+    public void H2_DemoChoosesATrialMuji_ALockedOneOffersTheFullGame_AndTheParentsButtonLeaves()
+    {
+        ToGame();
+        Assert.Equal(MujiType.Do, Muji.mujiType);
+        Assert.True(Toggle(MujiType.Do).GetComponent<AwesomeToggle>().isOn);
+        Assert.False(UnityHost.PointerCanReach(Toggle(MujiType.Do)));
+
+        Assert.True(UnityHost.Click(Toggle(MujiType.Re)));
+        UnityHost.Step();
+        Assert.Equal(MujiType.Re, GameController.GetCurrentMujiType());
+        Assert.Equal(MujiType.Re, Muji.mujiType);
+        Assert.False(Toggle(MujiType.Do).GetComponent<AwesomeToggle>().isOn);
+        Assert.False(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+
+        Assert.Equal(0.2f, Toggle(MujiType.Fa).GetComponent<Image>().color.a, 3);
+        UnityHost.Click(Toggle(MujiType.Fa));
+        UnityHost.RunSeconds(0.5f);
+        Assert.NotNull(Find<FullGameFeaturesDialog>());
+        Assert.False(Toggle(MujiType.Fa).GetComponent<AwesomeToggle>().isOn);
+        Assert.Equal(MujiType.Re, GameController.GetCurrentMujiType());
+
+        UnityHost.RunSeconds(2f);
+        var parents = GameObject.Find("Game/Parents Area Button");
+        Assert.Equal(0.16f, parents.GetComponent<Image>().color.a, 2);
+        parents.GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(1f);
+        Assert.Equal("Parents Area", UnityHost.ScenesLoaded.Last());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H2_TheOtherTogglesShakeInTurns_TheChosenOneNever()
+    {
+        ToGame();
+        UnityHost.Click(Toggle(MujiType.Mi));
+        float chosen = 0, others = 0;
+        for (int frame = 0; frame < 300; frame++)
+        {
+            UnityHost.Step();
+            chosen = Math.Max(chosen, Math.Abs(Toggle(MujiType.Mi).transform.localRotation.eulerAngles.z));
+            foreach (var muji in Mujis.Where(m => m != MujiType.Mi))
+                others = Math.Max(others, Math.Abs(Toggle(muji).transform.localRotation.eulerAngles.z));
+        }
+        Assert.Equal(0f, chosen);
+        Assert.True(others > 1f);
     }
 }

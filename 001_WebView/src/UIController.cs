@@ -46,6 +46,18 @@ public class UIController : MonoBehaviour {
     MujiToggleData[] mujiTogglesDataArray;
     int[] mujiTogglesDataIndexesArray;
 
+    /// <summary>
+    /// The toggles fade out as a group while the Muji sleeps; the note name fades in over the
+    /// chosen toggle when the Muji wakes.
+    /// </summary>
+    void Start() {
+        mujiTogglesGroupTween = canvasGroup.DOFade(0f, noteTextFadeDuration).SetAutoKill(false).Pause();
+        noteTextSequence = DOTween.Sequence().Append(togglesText.DOFade(1f, noteTextFadeDuration)).SetAutoKill(false).Pause();
+        textParticleSystemSound = Resources.Load<AudioClip>("Audio/Emotions/Muji Particle System");
+        setMujiToggles();
+        startMujiTogglesAnimation();
+    }
+
     void setMujiToggles() {
         lastLoadedMujiType = GameController.GetCurrentMujiType();
 
@@ -90,6 +102,9 @@ public class UIController : MonoBehaviour {
                 
                 if (callbackMujiType == lastLoadedMujiType) {
                     mujiToggle.isOn = true;
+                    // As onTogglePressAction does for a chosen toggle, so it cannot be switched off.
+                    mujiToggle.targetGraphic.raycastTarget = false;
+                    mujiToggleScale.enabled = false;
                     // Deferred to end of frame so layout has placed the toggle before its
                     // anchoredPosition is read.
                     StartCoroutine(positionInitialParticleAndTextObjects(callbackMujiType, 0f));
