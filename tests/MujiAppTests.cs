@@ -99,6 +99,51 @@ public class MujiAppTests : HostTest
 
     static MujiController Muji => UnityEngine.Object.FindObjectsOfType<MujiController>().Single(m => m.transform.parent == null);
 
+    /// <summary>
+    /// The animator's part (the controller asset is not written): the Muji's states with their
+    /// behaviours, and the transitions on the parameters the behaviours set. The Muji starts asleep.
+    /// </summary>
+    static Animator GiveTheMujiItsStates()
+    {
+        var animator = Muji.GetComponent<Animator>();
+        void State<T>(string name, float length) where T : StateMachineBehaviour =>
+            UnityHost.AddAnimatorState(animator, name, length, ScriptableObject.CreateInstance<T>());
+        State<SleepingStateController>("Sleeping", 2f);
+        State<AwakeningStateController>("Awakening", 3f);
+        State<IdleStateController>("Idle", 2f);
+        State<SleepyStateController>("Sleepy", 2f);
+        State<StartStopDancingStateController>("StartStopDancing", 1f);
+        State<DancingStateController>("Dancing", 2f);
+        bool ended(Animator a) => a.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f;
+        void To(string from, string to, Func<Animator, bool> condition) => UnityHost.AddAnimatorTransition(animator, from, to, condition);
+        // ShouldWakeUp is a trigger, taken once the alarm has rung for 1.5 s.
+        float ringingSince = -1f;
+        To("Sleeping", "Awakening", a =>
+        {
+            if (!a.GetBool("ShouldWakeUp")) return false;
+            if (ringingSince < 0f) ringingSince = Time.time;
+            if (Time.time - ringingSince < 1.5f) return false;
+            ringingSince = -1f;
+            a.SetBool("ShouldWakeUp", false);
+            return true;
+        });
+        To("Awakening", "Idle", ended);
+        To("Idle", "StartStopDancing", a => a.GetBool("ShouldDance"));
+        To("Idle", "Sleepy", a => a.GetBool("ShouldSleep"));
+        To("StartStopDancing", "Dancing", a => ended(a) && a.GetBool("ShouldDance"));
+        To("StartStopDancing", "Idle", a => ended(a) && !a.GetBool("ShouldDance"));
+        To("Dancing", "StartStopDancing", a => !a.GetBool("ShouldDance"));
+        To("Sleepy", "Sleeping", a => ended(a) && a.GetBool("ShouldSleep"));
+        To("Sleepy", "Idle", a => ended(a) && !a.GetBool("ShouldSleep"));
+        UnityHost.Step();
+        return animator;
+    }
+
+    static void Sing() => UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 2), true);
+
+    static bool Playing(string clip) =>
+        UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
+
     static void BootMuji()
     {
         UnityHost.RegisterScene("Intro", BuildIntro);
@@ -244,5 +289,67 @@ public class MujiAppTests : HostTest
         }
         Assert.Equal(0f, chosen);
         Assert.True(others > 1f);
+    }
+
+    // ---- H3 moods ----
+
+    [Fact]
+    public void H3_SingingWakesTheMujiWhoDancesThenSilenceSendsItBackToSleep()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        UnityHost.RunSeconds(2f);
+        Assert.Equal("Sleeping", UnityHost.AnimatorStateName(animator));
+
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => animator.GetBool("ShouldWakeUp"), 8f));
+        Assert.True(Playing("Alarm Clock Start"));
+        Assert.False(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Dancing", 8f));
+        Assert.True(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+        Assert.True(Playing("Music Do Loop"));
+
+        UnityHost.ClearMicrophoneInput();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Idle", 20f));
+        Assert.True(Playing("Music Idle"));
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Sleeping", 20f));
+        UnityHost.RunSeconds(2.5f);
+        Assert.Equal(0f, GameObject.Find("Game/Toggles").GetComponent<CanvasGroup>().alpha, 2);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H3_AMujiWokenOnceWakesFromItsNextSleepToo()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
+
+        UnityHost.ClearMicrophoneInput();
+        UnityHost.GoToAnimatorState(animator, "Sleeping");
+        GameController.EnableDisableBeatSystem(true, 0);
+        UnityHost.RunSeconds(3f);
+        Assert.Equal("Sleeping", UnityHost.AnimatorStateName(animator));
+
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
+    }
+
+    [Fact]
+    public void H3_ASleepyMujiThatHearsSingingStaysAwake()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        GameController.EnableDisableBeatSystem(true, 0);
+        UnityHost.GoToAnimatorState(animator, "Idle");
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Sleepy", 1f));
+
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => Playing("Quick Wake Up"), 2f));
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) != "Sleepy", 3f));
+        Assert.NotEqual("Sleeping", UnityHost.AnimatorStateName(animator));
+        Assert.Equal(1f, GameObject.Find("Game/Toggles").GetComponent<CanvasGroup>().alpha, 2);
     }
 }

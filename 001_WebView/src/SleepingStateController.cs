@@ -6,8 +6,7 @@ public class SleepingStateController : StateMachineBehaviour
     private const float stateThresholdToWakeUp = 1;
 
     /// <summary>
-    /// The wake check fires only once per behaviour instance. The flag is never set back to true
-    /// here.
+    /// The wake check fires once per sleep; each entry sets it back.
     /// </summary>
     private bool isShouldWakeUpFalse = true;
 
@@ -22,6 +21,8 @@ public class SleepingStateController : StateMachineBehaviour
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
+        isShouldWakeUpFalse = true;
+        numberCycles = 1;
         snoring = Resources.Load<AudioClip>("Audio/Emotions/Sleeping");
         alarmClockStart = Resources.Load<AudioClip>("Audio/Emotions/Alarm Clock Start");
         alarmClockEnd = Resources.Load<AudioClip>("Audio/Emotions/Alarm Clock End");
