@@ -1,0 +1,355 @@
+using System;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The Muji app (H1-H9), from its start (InitialSetup, then "Intro"): each scene is built as the
+/// scene holds it (objects inactive, components added, serialized fields set, then activated), a
+/// test plays the animator's part for the Muji's states, and acts as the user. The licence is never
+/// given: every run is the demo.
+/// </summary>
+public class MujiAppTests : HostTest
+{
+    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    static Button ButtonNamed(Component root, string text) =>
+        root.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<TextMeshProUGUI>()?.text == text);
+
+    static Button BackButton => GameObject.Find("[Application]").transform.Find("Anchoring Panel/Back Button").GetComponent<Button>();
+
+    /// <summary>What an earlier run leaves: the version file and the default user's settings.</summary>
+    static void ReturningUser()
+    {
+        Directory.CreateDirectory(Path.Combine(UnityHost.DataFolder, "Internal"));
+        File.WriteAllText(Path.Combine(UnityHost.DataFolder, "Internal", "version.json"), "{\"Value\": 10003}");
+        UserSettings.GetDefault().Save();
+        UserSettings.Active = null;
+    }
+
+    /// <summary>First run up to the unlock offer: English, policy accepted.</summary>
+    static void FirstRunToUnlockOffer()
+    {
+        BootMuji();
+        UnityHost.Step();
+        ButtonNamed(Find<LanguageDialog>(), "English (en-GB)").onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+        var policy = Find<PrivacyPolicyDialog>();
+        policy.GetComponentInChildren<Toggle>().isOn = true;
+        policy.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+    }
+
+    static readonly MujiType[] Mujis = { MujiType.Do, MujiType.Re, MujiType.Mi, MujiType.Fa, MujiType.Sol, MujiType.La, MujiType.Si, MujiType.Do2 };
+
+    static GameObject Toggle(MujiType muji) => GameObject.Find("Game/Toggles/" + muji);
+
+    /// <summary>
+    /// The Game scene: the selector (a toggle per Muji, in enum order), the bars, the music and
+    /// the karaoke; the Muji comes from the pool.
+    /// </summary>
+    static void BuildGame()
+    {
+        var root = Ui("Game", null, typeof(Canvas));
+        root.SetActive(false);
+        var ui = root.AddComponent<UIController>();
+        var toggles = Ui("Toggles", root.transform, typeof(CanvasGroup));
+        foreach (var muji in Mujis)
+        {
+            var toggle = Ui(muji.ToString(), toggles.transform, typeof(Image), typeof(AwesomeToggle), typeof(ButtonScale));
+            toggle.GetComponent<AwesomeToggle>().targetGraphic = toggle.GetComponent<Image>();
+        }
+        Set(ui, "togglesParent", toggles.GetComponent<RectTransform>());
+        Set(ui, "canvasGroup", toggles.GetComponent<CanvasGroup>());
+        Set(ui, "togglesParticleSystem", Ui("Toggles Particles", root.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+        var parents = Ui("Parents Area Button", root.transform, typeof(Image), typeof(Button));
+        parents.SetActive(false);
+        parents.GetComponent<Button>().onClick.AddListener(ui.OnParentsAreaButtonClick);
+        Set(ui, "parentsAreaButton", parents.GetComponent<Button>());
+        root.AddComponent<BarsController>();
+        var music = root.AddComponent<MusicController>();
+        root.SetActive(true);
+        // The scene's toggles are in no group: UIController switches them itself.
+        foreach (var toggle in toggles.GetComponentsInChildren<AwesomeToggle>())
+            Set(toggle, "_group", null);
+        Get<AudioSource>(music, "dancingMusicSourceLoop").loop = true;
+        Get<AudioSource>(music, "idleMusicSource").loop = true;
+    }
+
+    /// <summary>A returning user through the intro (demo offer: trial, logos skipped) into Game.</summary>
+    static void ToGame()
+    {
+        ReturningUser();
+        UnityHost.RegisterScene("Game", BuildGame);
+        BootMuji();
+        UnityHost.RunSeconds(0.5f);
+        Find<UnlockFullVersionDialog>().transform.Find("Trial Button").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(1f);
+        for (int i = 0; i < 3; i++)
+        {
+            UnityHost.PressKey(KeyCode.Space);
+            UnityHost.RunFrames(2);
+        }
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
+        UnityHost.RunSeconds(0.5f);
+    }
+
+    static MujiController Muji => UnityEngine.Object.FindObjectsOfType<MujiController>().Single(m => m.transform.parent == null);
+
+    /// <summary>
+    /// The animator's part (the controller asset is not written): the Muji's states with their
+    /// behaviours, and the transitions on the parameters the behaviours set. The Muji starts asleep.
+    /// </summary>
+    static Animator GiveTheMujiItsStates()
+    {
+        var animator = Muji.GetComponent<Animator>();
+        void State<T>(string name, float length) where T : StateMachineBehaviour =>
+            UnityHost.AddAnimatorState(animator, name, length, ScriptableObject.CreateInstance<T>());
+        State<SleepingStateController>("Sleeping", 2f);
+        State<AwakeningStateController>("Awakening", 3f);
+        State<IdleStateController>("Idle", 2f);
+        State<SleepyStateController>("Sleepy", 2f);
+        State<StartStopDancingStateController>("StartStopDancing", 1f);
+        State<DancingStateController>("Dancing", 2f);
+        bool ended(Animator a) => a.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f;
+        void To(string from, string to, Func<Animator, bool> condition) => UnityHost.AddAnimatorTransition(animator, from, to, condition);
+        // ShouldWakeUp is a trigger, taken once the alarm has rung for 1.5 s.
+        float ringingSince = -1f;
+        To("Sleeping", "Awakening", a =>
+        {
+            if (!a.GetBool("ShouldWakeUp")) return false;
+            if (ringingSince < 0f) ringingSince = Time.time;
+            if (Time.time - ringingSince < 1.5f) return false;
+            ringingSince = -1f;
+            a.SetBool("ShouldWakeUp", false);
+            return true;
+        });
+        To("Awakening", "Idle", ended);
+        To("Idle", "StartStopDancing", a => a.GetBool("ShouldDance"));
+        To("Idle", "Sleepy", a => a.GetBool("ShouldSleep"));
+        To("StartStopDancing", "Dancing", a => ended(a) && a.GetBool("ShouldDance"));
+        To("StartStopDancing", "Idle", a => ended(a) && !a.GetBool("ShouldDance"));
+        To("Dancing", "StartStopDancing", a => !a.GetBool("ShouldDance"));
+        To("Sleepy", "Sleeping", a => ended(a) && a.GetBool("ShouldSleep"));
+        To("Sleepy", "Idle", a => ended(a) && !a.GetBool("ShouldSleep"));
+        UnityHost.Step();
+        return animator;
+    }
+
+    static void Sing() => UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 2), true);
+
+    static bool Playing(string clip) =>
+        UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
+
+    static void BootMuji()
+    {
+        UnityHost.RegisterScene("Intro", BuildIntro);
+        UnityHost.Boot(typeof(InitialSetup).Assembly, "InitialSetup", () => new GameObject("InitialSetup").AddComponent<InitialSetup>());
+        UnityHost.RunFrames(3);
+    }
+
+    static void BuildIntro()
+    {
+        var root = Ui("Intro", null, typeof(Canvas));
+        root.SetActive(false);
+        var intro = root.AddComponent<IntroController>();
+        var logos = Ui("Logos", root.transform);
+        for (int i = 0; i < 3; i++)
+            Ui("Logo " + i, logos.transform, typeof(Image));
+        Set(intro, "logosParent", logos.GetComponent<RectTransform>());
+        Set(intro, "logoDuration", 0.5f);
+        Set(intro, "logoIntervalDuration", 1f);
+        root.SetActive(true);
+    }
+
+    // ---- H1 intro ----
+
+    [Fact]
+    public void H1_FirstRunChoosesLanguageAcceptsPolicyGoesOnAsDemoPicksInstrumentAndReachesGame()
+    {
+        BootMuji();
+        UnityHost.Step();
+
+        var language = Find<LanguageDialog>();
+        ButtonNamed(language, "Deutsch (de-DE)").onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+
+        var policy = Find<PrivacyPolicyDialog>();
+        var confirm = policy.transform.Find("Confirm").gameObject;
+        Assert.False(confirm.activeSelf);
+        policy.GetComponentInChildren<Toggle>().isOn = true;
+        confirm.GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+
+        var unlock = Find<UnlockFullVersionDialog>();
+        unlock.transform.Find("Trial Button").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+
+        var instruments = Find<InstrumentDialog>();
+        Assert.Equal(Language.Get("choose-instrument"), instruments.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+        ButtonNamed(instruments, Instrument.Maracas.ToLocalizedName()).onClick.Invoke();
+        UnityHost.RunSeconds(1f);
+        Assert.True(Microphone.IsRecording(null));
+        Assert.Equal(new[] { "InitialSetup", "Intro" }, UnityHost.ScenesLoaded);
+
+        UnityHost.RunSeconds(7.5f);
+        Assert.Equal("Game", UnityHost.ScenesLoaded.Last());
+        Assert.Equal(LanguageType.German, UserSettings.Active.Language);
+        Assert.Equal(Instrument.Maracas, UserSettings.Active.Instrument);
+        Assert.False(Userdata.HasFullVersion());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H1_ReturningUserSkipsLanguagePolicyAndInstrument_TheDemoOfferStillShows_AndKeysSkipTheLogos()
+    {
+        ReturningUser();
+        BootMuji();
+        UnityHost.RunSeconds(0.5f);
+        Assert.Null(Find<LanguageDialog>());
+        Assert.Null(Find<PrivacyPolicyDialog>());
+
+        Find<UnlockFullVersionDialog>().transform.Find("Trial Button").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(1f);
+        Assert.Null(Find<InstrumentDialog>());
+
+        // Three logos of 2 s each: a key jumps to the next logo, a key on the last one ends them.
+        for (int i = 0; i < 3; i++)
+        {
+            UnityHost.PressKey(i == 1 ? KeyCode.Return : KeyCode.Space);
+            UnityHost.RunFrames(2);
+        }
+        UnityHost.RunSeconds(1f);
+        Assert.Equal("Game", UnityHost.ScenesLoaded.Last());
+    }
+
+    [Fact]
+    public void H1_BackOnTheUnlockOfferReopensTheLanguageChoice()
+    {
+        FirstRunToUnlockOffer();
+        Assert.NotNull(Find<UnlockFullVersionDialog>());
+        Assert.False(Find<LanguageDialog>() != null);
+
+        BackButton.onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+
+        Assert.Null(Find<UnlockFullVersionDialog>());
+        Assert.True(Find<LanguageDialog>().gameObject.activeSelf);
+        Assert.Null(Find<InstrumentDialog>());
+    }
+
+    // ---- H2 selector ----
+
+    [Fact]
+    public void H2_DemoChoosesATrialMuji_ALockedOneOffersTheFullGame_AndTheParentsButtonLeaves()
+    {
+        ToGame();
+        Assert.Equal(MujiType.Do, Muji.mujiType);
+        Assert.True(Toggle(MujiType.Do).GetComponent<AwesomeToggle>().isOn);
+        Assert.False(UnityHost.PointerCanReach(Toggle(MujiType.Do)));
+
+        Assert.True(UnityHost.Click(Toggle(MujiType.Re)));
+        UnityHost.Step();
+        Assert.Equal(MujiType.Re, GameController.GetCurrentMujiType());
+        Assert.Equal(MujiType.Re, Muji.mujiType);
+        Assert.False(Toggle(MujiType.Do).GetComponent<AwesomeToggle>().isOn);
+        Assert.False(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+
+        Assert.Equal(0.2f, Toggle(MujiType.Fa).GetComponent<Image>().color.a, 3);
+        UnityHost.Click(Toggle(MujiType.Fa));
+        UnityHost.RunSeconds(0.5f);
+        Assert.NotNull(Find<FullGameFeaturesDialog>());
+        Assert.False(Toggle(MujiType.Fa).GetComponent<AwesomeToggle>().isOn);
+        Assert.Equal(MujiType.Re, GameController.GetCurrentMujiType());
+
+        UnityHost.RunSeconds(2f);
+        var parents = GameObject.Find("Game/Parents Area Button");
+        Assert.Equal(0.16f, parents.GetComponent<Image>().color.a, 2);
+        parents.GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(1f);
+        Assert.Equal("Parents Area", UnityHost.ScenesLoaded.Last());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H2_TheOtherTogglesShakeInTurns_TheChosenOneNever()
+    {
+        ToGame();
+        UnityHost.Click(Toggle(MujiType.Mi));
+        float chosen = 0, others = 0;
+        for (int frame = 0; frame < 300; frame++)
+        {
+            UnityHost.Step();
+            chosen = Math.Max(chosen, Math.Abs(Toggle(MujiType.Mi).transform.localRotation.eulerAngles.z));
+            foreach (var muji in Mujis.Where(m => m != MujiType.Mi))
+                others = Math.Max(others, Math.Abs(Toggle(muji).transform.localRotation.eulerAngles.z));
+        }
+        Assert.Equal(0f, chosen);
+        Assert.True(others > 1f);
+    }
+
+    // ---- H3 moods ----
+
+    [Fact]
+    public void H3_SingingWakesTheMujiWhoDancesThenSilenceSendsItBackToSleep()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        UnityHost.RunSeconds(2f);
+        Assert.Equal("Sleeping", UnityHost.AnimatorStateName(animator));
+
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => animator.GetBool("ShouldWakeUp"), 8f));
+        Assert.True(Playing("Alarm Clock Start"));
+        Assert.False(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Dancing", 8f));
+        Assert.True(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+        Assert.True(Playing("Music Do Loop"));
+
+        UnityHost.ClearMicrophoneInput();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Idle", 20f));
+        Assert.True(Playing("Music Idle"));
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Sleeping", 20f));
+        UnityHost.RunSeconds(2.5f);
+        Assert.Equal(0f, GameObject.Find("Game/Toggles").GetComponent<CanvasGroup>().alpha, 2);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H3_AMujiWokenOnceWakesFromItsNextSleepToo()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
+
+        UnityHost.ClearMicrophoneInput();
+        UnityHost.GoToAnimatorState(animator, "Sleeping");
+        GameController.EnableDisableBeatSystem(true, 0);
+        UnityHost.RunSeconds(3f);
+        Assert.Equal("Sleeping", UnityHost.AnimatorStateName(animator));
+
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
+    }
+
+    [Fact]
+    public void H3_ASleepyMujiThatHearsSingingStaysAwake()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        GameController.EnableDisableBeatSystem(true, 0);
+        UnityHost.GoToAnimatorState(animator, "Idle");
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Sleepy", 1f));
+
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => Playing("Quick Wake Up"), 2f));
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) != "Sleepy", 3f));
+        Assert.NotEqual("Sleeping", UnityHost.AnimatorStateName(animator));
+        Assert.Equal(1f, GameObject.Find("Game/Toggles").GetComponent<CanvasGroup>().alpha, 2);
+    }
+}
