@@ -17,7 +17,7 @@ public class MujiAppTests : HostTest
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     static Button ButtonNamed(Component root, string text) =>
-        root.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<TextMeshProUGUI>()?.text == text);
+        root.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.text == text).transform.parent.GetComponentInChildren<Button>();
 
     static Button BackButton => GameObject.Find("[Application]").transform.Find("Anchoring Panel/Back Button").GetComponent<Button>();
 
