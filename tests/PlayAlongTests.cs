@@ -49,7 +49,7 @@ public class PlayAlongTests : HostTest
         cam.AddComponent<Camera>();
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        var root = Ui("AstroWhacker", null, typeof(Canvas));
+        var root = Ui("AstroWhacker", null);
         root.SetActive(false);
 
         var controller = Ui("Controller", root.transform, typeof(AudioSource));
@@ -118,7 +118,8 @@ public class PlayAlongTests : HostTest
         foreach (var (field, value) in new (string, object)[] { ("songMidiPlayer", song), ("songNoteBalls", balls), ("sliderProgress", slider.GetComponent<Slider>()), ("loadingOverlay", loading) })
             Set(tc, field, value);
 
-        var overlay = Ui("Bad Feedback", root.transform, typeof(BadFeedbackOverlay));
+        var overlay = Ui("Bad Feedback", root.transform, typeof(Image), typeof(BadFeedbackOverlay));
+        Set(overlay.GetComponent<BadFeedbackOverlay>(), "imageOverlay", overlay.GetComponent<Image>());
         overlay.SetActive(false);
         foreach (var (field, value) in new (string, object)[] { ("scoreObj", score), ("textScore", points.GetComponent<Text>()), ("textPercentage", percentage.GetComponent<TextMeshProUGUI>()), ("badFeedbackOverlayObj", overlay) })
             Set(game, field, value);
@@ -493,5 +494,89 @@ public class PlayAlongTests : HostTest
         UnityHost.RunSeconds(10f);
         var lead = UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player" && n.Note == 72).Last();
         Assert.Equal((1f, 127), (lead.Volume, lead.Velocity));
+    }
+
+    // ---- A5 game mode and score ----
+
+    static TubeHit Tube(string name) => UnityEngine.Object.FindObjectOfType<MidiNotesCheck>().tubeObjects.Single(t => t.name == name).GetComponent<TubeHit>();
+
+    /// <summary>Waits until note n is in its tube's hit window, then presses the tube's key.</summary>
+    static void HitOnTime(int n, string tube)
+    {
+        Assert.True(UnityHost.RunUntil(() => GameConfig.hitOnTime[n] && Tube(tube).currentNote == n, 6f));
+        UnityHost.PressKey(Tube(tube).tubeKey);
+        UnityHost.Step();
+    }
+
+    static GameFinishDialog FinishDialog => UnityEngine.Object.FindObjectOfType<GameFinishDialog>();
+
+    static string Child(Component dialog, string path) =>
+        dialog.transform.Find(path).GetComponent<Text>()?.text ?? dialog.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void A5_NotesHitInTheirWindowScoreAndTheEndShowsTheScore()
+    {
+        Enter();
+        Assert.True(AppConfig.gameMode);
+        Assert.Equal(100, GameConfig.maxScore);
+        Click("buttonPlay");
+        HitOnTime(0, "C");
+        HitOnTime(1, "G");
+        Assert.Equal("<AT>40 <size=30%>pt</size>", Get<Text>(Tube("C"), "textScore").text);
+        HitOnTime(3, "E");
+        HitOnTime(4, "DSharp");
+        Assert.Equal("80%", Get<TextMeshProUGUI>(Tube("C"), "textPercentage").text);
+        Assert.Equal(new[] { 60, 67, 76, 75 }, UnityHost.MidiNotesPlayed.Where(n => n.Player == "Midi Stream Player").Select(n => n.Note));
+
+        Assert.True(UnityHost.RunUntil(() => FinishDialog != null, 6f));
+        UnityHost.RunFrames(2);
+        Assert.Equal(("80 pt", "80%", "Great job!"), (Child(FinishDialog, "Score Points"), Child(FinishDialog, "Score Percentage"), Child(FinishDialog, "Message")));
+        Assert.Equal(0, GameConfig.gameScore);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void A5_StopShowsTheScoreSoFar_WhoseButtonsChangeTheTrackOrPlayAgain()
+    {
+        Enter();
+        Click("buttonPlay");
+        HitOnTime(0, "C");
+        Click("buttonStop");
+        UnityHost.RunFrames(2);
+        Assert.Equal(("20 pt", "20%", "Keep practising!"), (Child(FinishDialog, "Score Points"), Child(FinishDialog, "Score Percentage"), Child(FinishDialog, "Message")));
+        Assert.True(UnityHost.Click(FinishDialog.transform.Find("Button Change Track").gameObject));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(FinishDialog == null);
+        Assert.True(Of("tracklistObj").activeSelf);
+
+        Click("buttonPlay");
+        HitOnTime(0, "C");
+        Click("buttonStop");
+        UnityHost.RunFrames(2);
+        Assert.True(UnityHost.Click(FinishDialog.transform.Find("Button Restart").gameObject));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(FinishDialog == null);
+        Assert.True(AppConfig.isSongPlaying);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void A5_EveryFifthMissSoundsAChordAndShakesTheScreen()
+    {
+        Enter();
+        var overlay = Get<GameObject>(UnityEngine.Object.FindObjectOfType<GameController>(), "badFeedbackOverlayObj");
+        for (int i = 0; i < 4; i++)
+        {
+            UnityHost.PressKey(Tube("E").tubeKey);
+            UnityHost.RunFrames(2);
+        }
+        Assert.False(overlay.activeSelf);
+        UnityHost.PressKey(Tube("E").tubeKey);
+        UnityHost.Step();
+        Assert.True(overlay.activeSelf);
+        Assert.Equal(new[] { 45, 47, 77 }, UnityHost.MidiNotesPlayed.Select(n => n.Note));
+        UnityHost.RunSeconds(1.1f);
+        Assert.False(overlay.activeSelf);
+        Assert.Equal(0, GameConfig.wrongNotesCounter);
     }
 }
