@@ -579,4 +579,39 @@ public class PlayAlongTests : HostTest
         Assert.False(overlay.activeSelf);
         Assert.Equal(0, GameConfig.wrongNotesCounter);
     }
+
+    // ---- A6 free play on the tubes ----
+
+    static int[] StreamNotes() => UnityHost.MidiNotesPlayed.Where(n => n.Player == "Midi Stream Player").Select(n => n.Note).ToArray();
+
+    [Fact]
+    public void A6_ATouchedTubePlaysItsOwnPitchWhileTheSongIsStopped()
+    {
+        Enter();
+        Assert.True(UnityHost.PointerDown(Tube("E").gameObject));
+        Assert.True(UnityHost.PointerDown(Tube("C2").gameObject));
+        Assert.True(UnityHost.PointerDown(Tube("DSharp").gameObject));
+        Assert.Equal(new[] { 52, 60, 51 }, StreamNotes());
+        Assert.All(UnityHost.MidiNotesPlayed, n => Assert.Equal((0, 1, 2000L), (n.Channel, n.Preset, n.Duration)));
+        Assert.Equal((Color)(Color32)Color.HSVToRGB(4 / 12f, 1, 1), Tube("E").GetComponent<Image>().color);
+    }
+
+    [Fact]
+    public void A6_WhilePlayingATouchPlaysNothing_InAGameItIsAHit()
+    {
+        Enter();
+        Click("buttonGameMode");
+        Click("buttonPlay");
+        UnityHost.RunSeconds(0.5f);
+        UnityHost.PointerDown(Tube("E").gameObject);
+        Assert.Empty(StreamNotes());
+        Assert.Equal(0, GameConfig.wrongNotesCounter);
+
+        Click("buttonGameMode");
+        Click("buttonPlay");
+        Assert.True(UnityHost.RunUntil(() => GameConfig.hitOnTime[0] && Tube("C").currentNote == 0, 6f));
+        UnityHost.PointerDown(Tube("C").gameObject);
+        Assert.Equal(GameConfig.pointsIncrease, GameConfig.gameScore);
+        Assert.Equal(new[] { 60 }, StreamNotes());
+    }
 }
