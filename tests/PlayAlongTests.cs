@@ -166,7 +166,7 @@ public class PlayAlongTests : HostTest
     }
 
     /// <summary>
-    /// Writes a format-1 file into the data folder: track 0 the tempo (120) and time signature,
+    /// Writes a format-1 file into the data folder: track 0 the tempo (120) and time signature (6/8),
     /// then one named track per part (channel 1..16 as NAudio numbers them), a note a beat from
     /// beat `start`; with `zeroOff` the notes end with velocity-0 note-ons.
     /// </summary>
@@ -176,7 +176,7 @@ public class PlayAlongTests : HostTest
     {
         var events = new NAudio.Midi.MidiEventCollection(1, 480);
         var conductor = events.AddTrack();
-        conductor.Add(new NAudio.Midi.TimeSignatureEvent(0, 3, 3, 24, 8));
+        conductor.Add(new NAudio.Midi.TimeSignatureEvent(0, 6, 3, 24, 8));
         conductor.Add(new NAudio.Midi.TempoEvent(500000, 0));
         conductor.Add(new NAudio.Midi.MetaEvent(NAudio.Midi.MetaEventType.EndTrack, 0, 0));
         foreach (var (name, channel, start, notes) in parts)
@@ -613,5 +613,34 @@ public class PlayAlongTests : HostTest
         UnityHost.PointerDown(Tube("C").gameObject);
         Assert.Equal(GameConfig.pointsIncrease, GameConfig.gameScore);
         Assert.Equal(new[] { 60 }, StreamNotes());
+    }
+
+    // ---- A7 MIDI properties ----
+
+    [Fact]
+    public void A7_TheFileGivesTrackNamesChannelsTimeSignatureAndTempo()
+    {
+        string path = Midi("props.mid", ("Lead", 3, 0, new[] { 60 }), (null, 10, 0, new[] { 36 }));
+        var getter = new GameObject("Getter").AddComponent<MidiPropertiesGetter>();
+        Assert.Equal(("Lead", "", "notrack"), (getter.GetTrackName(path, 1), getter.GetTrackName(path, 2), getter.GetTrackName(path, 3)));
+        Assert.Equal(2, getter.GetTrackChannel(path, 1));
+        Assert.Equal(2, MidiValues.channelNumber);
+        Assert.Equal(9, getter.GetTrackChannel(path, 2));
+        Assert.Equal("6/8", getter.GetTimeSignature(path, 2));
+        Assert.Equal(120f, getter.GetBpm(path));
+    }
+
+    [Fact]
+    public void A7_AnUnnamedPartIsListedByNumber_AMissingTrackHasNoChannel()
+    {
+        AppConfig.importedFilePath = Midi("parts.mid", ("Lead", 1, 0, new[] { 60 }), (null, 2, 0, new[] { 62 }));
+        Enter();
+        Assert.Equal(new[] { "Lead", "Track 2" }, Get<TMP_Dropdown>(Tracks, "tracksDropdown").options.Select(o => o.text));
+
+        var getter = new GameObject("Getter").AddComponent<MidiPropertiesGetter>();
+        Assert.Equal(0, getter.GetTrackChannel(AppConfig.importedFilePath, 5));
+        UnityHost.RunFrames(2);
+        Assert.Equal("Something went wrong: the channels of this MIDI file could not be read.",
+            UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
     }
 }
