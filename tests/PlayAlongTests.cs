@@ -24,7 +24,11 @@ public class PlayAlongTests : HostTest
     static AppController App => UnityEngine.Object.FindObjectOfType<AppController>();
     static TracksController Tracks => UnityEngine.Object.FindObjectOfType<TracksController>();
 
-    static GameObject Of(string field) => Field(typeof(AppController), field).GetValue(App) is Component c ? c.gameObject : (GameObject)Field(typeof(AppController), field).GetValue(App);
+    static GameObject Of(string field)
+    {
+        var value = Field(typeof(AppController), field).GetValue(App);
+        return value as GameObject ?? ((Component)value).gameObject;
+    }
 
     static void Click(string appField) => Assert.True(UnityHost.Click(Of(appField)));
 
