@@ -24,7 +24,11 @@ public class PlayAlongTests : HostTest
     static AppController App => UnityEngine.Object.FindObjectOfType<AppController>();
     static TracksController Tracks => UnityEngine.Object.FindObjectOfType<TracksController>();
 
-    static GameObject Of(string field) => Field(typeof(AppController), field).GetValue(App) is Component c ? c.gameObject : (GameObject)Field(typeof(AppController), field).GetValue(App);
+    static GameObject Of(string field)
+    {
+        var value = Field(typeof(AppController), field).GetValue(App);
+        return value as GameObject ?? ((Component)value).gameObject;
+    }
 
     static void Click(string appField) => Assert.True(UnityHost.Click(Of(appField)));
 
@@ -49,7 +53,7 @@ public class PlayAlongTests : HostTest
         cam.AddComponent<Camera>();
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        var root = Ui("AstroWhacker", null, typeof(Canvas));
+        var root = Ui("AstroWhacker", null);
         root.SetActive(false);
 
         var controller = Ui("Controller", root.transform, typeof(AudioSource));
@@ -118,7 +122,8 @@ public class PlayAlongTests : HostTest
         foreach (var (field, value) in new (string, object)[] { ("songMidiPlayer", song), ("songNoteBalls", balls), ("sliderProgress", slider.GetComponent<Slider>()), ("loadingOverlay", loading) })
             Set(tc, field, value);
 
-        var overlay = Ui("Bad Feedback", root.transform, typeof(BadFeedbackOverlay));
+        var overlay = Ui("Bad Feedback", root.transform, typeof(Image), typeof(BadFeedbackOverlay));
+        Set(overlay.GetComponent<BadFeedbackOverlay>(), "imageOverlay", overlay.GetComponent<Image>());
         overlay.SetActive(false);
         foreach (var (field, value) in new (string, object)[] { ("scoreObj", score), ("textScore", points.GetComponent<Text>()), ("textPercentage", percentage.GetComponent<TextMeshProUGUI>()), ("badFeedbackOverlayObj", overlay) })
             Set(game, field, value);
@@ -165,7 +170,7 @@ public class PlayAlongTests : HostTest
     }
 
     /// <summary>
-    /// Writes a format-1 file into the data folder: track 0 the tempo (120) and time signature,
+    /// Writes a format-1 file into the data folder: track 0 the tempo (120) and time signature (6/8),
     /// then one named track per part (channel 1..16 as NAudio numbers them), a note a beat from
     /// beat `start`; with `zeroOff` the notes end with velocity-0 note-ons.
     /// </summary>
@@ -175,7 +180,7 @@ public class PlayAlongTests : HostTest
     {
         var events = new NAudio.Midi.MidiEventCollection(1, 480);
         var conductor = events.AddTrack();
-        conductor.Add(new NAudio.Midi.TimeSignatureEvent(0, 3, 3, 24, 8));
+        conductor.Add(new NAudio.Midi.TimeSignatureEvent(0, 6, 3, 24, 8));
         conductor.Add(new NAudio.Midi.TempoEvent(500000, 0));
         conductor.Add(new NAudio.Midi.MetaEvent(NAudio.Midi.MetaEventType.EndTrack, 0, 0));
         foreach (var (name, channel, start, notes) in parts)
@@ -493,5 +498,153 @@ public class PlayAlongTests : HostTest
         UnityHost.RunSeconds(10f);
         var lead = UnityHost.MidiNotesPlayed.Where(n => n.Player == "Song Midi Player" && n.Note == 72).Last();
         Assert.Equal((1f, 127), (lead.Volume, lead.Velocity));
+    }
+
+    // ---- A5 game mode and score ----
+
+    static TubeHit Tube(string name) => UnityEngine.Object.FindObjectOfType<MidiNotesCheck>().tubeObjects.Single(t => t.name == name).GetComponent<TubeHit>();
+
+    /// <summary>Waits until note n is in its tube's hit window, then presses the tube's key.</summary>
+    static void HitOnTime(int n, string tube)
+    {
+        Assert.True(UnityHost.RunUntil(() => GameConfig.hitOnTime[n] && Tube(tube).currentNote == n, 6f));
+        UnityHost.PressKey(Tube(tube).tubeKey);
+        UnityHost.Step();
+    }
+
+    static GameFinishDialog FinishDialog => UnityEngine.Object.FindObjectOfType<GameFinishDialog>();
+
+    static string Child(Component dialog, string path) =>
+        dialog.transform.Find(path).GetComponent<Text>()?.text ?? dialog.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void A5_NotesHitInTheirWindowScoreAndTheEndShowsTheScore()
+    {
+        Enter();
+        Assert.True(AppConfig.gameMode);
+        Assert.Equal(100, GameConfig.maxScore);
+        Click("buttonPlay");
+        HitOnTime(0, "C");
+        HitOnTime(1, "G");
+        Assert.Equal("<AT>40 <size=30%>pt</size>", Get<Text>(Tube("C"), "textScore").text);
+        HitOnTime(3, "E");
+        HitOnTime(4, "DSharp");
+        Assert.Equal("80%", Get<TextMeshProUGUI>(Tube("C"), "textPercentage").text);
+        Assert.Equal(new[] { 60, 67, 76, 75 }, UnityHost.MidiNotesPlayed.Where(n => n.Player == "Midi Stream Player").Select(n => n.Note));
+
+        Assert.True(UnityHost.RunUntil(() => FinishDialog != null, 6f));
+        UnityHost.RunFrames(2);
+        Assert.Equal(("80 pt", "80%", "Great job!"), (Child(FinishDialog, "Score Points"), Child(FinishDialog, "Score Percentage"), Child(FinishDialog, "Message")));
+        Assert.Equal(0, GameConfig.gameScore);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void A5_StopShowsTheScoreSoFar_WhoseButtonsChangeTheTrackOrPlayAgain()
+    {
+        Enter();
+        Click("buttonPlay");
+        HitOnTime(0, "C");
+        Click("buttonStop");
+        UnityHost.RunFrames(2);
+        Assert.Equal(("20 pt", "20%", "Keep practising!"), (Child(FinishDialog, "Score Points"), Child(FinishDialog, "Score Percentage"), Child(FinishDialog, "Message")));
+        Assert.True(UnityHost.Click(FinishDialog.transform.Find("Button Change Track").gameObject));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(FinishDialog == null);
+        Assert.True(Of("tracklistObj").activeSelf);
+
+        Click("buttonPlay");
+        HitOnTime(0, "C");
+        Click("buttonStop");
+        UnityHost.RunFrames(2);
+        Assert.True(UnityHost.Click(FinishDialog.transform.Find("Button Restart").gameObject));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(FinishDialog == null);
+        Assert.True(AppConfig.isSongPlaying);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void A5_EveryFifthMissSoundsAChordAndShakesTheScreen()
+    {
+        Enter();
+        var overlay = Get<GameObject>(UnityEngine.Object.FindObjectOfType<GameController>(), "badFeedbackOverlayObj");
+        for (int i = 0; i < 4; i++)
+        {
+            UnityHost.PressKey(Tube("E").tubeKey);
+            UnityHost.RunFrames(2);
+        }
+        Assert.False(overlay.activeSelf);
+        UnityHost.PressKey(Tube("E").tubeKey);
+        UnityHost.Step();
+        Assert.True(overlay.activeSelf);
+        Assert.Equal(new[] { 45, 47, 77 }, UnityHost.MidiNotesPlayed.Select(n => n.Note));
+        UnityHost.RunSeconds(1.1f);
+        Assert.False(overlay.activeSelf);
+        Assert.Equal(0, GameConfig.wrongNotesCounter);
+    }
+
+    // ---- A6 free play on the tubes ----
+
+    static int[] StreamNotes() => UnityHost.MidiNotesPlayed.Where(n => n.Player == "Midi Stream Player").Select(n => n.Note).ToArray();
+
+    [Fact]
+    public void A6_ATouchedTubePlaysItsOwnPitchWhileTheSongIsStopped()
+    {
+        Enter();
+        Assert.True(UnityHost.PointerDown(Tube("E").gameObject));
+        Assert.True(UnityHost.PointerDown(Tube("C2").gameObject));
+        Assert.True(UnityHost.PointerDown(Tube("DSharp").gameObject));
+        Assert.Equal(new[] { 52, 60, 51 }, StreamNotes());
+        Assert.All(UnityHost.MidiNotesPlayed, n => Assert.Equal((0, 1, 2000L), (n.Channel, n.Preset, n.Duration)));
+        Assert.Equal((Color)(Color32)Color.HSVToRGB(4 / 12f, 1, 1), Tube("E").GetComponent<Image>().color);
+    }
+
+    [Fact]
+    public void A6_WhilePlayingATouchPlaysNothing_InAGameItIsAHit()
+    {
+        Enter();
+        Click("buttonGameMode");
+        Click("buttonPlay");
+        UnityHost.RunSeconds(0.5f);
+        UnityHost.PointerDown(Tube("E").gameObject);
+        Assert.Empty(StreamNotes());
+        Assert.Equal(0, GameConfig.wrongNotesCounter);
+
+        Click("buttonGameMode");
+        Click("buttonPlay");
+        Assert.True(UnityHost.RunUntil(() => GameConfig.hitOnTime[0] && Tube("C").currentNote == 0, 6f));
+        UnityHost.PointerDown(Tube("C").gameObject);
+        Assert.Equal(GameConfig.pointsIncrease, GameConfig.gameScore);
+        Assert.Equal(new[] { 60 }, StreamNotes());
+    }
+
+    // ---- A7 MIDI properties ----
+
+    [Fact]
+    public void A7_TheFileGivesTrackNamesChannelsTimeSignatureAndTempo()
+    {
+        string path = Midi("props.mid", ("Lead", 3, 0, new[] { 60 }), (null, 10, 0, new[] { 36 }));
+        var getter = new GameObject("Getter").AddComponent<MidiPropertiesGetter>();
+        Assert.Equal(("Lead", "", "notrack"), (getter.GetTrackName(path, 1), getter.GetTrackName(path, 2), getter.GetTrackName(path, 3)));
+        Assert.Equal(2, getter.GetTrackChannel(path, 1));
+        Assert.Equal(2, MidiValues.channelNumber);
+        Assert.Equal(9, getter.GetTrackChannel(path, 2));
+        Assert.Equal("6/8", getter.GetTimeSignature(path, 2));
+        Assert.Equal(120f, getter.GetBpm(path));
+    }
+
+    [Fact]
+    public void A7_AnUnnamedPartIsListedByNumber_AMissingTrackHasNoChannel()
+    {
+        AppConfig.importedFilePath = Midi("parts.mid", ("Lead", 1, 0, new[] { 60 }), (null, 2, 0, new[] { 62 }));
+        Enter();
+        Assert.Equal(new[] { "Lead", "Track 2" }, Get<TMP_Dropdown>(Tracks, "tracksDropdown").options.Select(o => o.text));
+
+        var getter = new GameObject("Getter").AddComponent<MidiPropertiesGetter>();
+        Assert.Equal(0, getter.GetTrackChannel(AppConfig.importedFilePath, 5));
+        UnityHost.RunFrames(2);
+        Assert.Equal("Something went wrong: the channels of this MIDI file could not be read.",
+            UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
     }
 }
