@@ -479,7 +479,6 @@ public class HubSetupTests : HostTest
         bool confirmed = false;
         var dialog = WelcomeSplashDialog.Create(() => confirmed = true);
         var button = dialog.transform.Find("Button Dialog").gameObject;
-        button.GetComponent<Button>().onClick.AddListener(dialog.OnConfirmButtonClick);
         UnityHost.RunFrames(2);
         Assert.Equal("v1.0.0 Beta", Get<TextMeshProUGUI>(dialog, "appVersion").text);
 

@@ -279,6 +279,7 @@ public class MujiAppTests : HostTest
     {
         ToGame();
         UnityHost.Click(Toggle(MujiType.Mi));
+        UnityHost.RunSeconds(0.6f); // a shake begun before the choice ends first
         float chosen = 0, others = 0;
         for (int frame = 0; frame < 300; frame++)
         {
