@@ -68,7 +68,8 @@ public class HubWorldTests : HostTest
 
     /// <summary>
     /// The world map: its controller on "Controller", the app buttons, the notifications (welcome
-    /// and the balloon), the click blocker, the planets, the tour and the countdown.
+    /// and the balloon), the click blocker, the planets, the behaviour stars, the tour and the
+    /// countdown.
     /// </summary>
     static WorldSceneController OpenWorld(bool withSidebar = false)
     {
@@ -110,6 +111,7 @@ public class HubWorldTests : HostTest
         var blocker = Ui("Wom Click Blocker", root.transform, typeof(Image), typeof(Button));
         blocker.SetActive(false);
         Set(world, "womClickBlocker", blocker);
+        Ui("Behaviour Controller", root.transform, typeof(StarsController));
         var countdown = Ui("Countdown", root.transform);
         countdown.SetActive(false);
         Set(world, "countdownObj", countdown);
@@ -501,5 +503,110 @@ public class HubWorldTests : HostTest
         Assert.Equal(("", Language.Get("view-nothing"), 0), (Shown(), text.text, Saved.appViewOptions));
         UnityHost.Click(GameObject.Find("View Options/buttonLeft"));
         Assert.Equal(("App Name", Language.Get("view-names"), 3), (Shown(), text.text, Saved.appViewOptions));
+    }
+
+    // ---- W11 options ----
+
+    static OptionsDialogController OpenOptions(string profile)
+    {
+        LoadProfile(profile);
+        OpenWorld(withSidebar: true);
+        UnityHost.Click(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunFrames(2);
+        return UnityEngine.Object.FindObjectOfType<OptionsDialogController>();
+    }
+
+    static GameObject In(Component dialog, string path) => dialog.transform.Find(path).gameObject;
+
+    [Fact]
+    public void W11_OptionsRenameTurnSoundsOffChangeLanguage_OkSavesTheName()
+    {
+        var options = OpenOptions("{\"Name\":\"Ana\",\"userType\":\"Student\"}");
+        Assert.Equal("Dialogs/Options", UnityHost.Instantiated.Last());
+        Assert.Equal(("Ana", "v1.0.0"), (Text(options, "savedUsername").text, Text(options, "appVersion").text));
+        Assert.True(Saved.seenDiscountsButton);
+
+        UnityHost.Click(In(options, "changeUsernameButton"));
+        Type(In(options, "Name Input Object/Name Input"), "\b\b\bRui");
+        UnityHost.Click(In(options, "Name Input Object/Submit"));
+        Assert.Equal("Rui", Text(options, "savedUsername").text);
+
+        UnityHost.Click(In(options, "soundsEffects"));
+        Assert.False(Saved.soundEffects);
+        Assert.False(GameObject.Find("buttonBehaviourGoodPlanet").GetComponent<ButtonAddons>().EnableSounds);
+        UnityHost.Click(In(options, "soundsAmbience"));
+        Assert.False(GameObject.Find("Ambience Sound").GetComponent<AudioSource>().enabled);
+
+        Assert.True(UnityHost.ChooseOption(In(options, "Language"), 1));
+        Assert.Equal(("pt-PT", "pt_pt"), (Language.Zone, Saved.language));
+        Assert.Same(Get<Sprite>(options, "flagPt_pt"), Get<Image>(options, "flag").sprite);
+
+        UnityHost.Click(In(options, "OK Button"));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(options == null);
+        Assert.Equal(("Rui", false, false, "pt_pt"), (Saved.Name, Saved.soundEffects, Saved.soundAmbience, Saved.language));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W11_OkWithoutRenamingKeepsTheName_AppsConfiguratorSwitchesTheBuild()
+    {
+        var options = OpenOptions("{\"Name\":\"Ana\",\"userType\":\"Student\"}");
+        UnityHost.Click(In(options, "appsConfiguratorButton"));
+        UnityHost.Step();
+        var row = options.transform.Find("Apps Configurator/Cornelius Composer").GetComponent<AppConfiguratorController>();
+        var icon = Get<Image>(row, "appVersionIcon");
+        Assert.Same(Get<Sprite>(row, "spriteStandalone"), icon.sprite);
+
+        UnityHost.Click(In(row, "buttonRight"));
+        Assert.Same(Get<Sprite>(row, "spriteUWP"), icon.sprite);
+        Assert.Equal("UWP", Saved.buildTypeCC);
+        UnityHost.Click(In(row, "buttonLeft"));
+        UnityHost.Click(In(row, "buttonLeft"));
+        UnityHost.Click(In(options, "buttonOkSecondary"));
+        Assert.False(Get<GameObject>(options, "appsConfiguratorTab").activeSelf);
+
+        UnityHost.Click(In(options, "OK Button"));
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(("Ana", "UWP", "Standalone"), (Saved.Name, Saved.buildTypeCC, Saved.buildTypeBC));
+    }
+
+    [Fact]
+    public void W11_EducatorsSetTheAlerts_BehaviourSwitchLocksThePlanets()
+    {
+        var options = OpenOptions("{\"userType\":\"Educator\",\"educatorSeenTour\":true,\"behaviourControllerMovement\":false}");
+        Assert.True(Get<GameObject>(options, "subareaBehaviourController").activeSelf);
+        Assert.True(Get<Button>(options, "behaviourAlertOptionsButton").interactable);
+
+        UnityHost.Click(In(options, "alertOptionsButton"));
+        Assert.False(Get<AwesomeToggle>(options, "toggleAlertMovement").isOn);
+        UnityHost.Click(In(options, "toggleAlertDestroy"));
+        UnityHost.Click(In(options, "buttonOkAlertOptions"));
+        Assert.Equal((false, false, true), (Saved.behaviourControllerDestroy, Saved.behaviourControllerMovement, Saved.behaviourControllerSound));
+        Assert.Equal(0.2f, Get<Slider>(options, "sliderPrimary").value);
+
+        UnityHost.Click(In(options, "behaviourController"));
+        Assert.False(Saved.behaviourController);
+        Assert.False(GameObject.Find("buttonBehaviourBadPlanet").GetComponent<Button>().interactable);
+        Assert.False(Get<Button>(options, "behaviourAlertOptionsButton").interactable);
+        Assert.False(Get<AwesomeToggle>(options, "interlinkedRatings").interactable);
+    }
+
+    [Fact]
+    public void W11_MicrophoneListShowsTheDevicesOrIsLocked()
+    {
+        UnityHost.MicrophoneDevices = new[] { "Built-in", "USB Mic" };
+        var options = OpenOptions("{\"microphone\":1}");
+        var dropdown = In(options, "Microphone").GetComponent<TMP_Dropdown>();
+        Assert.Equal(new[] { "Built-in", "USB Mic" }, dropdown.options.Select(o => o.text));
+        Assert.Equal(1, dropdown.value);
+        Assert.True(UnityHost.ChooseOption(dropdown.gameObject, 0));
+        Assert.Equal(0, Saved.microphone);
+
+        UnityHost.Reset();
+        UnityHost.MicrophoneDevices = new string[0];
+        dropdown = In(OpenOptions(null), "Microphone").GetComponent<TMP_Dropdown>();
+        Assert.Equal("No devices available!", Assert.Single(dropdown.options).text);
+        Assert.False(dropdown.interactable);
     }
 }

@@ -26,9 +26,9 @@ public class OptionsDialog : Dialog
 			profileHandler.LoadData();
 
 			OptionsDialogController optionsDialogController = new OptionsDialogController();
-			// The name comes from the static field set by ChangeUserName; if it was never set, it
-			// is null here.
-			ProfileHandler.loadedProfileData.Name = OptionsDialogController.username;
+			// The name comes from the static field set by ChangeUserName; if it was never set, the
+			// saved name stays.
+			ProfileHandler.loadedProfileData.Name = OptionsDialogController.username ?? ProfileHandler.loadedProfileData.Name;
 
             ProfileHandler.SaveDataToJson();
 
