@@ -609,4 +609,39 @@ public class HubWorldTests : HostTest
         Assert.Equal("No devices available!", Assert.Single(dropdown.options).text);
         Assert.False(dropdown.interactable);
     }
+
+    // ---- W12 credits ----
+
+    [Fact]
+    public void W12_CreditsFromOptionsScrollToTheEndInFifteenSecondsThenClose()
+    {
+        var options = OpenOptions(null);
+        UnityHost.Click(In(options, "creditsButton"));
+        Assert.Equal("Dialogs/Credits", UnityHost.Instantiated.Last());
+        var credits = UnityEngine.Object.FindObjectOfType<CreditsDialog>();
+        var scroll = credits.GetComponentInChildren<ScrollRect>();
+        UnityHost.RunFrames(2);
+        Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
+
+        UnityHost.RunSeconds(8f);
+        Assert.InRange(scroll.verticalNormalizedPosition, 0.45f, 0.55f);
+        UnityHost.RunSeconds(7.2f);
+        Assert.True(credits != null);
+        UnityHost.RunSeconds(0.6f);
+        Assert.True(credits == null);
+        Assert.True(options != null);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W12_BackClosesTheCreditsBeforeTheEnd()
+    {
+        var credits = CreditsDialog.Create();
+        UnityHost.RunSeconds(3f);
+        UnityHost.Click(credits.transform.Find("Back Button").gameObject);
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(credits == null);
+        UnityHost.RunSeconds(13f);
+        Assert.Empty(UnityHost.Errors);
+    }
 }
