@@ -644,4 +644,69 @@ public class HubWorldTests : HostTest
         UnityHost.RunSeconds(13f);
         Assert.Empty(UnityHost.Errors);
     }
+
+    // ---- W13 portal, donation and message dialogs ----
+
+    [Fact]
+    public void W13_PortalFromTheWorldGreetsTheEducatorAndOpensSignupAndLogin()
+    {
+        LoadProfile("{\"userType\":\"Educator\",\"educatorSeenTour\":true}");
+        OpenWorld();
+        UnityHost.Click(GameObject.Find("buttonPortal"));
+        UnityHost.RunFrames(2);
+
+        var portal = UnityEngine.Object.FindObjectOfType<PortalDialogController>();
+        Assert.Equal(Language.Get("portal-dialog-educator-title"), Text(portal, "dialogTitle").text);
+        Assert.Equal(Language.Get("portal-dialog-educator-text"), Text(portal, "dialogText").text);
+        SignupLoginClose(portal);
+    }
+
+    /// <summary>Both buttons open the portal's pages; the close button closes the dialog.</summary>
+    static void SignupLoginClose(Component dialog)
+    {
+        UnityHost.Click(In(dialog, "buttonCreateAccount"));
+        UnityHost.Click(In(dialog, "buttonLogin"));
+        Assert.Equal(new[] { "https://portal.example/signup", "https://portal.example/login" }, UnityHost.OpenedUrls);
+        UnityHost.Click(In(dialog, "Close Button"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(dialog == null);
+    }
+
+    [Fact]
+    public void W13_PortalTextsFollowTheRole_DonationOpensThePortalPages()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        PortalDialog.Create();
+        UnityHost.RunFrames(2);
+        Assert.Equal(Language.Get("portal-dialog-student-text"), Text(UnityEngine.Object.FindObjectOfType<PortalDialogController>(), "dialogText").text);
+
+        bool exited = false;
+        var donation = DonationDialog.Create(() => exited = true);
+        UnityHost.RunFrames(2);
+        SignupLoginClose(donation);
+        Assert.False(exited);
+    }
+
+    [Fact]
+    public void W13_MessageAndConfirmDialogsShowTheirTextAndAnswerOnce()
+    {
+        int exits = 0, confirms = 0, cancels = 0;
+        var message = AppMessageDialog.Create("Saved.", "", () => exits++);
+        var confirmation = AppConfirmationDialog.Create("Sure?", () => confirms++, () => cancels++);
+        var confirm = ConfirmDialog.Create("Delete the recording?", () => confirms++);
+        var info = MessageDialog.Create("Done.", () => exits++);
+        var lessons = LessonsDialog.Create();
+        UnityHost.RunFrames(2);
+        string Shown(Component dialog, string child) => In(dialog, child).GetComponent<TextMeshProUGUI>().text;
+        Assert.Equal(("Saved.", "Sure?", "Delete the recording?", "Done."),
+            (Shown(message, "Message"), Shown(confirmation, "Text"), Shown(confirm, "Message"), Shown(info, "Message")));
+
+        foreach (var (dialog, button) in new (Component, string)[] { (message, "Button"), (message, "Button"), (confirmation, "Cancel Button"),
+            (confirmation, "Confirm Button"), (confirm, "Confirm Button"), (info, "Button"), (lessons, "OK Button") })
+            UnityHost.Click(In(dialog, button));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal((2, 1, 1), (exits, confirms, cancels));
+        Assert.True(message == null && confirmation == null && confirm == null && info == null && lessons == null);
+        Assert.Empty(UnityHost.Errors);
+    }
 }
