@@ -29,6 +29,7 @@ public class HubWorldTests : HostTest
     public override void Dispose()
     {
         Environment.SetEnvironmentVariable("PATH", HostPath);
+        Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", null);
         base.Dispose();
     }
 
@@ -36,18 +37,18 @@ public class HubWorldTests : HostTest
     /// The programs started (their path and arguments), as the stand-in programs note them; an
     /// explorer.exe stand-in (a copy of one) is put on the PATH first.
     /// </summary>
-    static Func<string[]> RecordLaunches()
+    static Func<int, string[]> RecordLaunches()
     {
         string log = Path.Combine(UnityHost.DataFolder, "launched.txt"), host = Path.Combine(UnityHost.DataFolder, "host");
         Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", log);
         Directory.CreateDirectory(host);
         File.Copy(Path.Combine(Application.streamingAssetsPath, "cyrolia-apps", "hello-music", "Hello Music.exe"), Path.Combine(host, "explorer.exe"));
         Environment.SetEnvironmentVariable("PATH", host + Path.PathSeparator + HostPath);
-        return () =>
+        return count =>
         {
-            for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
-            System.Threading.Thread.Sleep(100);
-            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            string[] lines() => File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            for (int i = 0; i < 100 && lines().Length < count; i++) System.Threading.Thread.Sleep(50);
+            return lines();
         };
     }
 
@@ -63,7 +64,8 @@ public class HubWorldTests : HostTest
 
     static TextMeshProUGUI Text(Component dialog, string field) => Get<TextMeshProUGUI>(dialog, field);
 
-    static string[] AppButtons = { "buttonBabyComposer", "buttonHelloMusic", "buttonRhythmicVillage", "buttonFluteMaster",
+    /// <summary>The world's app buttons in the search's group order.</summary>
+    static readonly string[] AppButtons = { "buttonBabyComposer", "buttonHelloMusic", "buttonRhythmicVillage", "buttonFluteMaster",
         "buttonCorneliusComposer", "buttonHarmonyCity", "buttonAstroWhack" };
 
     /// <summary>
@@ -255,8 +257,15 @@ public class HubWorldTests : HostTest
 
         Play(Preview("buttonRhythmicVillage"));
 
-        var line = Assert.Single(launched());
+        var line = Assert.Single(launched(1));
         Assert.EndsWith(Path.Combine("cyrolia-apps", "rhythmic-village", "Rhythmic Village.exe"), line.Trim());
+
+        // Harmony City shows "Soon" in place of its label, yet Play still starts it.
+        var soon = Preview("buttonHarmonyCity");
+        Assert.True(In(soon, "Play Now Button/Soon").activeSelf);
+        Assert.False(In(soon, "Play Now Button/Button Text").activeSelf);
+        Play(soon);
+        Assert.EndsWith(Path.Combine("cyrolia-apps", "harmony-city", "Harmony City.exe"), launched(2).Last().Trim());
         Assert.Empty(UnityHost.Errors);
     }
 
@@ -272,7 +281,7 @@ public class HubWorldTests : HostTest
 
         Assert.Equal(new[] { "shell:AppsFolder\\Cyrolia.BabyComposer-Becomethenextmusicprodigy_avrvw92ebwzvp!App",
             "shell:AppsFolder\\Cyrolia.CorneliusComposerforSchools_avrvw92ebwzvp!App" },
-            launched().Select(l => l.Substring(l.IndexOf("explorer.exe ") + 13)));
+            launched(2).Select(l => l.Substring(l.IndexOf("explorer.exe ") + 13)));
     }
 
     [Fact]
