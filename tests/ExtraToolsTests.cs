@@ -187,12 +187,12 @@ public class ExtraToolsTests : HostTest
         UnityHost.Step();
         var confirm = UnityEngine.Object.FindObjectOfType<ConfirmDialog>();
         Assert.Equal("Do you want to delete this recording?", Get<TextMeshProUGUI>(confirm, "messageTextObject").text);
-        Press(confirm.transform.Find("Cancel").gameObject);
+        Press(confirm.transform.Find("Cancel Button").gameObject);
         Assert.Single(Directory.GetFiles(Recordings));
 
         Click(row, "buttonDeleteFile");
         UnityHost.Step();
-        Press(UnityEngine.Object.FindObjectsOfType<ConfirmDialog>().Last().transform.Find("Confirm").gameObject);
+        Press(UnityEngine.Object.FindObjectsOfType<ConfirmDialog>().Last().transform.Find("Confirm Button").gameObject);
         UnityHost.RunSeconds(1.2f);
         Assert.Empty(Directory.GetFiles(Recordings));
         Assert.Empty(Rows(recorder));

@@ -29,6 +29,7 @@ public class HubWorldTests : HostTest
     public override void Dispose()
     {
         Environment.SetEnvironmentVariable("PATH", HostPath);
+        Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", null);
         base.Dispose();
     }
 
@@ -36,18 +37,18 @@ public class HubWorldTests : HostTest
     /// The programs started (their path and arguments), as the stand-in programs note them; an
     /// explorer.exe stand-in (a copy of one) is put on the PATH first.
     /// </summary>
-    static Func<string[]> RecordLaunches()
+    static Func<int, string[]> RecordLaunches()
     {
         string log = Path.Combine(UnityHost.DataFolder, "launched.txt"), host = Path.Combine(UnityHost.DataFolder, "host");
         Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", log);
         Directory.CreateDirectory(host);
         File.Copy(Path.Combine(Application.streamingAssetsPath, "cyrolia-apps", "hello-music", "Hello Music.exe"), Path.Combine(host, "explorer.exe"));
         Environment.SetEnvironmentVariable("PATH", host + Path.PathSeparator + HostPath);
-        return () =>
+        return count =>
         {
-            for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
-            System.Threading.Thread.Sleep(100);
-            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            string[] lines() => File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            for (int i = 0; i < 100 && lines().Length < count; i++) System.Threading.Thread.Sleep(50);
+            return lines();
         };
     }
 
@@ -63,12 +64,14 @@ public class HubWorldTests : HostTest
 
     static TextMeshProUGUI Text(Component dialog, string field) => Get<TextMeshProUGUI>(dialog, field);
 
-    static string[] AppButtons = { "buttonBabyComposer", "buttonHelloMusic", "buttonRhythmicVillage", "buttonFluteMaster",
+    /// <summary>The world's app buttons in the search's group order.</summary>
+    static readonly string[] AppButtons = { "buttonBabyComposer", "buttonHelloMusic", "buttonRhythmicVillage", "buttonFluteMaster",
         "buttonCorneliusComposer", "buttonHarmonyCity", "buttonAstroWhack" };
 
     /// <summary>
     /// The world map: its controller on "Controller", the app buttons, the notifications (welcome
-    /// and the balloon), the click blocker, the planets, the tour and the countdown.
+    /// and the balloon), the click blocker, the planets, the behaviour stars, the tour and the
+    /// countdown.
     /// </summary>
     static WorldSceneController OpenWorld(bool withSidebar = false)
     {
@@ -110,6 +113,7 @@ public class HubWorldTests : HostTest
         var blocker = Ui("Wom Click Blocker", root.transform, typeof(Image), typeof(Button));
         blocker.SetActive(false);
         Set(world, "womClickBlocker", blocker);
+        Ui("Behaviour Controller", root.transform, typeof(StarsController));
         var countdown = Ui("Countdown", root.transform);
         countdown.SetActive(false);
         Set(world, "countdownObj", countdown);
@@ -253,8 +257,15 @@ public class HubWorldTests : HostTest
 
         Play(Preview("buttonRhythmicVillage"));
 
-        var line = Assert.Single(launched());
+        var line = Assert.Single(launched(1));
         Assert.EndsWith(Path.Combine("cyrolia-apps", "rhythmic-village", "Rhythmic Village.exe"), line.Trim());
+
+        // Harmony City shows "Soon" in place of its label, yet Play still starts it.
+        var soon = Preview("buttonHarmonyCity");
+        Assert.True(In(soon, "Play Now Button/Soon").activeSelf);
+        Assert.False(In(soon, "Play Now Button/Button Text").activeSelf);
+        Play(soon);
+        Assert.EndsWith(Path.Combine("cyrolia-apps", "harmony-city", "Harmony City.exe"), launched(2).Last().Trim());
         Assert.Empty(UnityHost.Errors);
     }
 
@@ -270,7 +281,7 @@ public class HubWorldTests : HostTest
 
         Assert.Equal(new[] { "shell:AppsFolder\\Cyrolia.BabyComposer-Becomethenextmusicprodigy_avrvw92ebwzvp!App",
             "shell:AppsFolder\\Cyrolia.CorneliusComposerforSchools_avrvw92ebwzvp!App" },
-            launched().Select(l => l.Substring(l.IndexOf("explorer.exe ") + 13)));
+            launched(2).Select(l => l.Substring(l.IndexOf("explorer.exe ") + 13)));
     }
 
     [Fact]
@@ -501,5 +512,210 @@ public class HubWorldTests : HostTest
         Assert.Equal(("", Language.Get("view-nothing"), 0), (Shown(), text.text, Saved.appViewOptions));
         UnityHost.Click(GameObject.Find("View Options/buttonLeft"));
         Assert.Equal(("App Name", Language.Get("view-names"), 3), (Shown(), text.text, Saved.appViewOptions));
+    }
+
+    // ---- W11 options ----
+
+    static OptionsDialogController OpenOptions(string profile)
+    {
+        LoadProfile(profile);
+        OpenWorld(withSidebar: true);
+        UnityHost.Click(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunFrames(2);
+        return UnityEngine.Object.FindObjectOfType<OptionsDialogController>();
+    }
+
+    static GameObject In(Component dialog, string path) => dialog.transform.Find(path).gameObject;
+
+    [Fact]
+    public void W11_OptionsRenameTurnSoundsOffChangeLanguage_OkSavesTheName()
+    {
+        var options = OpenOptions("{\"Name\":\"Ana\",\"userType\":\"Student\"}");
+        Assert.Equal("Dialogs/Options", UnityHost.Instantiated.Last());
+        Assert.Equal(("Ana", "v1.0.0"), (Text(options, "savedUsername").text, Text(options, "appVersion").text));
+        Assert.True(Saved.seenDiscountsButton);
+
+        UnityHost.Click(In(options, "changeUsernameButton"));
+        Type(In(options, "Name Input Object/Name Input"), "\b\b\bRui");
+        UnityHost.Click(In(options, "Name Input Object/Submit"));
+        Assert.Equal("Rui", Text(options, "savedUsername").text);
+
+        UnityHost.Click(In(options, "soundsEffects"));
+        Assert.False(Saved.soundEffects);
+        Assert.False(GameObject.Find("buttonBehaviourGoodPlanet").GetComponent<ButtonAddons>().EnableSounds);
+        UnityHost.Click(In(options, "soundsAmbience"));
+        Assert.False(GameObject.Find("Ambience Sound").GetComponent<AudioSource>().enabled);
+
+        Assert.True(UnityHost.ChooseOption(In(options, "Language"), 1));
+        Assert.Equal(("pt-PT", "pt_pt"), (Language.Zone, Saved.language));
+        Assert.Same(Get<Sprite>(options, "flagPt_pt"), Get<Image>(options, "flag").sprite);
+
+        UnityHost.Click(In(options, "OK Button"));
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(options == null);
+        Assert.Equal(("Rui", false, false, "pt_pt"), (Saved.Name, Saved.soundEffects, Saved.soundAmbience, Saved.language));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W11_OkWithoutRenamingKeepsTheName_AppsConfiguratorSwitchesTheBuild()
+    {
+        var options = OpenOptions("{\"Name\":\"Ana\",\"userType\":\"Student\"}");
+        UnityHost.Click(In(options, "appsConfiguratorButton"));
+        UnityHost.Step();
+        var row = options.transform.Find("Apps Configurator/Cornelius Composer").GetComponent<AppConfiguratorController>();
+        var icon = Get<Image>(row, "appVersionIcon");
+        Assert.Same(Get<Sprite>(row, "spriteStandalone"), icon.sprite);
+
+        UnityHost.Click(In(row, "buttonRight"));
+        Assert.Same(Get<Sprite>(row, "spriteUWP"), icon.sprite);
+        Assert.Equal("UWP", Saved.buildTypeCC);
+        UnityHost.Click(In(row, "buttonLeft"));
+        UnityHost.Click(In(row, "buttonLeft"));
+        UnityHost.Click(In(options, "buttonOkSecondary"));
+        Assert.False(Get<GameObject>(options, "appsConfiguratorTab").activeSelf);
+
+        UnityHost.Click(In(options, "OK Button"));
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(("Ana", "UWP", "Standalone"), (Saved.Name, Saved.buildTypeCC, Saved.buildTypeBC));
+    }
+
+    [Fact]
+    public void W11_EducatorsSetTheAlerts_BehaviourSwitchLocksThePlanets()
+    {
+        var options = OpenOptions("{\"userType\":\"Educator\",\"educatorSeenTour\":true,\"behaviourControllerMovement\":false}");
+        Assert.True(Get<GameObject>(options, "subareaBehaviourController").activeSelf);
+        Assert.True(Get<Button>(options, "behaviourAlertOptionsButton").interactable);
+
+        UnityHost.Click(In(options, "alertOptionsButton"));
+        Assert.False(Get<AwesomeToggle>(options, "toggleAlertMovement").isOn);
+        UnityHost.Click(In(options, "toggleAlertDestroy"));
+        UnityHost.Click(In(options, "buttonOkAlertOptions"));
+        Assert.Equal((false, false, true), (Saved.behaviourControllerDestroy, Saved.behaviourControllerMovement, Saved.behaviourControllerSound));
+        Assert.Equal(0.2f, Get<Slider>(options, "sliderPrimary").value);
+
+        UnityHost.Click(In(options, "behaviourController"));
+        Assert.False(Saved.behaviourController);
+        Assert.False(GameObject.Find("buttonBehaviourBadPlanet").GetComponent<Button>().interactable);
+        Assert.False(Get<Button>(options, "behaviourAlertOptionsButton").interactable);
+        Assert.False(Get<AwesomeToggle>(options, "interlinkedRatings").interactable);
+    }
+
+    [Fact]
+    public void W11_MicrophoneListShowsTheDevicesOrIsLocked()
+    {
+        UnityHost.MicrophoneDevices = new[] { "Built-in", "USB Mic" };
+        var options = OpenOptions("{\"microphone\":1}");
+        var dropdown = In(options, "Microphone").GetComponent<TMP_Dropdown>();
+        Assert.Equal(new[] { "Built-in", "USB Mic" }, dropdown.options.Select(o => o.text));
+        Assert.Equal(1, dropdown.value);
+        Assert.True(UnityHost.ChooseOption(dropdown.gameObject, 0));
+        Assert.Equal(0, Saved.microphone);
+
+        UnityHost.Reset();
+        UnityHost.MicrophoneDevices = new string[0];
+        dropdown = In(OpenOptions(null), "Microphone").GetComponent<TMP_Dropdown>();
+        Assert.Equal("No devices available!", Assert.Single(dropdown.options).text);
+        Assert.False(dropdown.interactable);
+    }
+
+    // ---- W12 credits ----
+
+    [Fact]
+    public void W12_CreditsFromOptionsScrollToTheEndInFifteenSecondsThenClose()
+    {
+        var options = OpenOptions(null);
+        UnityHost.Click(In(options, "creditsButton"));
+        Assert.Equal("Dialogs/Credits", UnityHost.Instantiated.Last());
+        var credits = UnityEngine.Object.FindObjectOfType<CreditsDialog>();
+        var scroll = credits.GetComponentInChildren<ScrollRect>();
+        UnityHost.RunFrames(2);
+        Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
+
+        UnityHost.RunSeconds(8f);
+        Assert.InRange(scroll.verticalNormalizedPosition, 0.45f, 0.55f);
+        UnityHost.RunSeconds(7.2f);
+        Assert.True(credits != null);
+        UnityHost.RunSeconds(0.6f);
+        Assert.True(credits == null);
+        Assert.True(options != null);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void W12_BackClosesTheCreditsBeforeTheEnd()
+    {
+        var credits = CreditsDialog.Create();
+        UnityHost.RunSeconds(3f);
+        UnityHost.Click(credits.transform.Find("Back Button").gameObject);
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(credits == null);
+        UnityHost.RunSeconds(13f);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    // ---- W13 portal, donation and message dialogs ----
+
+    [Fact]
+    public void W13_PortalFromTheWorldGreetsTheEducatorAndOpensSignupAndLogin()
+    {
+        LoadProfile("{\"userType\":\"Educator\",\"educatorSeenTour\":true}");
+        OpenWorld();
+        UnityHost.Click(GameObject.Find("buttonPortal"));
+        UnityHost.RunFrames(2);
+
+        var portal = UnityEngine.Object.FindObjectOfType<PortalDialogController>();
+        Assert.Equal(Language.Get("portal-dialog-educator-title"), Text(portal, "dialogTitle").text);
+        Assert.Equal(Language.Get("portal-dialog-educator-text"), Text(portal, "dialogText").text);
+        SignupLoginClose(portal);
+    }
+
+    /// <summary>Both buttons open the portal's pages; the close button closes the dialog.</summary>
+    static void SignupLoginClose(Component dialog)
+    {
+        UnityHost.Click(In(dialog, "buttonCreateAccount"));
+        UnityHost.Click(In(dialog, "buttonLogin"));
+        Assert.Equal(new[] { "https://portal.example/signup", "https://portal.example/login" }, UnityHost.OpenedUrls);
+        UnityHost.Click(In(dialog, "Close Button"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.True(dialog == null);
+    }
+
+    [Fact]
+    public void W13_PortalTextsFollowTheRole_DonationOpensThePortalPages()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        PortalDialog.Create();
+        UnityHost.RunFrames(2);
+        Assert.Equal(Language.Get("portal-dialog-student-text"), Text(UnityEngine.Object.FindObjectOfType<PortalDialogController>(), "dialogText").text);
+
+        bool exited = false;
+        var donation = DonationDialog.Create(() => exited = true);
+        UnityHost.RunFrames(2);
+        SignupLoginClose(donation);
+        Assert.False(exited);
+    }
+
+    [Fact]
+    public void W13_MessageAndConfirmDialogsShowTheirTextAndAnswerOnce()
+    {
+        int exits = 0, confirms = 0, cancels = 0;
+        var message = AppMessageDialog.Create("Saved.", "", () => exits++);
+        var confirmation = AppConfirmationDialog.Create("Sure?", () => confirms++, () => cancels++);
+        var confirm = ConfirmDialog.Create("Delete the recording?", () => confirms++);
+        var info = MessageDialog.Create("Done.", () => exits++);
+        var lessons = LessonsDialog.Create();
+        UnityHost.RunFrames(2);
+        string Shown(Component dialog, string child) => In(dialog, child).GetComponent<TextMeshProUGUI>().text;
+        Assert.Equal(("Saved.", "Sure?", "Delete the recording?", "Done."),
+            (Shown(message, "Message"), Shown(confirmation, "Text"), Shown(confirm, "Message"), Shown(info, "Message")));
+
+        foreach (var (dialog, button) in new (Component, string)[] { (message, "Button"), (message, "Button"), (confirmation, "Cancel Button"),
+            (confirmation, "Confirm Button"), (confirm, "Confirm Button"), (info, "Button"), (lessons, "OK Button") })
+            UnityHost.Click(In(dialog, button));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal((2, 1, 1), (exits, confirms, cancels));
+        Assert.True(message == null && confirmation == null && confirm == null && info == null && lessons == null);
+        Assert.Empty(UnityHost.Errors);
     }
 }
