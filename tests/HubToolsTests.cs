@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -593,8 +597,11 @@ public class HubToolsTests : HostTest
         }
     }
 
+    readonly System.Collections.Generic.List<HttpListener> servers = new System.Collections.Generic.List<HttpListener>();
+
     public override void Dispose()
     {
+        foreach (var server in servers) server.Close();
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
         base.Dispose();
     }
@@ -695,5 +702,142 @@ public class HubToolsTests : HostTest
             Assert.Equal(offered, UnityHost.Instantiated.Count == 1);
             Assert.Equal(visit + 1, Saved.specialOfferCounter);
         }
+    }
+
+    // ---- W19 connection and version check ----
+
+    [Fact]
+    public void W19_OfflineTheConnectionCheckHidesWhatNeedsTheInternet()
+    {
+        LoadProfile();
+        var root = Ui("App Info", null);
+        root.SetActive(false);
+        var check = root.AddComponent<InternetConnectionCheck>();
+        Set(check, "internetConnectionRequired", Ui("Connection Required", root.transform, typeof(TextMeshProUGUI)));
+        Set(check, "buttonOnlineLessons", Ui("Online Lessons", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        root.SetActive(true);
+        InternetConnectionCheck.isInternetAvailable = true;
+
+        check.StartCoroutine(check.CheckInternetAccess());
+        UnityHost.RunFrames(2);
+        Assert.False(InternetConnectionCheck.isInternetAvailable);
+        Assert.Equal("Internet Connection Required to Watch the App Trailer!", GameObject.Find("Connection Required").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(Get<GameObject>(check, "videoPlayButton").activeSelf);
+        Assert.False(Get<GameObject>(check, "fullscreenButton").activeSelf);
+        Assert.False(Get<Button>(check, "buttonOnlineLessons").interactable);
+        Assert.Equal(new[] { "http://youtube.com" }, UnityHost.RequestedUrls);
+    }
+
+    /// <summary>Serves body to every request on a free port of 127.0.0.1; returns the URL.</summary>
+    string Serve(string body)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var listener = new HttpListener();
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        servers.Add(listener);
+        Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                var bytes = Encoding.UTF8.GetBytes(body);
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        });
+        return $"http://127.0.0.1:{port}/standalone_win.txt?";
+    }
+
+    /// <summary>The world's version checker; its URL setting points at the given server when one is given.</summary>
+    static AppMessageDialog CheckVersion(string url = null)
+    {
+        var go = new GameObject("Version Checker");
+        go.SetActive(false);
+        var checker = go.AddComponent<VersionAutoChecker>();
+        if (url != null) checker.versionUrl = url;
+        go.SetActive(true);
+        UnityHost.RunSeconds(3f);
+        return UnityEngine.Object.FindObjectOfType<AppMessageDialog>();
+    }
+
+    static string MessageOf(AppMessageDialog dialog) => dialog.transform.Find("Message").GetComponent<TextMeshProUGUI>().text;
+
+    const string Installer = "https://downloads.example/wom-download/builds/World%20of%20Music%20Installer%20(Windows).exe";
+
+    [Fact]
+    public void W19_ANewerVersionOnTheServerOffersTheUpdate_AndAGoodCheckRestartsTheOfflineAllowance()
+    {
+        LoadProfile("{\"dateLastTimeInternetConnected\":\"2000/01/01\"}");
+        var dialog = CheckVersion(Serve("1.1.0"));
+        Assert.StartsWith("http://127.0.0.1:", UnityHost.RequestedUrls.Single());
+        Assert.Equal(Language.Get("version-new-found"), MessageOf(dialog));
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeInternetConnected);
+
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { Installer }, UnityHost.OpenedUrls);
+        Assert.False(UnityHost.QuitRequested);
+    }
+
+    [Fact]
+    public void W19_TheSameVersionSaysNothing_AndXForcesTheUpdateAndQuits()
+    {
+        LoadProfile();
+        Assert.Null(CheckVersion(Serve("1.0.0")));
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeInternetConnected);
+
+        UnityHost.Reset(UnityHost.DataFolder);
+        LoadProfile();
+        var dialog = CheckVersion(Serve("X"));
+        Assert.Equal(Language.Get("version-outdated"), MessageOf(dialog));
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { Installer }, UnityHost.OpenedUrls);
+        UnityHost.RunSeconds(1.6f);
+        Assert.True(UnityHost.QuitRequested);
+    }
+
+    [Fact]
+    public void W19_OfflineTheAppCountsFifteenDaysThenStopsAtEveryStart()
+    {
+        LoadProfile();
+        var dialog = CheckVersion();
+        Assert.Equal(Language.Get("version-cant-check-updates") + "15</b>", MessageOf(dialog));
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeInternetConnected);
+
+        var tenDaysAgo = DateTime.Now.AddDays(-10).ToString("yyyy/MM/dd");
+        UnityHost.Reset(UnityHost.DataFolder);
+        LoadProfile("{\"dateLastTimeInternetConnected\":\"" + tenDaysAgo + "\"}");
+        Assert.EndsWith("5</b>", MessageOf(CheckVersion()));
+
+        // Past the allowance both ways out of the message quit, and the next start is no different.
+        var sixteenDaysAgo = DateTime.Now.AddDays(-16).ToString("yyyy/MM/dd");
+        File.WriteAllText(ProfilePath, "{\"dateLastTimeInternetConnected\":\"" + sixteenDaysAgo + "\"}");
+        for (int start = 0; start < 2; start++)
+        {
+            UnityHost.Reset(UnityHost.DataFolder);
+            LoadProfile();
+            dialog = CheckVersion();
+            Assert.Equal(Language.Get("version-outdated"), MessageOf(dialog));
+            Assert.Equal(sixteenDaysAgo, Saved.dateLastTimeInternetConnected);
+            UnityHost.Click(dialog.transform.Find("Button").gameObject);
+            UnityHost.Step();
+            Assert.True(UnityHost.QuitRequested);
+            Assert.Empty(UnityHost.OpenedUrls);
+        }
+    }
+
+    [Fact]
+    public void W19_AConnectionDateInTheFutureEndsTheOfflineTimeAndSendsToTheInstaller()
+    {
+        LoadProfile("{\"dateLastTimeInternetConnected\":\"" + DateTime.Now.AddDays(3).ToString("yyyy/MM/dd") + "\"}");
+        var dialog = CheckVersion();
+        Assert.Equal(Language.Get("version-offline-timelimit"), MessageOf(dialog));
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { Installer }, UnityHost.OpenedUrls);
+        UnityHost.RunSeconds(1.6f);
+        Assert.True(UnityHost.QuitRequested);
     }
 }

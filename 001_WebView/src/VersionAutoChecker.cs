@@ -10,11 +10,10 @@ public class VersionAutoChecker : MonoBehaviour
     string updatedVersion;
     string deviceVersion;
 
-    public string versionUrl;
+    public string versionUrl = "https://updates.example/womlauncher/versionchecker/beta/standalone_win.txt?";
 
     public void Start()
     {
-        versionUrl = "https://updates.example/womlauncher/versionchecker/beta/standalone_win.txt?";
         // A random query value makes every request look new to caches, so the file is fetched
         // fresh.
         versionUrl = versionUrl + UnityEngine.Random.Range(0, 99999999);
