@@ -840,4 +840,188 @@ public class HubToolsTests : HostTest
         UnityHost.RunSeconds(1.6f);
         Assert.True(UnityHost.QuitRequested);
     }
+
+    // ---- W20 world animations and avatar press ----
+
+    [Fact]
+    public void W20_GeneratedCloudsDriftLeftAndWrapAroundWithNewLooks()
+    {
+        var template = new GameObject("Cloud").AddComponent<Cloud>();
+        template.transform.position = new Vector3(0, -5000, 0);
+        var layerObj = new GameObject("Cloud Layer");
+        layerObj.SetActive(false);
+        var layer = layerObj.AddComponent<CloudLayerGenerated>();
+        layer.Prefab = template;
+        layer.NumClouds = 3;
+        layer.ValidSpeedRange = new Vector2(100, 200);
+        layer.ValidScaleRange = new Vector2(0.5f, 1);
+        layer.ValidHeightRange = new Vector2(100, 300);
+        layerObj.SetActive(true);
+        UnityHost.Step();
+
+        Assert.Equal(3, layer.Clouds.Count);
+        Assert.All(layer.Clouds, c =>
+        {
+            Assert.Same(layerObj.transform, c.transform.parent);
+            Assert.InRange(c.Speed, 100, 200);
+            Assert.InRange(c.transform.localPosition.x, -1950, 3900);
+            Assert.InRange(c.transform.localPosition.y, 100, 300);
+            Assert.InRange(c.transform.localScale.x, 0.5f, 1);
+        });
+        var cloud = layer.Clouds[0];
+        float x = cloud.transform.position.x;
+        UnityHost.RunFrames(60);
+        Assert.Equal(x - cloud.Speed, cloud.transform.position.x, 1);
+
+        cloud.transform.position = new Vector3(-3899, 150, 0);
+        cloud.Speed = 500;
+        UnityHost.Step();
+        Assert.Equal(3900, cloud.transform.position.x);
+        Assert.InRange(cloud.Speed, 100, 200);
+        Assert.Equal(new Vector3(0, -5000, 0), template.transform.position);
+    }
+
+    /// <summary>The world's avatar button with what its press reaches: the balloon, the sidebar's panels, the studio's scene change.</summary>
+    static GameObject BuildAvatarButton(out NotificationBalloonsController balloon, out SidebarController sidebar)
+    {
+        BuildTourAndBalloon(out balloon);
+        var root = Ui("World Avatar", null, typeof(Canvas));
+        root.SetActive(false);
+        var tools = Ui("Sidebar", null);
+        tools.SetActive(false);
+        sidebar = tools.AddComponent<SidebarController>();
+        var avatar = Ui("Avatar", root.transform, typeof(Image));
+        var handler = avatar.AddComponent<AvatarClickHandler>();
+        Set(handler, "NotificationBalloonsController", balloon);
+        Set(handler, "SceneTransitions", root.AddComponent<SceneTransitions>());
+        Set(handler, "whiteOverlay", Ui("White Overlay", root.transform, typeof(Image)));
+        Set(handler, "SidebarController", sidebar);
+        Set(handler, "extraToolsController", tools.AddComponent<ExtraToolsController>());
+        Set(handler, "labelsController", tools.AddComponent<LabelsController>());
+        root.SetActive(true);
+        return avatar;
+    }
+
+    [Fact]
+    public void W20_AShortTapOnTheAvatarShowsTheBalloonAndClosesSidebarPanels_ALongPressOpensTheStudio()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        var avatar = BuildAvatarButton(out var balloon, out var sidebar);
+        UnityHost.RunSeconds(11f);
+        Assert.False(balloon.gameObject.activeSelf);
+        sidebar.isExitSliderVisible = true;
+
+        UnityHost.PointerDown(avatar);
+        UnityHost.RunSeconds(0.5f);
+        UnityHost.PointerUp();
+        Assert.True(balloon.gameObject.activeSelf);
+        Assert.Equal("Hello!\nChoose a planet to start playing.", balloon.messageText.text);
+        Assert.False(sidebar.isExitSliderVisible);
+        Assert.False(Get<GameObject>(avatar.GetComponent<AvatarClickHandler>(), "ExitSlider").activeSelf);
+        UnityHost.RunSeconds(1f);
+        Assert.Empty(UnityHost.ScenesLoaded);
+
+        UnityHost.PointerDown(avatar);
+        UnityHost.RunSeconds(1.1f);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Avatar Studio", 1f));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    static Sprite SpriteOf(int widthPixels, int heightPixels) =>
+        Sprite.Create(new Texture2D(widthPixels, heightPixels), new Rect(0, 0, widthPixels, heightPixels), new Vector2(0.5f, 0.5f));
+
+    [Fact]
+    public void W20_ColoursPingPong_ShadowsFadeWithHeight_AndFollowersSnapToTheirTarget()
+    {
+        var sky = new GameObject("Sky").AddComponent<SpriteRenderer>();
+        sky.color = new Color(1, 1, 1, 0.5f);
+        var changerObj = new GameObject("Colours");
+        changerObj.SetActive(false);
+        var changer = changerObj.AddComponent<ColorChanger>();
+        changer.SpriteRenderers = new System.Collections.Generic.List<SpriteRenderer> { sky };
+        (changer.Color1, changer.Color2) = (Color.black, Color.white);
+        changerObj.SetActive(true);
+
+        var ship = new GameObject("Ship");
+        ship.transform.localScale = new Vector3(2, 2, 1);
+        var shadowObj = new GameObject("Shadow");
+        shadowObj.SetActive(false);
+        shadowObj.transform.localScale = new Vector3(1, 0.5f, 1);
+        var shadow = shadowObj.AddComponent<ShadowController>();
+        shadow.ObjectTransform = ship.transform;
+        Set(shadow, "shadowRenderer", shadowObj.AddComponent<SpriteRenderer>());
+        shadowObj.SetActive(true);
+        var follower = new GameObject("Follower").AddComponent<GameObjectFollow>();
+        follower.Target = ship;
+        UnityHost.Step();
+
+        UnityHost.RunSeconds(0.5f);
+        Assert.InRange(changer.CurrentPercent, 0.5f, 0.55f);
+        Assert.Equal(0.5f, sky.color.a);
+        UnityHost.RunSeconds(1f);
+        Assert.InRange(changer.CurrentPercent, 0.45f, 0.55f);
+        Assert.InRange(sky.color.r, 0.45f, 0.55f);
+
+        ship.transform.localPosition = new Vector3(300, 1000, 0);
+        ship.transform.localScale = new Vector3(4, 4, 1);
+        UnityHost.Step();
+        Assert.Equal(0.9f, shadowObj.GetComponent<SpriteRenderer>().color.a, 3);
+        Assert.Equal(new Vector3(300, 0, 0), shadowObj.transform.localPosition);
+        Assert.Equal(new Vector2(2, 1), (Vector2)shadowObj.transform.localScale);
+        Assert.Equal(ship.transform.position, follower.transform.position);
+    }
+
+    [Fact]
+    public void W20_TheBackgroundStretchesToTheCamera_AndASpriteSitsOnTopOfItsTarget()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        camera.orthographicSize = 5;
+        var background = new GameObject("Background");
+        background.SetActive(false);
+        var backgroundSprite = background.AddComponent<SpriteRenderer>();
+        backgroundSprite.sprite = SpriteOf(200, 100);
+        var stretch = background.AddComponent<SpriteRendererStretchToScreen>();
+        Set(stretch, "spriteRenderer", backgroundSprite);
+        Set(stretch, "worldCamera", camera);
+        background.SetActive(true);
+        var ground = new GameObject("Ground").AddComponent<SpriteRenderer>();
+        ground.sprite = SpriteOf(100, 200);
+        var top = new GameObject("Top");
+        top.AddComponent<SpriteRenderer>().sprite = SpriteOf(100, 100);
+        top.AddComponent<PositionOnTop>().Target = ground;
+        UnityHost.RunFrames(2);
+
+        Assert.Equal(10f / 1080 * 1920 / 2, background.transform.localScale.x, 3);
+        Assert.Equal(10f, background.transform.localScale.y, 3);
+        Assert.Equal(new Vector3(0, 1.5f, 0), top.transform.position);
+
+        UnityHost.ScreenWidth = 1080;
+        ground.transform.position = new Vector3(2, 0, 0);
+        ground.sprite = SpriteOf(100, 400);
+        UnityHost.RunFrames(2);
+        Assert.Equal(5f, background.transform.localScale.x, 3);
+        Assert.Equal(new Vector3(2, 2.5f, 0), top.transform.position);
+    }
+
+    [Fact]
+    public void W20_PoppingStopsWhenItsComponentIsDisabled_AndOrbitingGoesBackHome()
+    {
+        var stars = new GameObject("Stars").AddComponent<ObjectPoppingAnimation>();
+        UnityHost.RunSeconds(0.25f);
+        Assert.NotEqual(Vector3.one, stars.transform.localScale);
+        UnityHost.RunSeconds(0.5f);
+        stars.enabled = false;
+        UnityHost.RunSeconds(1.5f);
+        Assert.Equal(Vector3.one, stars.transform.localScale);
+
+        var planet = new GameObject("Planet");
+        planet.transform.localPosition = new Vector3(10, 20, 0);
+        var orbiting = planet.AddComponent<ObjectOrbiting>();
+        orbiting.horizontalMove = true;
+        UnityHost.RunSeconds(1f);
+        Assert.NotEqual(new Vector3(10, 20, 0), planet.transform.localPosition);
+        Assert.InRange(Vector3.Distance(new Vector3(9.9f, 20, 0), planet.transform.localPosition), 0.099f, 0.101f);
+        orbiting.enabled = false;
+        Assert.Equal(new Vector3(10, 20, 0), planet.transform.localPosition);
+    }
 }

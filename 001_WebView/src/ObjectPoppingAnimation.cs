@@ -10,9 +10,13 @@ public class ObjectPoppingAnimation : MonoBehaviour
     [SerializeField] public float scale = 0.04f;
     private void OnEnable()
     {
-        // Each enable starts a new loop; disabling the component does not stop a coroutine already
-        // running.
+        // Each enable starts a new loop; disabling the component stops it.
         StartCoroutine(ObjectPop());
+    }
+
+    private void OnDisable()
+    {
+        StopAllCoroutines();
     }
 
     private IEnumerator ObjectPop()
