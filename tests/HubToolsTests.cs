@@ -603,6 +603,7 @@ public class HubToolsTests : HostTest
     {
         foreach (var server in servers) server.Close();
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+        Environment.SetEnvironmentVariable("ProgramFiles", null);
         base.Dispose();
     }
 
@@ -1023,5 +1024,67 @@ public class HubToolsTests : HostTest
         Assert.InRange(Vector3.Distance(new Vector3(9.9f, 20, 0), planet.transform.localPosition), 0.099f, 0.101f);
         orbiting.enabled = false;
         Assert.Equal(new Vector3(10, 20, 0), planet.transform.localPosition);
+    }
+
+    // ---- W21 touch keyboard and screen ----
+
+    static object KeyboardStatic(string name) =>
+        typeof(StandaloneTouchKeyboard).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
+    /// <summary>
+    /// Under touch, focus on a text field asks Windows for its touch keyboard (TabTip under the
+    /// 64-bit Program Files); here the launch fails and is caught, so the keyboard stays closed and
+    /// closing it never reaches user32.
+    /// </summary>
+    [Fact]
+    public void W21_UnderTouchFocusOnATextFieldAsksForTheTouchKeyboard()
+    {
+        Environment.SetEnvironmentVariable("ProgramFiles", @"C:\Program Files (x86)");
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        new GameObject("Touch Keyboard").AddComponent<StandaloneTouchKeyboardVisibilityManager>();
+        var input = Ui("Name Input", null, typeof(Image), typeof(TMP_InputField));
+        UnityHost.Step();
+
+        UnityHost.Click(input);
+        UnityHost.Step();
+        Assert.Null(KeyboardStatic("programFiles"));
+
+        UnityHost.SetTouches(new Touch { position = new Vector2(960, 540), phase = TouchPhase.Began });
+        UnityHost.Click(Ui("Elsewhere", null, typeof(Image), typeof(Button)));
+        UnityHost.Step();
+        UnityHost.Click(input);
+        UnityHost.Step();
+        Assert.Equal(@"C:\Program Files", KeyboardStatic("programFiles"));
+        Assert.False((bool)KeyboardStatic("isKeyboardOpen"));
+        UnityHost.Click(GameObject.Find("Elsewhere"));
+        UnityHost.Step();
+        Assert.Empty(UnityHost.Errors);
+        Assert.Throws<DllNotFoundException>(() => ForceLandscape.SetScreenOrientationToLandscape());
+    }
+
+    [Fact]
+    public void W21_ALinkLabelTintsOnHoverAndPressAndOpensItsOwnText()
+    {
+        var label = Ui("Link", null, typeof(TextMeshProUGUI));
+        label.SetActive(false);
+        var text = label.GetComponent<TextMeshProUGUI>();
+        text.color = new Color(0.5f, 0.5f, 0.5f, 1);
+        text.text = "https://www.tonebridge.example/privacy";
+        Set(label.AddComponent<ButtonTextLink>(), "text", text);
+        label.SetActive(true);
+
+        UnityHost.PointerEnter(label);
+        Assert.Equal(0.6f, text.color.r, 3);
+        UnityHost.PointerDown(label);
+        Assert.Equal(0.575f, text.color.r, 3);
+        UnityHost.PointerUp(label);
+        Assert.Equal(0.6f, text.color.r, 3);
+        Assert.Equal(new[] { "https://www.tonebridge.example/privacy" }, UnityHost.OpenedUrls);
+        UnityHost.PointerExit(label);
+        Assert.Equal(0.5f, text.color.r, 3);
+
+        text.text = "";
+        UnityHost.Submit(label);
+        Assert.Single(UnityHost.OpenedUrls);
     }
 }
