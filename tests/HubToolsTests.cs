@@ -872,7 +872,7 @@ public class HubToolsTests : HostTest
         var cloud = layer.Clouds[0];
         float x = cloud.transform.position.x;
         UnityHost.RunFrames(60);
-        Assert.Equal(x - cloud.Speed, cloud.transform.position.x, 1);
+        Assert.InRange(cloud.transform.position.x, x - cloud.Speed - 0.05f, x - cloud.Speed + 0.05f);
 
         cloud.transform.position = new Vector3(-3899, 150, 0);
         cloud.Speed = 500;
