@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -593,9 +597,13 @@ public class HubToolsTests : HostTest
         }
     }
 
+    readonly System.Collections.Generic.List<HttpListener> servers = new System.Collections.Generic.List<HttpListener>();
+
     public override void Dispose()
     {
+        foreach (var server in servers) server.Close();
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+        Environment.SetEnvironmentVariable("ProgramFiles", null);
         base.Dispose();
     }
 
@@ -695,5 +703,388 @@ public class HubToolsTests : HostTest
             Assert.Equal(offered, UnityHost.Instantiated.Count == 1);
             Assert.Equal(visit + 1, Saved.specialOfferCounter);
         }
+    }
+
+    // ---- W19 connection and version check ----
+
+    [Fact]
+    public void W19_OfflineTheConnectionCheckHidesWhatNeedsTheInternet()
+    {
+        LoadProfile();
+        var root = Ui("App Info", null);
+        root.SetActive(false);
+        var check = root.AddComponent<InternetConnectionCheck>();
+        Set(check, "internetConnectionRequired", Ui("Connection Required", root.transform, typeof(TextMeshProUGUI)));
+        Set(check, "buttonOnlineLessons", Ui("Online Lessons", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        root.SetActive(true);
+        InternetConnectionCheck.isInternetAvailable = true;
+
+        check.StartCoroutine(check.CheckInternetAccess());
+        UnityHost.RunFrames(2);
+        Assert.False(InternetConnectionCheck.isInternetAvailable);
+        Assert.Equal("Internet Connection Required to Watch the App Trailer!", GameObject.Find("Connection Required").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(Get<GameObject>(check, "videoPlayButton").activeSelf);
+        Assert.False(Get<GameObject>(check, "fullscreenButton").activeSelf);
+        Assert.False(Get<Button>(check, "buttonOnlineLessons").interactable);
+        Assert.Equal(new[] { "http://youtube.com" }, UnityHost.RequestedUrls);
+    }
+
+    /// <summary>Serves body to every request on a free port of 127.0.0.1; returns the URL.</summary>
+    string Serve(string body)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var listener = new HttpListener();
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        servers.Add(listener);
+        Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                var bytes = Encoding.UTF8.GetBytes(body);
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        });
+        return $"http://127.0.0.1:{port}/standalone_win.txt?";
+    }
+
+    /// <summary>The world's version checker; its URL setting points at the given server when one is given.</summary>
+    static AppMessageDialog CheckVersion(string url = null)
+    {
+        var go = new GameObject("Version Checker");
+        go.SetActive(false);
+        var checker = go.AddComponent<VersionAutoChecker>();
+        if (url != null) checker.versionUrl = url;
+        go.SetActive(true);
+        UnityHost.RunSeconds(3f);
+        return UnityEngine.Object.FindObjectOfType<AppMessageDialog>();
+    }
+
+    static string MessageOf(AppMessageDialog dialog) => dialog.transform.Find("Message").GetComponent<TextMeshProUGUI>().text;
+
+    const string Installer = "https://downloads.example/wom-download/builds/World%20of%20Music%20Installer%20(Windows).exe";
+
+    [Fact]
+    public void W19_ANewerVersionOnTheServerOffersTheUpdate_AndAGoodCheckRestartsTheOfflineAllowance()
+    {
+        LoadProfile("{\"dateLastTimeInternetConnected\":\"2000/01/01\"}");
+        var dialog = CheckVersion(Serve("1.1.0"));
+        Assert.StartsWith("http://127.0.0.1:", UnityHost.RequestedUrls.Single());
+        Assert.Equal(Language.Get("version-new-found"), MessageOf(dialog));
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeInternetConnected);
+
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { Installer }, UnityHost.OpenedUrls);
+        Assert.False(UnityHost.QuitRequested);
+    }
+
+    [Fact]
+    public void W19_TheSameVersionSaysNothing_AndXForcesTheUpdateAndQuits()
+    {
+        LoadProfile();
+        Assert.Null(CheckVersion(Serve("1.0.0")));
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeInternetConnected);
+
+        UnityHost.Reset(UnityHost.DataFolder);
+        LoadProfile();
+        var dialog = CheckVersion(Serve("X"));
+        Assert.Equal(Language.Get("version-outdated"), MessageOf(dialog));
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { Installer }, UnityHost.OpenedUrls);
+        UnityHost.RunSeconds(1.6f);
+        Assert.True(UnityHost.QuitRequested);
+    }
+
+    [Fact]
+    public void W19_OfflineTheAppCountsFifteenDaysThenStopsAtEveryStart()
+    {
+        LoadProfile();
+        var dialog = CheckVersion();
+        Assert.Equal(Language.Get("version-cant-check-updates") + "15</b>", MessageOf(dialog));
+        Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Saved.dateLastTimeInternetConnected);
+
+        var tenDaysAgo = DateTime.Now.AddDays(-10).ToString("yyyy/MM/dd");
+        UnityHost.Reset(UnityHost.DataFolder);
+        LoadProfile("{\"dateLastTimeInternetConnected\":\"" + tenDaysAgo + "\"}");
+        Assert.EndsWith("5</b>", MessageOf(CheckVersion()));
+
+        // Past the allowance both ways out of the message quit, and the next start is no different.
+        var sixteenDaysAgo = DateTime.Now.AddDays(-16).ToString("yyyy/MM/dd");
+        File.WriteAllText(ProfilePath, "{\"dateLastTimeInternetConnected\":\"" + sixteenDaysAgo + "\"}");
+        for (int start = 0; start < 2; start++)
+        {
+            UnityHost.Reset(UnityHost.DataFolder);
+            LoadProfile();
+            dialog = CheckVersion();
+            Assert.Equal(Language.Get("version-outdated"), MessageOf(dialog));
+            Assert.Equal(sixteenDaysAgo, Saved.dateLastTimeInternetConnected);
+            UnityHost.Click(dialog.transform.Find("Button").gameObject);
+            UnityHost.Step();
+            Assert.True(UnityHost.QuitRequested);
+            Assert.Empty(UnityHost.OpenedUrls);
+        }
+    }
+
+    [Fact]
+    public void W19_AConnectionDateInTheFutureEndsTheOfflineTimeAndSendsToTheInstaller()
+    {
+        LoadProfile("{\"dateLastTimeInternetConnected\":\"" + DateTime.Now.AddDays(3).ToString("yyyy/MM/dd") + "\"}");
+        var dialog = CheckVersion();
+        Assert.Equal(Language.Get("version-offline-timelimit"), MessageOf(dialog));
+        UnityHost.Click(dialog.transform.Find("Button").gameObject);
+        Assert.Equal(new[] { Installer }, UnityHost.OpenedUrls);
+        UnityHost.RunSeconds(1.6f);
+        Assert.True(UnityHost.QuitRequested);
+    }
+
+    // ---- W20 world animations and avatar press ----
+
+    [Fact]
+    public void W20_GeneratedCloudsDriftLeftAndWrapAroundWithNewLooks()
+    {
+        var template = new GameObject("Cloud").AddComponent<Cloud>();
+        template.transform.position = new Vector3(0, -5000, 0);
+        var layerObj = new GameObject("Cloud Layer");
+        layerObj.SetActive(false);
+        var layer = layerObj.AddComponent<CloudLayerGenerated>();
+        layer.Prefab = template;
+        layer.NumClouds = 3;
+        layer.ValidSpeedRange = new Vector2(100, 200);
+        layer.ValidScaleRange = new Vector2(0.5f, 1);
+        layer.ValidHeightRange = new Vector2(100, 300);
+        layerObj.SetActive(true);
+        UnityHost.Step();
+
+        Assert.Equal(3, layer.Clouds.Count);
+        Assert.All(layer.Clouds, c =>
+        {
+            Assert.Same(layerObj.transform, c.transform.parent);
+            Assert.InRange(c.Speed, 100, 200);
+            Assert.InRange(c.transform.localPosition.x, -1950, 3900);
+            Assert.InRange(c.transform.localPosition.y, 100, 300);
+            Assert.InRange(c.transform.localScale.x, 0.5f, 1);
+        });
+        var cloud = layer.Clouds[0];
+        float x = cloud.transform.position.x;
+        UnityHost.RunFrames(60);
+        Assert.InRange(cloud.transform.position.x, x - cloud.Speed - 0.05f, x - cloud.Speed + 0.05f);
+
+        cloud.transform.position = new Vector3(-3899, 150, 0);
+        cloud.Speed = 500;
+        UnityHost.Step();
+        Assert.Equal(3900, cloud.transform.position.x);
+        Assert.InRange(cloud.Speed, 100, 200);
+        Assert.Equal(new Vector3(0, -5000, 0), template.transform.position);
+    }
+
+    /// <summary>The world's avatar button with what its press reaches: the balloon, the sidebar's panels, the studio's scene change.</summary>
+    static GameObject BuildAvatarButton(out NotificationBalloonsController balloon, out SidebarController sidebar)
+    {
+        BuildTourAndBalloon(out balloon);
+        var root = Ui("World Avatar", null, typeof(Canvas));
+        root.SetActive(false);
+        var tools = Ui("Sidebar", null);
+        tools.SetActive(false);
+        sidebar = tools.AddComponent<SidebarController>();
+        var avatar = Ui("Avatar", root.transform, typeof(Image));
+        var handler = avatar.AddComponent<AvatarClickHandler>();
+        Set(handler, "NotificationBalloonsController", balloon);
+        Set(handler, "SceneTransitions", root.AddComponent<SceneTransitions>());
+        Set(handler, "whiteOverlay", Ui("White Overlay", root.transform, typeof(Image)));
+        Set(handler, "SidebarController", sidebar);
+        Set(handler, "extraToolsController", tools.AddComponent<ExtraToolsController>());
+        Set(handler, "labelsController", tools.AddComponent<LabelsController>());
+        root.SetActive(true);
+        return avatar;
+    }
+
+    [Fact]
+    public void W20_AShortTapOnTheAvatarShowsTheBalloonAndClosesSidebarPanels_ALongPressOpensTheStudio()
+    {
+        LoadProfile("{\"userType\":\"Student\"}");
+        var avatar = BuildAvatarButton(out var balloon, out var sidebar);
+        UnityHost.RunSeconds(11f);
+        Assert.False(balloon.gameObject.activeSelf);
+        sidebar.isExitSliderVisible = true;
+
+        UnityHost.PointerDown(avatar);
+        UnityHost.RunSeconds(0.5f);
+        UnityHost.PointerUp();
+        Assert.True(balloon.gameObject.activeSelf);
+        Assert.Equal("Hello!\nChoose a planet to start playing.", balloon.messageText.text);
+        Assert.False(sidebar.isExitSliderVisible);
+        Assert.False(Get<GameObject>(avatar.GetComponent<AvatarClickHandler>(), "ExitSlider").activeSelf);
+        UnityHost.RunSeconds(1f);
+        Assert.Empty(UnityHost.ScenesLoaded);
+
+        UnityHost.PointerDown(avatar);
+        UnityHost.RunSeconds(1.1f);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Avatar Studio", 1f));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    static Sprite SpriteOf(int widthPixels, int heightPixels) =>
+        Sprite.Create(new Texture2D(widthPixels, heightPixels), new Rect(0, 0, widthPixels, heightPixels), new Vector2(0.5f, 0.5f));
+
+    [Fact]
+    public void W20_ColoursPingPong_ShadowsFadeWithHeight_AndFollowersSnapToTheirTarget()
+    {
+        var sky = new GameObject("Sky").AddComponent<SpriteRenderer>();
+        sky.color = new Color(1, 1, 1, 0.5f);
+        var changerObj = new GameObject("Colours");
+        changerObj.SetActive(false);
+        var changer = changerObj.AddComponent<ColorChanger>();
+        changer.SpriteRenderers = new System.Collections.Generic.List<SpriteRenderer> { sky };
+        (changer.Color1, changer.Color2) = (Color.black, Color.white);
+        changerObj.SetActive(true);
+
+        var ship = new GameObject("Ship");
+        ship.transform.localScale = new Vector3(2, 2, 1);
+        var shadowObj = new GameObject("Shadow");
+        shadowObj.SetActive(false);
+        shadowObj.transform.localScale = new Vector3(1, 0.5f, 1);
+        var shadow = shadowObj.AddComponent<ShadowController>();
+        shadow.ObjectTransform = ship.transform;
+        Set(shadow, "shadowRenderer", shadowObj.AddComponent<SpriteRenderer>());
+        shadowObj.SetActive(true);
+        var follower = new GameObject("Follower").AddComponent<GameObjectFollow>();
+        follower.Target = ship;
+        UnityHost.Step();
+
+        UnityHost.RunSeconds(0.5f);
+        Assert.InRange(changer.CurrentPercent, 0.5f, 0.55f);
+        Assert.Equal(0.5f, sky.color.a);
+        UnityHost.RunSeconds(1f);
+        Assert.InRange(changer.CurrentPercent, 0.45f, 0.55f);
+        Assert.InRange(sky.color.r, 0.45f, 0.55f);
+
+        ship.transform.localPosition = new Vector3(300, 1000, 0);
+        ship.transform.localScale = new Vector3(4, 4, 1);
+        UnityHost.Step();
+        Assert.Equal(0.9f, shadowObj.GetComponent<SpriteRenderer>().color.a, 3);
+        Assert.Equal(new Vector3(300, 0, 0), shadowObj.transform.localPosition);
+        Assert.Equal(new Vector2(2, 1), (Vector2)shadowObj.transform.localScale);
+        Assert.Equal(ship.transform.position, follower.transform.position);
+    }
+
+    [Fact]
+    public void W20_TheBackgroundStretchesToTheCamera_AndASpriteSitsOnTopOfItsTarget()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        camera.orthographicSize = 5;
+        var background = new GameObject("Background");
+        background.SetActive(false);
+        var backgroundSprite = background.AddComponent<SpriteRenderer>();
+        backgroundSprite.sprite = SpriteOf(200, 100);
+        var stretch = background.AddComponent<SpriteRendererStretchToScreen>();
+        Set(stretch, "spriteRenderer", backgroundSprite);
+        Set(stretch, "worldCamera", camera);
+        background.SetActive(true);
+        var ground = new GameObject("Ground").AddComponent<SpriteRenderer>();
+        ground.sprite = SpriteOf(100, 200);
+        var top = new GameObject("Top");
+        top.AddComponent<SpriteRenderer>().sprite = SpriteOf(100, 100);
+        top.AddComponent<PositionOnTop>().Target = ground;
+        UnityHost.RunFrames(2);
+
+        Assert.Equal(10f / 1080 * 1920 / 2, background.transform.localScale.x, 3);
+        Assert.Equal(10f, background.transform.localScale.y, 3);
+        Assert.Equal(new Vector3(0, 1.5f, 0), top.transform.position);
+
+        UnityHost.ScreenWidth = 1080;
+        ground.transform.position = new Vector3(2, 0, 0);
+        ground.sprite = SpriteOf(100, 400);
+        UnityHost.RunFrames(2);
+        Assert.Equal(5f, background.transform.localScale.x, 3);
+        Assert.Equal(new Vector3(2, 2.5f, 0), top.transform.position);
+    }
+
+    [Fact]
+    public void W20_PoppingStopsWhenItsComponentIsDisabled_AndOrbitingGoesBackHome()
+    {
+        var stars = new GameObject("Stars").AddComponent<ObjectPoppingAnimation>();
+        UnityHost.RunSeconds(0.25f);
+        Assert.NotEqual(Vector3.one, stars.transform.localScale);
+        UnityHost.RunSeconds(0.5f);
+        stars.enabled = false;
+        UnityHost.RunSeconds(1.5f);
+        Assert.Equal(Vector3.one, stars.transform.localScale);
+
+        var planet = new GameObject("Planet");
+        planet.transform.localPosition = new Vector3(10, 20, 0);
+        var orbiting = planet.AddComponent<ObjectOrbiting>();
+        orbiting.horizontalMove = true;
+        UnityHost.RunSeconds(1f);
+        Assert.NotEqual(new Vector3(10, 20, 0), planet.transform.localPosition);
+        Assert.InRange(Vector3.Distance(new Vector3(9.9f, 20, 0), planet.transform.localPosition), 0.099f, 0.101f);
+        orbiting.enabled = false;
+        Assert.Equal(new Vector3(10, 20, 0), planet.transform.localPosition);
+    }
+
+    // ---- W21 touch keyboard and screen ----
+
+    static object KeyboardStatic(string name) =>
+        typeof(StandaloneTouchKeyboard).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
+    /// <summary>
+    /// Under touch, focus on a text field asks Windows for its touch keyboard (TabTip under the
+    /// 64-bit Program Files); here the launch fails and is caught, so the keyboard stays closed and
+    /// closing it never reaches user32.
+    /// </summary>
+    [Fact]
+    public void W21_UnderTouchFocusOnATextFieldAsksForTheTouchKeyboard()
+    {
+        Environment.SetEnvironmentVariable("ProgramFiles", @"C:\Program Files (x86)");
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        new GameObject("Touch Keyboard").AddComponent<StandaloneTouchKeyboardVisibilityManager>();
+        var input = Ui("Name Input", null, typeof(Image), typeof(TMP_InputField));
+        UnityHost.Step();
+
+        UnityHost.Click(input);
+        UnityHost.Step();
+        Assert.Null(KeyboardStatic("programFiles"));
+
+        UnityHost.SetTouches(new Touch { position = new Vector2(960, 540), phase = TouchPhase.Began });
+        UnityHost.Click(Ui("Elsewhere", null, typeof(Image), typeof(Button)));
+        UnityHost.Step();
+        UnityHost.Click(input);
+        UnityHost.Step();
+        Assert.Equal(@"C:\Program Files", KeyboardStatic("programFiles"));
+        Assert.False((bool)KeyboardStatic("isKeyboardOpen"));
+        UnityHost.Click(GameObject.Find("Elsewhere"));
+        UnityHost.Step();
+        Assert.Empty(UnityHost.Errors);
+        Assert.Throws<DllNotFoundException>(() => ForceLandscape.SetScreenOrientationToLandscape());
+    }
+
+    [Fact]
+    public void W21_ALinkLabelTintsOnHoverAndPressAndOpensItsOwnText()
+    {
+        var label = Ui("Link", null, typeof(TextMeshProUGUI));
+        label.SetActive(false);
+        var text = label.GetComponent<TextMeshProUGUI>();
+        text.color = new Color(0.5f, 0.5f, 0.5f, 1);
+        text.text = "https://www.tonebridge.example/privacy";
+        Set(label.AddComponent<ButtonTextLink>(), "text", text);
+        label.SetActive(true);
+
+        UnityHost.PointerEnter(label);
+        Assert.Equal(0.6f, text.color.r, 3);
+        UnityHost.PointerDown(label);
+        Assert.Equal(0.575f, text.color.r, 3);
+        UnityHost.PointerUp(label);
+        Assert.Equal(0.6f, text.color.r, 3);
+        Assert.Equal(new[] { "https://www.tonebridge.example/privacy" }, UnityHost.OpenedUrls);
+        UnityHost.PointerExit(label);
+        Assert.Equal(0.5f, text.color.r, 3);
+
+        text.text = "";
+        UnityHost.Submit(label);
+        Assert.Single(UnityHost.OpenedUrls);
     }
 }
