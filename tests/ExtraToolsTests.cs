@@ -316,4 +316,127 @@ public class ExtraToolsTests : HostTest
         Assert.Empty(Directory.GetFiles(UnityHost.DataFolder, "*.wav"));
         Assert.Null(UnityEngine.Object.FindObjectOfType<InformationDialog>());
     }
+
+    // ---- T4 ----
+
+    /// <summary>Opens the tuner and lets its microphone start (a few frames).</summary>
+    static TunerDialog OpenTuner()
+    {
+        UnityHost.FrameTime = 0.1f;  // the pitch analysis runs every frame; 10 frames a second keep the test short
+        var tuner = TunerDialog.Create();
+        UnityHost.RunFrames(10);
+        return tuner;
+    }
+
+    static int StringIndex(TunerDialog tuner) => Get<int>(tuner, "currentStringIndex");
+
+    static void Hear(float hz) => UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(hz, 1), loop: true);
+
+    /// <summary>Plays each string's note into the microphone until the tuner moves to the next.</summary>
+    static void TuneStrings(TunerDialog tuner, params float[] hz)
+    {
+        for (int i = 0; i < hz.Length; i++)
+        {
+            Hear(hz[i]);
+            Assert.True(UnityHost.RunUntil(() => StringIndex(tuner) > i, 10), "string " + i);
+        }
+    }
+
+    static float Needle(TunerDialog tuner) => Get<Image>(tuner, "needle").transform.localPosition.y;
+
+    [Fact]
+    public void T4_TunesEachUkuleleStringFromTheMicrophoneFinishesAndRestarts()
+    {
+        BootWorld("Ukulele");
+        var tuner = OpenTuner();
+        Assert.Equal("Ukulele", Get<TextMeshProUGUI>(tuner, "currentInstrumentText").text);
+
+        Hear(385f);  // the G string a little flat: the needle points down, to tune up
+        UnityHost.RunSeconds(1.5f);
+        Assert.True(Needle(tuner) < -10);
+        Assert.Equal(0, StringIndex(tuner));
+
+        TuneStrings(tuner, 392f, 261.63f, 329.63f, 440f);
+        var finished = Get<GameObject>(tuner, "tabFinishedTunning");
+        Assert.True(UnityHost.RunUntil(() => finished.activeSelf, 2));
+
+        Click(tuner, "buttonRestartTuner");
+        Assert.False(finished.activeSelf);
+        TuneStrings(tuner, 392f);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void TunerSwitchesToTheGuitarAndSavesTheChoice()
+    {
+        BootWorld("Ukulele");
+        var tuner = OpenTuner();
+        Click(tuner, "buttonInstrumentSwitchRight");
+        Assert.Equal("Guitar", Get<TextMeshProUGUI>(tuner, "currentInstrumentText").text);
+        UnityHost.RunSeconds(0.6f);
+        Assert.Equal("Guitar", ProfileHandler.loadedProfileData.tuner);
+        TuneStrings(tuner, 164.81f, 110f);  // the low E an octave up, as its window takes it
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void TunerPointsTheNeedleForAWrongNoteAndIgnoresTheWrongOctave()
+    {
+        BootWorld("Ukulele");
+        var tuner = OpenTuner();
+        Hear(440f);  // A on the G string: above, tune down
+        UnityHost.RunSeconds(1.5f);
+        Assert.True(Needle(tuner) > 10);
+        Hear(196f);  // a G, but an octave below the string's range: it never counts
+        UnityHost.RunSeconds(4f);
+        Assert.Equal(0, StringIndex(tuner));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    // ---- C5 ----
+
+    static Color Rgb(int r, int g, int b) => new Color(r / 255f, g / 255f, b / 255f);
+
+    [Fact]
+    public void C5_FretsDisplayShowsTheGuitarStringsInTheirColoursAndNames()
+    {
+        BootWorld();
+        var root = new GameObject("Frets Display");
+        root.SetActive(false);
+        var display = root.AddComponent<TunerFretsDisplay>();
+        var stringTemplate = new GameObject("String", typeof(SpriteRenderer));
+        var nameTemplate = new GameObject("Name", typeof(TextMeshPro));
+        Set(display, "stringSpriteRenderer", stringTemplate.transform);
+        Set(display, "textName", nameTemplate.transform);
+        root.SetActive(true);
+
+        display.SetupStringsOnly();
+        display.UpdateCurrentString(1);
+        var strings = Get<System.Collections.Generic.List<Transform>>(display, "instrumentStrings");
+        var names = Get<System.Collections.Generic.List<Transform>>(display, "stringNames");
+        Assert.Equal(new[] { "E", "A", "D", "G", "B", "E" }, names.Select(n => n.GetComponent<TextMeshPro>().text));
+        Assert.Equal(Rgb(220, 227, 236), strings[1].GetComponent<SpriteRenderer>().color);  // A: grey
+        Assert.Equal(Rgb(220, 227, 236), names[1].GetComponent<TextMeshPro>().color);
+        Assert.Equal(0.15686275f, strings[0].GetComponent<SpriteRenderer>().color.a);
+
+        display.LightUpAllStrings();
+        Assert.Equal(new[] { Rgb(248, 209, 0), Rgb(220, 227, 236), Rgb(127, 188, 3), Rgb(254, 148, 11), Rgb(163, 85, 174), Rgb(248, 209, 0) },
+            strings.Select(s => s.GetComponent<SpriteRenderer>().color));
+    }
+
+    [Fact]
+    public void AlteredNotesTakeTheTwoNaturalsColoursAndTheirSpelling()
+    {
+        ChordBuildingColors.GetMainChordColors(StepType.C, 1, out var root, out var alter);
+        Assert.Equal((Rgb(234, 10, 42), Rgb(127, 188, 3)), (root, alter));  // C#: C's red, then D's green
+        ChordBuildingColors.GetMainChordColors(StepType.D, -1, out root, out alter);
+        Assert.Equal((Rgb(127, 188, 3), Rgb(234, 10, 42)), (root, alter));  // Db: swapped
+        Assert.Equal(0.1176471f, ChordBuildingColors.GetBuildingColors(StepType.A).Chord7TextColor.r, 4);  // light fill: dark text
+        Assert.Equal(0.9607844f, ChordBuildingColors.GetBuildingColors(StepType.C).Chord7TextColor.r, 4);  // red fill: light text
+
+        MusicUtils.ConvertSemitoneToStepAndAlter(10, out var step, out int flat, false);
+        Assert.Equal("Bb", MusicUtils.ConvertStepAndAlterToString(step, flat));
+        Assert.Equal("A#", ((NoteType)10).ToName());
+        Assert.Equal(11, MusicUtils.ConvertStepAndAlterToSemitone(StepType.C, -1));
+    }
 }

@@ -512,6 +512,8 @@ public class TunerDialog : Dialog
             return;
         }
 
+        hasCompletedTuning = false;
+        tabFinishedTunning.SetActive(false);
         isDetecting = true;
     }
 
