@@ -439,4 +439,83 @@ public class ExtraToolsTests : HostTest
         Assert.Equal("A#", ((NoteType)10).ToName());
         Assert.Equal(11, MusicUtils.ConvertStepAndAlterToSemitone(StepType.C, -1));
     }
+
+    // ---- T5 ----
+
+    static MetronomeController OpenMetronome()
+    {
+        MetronomeDialog.Create();
+        UnityHost.Step();
+        return UnityEngine.Object.FindObjectOfType<MetronomeController>();
+    }
+
+    static string Text(object owner, string field) => Get<TextMeshProUGUI>(owner, field).text;
+
+    [Fact]
+    public void T5_MetronomeTicksAtTheChosenTempo()
+    {
+        BootWorld();
+        var metronome = OpenMetronome();
+        Assert.Equal(("90", "Andante"), (Text(metronome, "textBPM"), Text(metronome, "textTempo")));
+
+        Get<Slider>(metronome, "sliderMetronome").value = 119;  // the user drags the slider
+        Click(metronome, "buttonTempoPlus");
+        Assert.Equal(("120", "Alegro"), (Text(metronome, "textBPM"), Text(metronome, "textTempo")));
+        Assert.Equal(120, CommonProjectVariables.projectTempo);
+
+        int tics = 0, tacs = 0;
+        Get<Sequencer>(metronome, "sequenceTic").OnBeat += () => tics++;
+        Get<Sequencer>(metronome, "sequenceTac").OnBeat += () => tacs++;
+        Click(metronome, "buttonStartStop");
+        UnityHost.RunSeconds(1.9f);  // four beats at 120 bpm: tic, tac, tac, tac
+        Assert.Equal((1, 3), (tics, tacs));
+
+        Click(metronome, "buttonStartStop");
+        UnityHost.RunSeconds(1f);
+        Assert.Equal((1, 3), (tics, tacs));
+        Assert.False(Get<SequencerDriver>(metronome, "sequenceMetronome").IsPlaying);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void TapTempoSetsTheTempoFromFiveTapsWithinSixSeconds()
+    {
+        BootWorld();
+        UnityHost.FrameTime = 0.125f;
+        var metronome = OpenMetronome();
+        var driver = Get<SequencerDriver>(metronome, "sequenceMetronome");
+        for (int tap = 0; tap < 5; tap++)
+        {
+            Click(metronome, "buttonTapTempo");
+            Assert.Equal(tap < 4, Get<Image>(metronome, "tapFill").gameObject.activeSelf);
+            Assert.Equal(tap == 4, driver.IsPlaying);
+            UnityHost.RunFrames(3);  // a tap every half second
+        }
+        Assert.Equal(("120", 120), (Text(metronome, "textBPM"), driver.bpm));
+
+        for (int tap = 0; tap < 3; tap++) Click(metronome, "buttonTapTempo");
+        UnityHost.RunSeconds(6.5f);  // too slow: the window closes and the taps start again
+        Assert.False(Get<Image>(metronome, "tapFill").gameObject.activeSelf);
+        Assert.Equal(0, Get<int>(metronome, "tapCount"));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void MetronomeOpensOnTheProjectTempoAndNamesIt()
+    {
+        BootWorld();
+        CommonProjectVariables.projectTempo = 200;
+        var metronome = OpenMetronome();
+        Assert.Equal(200, Get<SequencerDriver>(metronome, "sequenceMetronome").bpm);
+        Assert.Equal("Prestissimo", Text(metronome, "textTempo"));
+        Assert.Same(Get<Sprite>(metronome, "spriteFast"), Get<Image>(metronome, "imageSliderButton").sprite);
+
+        var slider = Get<Slider>(metronome, "sliderMetronome");
+        slider.value = 40;
+        Assert.Equal("Largo", Text(metronome, "textTempo"));
+        Assert.Same(Get<Sprite>(metronome, "spriteSlow"), Get<Image>(metronome, "imageSliderButton").sprite);
+        slider.value = 107;
+        Assert.Equal("Andante", Text(metronome, "textTempo"));
+        Assert.Same(Get<Sprite>(metronome, "spriteMedium"), Get<Image>(metronome, "imageSliderButton").sprite);
+    }
 }
