@@ -518,4 +518,88 @@ public class ExtraToolsTests : HostTest
         Assert.Equal("Andante", Text(metronome, "textTempo"));
         Assert.Same(Get<Sprite>(metronome, "spriteMedium"), Get<Image>(metronome, "imageSliderButton").sprite);
     }
+
+    // ---- T6 ----
+
+    static DrumsSequencerController OpenDrums()
+    {
+        DrumsSequencerDialog.Create();
+        UnityHost.Step();
+        return UnityEngine.Object.FindObjectOfType<DrumsSequencerController>();
+    }
+
+    static GameObject Beat(DrumsSequencerController drums, int step, string voice) => drums.transform.parent.Find($"Step {step}/{voice} Beat").gameObject;
+
+    [Fact]
+    public void T6_DrumSequencerPlaysThePatternClickedInAtTheTypedTempo()
+    {
+        BootWorld();
+        var drums = OpenDrums();
+        var bpm = Get<TMP_InputField>(drums, "bpmValue");
+        Assert.Equal("90", bpm.text);
+        Type(bpm.gameObject, "\b\b120\n");
+        Assert.Equal(120, Get<SequencerDriver>(drums, "sequencerDriver").bpm);
+
+        foreach (var (step, voice) in new[] { (1, "Kick"), (3, "Kick"), (2, "Snare"), (4, "Snare"), (4, "Hi-Hat") })
+            Press(Beat(drums, step, voice));
+        Assert.Equal(new[] { true, false, true, false }, Get<Sequencer>(drums, "sequencerKick").sequence);
+        Assert.Equal(1f, Beat(drums, 1, "Kick").GetComponent<Image>().color.a);
+        Assert.Equal(0.2f, Beat(drums, 2, "Kick").GetComponent<Image>().color.a);
+
+        int kicks = 0, snares = 0, hats = 0;
+        Get<Sequencer>(drums, "sequencerKick").OnBeat += () => kicks++;
+        Get<Sequencer>(drums, "sequencerSnare").OnBeat += () => snares++;
+        Get<Sequencer>(drums, "sequencerHiHat").OnBeat += () => hats++;
+        Click(drums, "buttonStartStop");
+        Assert.True(Get<GameObject>(drums, "onGlow").activeSelf);
+        UnityHost.RunSeconds(3.9f);  // eight steps at 120 bpm: the pattern twice
+        Assert.Equal((4, 4, 2), (kicks, snares, hats));
+
+        Click(drums, "buttonStartStop");
+        Assert.False(drums.isPlaying);
+        UnityHost.RunSeconds(1f);
+        Assert.Equal(4, kicks);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void DrumTempoStaysWithin40And240()
+    {
+        BootWorld();
+        CommonProjectVariables.projectTempo = 239;
+        var drums = OpenDrums();
+        Click(drums, "buttonMetronomeIncrease");
+        Click(drums, "buttonMetronomeIncrease");
+        Assert.Equal(("240", 240), (Get<TMP_InputField>(drums, "bpmValue").text, CommonProjectVariables.projectTempo));
+
+        var bpm = Get<TMP_InputField>(drums, "bpmValue").gameObject;
+        Type(bpm, "\b\b\b300\n");
+        Assert.Equal("240", Get<TMP_InputField>(drums, "bpmValue").text);
+        Type(bpm, "\b\b\bfast\n");
+        Assert.Equal(("40", 40), (Get<TMP_InputField>(drums, "bpmValue").text, Get<SequencerDriver>(drums, "sequencerDriver").bpm));
+        Click(drums, "buttonMetronomeDecrease");
+        Assert.Equal(40, drums.sequenceBPM);
+        Assert.Equal(240, CommonProjectVariables.projectTempo);  // typing leaves the project tempo
+    }
+
+    [Fact]
+    public void ABeatClickedAgainLeavesThePatternAndPreviewsOnlyWhenStopped()
+    {
+        BootWorld();
+        var drums = OpenDrums();
+        var snare = Beat(drums, 2, "Snare");
+        var preview = Get<AudioSource>(snare.GetComponent<BeatButtonsController>(), "audioSource");
+        preview.clip = UnityHost.CreateToneClip(200, 1);
+        Set(snare.GetComponent<BeatButtonsController>(), "soundSnare", preview.clip);
+        Press(snare);
+        Assert.True(preview.isPlaying);
+        Press(snare);
+        Assert.False(Get<Sequencer>(drums, "sequencerSnare").sequence[1]);
+
+        preview.Stop();
+        Click(drums, "buttonStartStop");
+        Press(snare);
+        Assert.True(Get<Sequencer>(drums, "sequencerSnare").sequence[1]);
+        Assert.False(preview.isPlaying);
+    }
 }
