@@ -23,6 +23,14 @@ public class ExtraToolsTests : HostTest
         UnityHost.Step();
     }
 
+    /// <summary>Opens a tool's dialog and gives its controller once it has started.</summary>
+    static T Open<T>(Action create) where T : Component
+    {
+        create();
+        UnityHost.Step();
+        return UnityEngine.Object.FindObjectsOfType<T>().Last();
+    }
+
     static Button Button(object owner, string field) => Get<Button>(owner, field);
 
     static void Click(object owner, string field) => Press(Button(owner, field).gameObject);
@@ -123,12 +131,7 @@ public class ExtraToolsTests : HostTest
 
     // ---- T2 ----
 
-    static AudioRecorderController OpenRecorder()
-    {
-        AudioRecorderDialog.Create();
-        UnityHost.Step();
-        return UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Last();
-    }
+    static AudioRecorderController OpenRecorder() => Open<AudioRecorderController>(() => AudioRecorderDialog.Create());
 
     static AudioFileController[] Rows(AudioRecorderController recorder) =>
         Get<GameObject>(Get<AudiofileLister>(recorder, "audiofileLister"), "parentObject").GetComponentsInChildren<AudioFileController>();
@@ -223,12 +226,11 @@ public class ExtraToolsTests : HostTest
         Assert.Equal(other, saved.recordingsPath);
         Assert.True(saved.showedRecorderWarning);
 
-        Record(OpenRecorderAgainFound(), 0.3f);
+        Record(UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Single(), 0.3f);
         Assert.Single(Directory.GetFiles(other));
         Assert.Empty(UnityHost.Errors);
     }
 
-    static AudioRecorderController OpenRecorderAgainFound() => UnityEngine.Object.FindObjectsOfType<AudioRecorderController>().Single();
 
     // ---- T3 ----
 
@@ -442,12 +444,7 @@ public class ExtraToolsTests : HostTest
 
     // ---- T5 ----
 
-    static MetronomeController OpenMetronome()
-    {
-        MetronomeDialog.Create();
-        UnityHost.Step();
-        return UnityEngine.Object.FindObjectOfType<MetronomeController>();
-    }
+    static MetronomeController OpenMetronome() => Open<MetronomeController>(() => MetronomeDialog.Create());
 
     static string Text(object owner, string field) => Get<TextMeshProUGUI>(owner, field).text;
 
@@ -521,12 +518,7 @@ public class ExtraToolsTests : HostTest
 
     // ---- T6 ----
 
-    static DrumsSequencerController OpenDrums()
-    {
-        DrumsSequencerDialog.Create();
-        UnityHost.Step();
-        return UnityEngine.Object.FindObjectOfType<DrumsSequencerController>();
-    }
+    static DrumsSequencerController OpenDrums() => Open<DrumsSequencerController>(() => DrumsSequencerDialog.Create());
 
     static GameObject Beat(DrumsSequencerController drums, int step, string voice) => drums.transform.parent.Find($"Step {step}/{voice} Beat").gameObject;
 
@@ -601,5 +593,61 @@ public class ExtraToolsTests : HostTest
         Press(snare);
         Assert.True(Get<Sequencer>(drums, "sequencerSnare").sequence[1]);
         Assert.False(preview.isPlaying);
+    }
+
+    // ---- T7 ----
+
+    static PercussionLibraryController OpenPercussion() => Open<PercussionLibraryController>(() => PercussionLibraryDialog.Create());
+
+    static GameObject Room(PercussionLibraryController library) => Get<GameObject>(library, "instrumentRoom");
+
+    static string HintText(object controller) => Get<Text>(controller, "textHint").text;
+
+    [Fact]
+    public void T7_LongPressOpensAnInstrumentThatPAndTheArrowsPlayAndBrowse()
+    {
+        BootWorld();
+        var library = OpenPercussion();
+        Assert.True(UnityHost.PointerDown(Room(library).transform.Find("Maracas").gameObject));
+        UnityHost.RunSeconds(2.1f);
+        UnityHost.PointerUp();
+        Assert.False(Room(library).activeSelf);
+        Assert.Equal("Maracas", Text(library, "instrumentCurrentName"));
+        Assert.Equal("Click the instrument or press P to play it. Use the arrows to see the others.", HintText(library));
+
+        UnityHost.PressKey(KeyCode.P);
+        UnityHost.Step();
+        Assert.True(Get<AudioSource>(library, "audioSource").isPlaying);
+        UnityHost.PressKey(KeyCode.RightArrow);
+        UnityHost.Step();
+        Assert.Equal("Tambourine", Text(library, "instrumentCurrentName"));
+
+        Click(library, "buttonBack");
+        Assert.True(Room(library).activeSelf);
+        Assert.Equal("Click an instrument to see it up close.", HintText(library));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ShortPressesOpenNothingAndTheArrowsWrapByPlayingOnly()
+    {
+        BootWorld();
+        var library = OpenPercussion();
+        Assert.True(UnityHost.PointerDown(Room(library).transform.Find("Drum").gameObject));
+        UnityHost.RunSeconds(1f);
+        UnityHost.PointerUp();
+        UnityHost.RunSeconds(1.5f);
+        Assert.True(Room(library).activeSelf);
+
+        var sources = Get<AudioSource[]>(library, "instrumentAudioSources");
+        UnityHost.PressKey(KeyCode.LeftArrow);  // from the first: the last one sounds
+        UnityHost.Step();
+        Assert.True(sources[15].isPlaying);
+        Assert.Equal(15, Get<int>(library, "currentInstrument"));
+        UnityHost.PressKey(KeyCode.RightArrow);  // past the last: the first sounds
+        UnityHost.Step();
+        Assert.True(sources[0].isPlaying);
+        Assert.Equal(0, Get<int>(library, "currentInstrument"));
+        Assert.True(Room(library).activeSelf);
     }
 }
