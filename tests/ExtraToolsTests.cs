@@ -601,7 +601,7 @@ public class ExtraToolsTests : HostTest
 
     static GameObject Room(PercussionLibraryController library) => Get<GameObject>(library, "instrumentRoom");
 
-    static string HintText(object controller) => Get<Text>(controller, "textHint").text;
+    static string HintText(object controller, string field = "textHint") => Get<Text>(controller, field).text;
 
     [Fact]
     public void T7_LongPressOpensAnInstrumentThatPAndTheArrowsPlayAndBrowse()
@@ -649,5 +649,42 @@ public class ExtraToolsTests : HostTest
         Assert.True(sources[0].isPlaying);
         Assert.Equal(0, Get<int>(library, "currentInstrument"));
         Assert.True(Room(library).activeSelf);
+    }
+
+    // ---- T8 ----
+
+    [Fact]
+    public void T8_JammersPlayTheirNotesFromTheKeysAndShowTheOfflineHints()
+    {
+        BootWorld();
+        var tubes = Open<TubeJammerController>(() => TubeJammerDialog.Create());
+        UnityHost.RunFrames(2);
+        Assert.False(Get<GameObject>(tubes, "fullscreenButton").activeSelf);  // no internet here
+        Assert.Equal("Click the tubes or press the keys Q to I to play.", HintText(tubes, "hintText"));
+        UnityHost.PressKey(KeyCode.Q);
+        UnityHost.Step();
+        Assert.True(tubes.AudioSource.isPlaying);
+        UnityHost.RunSeconds(5f);
+        Assert.Equal("Drag the window to move it.", HintText(tubes, "hintText"));  // the online tip is skipped
+
+        var xylo = Open<XyloJammerController>(() => XyloJammerDialog.Create());
+        UnityHost.PressKey(KeyCode.I);
+        UnityHost.Step();
+        Assert.True(xylo.AudioSource.isPlaying);
+        Assert.Equal("Click the bars or press the keys Q to I to play.", HintText(xylo, "hintText"));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ToolWindowsMoveDownAndBack()
+    {
+        BootWorld();
+        var xylo = Open<XyloJammerController>(() => XyloJammerDialog.Create());
+        var window = Get<RectTransform>(xylo, "dialogBase");
+        Click(xylo, "buttonMoveWindow");
+        Assert.Equal((new Vector2(0.5f, 0), 435f), (window.anchorMin, window.anchoredPosition.y));
+        Click(xylo, "buttonMoveWindow");
+        Assert.Equal((new Vector2(0.5f, 0.5f), 0f), (window.anchorMin, window.anchoredPosition.y));
+        Assert.Equal(0f, Get<Button>(xylo, "buttonMoveWindow").transform.localEulerAngles.z, 3);
     }
 }
