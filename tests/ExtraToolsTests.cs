@@ -179,6 +179,19 @@ public class ExtraToolsTests : HostTest
     }
 
     [Fact]
+    public void RecorderTimerShowsWholeSecondsIntoTheNextMinute()
+    {
+        BootWorld();
+        var recorder = OpenRecorder();
+        UnityHost.FrameTime = 0.25f;
+        Click(recorder, "buttonRec");
+        UnityHost.RunFrames(239);  // 59.75 s
+        Assert.Equal("00:59", Text(recorder, "audioTimeText"));
+        UnityHost.RunFrames(1);
+        Assert.Equal("01:00", Text(recorder, "audioTimeText"));
+    }
+
+    [Fact]
     public void DeletingARecordingAsksFirstThenEmptiesTheList()
     {
         BootWorld();

@@ -145,10 +145,10 @@ public class AudioRecorderController : MonoBehaviour
     {
         if (isRecording)
         {
-            // Seconds reset once they pass 60, and rounding can show "60" just before the
-            // rollover. For example, 59.6 s displays as 00:60.
+            // Seconds reset once they reach 60, and whole seconds are shown. For example, 59.6 s
+            // displays as 00:59.
             seconds = seconds + Time.deltaTime;
-            if (seconds > 60)
+            if (seconds >= 60)
             {
                 minutes++;
                 seconds = 0;
@@ -159,8 +159,8 @@ public class AudioRecorderController : MonoBehaviour
             else
                 min = "" + minutes;
 
-            roundSec = Mathf.RoundToInt(seconds);
-            if (Mathf.RoundToInt(seconds) < 10)
+            roundSec = Mathf.FloorToInt(seconds);
+            if (Mathf.FloorToInt(seconds) < 10)
                 sec = "0" + roundSec;
             else
                 sec = "" + roundSec;
