@@ -18,10 +18,6 @@ public class HubSetupTests : HostTest
 {
     static readonly string[] Parts = { "Head", "Hair", "Eyes", "Eyebrows", "Mouth", "Hat", "Additions" };
 
-    static string ProfilePath => Path.Combine(UnityHost.DataFolder, "Profile.json");
-
-    static ProfileHandler.ProfileData Saved => JsonUtility.FromJson<ProfileHandler.ProfileData>(File.ReadAllText(ProfilePath));
-
     static void WriteProfile(string json) => File.WriteAllText(ProfilePath, json);
 
     static Sprite AvatarSprite(string path)

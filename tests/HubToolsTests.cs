@@ -21,18 +21,6 @@ public class HubToolsTests : HostTest
 {
     const string Level2 = "https://www.lessons.example/wom-slide-mission-explorer-ENG";
 
-    static string ProfilePath => Path.Combine(UnityHost.DataFolder, "Profile.json");
-
-    static ProfileHandler.ProfileData Saved => JsonUtility.FromJson<ProfileHandler.ProfileData>(File.ReadAllText(ProfilePath));
-
-    /// <summary>The scene's Profile object loads the saved profile (written first when given).</summary>
-    static void LoadProfile(string json = null)
-    {
-        if (json != null) File.WriteAllText(ProfilePath, json);
-        new GameObject("Profile").AddComponent<ProfileHandler>();
-        UnityHost.Step();
-    }
-
     static Button ButtonOf<T>(T component, string field) => Get<Button>(component, field);
 
     // ---- W14 lesson and sheet browsers ----

@@ -12,18 +12,6 @@ using Xunit;
 /// </summary>
 public class HubWorldTests : HostTest
 {
-    static string ProfilePath => Path.Combine(UnityHost.DataFolder, "Profile.json");
-
-    static ProfileHandler.ProfileData Saved => JsonUtility.FromJson<ProfileHandler.ProfileData>(File.ReadAllText(ProfilePath));
-
-    /// <summary>The scene's "Profile" object loads the saved profile (written first if given).</summary>
-    static void LoadProfile(string json = null)
-    {
-        if (json != null) File.WriteAllText(ProfilePath, json);
-        new GameObject("Profile").AddComponent<ProfileHandler>();
-        UnityHost.Step();
-    }
-
     static readonly string HostPath = Environment.GetEnvironmentVariable("PATH");
 
     public override void Dispose()
