@@ -684,4 +684,56 @@ public class SupportLayerTests : HostTest
         Assert.Equal(new[] { MicrophoneManager.StartListeningError.ErrorTimeout }, errors);
         Assert.False(mic.IsInitialized);
     }
+
+    // ---- B11 sounds ----
+
+    static AudioSource[] Sources => GameObject.Find("[Application]").GetComponents<AudioSource>();
+
+    [Fact]
+    public void B11_AButtonSoundsAtTheEffectsVolume_ADisabledOneIsSilent_StopLeavesItPlaying()
+    {
+        BootMuji();
+        UserSettings.Active.EffectsVolume = 0.5f;
+        var click = UnityHost.CreateToneClip(440, 1);
+        var button = Ui("Play", null, typeof(Image), typeof(Button), typeof(ButtonEventSounds));
+        var sounds = button.GetComponent<ButtonEventSounds>();
+        (sounds.OnClickSound, sounds.OnPressSound, sounds.OnReleaseSound) = (click, null, null);
+
+        UnityHost.Click(button);
+        var playing = Sources.Single(s => s.isPlaying);
+        Assert.Same(click, playing.clip);
+        Assert.Equal(0.5f, playing.volume);
+        SoundsPlayer.StopAllSounds();
+        Assert.True(playing.isPlaying);
+
+        UnityHost.RunSeconds(1.1f);
+        button.GetComponent<Button>().interactable = false;
+        UnityHost.Click(button);
+        Assert.DoesNotContain(Sources, s => s.isPlaying);
+    }
+
+    [Fact]
+    public void B11_SoundsByIdLoopFadeAndStop_ThePoolGrows_ZeroVolumePlaysNothing()
+    {
+        BootMuji();
+        var tone = UnityHost.CreateToneClip(220, 0.5f);
+        for (int i = 0; i < 5; i++) SoundsPlayer.PlaySound(tone, 1f, i < 2 ? "music" : null, 1f, 0f, i < 2);
+        SoundsPlayer.PlaySound(tone, 0f);
+        Assert.Equal(5, Sources.Length);
+        Assert.Equal(5, Sources.Count(s => s.isPlaying));
+
+        SoundsPlayer.UnloopSoundsWithId("music");
+        SoundsPlayer.PlaySound(tone, 1f, "voice", 1f, 0f, true);
+        SoundsPlayer.FadeSoundsWithId("voice", 0f, 1f);
+        UnityHost.RunSeconds(0.6f);
+        var voice = Sources.Single(s => s.isPlaying);
+        Assert.InRange(voice.volume, 0.35f, 0.45f);
+        UnityHost.RunSeconds(0.5f);
+        Assert.False(voice.isPlaying);
+
+        SoundsPlayer.PlaySound(tone, 1f, "voice", 1f, 0.5f, true);
+        SoundsPlayer.StopSoundsWithId("voice");
+        UnityHost.RunSeconds(0.6f);
+        Assert.DoesNotContain(Sources, s => s.isPlaying);
+    }
 }
