@@ -736,4 +736,80 @@ public class SupportLayerTests : HostTest
         UnityHost.RunSeconds(0.6f);
         Assert.DoesNotContain(Sources, s => s.isPlaying);
     }
+
+    // ---- B12 scene transitions and overlay buttons ----
+
+    [Fact]
+    public void B12_LoadLevelFadesOutLoadsAndFadesIn_TheAppObjectsStay()
+    {
+        BootMuji();
+        UnityHost.RegisterScene("Game", () => new GameObject("Game Controller"));
+        var kept = new GameObject("Music");
+        kept.AddComponent<DontDestroyOnLoad>();
+        var background = GameObject.Find("[Application]").transform.Find("Scene Transitioner/Background").GetComponent<Image>();
+        SoundsPlayer.PlaySound(UnityHost.CreateToneClip(440, 3));
+        Assert.Equal(60, Application.targetFrameRate);
+
+        SceneTransitioner.LoadLevel("Game");
+        Assert.DoesNotContain(Sources, s => s.isPlaying);
+        UnityHost.RunSeconds(0.1f);
+        Assert.InRange(background.color.a, 0.5f, 0.8f);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 1f));
+        Assert.Equal(1f, background.color.a);
+        Assert.False(background.raycastTarget);
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(0f, background.color.a);
+        Assert.False(background.gameObject.activeInHierarchy);
+        Assert.True(background.raycastTarget);
+        Assert.NotNull(GameObject.Find("Game Controller"));
+        Assert.True(kept != null);
+        Assert.NotNull(GameObject.Find("[Event System]"));
+    }
+
+    [Fact]
+    public void B12_ATwoStepLoadWaitsForItsSecondStep_FrameRatesChange()
+    {
+        BootMuji();
+        UnityHost.RegisterScene("Parents Area", () => new GameObject("Parents"));
+        SceneTransitioner.StartLoadLevelAsync("Parents Area");
+        UnityHost.RunSeconds(0.5f);
+        Assert.DoesNotContain("Parents Area", UnityHost.ScenesLoaded);
+        SceneTransitioner.CompleteLoadLevelAsync(0.1f, 0.1f);
+        UnityHost.RunSeconds(0.4f);
+        Assert.Equal("Parents Area", UnityHost.ScenesLoaded.Last());
+        Assert.DoesNotContain("", UnityHost.ScenesLoaded);
+
+        FramerateManager.BatteryMode();
+        Assert.Equal(30, Application.targetFrameRate);
+        FramerateManager.FullThrottleMode();
+        Assert.Equal(-1, Application.targetFrameRate);
+    }
+
+    [Fact]
+    public void B12_BackAndExitButtonsShowRunTheLatestCallbackAndHide()
+    {
+        BootMuji();
+        var calls = new List<string>();
+        var exit = GameObject.Find("[Application]").transform.Find("Anchoring Panel/Exit Button").gameObject;
+        AnchoringPanelController.ShowBackButton(() => calls.Add("first"));
+        AnchoringPanelController.ShowBackButton(() => calls.Add("back"));
+        AnchoringPanelController.ShowExitButton(() => calls.Add("exit"));
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1f, BackButton.targetGraphic.color.a);
+        UnityHost.Click(BackButton.gameObject);
+        UnityHost.Click(exit);
+        Assert.Equal(new[] { "back", "exit" }, calls);
+        Assert.NotNull(AnchoringPanelController.GetBackButtonCallback());
+
+        AnchoringPanelController.HideBackButton();
+        Assert.Null(AnchoringPanelController.GetBackButtonCallback());
+        UnityHost.RunSeconds(0.2f);
+        Assert.False(BackButton.gameObject.activeSelf);
+        Assert.True(exit.activeSelf);
+        AnchoringPanelController.ShowBackButton(() => calls.Add("again"));
+        AnchoringPanelController.HideBackButton();
+        AnchoringPanelController.ShowBackButton(() => calls.Add("again"));
+        UnityHost.RunSeconds(0.2f);
+        Assert.True(BackButton.gameObject.activeSelf);
+    }
 }
