@@ -812,4 +812,118 @@ public class SupportLayerTests : HostTest
         UnityHost.RunSeconds(0.2f);
         Assert.True(BackButton.gameObject.activeSelf);
     }
+
+    // ---- B13 screen adaptation and tooltips ----
+
+    [Fact]
+    public void B13_AScreenOfAnotherShapeRescalesTheUiAndTheCamera()
+    {
+        BootMuji();
+        var orientations = new List<ScreenOrientation>();
+        Events.AddListener<ScreenOrientationChangeEvent>(e => orientations.Add(e.Orientation));
+        var canvas = Ui("Canvas", null, typeof(Canvas), typeof(CanvasScaler), typeof(UIScaler)).GetComponent<CanvasScaler>();
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(SpriteScaler)).GetComponent<Camera>();
+        UnityHost.Step();
+        Assert.Equal(1609.9f, canvas.referenceResolution.x, 1);
+        Assert.Equal(400f, camera.orthographicSize);
+        Assert.InRange(ScreenChangesDispatcher.GetUIScaleMultiplier(), 0.7f, 0.8f);
+
+        UnityHost.ScreenWidth = 900;
+        UnityHost.ScreenHeight = 1200;
+        UnityHost.Step();
+        Assert.Equal(new Vector2(1920, 1920), canvas.referenceResolution);
+        Assert.Equal(720f, camera.orthographicSize);
+        Assert.False(ScreenChangesDispatcher.IsOrientationLandscape());
+        UnityHost.ScreenWidth = 1300;
+        UnityHost.ScreenHeight = 1000;
+        UnityHost.Step();
+        Assert.Equal(456f, camera.orthographicSize, 1);
+        Assert.True(ScreenChangesDispatcher.IsOrientationLandscape());
+        Assert.Equal(new[] { ScreenOrientation.Portrait, ScreenOrientation.LandscapeLeft }, orientations);
+    }
+
+    [Fact]
+    public void B13_HoveringShowsTheLocalizedTooltipAfterADelay_LeavingHidesIt()
+    {
+        BootMuji();
+        var canvas = Ui("Canvas", null, typeof(Canvas));
+        var button = Ui("Help", canvas.transform, typeof(Image), typeof(Button), typeof(LocalizedTooltip));
+        ((RectTransform)button.transform).sizeDelta = new Vector2(200, 100);
+        button.GetComponent<LocalizedTooltip>().translationPath = "ok";
+        UnityHost.SetPointer(new Vector2(5, 5));
+        UnityHost.Step();
+
+        UnityHost.PointerEnter(button);
+        UnityHost.RunSeconds(0.4f);
+        var tips = Only<Tooltips>();
+        var graphics = tips.transform.Find("Tooltip").GetComponent<CanvasGroup>();
+        Assert.Equal(0f, graphics.alpha);
+        UnityHost.RunSeconds(0.4f);
+        Assert.Equal("OK", TextOf(tips, "Tooltip/Text"));
+        Assert.Equal(1f, graphics.alpha);
+        Assert.True(Find(tips, "Tooltip Camera").activeSelf);
+
+        UnityHost.PointerExit(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(0f, graphics.alpha);
+        Assert.False(Find(tips, "Tooltip Camera").activeSelf);
+    }
+
+    [Fact]
+    public void B13_SlidersScrollTheirScrollRect_TooltipsManagerShowsAndHides_PanelsResizeWithTheSlider()
+    {
+        BootMuji();
+        var canvas = Ui("Canvas", null, typeof(Canvas));
+        var view = Ui("Scroll View", canvas.transform, typeof(ScrollRect));
+        view.SetActive(false);
+        var scroll = view.GetComponent<ScrollRect>();
+        scroll.viewport = (RectTransform)Ui("Viewport", view.transform).transform;
+        scroll.content = (RectTransform)Ui("Content", scroll.viewport).transform;
+        scroll.viewport.sizeDelta = new Vector2(100, 100);
+        scroll.content.sizeDelta = new Vector2(100, 300);
+        var extension = view.AddComponent<ScrollRectSliderExtension>();
+        extension.VerticalSlider = Ui("Vertical", canvas.transform, typeof(Slider)).GetComponent<Slider>();
+        extension.HorizontalSlider = Ui("Horizontal", canvas.transform, typeof(Slider)).GetComponent<Slider>();
+        view.SetActive(true);
+        UnityHost.Step();
+        Assert.True(extension.VerticalSlider.gameObject.activeSelf);
+        Assert.False(extension.HorizontalSlider.gameObject.activeSelf);
+        extension.VerticalSlider.value = 0.25f;
+        Assert.Equal(0.25f, scroll.verticalNormalizedPosition, 3);
+
+        var manager = Ui("Tooltips", canvas.transform);
+        manager.SetActive(false);
+        var tips = manager.AddComponent<TooltipsManager>();
+        var tip = Ui("Tooltip", manager.transform, typeof(CanvasGroup));
+        Set(tips, "tooltipRectTransform", tip.transform);
+        Set(tips, "tooltipText", Ui("Text", tip.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+        Set(tips, "canvas", canvas.GetComponent<Canvas>());
+        canvas.GetComponent<Canvas>().worldCamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
+        manager.SetActive(true);
+        TooltipsManager.Show(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(10, 10) }, "Scroll me");
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(("Scroll me", 1f), (tip.GetComponentInChildren<TextMeshProUGUI>().text, tip.GetComponent<CanvasGroup>().alpha));
+        TooltipsManager.Hide();
+        UnityHost.RunSeconds(0.2f);
+        Assert.False(GameObject.Find("UI Camera") != null);
+
+        var panel = Ui("Panel", canvas.transform);
+        panel.SetActive(false);
+        var events = panel.AddComponent<HorizontalSliderEvents>();
+        Set(events, "enabledSize", new Vector2(100, 80));
+        Set(events, "disabledSize", new Vector2(100, 100));
+        Set(events, "viewport", scroll.viewport);
+        Set(events, "background", Ui("Background", canvas.transform).transform);
+        panel.SetActive(true);
+        Assert.Equal(new Vector2(100, 80), scroll.viewport.sizeDelta);
+        panel.SetActive(false);
+        Assert.Equal(new Vector2(100, 100), scroll.viewport.sizeDelta);
+
+        var background = Ui("Background Image", canvas.transform, typeof(Image));
+        background.SetActive(false);
+        background.AddComponent<BackgroundColorSetter>();
+        background.GetComponent<Image>().color = Color.black;
+        background.SetActive(true);
+        Assert.Equal(Color.white, background.GetComponent<Image>().color);
+    }
 }
