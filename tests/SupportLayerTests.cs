@@ -926,4 +926,110 @@ public class SupportLayerTests : HostTest
         background.SetActive(true);
         Assert.Equal(Color.white, background.GetComponent<Image>().color);
     }
+
+    // ---- B14 input widgets ----
+
+    static GameObject KeyButton(Transform panel, Type mapping, List<string> clicks, params KeyCode[] keys)
+    {
+        var button = Ui(panel.name + " OK", panel, typeof(Image), typeof(Button));
+        button.SetActive(false);
+        Set(button.AddComponent(mapping), "keys", keys.ToList());
+        button.GetComponent<Button>().onClick.AddListener(() => clicks.Add(panel.name));
+        button.SetActive(true);
+        return button;
+    }
+
+    [Fact]
+    public void B14_KeysPressTheButtonsOfTheFocusedPanel_NotWhileTyping()
+    {
+        BootMuji();
+        var clicks = new List<string>();
+        var back = Ui("Back Panel", null, typeof(FocusableObject));
+        KeyButton(back.transform, typeof(KeyboardToButtonMapping), clicks, KeyCode.Return);
+        var front = Ui("Front Panel", null, typeof(FocusableObject));
+        var okButton = KeyButton(front.transform, typeof(KeyboardToButtonMapping_InputFields), clicks, KeyCode.Return, KeyCode.KeypadEnter);
+        var field = Ui("Name", front.transform, typeof(Image), typeof(TMP_InputField));
+        Set(okButton.GetComponent<KeyboardToButtonMapping_InputFields>(), "inputFields", new List<TMP_InputField> { field.GetComponent<TMP_InputField>() });
+        KeyButton(Ui("Anywhere", null).transform, typeof(KeyboardToButtonMappingWithoutFocusDepth), clicks, KeyCode.Space);
+        UnityHost.Step();
+
+        UnityHost.PressKey(KeyCode.KeypadEnter);
+        UnityHost.RunFrames(2);
+        Assert.Equal(new[] { "Front Panel" }, clicks);
+        UnityHost.Click(field);
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.RunFrames(2);
+        Assert.Single(clicks);
+
+        front.SetActive(false);
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.RunFrames(2);
+        UnityHost.PressKey(KeyCode.Space);
+        UnityHost.RunFrames(2);
+        Assert.Equal(new[] { "Front Panel", "Back Panel", "Anywhere" }, clicks);
+    }
+
+    [Fact]
+    public void B14_ToggleGroupKeepsOneOn_ButtonsScaleOnHoverAndPress_EventsPassOn_ScrollAndDrag()
+    {
+        BootMuji();
+        var canvas = Ui("Canvas", null, typeof(Canvas));
+        var group = Ui("Group", canvas.transform, typeof(AwesomeToggleGroup)).GetComponent<AwesomeToggleGroup>();
+        var toggles = new[] { "Do", "Re" }.Select(n =>
+        {
+            var go = Ui(n, group.transform, typeof(Image));
+            go.SetActive(false);
+            var t = go.AddComponent<AwesomeToggle>();
+            Set(t, "_group", group);
+            go.SetActive(true);
+            return t;
+        }).ToArray();
+        toggles[0].isOn = true;
+        var changes = new List<bool>();
+        toggles[0].onValueChanged.AddListener(changes.Add);
+        UnityHost.Click(toggles[1].gameObject);
+        UnityHost.Click(toggles[1].gameObject);
+        Assert.Equal((false, true), (toggles[0].isOn, toggles[1].isOn));
+        Assert.Equal(new[] { false }, changes);
+
+        var button = Ui("Big", canvas.transform, typeof(Image), typeof(Button), typeof(ButtonScale));
+        button.GetComponent<ButtonScale>().tweenTarget = button.transform;
+        UnityHost.Step();
+        UnityHost.PointerEnter(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1.1f, button.transform.localScale.x, 3);
+        UnityHost.PointerDown(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1.05f, button.transform.localScale.x, 3);
+        UnityHost.PointerUp(button);
+        UnityHost.PointerExit(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1f, button.transform.localScale.x, 3);
+
+        int clicked = 0;
+        button.GetComponent<Button>().onClick.AddListener(() => clicked++);
+        var cover = Ui("Cover", canvas.transform, typeof(Image), typeof(PointerEventsDispatcher));
+        cover.GetComponent<PointerEventsDispatcher>().Target = button;
+        UnityHost.Click(cover);
+        Assert.Equal(1, clicked);
+
+        var strip = Ui("Strip", canvas.transform, typeof(Image));
+        strip.SetActive(false);
+        var scroll = strip.AddComponent<ScrollRectWithDragEvents>();
+        scroll.viewport = (RectTransform)strip.transform;
+        scroll.content = (RectTransform)Ui("Content", strip.transform).transform;
+        ((RectTransform)strip.transform).sizeDelta = new Vector2(200, 100);
+        scroll.content.sizeDelta = new Vector2(1000, 100);
+        scroll.vertical = false;
+        int drags = 0;
+        scroll.OnBeginDragAction = () => drags++;
+        scroll.OnEndDragAction = () => drags += 10;
+        strip.SetActive(true);
+        UnityHost.Step();
+        float start = scroll.content.anchoredPosition.x;
+        UnityHost.ScrollOn(strip, new Vector2(0, -1));
+        Assert.True(scroll.content.anchoredPosition.x < start);
+        UnityHost.Drag(strip, new Vector2(-50, 0));
+        Assert.Equal(11, drags);
+    }
 }
