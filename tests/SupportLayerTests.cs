@@ -1032,4 +1032,70 @@ public class SupportLayerTests : HostTest
         UnityHost.Drag(strip, new Vector2(-50, 0));
         Assert.Equal(11, drags);
     }
+
+    // ---- B15 utilities ----
+
+    sealed class SquareCache : CachedLoader<int, int>
+    {
+        public int Loads;
+        protected override int load(int key) { Loads++; return key * key; }
+    }
+
+    [Fact]
+    public void B15_EventsReachTheirListenersUntilRemoved_APackRemovesItsOwnOnDestroy()
+    {
+        var heard = new List<string>();
+        Action<InstrumentChangeEvent> listener = e => heard.Add("a" + e.Value);
+        Events.AddListener(listener);
+        var holder = new GameObject("Listener").AddComponent<ButtonScale>();
+        Events.AddListenersPack(holder).AddListener<InstrumentChangeEvent>(e => heard.Add("b" + e.Value));
+        Events.Raise(new InstrumentChangeEvent { Value = Instrument.Drum });
+        UnityEngine.Object.Destroy(holder.gameObject);
+        UnityHost.Step();
+        Events.Raise(new InstrumentChangeEvent { Value = Instrument.Claves });
+        Events.RemoveListener(listener);
+        Events.Raise(new InstrumentChangeEvent { Value = Instrument.Maracas });
+        Assert.Equal(new[] { "aDrum", "bDrum", "aClaves" }, heard);
+        Assert.Throws<Exception>(() => Events.RemoveListener(listener));
+        Assert.Equal(("v1.00.03", "2.10.07"), (Version.AsString, Version.GetVersionAsString(21007)));
+    }
+
+    [Fact]
+    public void B15_SlicesSortsHistoryCachesScalesAndTheTimeService()
+    {
+        var list = new List<int> { 9, 1, 2, 3, 4 };
+        var slice = list.GetListSlice(1, 4);
+        Assert.Equal((3, 1, 3), (slice.Count, slice.IndexOf(2), slice[2]));
+        slice.Remove(2);
+        Assert.Equal(new[] { 9, 1, 3, 4 }, list);
+        Assert.Equal(new[] { 1, 3 }, slice);
+        Assert.Equal(3, list.WrapIndex(-1));
+
+        var pairs = new List<(int key, string tag)> { (2, "a"), (1, "b"), (2, "c"), (1, "d") };
+        pairs.StableInsertionSort((x, y) => x.key.CompareTo(y.key));
+        Assert.Equal("bdac", string.Concat(pairs.Select(p => p.tag)));
+
+        var history = new HistoryGeneric<string>();
+        history.Add("A"); history.Add("B"); history.Add("C");
+        Assert.Equal("B", history.Back());
+        history.Add("D");
+        Assert.False(history.CanGoForward());
+        Assert.Equal(("B", "A"), (history.Back(), history.Back()));
+
+        var cache = new SquareCache();
+        Assert.Equal((9, 9, 1), (cache.Load(3), cache.Load(3), cache.Loads));
+        cache.Clear();
+        cache.Load(3);
+        Assert.Equal(2, cache.Loads);
+
+        Assert.Equal(new[] { 0, 2, 4, 5, 7, 9, 11, 12 }, Scales.DiatonicUntil(12));
+        Assert.Equal(17, Scales.DiatonicNoteOf(10));
+        Assert.Equal("zebra", StringEncryption.Xor(StringEncryption.Xor("zebra", "k3y"), "k3y"));
+        var filled = new int[3];
+        filled.Fill(1);
+        Assert.Equal(new[] { 1, 1, 1 }, filled);
+
+        UnityHost.RunFrames(3);
+        Assert.Equal((Time.frameCount, Time.time), (UnityService.frameCount, UnityService.time));
+    }
 }
