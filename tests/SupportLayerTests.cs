@@ -174,6 +174,11 @@ public class SupportLayerTests : HostTest
         Assert.Equal("The server's answer could not be read. Please try again later.", TextOf(dialog, "Status"));
 
         Type(Find(dialog, "Key Input"), "\b\b\b");
+        UnityHost.Click(Find(dialog, "ID Input"));
+        UnityHost.Step();
+        UnityHost.PressKey(KeyCode.Tab);
+        UnityHost.RunFrames(2);
+        Assert.True(dialog.transform.Find("Key Input").GetComponent<TMP_InputField>().isFocused);
         UnityHost.Click(Find(dialog, "Confirm Button"));
         UnityHost.RunFrames(3);
         Assert.Single(server.Requests);
@@ -571,12 +576,19 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(Find(dialog, "Forward Button"));
         Assert.Equal(root, pathInput.text);
 
+        Directory.Delete(Path.Combine(root, "Old"));
+        UnityHost.Click(Find(dialog, "Back Button"));
+        Assert.Equal(root, pathInput.text);
+        Assert.False(Find(dialog, "Forward Button").GetComponent<Button>().interactable);
+        Assert.True(Find(dialog, "Back Button").GetComponent<Button>().interactable);
+
+        Directory.CreateDirectory(Path.Combine(root, "Zed"));
         UnityHost.ChooseOption(Find(dialog, "File Types"), 1);
-        Assert.Equal(new[] { "Old", "a.wav", "b.mp3", "notes.txt" }, Names(dialog));
+        Assert.Equal(new[] { "Zed", "a.wav", "b.mp3", "notes.txt" }, Names(dialog));
         UnityHost.Click(Find(dialog, "Header/Name"));
-        Assert.Equal(new[] { "notes.txt", "b.mp3", "a.wav", "Old" }, Names(dialog));
+        Assert.Equal(new[] { "notes.txt", "b.mp3", "a.wav", "Zed" }, Names(dialog));
         UnityHost.Click(Find(dialog, "Header/Size"));
-        Assert.Equal(new[] { "Old", "notes.txt", "a.wav", "b.mp3" }, Names(dialog));
+        Assert.Equal(new[] { "Zed", "notes.txt", "a.wav", "b.mp3" }, Names(dialog));
         Assert.False(dialog.transform.Find("Header/Name/Arrow").gameObject.activeSelf);
 
         File.WriteAllText(Path.Combine(root, "c.wav"), "new");

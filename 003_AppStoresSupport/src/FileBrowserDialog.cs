@@ -328,6 +328,9 @@ public class FileBrowserDialog : Dialog
         if(!OpenDirectory(goTo))
         {
             directoryHistory.RemoveCurrent();
+            // The folder still shown took the removed entry's place; RemoveCurrent stepped before it.
+            if (directoryHistory.Current != currentDirectory)
+                directoryHistory.Forward();
         }
         Refresh_Back_Forward_Buttons();
     }
