@@ -541,6 +541,15 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(Lines(dialog)[1].gameObject);
         Assert.True(Lines(dialog)[1].IsSelected);
         Assert.Equal("a.wav", dialog.transform.Find("File Name Input").GetComponent<TMP_InputField>().text);
+        var separator = dialog.GetComponentInChildren<FileBrowserHeaderSeparator>();
+        UnityHost.SetPointer(new Vector2(500, 500));
+        separator.OnPointerDown(null);
+        UnityHost.Step();
+        UnityHost.SetPointer(new Vector2(560, 510));
+        UnityHost.Step();
+        separator.OnPointerUp(null);
+        Assert.All(Lines(dialog), l => Assert.Equal(260f, l.transform.Find("Name").GetComponent<LayoutElement>().preferredWidth, 2));
+
         UnityHost.Click(Find(dialog, "Confirm Button"));
         Assert.Equal(Path.Combine(root, "a.wav"), chosen);
         UnityHost.RunSeconds(0.3f);
