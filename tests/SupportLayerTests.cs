@@ -598,6 +598,17 @@ public class SupportLayerTests : HostTest
         Assert.Equal(new[] { "notes.txt", "b.mp3", "a.wav", "Zed" }, Names(dialog));
         UnityHost.Click(Find(dialog, "Header/Size"));
         Assert.Equal(new[] { "Zed", "notes.txt", "a.wav", "b.mp3" }, Names(dialog));
+
+        // Dragging the Size header onto Modified swaps the two columns of every line.
+        var size = dialog.transform.Find("Header/Size").GetComponent<FileBrowserHeaderColumn>();
+        UnityHost.SetPointer(new Vector2(1160, 540));
+        size.OnBeginDrag(null);
+        UnityHost.Step();
+        UnityHost.SetPointer(new Vector2(990, 540));
+        UnityHost.Step();
+        size.OnEndDrag(null);
+        Assert.Equal(new[] { "Name", "Size", "Modified" }, Lines(dialog)[1].Columns.Select(c => c.name));
+        Assert.Equal(new[] { "Highlight", "Name", "Size", "Modified" }, Lines(dialog)[1].transform.Cast<Transform>().Select(t => t.name));
         Assert.False(dialog.transform.Find("Header/Name/Arrow").gameObject.activeSelf);
 
         File.WriteAllText(Path.Combine(root, "c.wav"), "new");
