@@ -522,6 +522,17 @@ public class SupportLayerTests : HostTest
     static FileBrowserLine[] Lines(FileBrowserDialog dialog) =>
         dialog.transform.Find("Viewport/Content").GetComponentsInChildren<FileBrowserLine>();
 
+    /// <summary>A drag in the header: its event trigger's press (or begin drag), the pointer moving, the release.</summary>
+    static void DragHeader(Vector2 from, Vector2 to, Action press, Action release)
+    {
+        UnityHost.SetPointer(from);
+        press();
+        UnityHost.Step();
+        UnityHost.SetPointer(to);
+        UnityHost.Step();
+        release();
+    }
+
     static string[] Names(FileBrowserDialog dialog) => Lines(dialog).Select(l => TextOf(l, "Name")).ToArray();
 
     [Fact]
@@ -542,12 +553,7 @@ public class SupportLayerTests : HostTest
         Assert.True(Lines(dialog)[1].IsSelected);
         Assert.Equal("a.wav", dialog.transform.Find("File Name Input").GetComponent<TMP_InputField>().text);
         var separator = dialog.GetComponentInChildren<FileBrowserHeaderSeparator>();
-        UnityHost.SetPointer(new Vector2(500, 500));
-        separator.OnPointerDown(null);
-        UnityHost.Step();
-        UnityHost.SetPointer(new Vector2(560, 510));
-        UnityHost.Step();
-        separator.OnPointerUp(null);
+        DragHeader(new Vector2(500, 500), new Vector2(560, 510), () => separator.OnPointerDown(null), () => separator.OnPointerUp(null));
         Assert.All(Lines(dialog), l => Assert.Equal(260f, l.transform.Find("Name").GetComponent<LayoutElement>().preferredWidth, 2));
 
         UnityHost.Click(Find(dialog, "Confirm Button"));
@@ -601,12 +607,7 @@ public class SupportLayerTests : HostTest
 
         // Dragging the Size header onto Modified swaps the two columns of every line.
         var size = dialog.transform.Find("Header/Size").GetComponent<FileBrowserHeaderColumn>();
-        UnityHost.SetPointer(new Vector2(1160, 540));
-        size.OnBeginDrag(null);
-        UnityHost.Step();
-        UnityHost.SetPointer(new Vector2(990, 540));
-        UnityHost.Step();
-        size.OnEndDrag(null);
+        DragHeader(new Vector2(1160, 540), new Vector2(990, 540), () => size.OnBeginDrag(null), () => size.OnEndDrag(null));
         Assert.Equal(new[] { "Name", "Size", "Modified" }, Lines(dialog)[1].Columns.Select(c => c.name));
         Assert.Equal(new[] { "Highlight", "Name", "Size", "Modified" }, Lines(dialog)[1].transform.Cast<Transform>().Select(t => t.name));
         Assert.False(dialog.transform.Find("Header/Name/Arrow").gameObject.activeSelf);
