@@ -174,6 +174,11 @@ public class SupportLayerTests : HostTest
         Assert.Equal("The server's answer could not be read. Please try again later.", TextOf(dialog, "Status"));
 
         Type(Find(dialog, "Key Input"), "\b\b\b");
+        UnityHost.Click(Find(dialog, "ID Input"));
+        UnityHost.Step();
+        UnityHost.PressKey(KeyCode.Tab);
+        UnityHost.RunFrames(2);
+        Assert.True(dialog.transform.Find("Key Input").GetComponent<TMP_InputField>().isFocused);
         UnityHost.Click(Find(dialog, "Confirm Button"));
         UnityHost.RunFrames(3);
         Assert.Single(server.Requests);
@@ -517,6 +522,17 @@ public class SupportLayerTests : HostTest
     static FileBrowserLine[] Lines(FileBrowserDialog dialog) =>
         dialog.transform.Find("Viewport/Content").GetComponentsInChildren<FileBrowserLine>();
 
+    /// <summary>A drag in the header: its event trigger's press (or begin drag), the pointer moving, the release.</summary>
+    static void DragHeader(Vector2 from, Vector2 to, Action press, Action release)
+    {
+        UnityHost.SetPointer(from);
+        press();
+        UnityHost.Step();
+        UnityHost.SetPointer(to);
+        UnityHost.Step();
+        release();
+    }
+
     static string[] Names(FileBrowserDialog dialog) => Lines(dialog).Select(l => TextOf(l, "Name")).ToArray();
 
     [Fact]
@@ -536,6 +552,10 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(Lines(dialog)[1].gameObject);
         Assert.True(Lines(dialog)[1].IsSelected);
         Assert.Equal("a.wav", dialog.transform.Find("File Name Input").GetComponent<TMP_InputField>().text);
+        var separator = dialog.GetComponentInChildren<FileBrowserHeaderSeparator>();
+        DragHeader(new Vector2(500, 500), new Vector2(560, 510), () => separator.OnPointerDown(null), () => separator.OnPointerUp(null));
+        Assert.All(Lines(dialog), l => Assert.Equal(260f, l.transform.Find("Name").GetComponent<LayoutElement>().preferredWidth, 2));
+
         UnityHost.Click(Find(dialog, "Confirm Button"));
         Assert.Equal(Path.Combine(root, "a.wav"), chosen);
         UnityHost.RunSeconds(0.3f);
@@ -571,12 +591,25 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(Find(dialog, "Forward Button"));
         Assert.Equal(root, pathInput.text);
 
+        Directory.Delete(Path.Combine(root, "Old"));
+        UnityHost.Click(Find(dialog, "Back Button"));
+        Assert.Equal(root, pathInput.text);
+        Assert.False(Find(dialog, "Forward Button").GetComponent<Button>().interactable);
+        Assert.True(Find(dialog, "Back Button").GetComponent<Button>().interactable);
+
+        Directory.CreateDirectory(Path.Combine(root, "Zed"));
         UnityHost.ChooseOption(Find(dialog, "File Types"), 1);
-        Assert.Equal(new[] { "Old", "a.wav", "b.mp3", "notes.txt" }, Names(dialog));
+        Assert.Equal(new[] { "Zed", "a.wav", "b.mp3", "notes.txt" }, Names(dialog));
         UnityHost.Click(Find(dialog, "Header/Name"));
-        Assert.Equal(new[] { "notes.txt", "b.mp3", "a.wav", "Old" }, Names(dialog));
+        Assert.Equal(new[] { "notes.txt", "b.mp3", "a.wav", "Zed" }, Names(dialog));
         UnityHost.Click(Find(dialog, "Header/Size"));
-        Assert.Equal(new[] { "Old", "notes.txt", "a.wav", "b.mp3" }, Names(dialog));
+        Assert.Equal(new[] { "Zed", "notes.txt", "a.wav", "b.mp3" }, Names(dialog));
+
+        // Dragging the Size header onto Modified swaps the two columns of every line.
+        var size = dialog.transform.Find("Header/Size").GetComponent<FileBrowserHeaderColumn>();
+        DragHeader(new Vector2(1160, 540), new Vector2(990, 540), () => size.OnBeginDrag(null), () => size.OnEndDrag(null));
+        Assert.Equal(new[] { "Name", "Size", "Modified" }, Lines(dialog)[1].Columns.Select(c => c.name));
+        Assert.Equal(new[] { "Highlight", "Name", "Size", "Modified" }, Lines(dialog)[1].transform.Cast<Transform>().Select(t => t.name));
         Assert.False(dialog.transform.Find("Header/Name/Arrow").gameObject.activeSelf);
 
         File.WriteAllText(Path.Combine(root, "c.wav"), "new");
@@ -683,5 +716,419 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(Find(ask, "No Button"));
         Assert.Equal(new[] { MicrophoneManager.StartListeningError.ErrorTimeout }, errors);
         Assert.False(mic.IsInitialized);
+    }
+
+    // ---- B11 sounds ----
+
+    static AudioSource[] Sources => GameObject.Find("[Application]").GetComponents<AudioSource>();
+
+    [Fact]
+    public void B11_AButtonSoundsAtTheEffectsVolume_ADisabledOneIsSilent_StopLeavesItPlaying()
+    {
+        BootMuji();
+        UserSettings.Active.EffectsVolume = 0.5f;
+        var click = UnityHost.CreateToneClip(440, 1);
+        var button = Ui("Play", null, typeof(Image), typeof(Button), typeof(ButtonEventSounds));
+        var sounds = button.GetComponent<ButtonEventSounds>();
+        (sounds.OnClickSound, sounds.OnPressSound, sounds.OnReleaseSound) = (click, null, null);
+
+        UnityHost.Click(button);
+        var playing = Sources.Single(s => s.isPlaying);
+        Assert.Same(click, playing.clip);
+        Assert.Equal(0.5f, playing.volume);
+        SoundsPlayer.StopAllSounds();
+        Assert.True(playing.isPlaying);
+
+        UnityHost.RunSeconds(1.1f);
+        button.GetComponent<Button>().interactable = false;
+        UnityHost.Click(button);
+        Assert.DoesNotContain(Sources, s => s.isPlaying);
+    }
+
+    [Fact]
+    public void B11_SoundsByIdLoopFadeAndStop_ThePoolGrows_ZeroVolumePlaysNothing()
+    {
+        BootMuji();
+        var tone = UnityHost.CreateToneClip(220, 0.5f);
+        for (int i = 0; i < 5; i++) SoundsPlayer.PlaySound(tone, 1f, i < 2 ? "music" : null, 1f, 0f, i < 2);
+        SoundsPlayer.PlaySound(tone, 0f);
+        Assert.Equal(5, Sources.Length);
+        Assert.Equal(5, Sources.Count(s => s.isPlaying));
+
+        SoundsPlayer.UnloopSoundsWithId("music");
+        SoundsPlayer.PlaySound(tone, 1f, "voice", 1f, 0f, true);
+        SoundsPlayer.FadeSoundsWithId("voice", 0f, 1f);
+        UnityHost.RunSeconds(0.6f);
+        var voice = Sources.Single(s => s.isPlaying);
+        Assert.InRange(voice.volume, 0.35f, 0.45f);
+        UnityHost.RunSeconds(0.5f);
+        Assert.False(voice.isPlaying);
+
+        SoundsPlayer.PlaySound(tone, 1f, "voice", 1f, 0.5f, true);
+        SoundsPlayer.StopSoundsWithId("voice");
+        UnityHost.RunSeconds(0.6f);
+        Assert.DoesNotContain(Sources, s => s.isPlaying);
+    }
+
+    // ---- B12 scene transitions and overlay buttons ----
+
+    [Fact]
+    public void B12_LoadLevelFadesOutLoadsAndFadesIn_TheAppObjectsStay()
+    {
+        BootMuji();
+        UnityHost.RegisterScene("Game", () => new GameObject("Game Controller"));
+        var kept = new GameObject("Music");
+        kept.AddComponent<DontDestroyOnLoad>();
+        var background = GameObject.Find("[Application]").transform.Find("Scene Transitioner/Background").GetComponent<Image>();
+        SoundsPlayer.PlaySound(UnityHost.CreateToneClip(440, 3));
+        Assert.Equal(60, Application.targetFrameRate);
+
+        SceneTransitioner.LoadLevel("Game");
+        Assert.DoesNotContain(Sources, s => s.isPlaying);
+        UnityHost.RunSeconds(0.1f);
+        Assert.InRange(background.color.a, 0.5f, 0.8f);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 1f));
+        Assert.Equal(1f, background.color.a);
+        Assert.False(background.raycastTarget);
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal(0f, background.color.a);
+        Assert.False(background.gameObject.activeInHierarchy);
+        Assert.True(background.raycastTarget);
+        Assert.NotNull(GameObject.Find("Game Controller"));
+        Assert.True(kept != null);
+        Assert.NotNull(GameObject.Find("[Event System]"));
+    }
+
+    [Fact]
+    public void B12_ATwoStepLoadWaitsForItsSecondStep_FrameRatesChange()
+    {
+        BootMuji();
+        UnityHost.RegisterScene("Parents Area", () => new GameObject("Parents"));
+        SceneTransitioner.StartLoadLevelAsync("Parents Area");
+        UnityHost.RunSeconds(0.5f);
+        Assert.DoesNotContain("Parents Area", UnityHost.ScenesLoaded);
+        SceneTransitioner.CompleteLoadLevelAsync(0.1f, 0.1f);
+        UnityHost.RunSeconds(0.4f);
+        Assert.Equal("Parents Area", UnityHost.ScenesLoaded.Last());
+        Assert.DoesNotContain("", UnityHost.ScenesLoaded);
+
+        FramerateManager.BatteryMode();
+        Assert.Equal(30, Application.targetFrameRate);
+        FramerateManager.FullThrottleMode();
+        Assert.Equal(-1, Application.targetFrameRate);
+    }
+
+    [Fact]
+    public void B12_BackAndExitButtonsShowRunTheLatestCallbackAndHide()
+    {
+        BootMuji();
+        var calls = new List<string>();
+        var exit = GameObject.Find("[Application]").transform.Find("Anchoring Panel/Exit Button").gameObject;
+        AnchoringPanelController.ShowBackButton(() => calls.Add("first"));
+        AnchoringPanelController.ShowBackButton(() => calls.Add("back"));
+        AnchoringPanelController.ShowExitButton(() => calls.Add("exit"));
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1f, BackButton.targetGraphic.color.a);
+        UnityHost.Click(BackButton.gameObject);
+        UnityHost.Click(exit);
+        Assert.Equal(new[] { "back", "exit" }, calls);
+        Assert.NotNull(AnchoringPanelController.GetBackButtonCallback());
+
+        AnchoringPanelController.HideBackButton();
+        Assert.Null(AnchoringPanelController.GetBackButtonCallback());
+        UnityHost.RunSeconds(0.2f);
+        Assert.False(BackButton.gameObject.activeSelf);
+        Assert.True(exit.activeSelf);
+        AnchoringPanelController.ShowBackButton(() => calls.Add("again"));
+        AnchoringPanelController.HideBackButton();
+        AnchoringPanelController.ShowBackButton(() => calls.Add("again"));
+        UnityHost.RunSeconds(0.2f);
+        Assert.True(BackButton.gameObject.activeSelf);
+    }
+
+    // ---- B13 screen adaptation and tooltips ----
+
+    [Fact]
+    public void B13_AScreenOfAnotherShapeRescalesTheUiAndTheCamera()
+    {
+        BootMuji();
+        var orientations = new List<ScreenOrientation>();
+        Events.AddListener<ScreenOrientationChangeEvent>(e => orientations.Add(e.Orientation));
+        var canvas = Ui("Canvas", null, typeof(Canvas), typeof(CanvasScaler), typeof(UIScaler)).GetComponent<CanvasScaler>();
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(SpriteScaler)).GetComponent<Camera>();
+        UnityHost.Step();
+        Assert.Equal(1609.9f, canvas.referenceResolution.x, 1);
+        Assert.Equal(400f, camera.orthographicSize);
+        Assert.InRange(ScreenChangesDispatcher.GetUIScaleMultiplier(), 0.7f, 0.8f);
+
+        UnityHost.ScreenWidth = 900;
+        UnityHost.ScreenHeight = 1200;
+        UnityHost.Step();
+        Assert.Equal(new Vector2(1920, 1920), canvas.referenceResolution);
+        Assert.Equal(720f, camera.orthographicSize);
+        Assert.False(ScreenChangesDispatcher.IsOrientationLandscape());
+        UnityHost.ScreenWidth = 1300;
+        UnityHost.ScreenHeight = 1000;
+        UnityHost.Step();
+        Assert.Equal(456f, camera.orthographicSize, 1);
+        Assert.True(ScreenChangesDispatcher.IsOrientationLandscape());
+        Assert.Equal(new[] { ScreenOrientation.Portrait, ScreenOrientation.LandscapeLeft }, orientations);
+    }
+
+    [Fact]
+    public void B13_HoveringShowsTheLocalizedTooltipAfterADelay_LeavingHidesIt()
+    {
+        BootMuji();
+        var canvas = Ui("Canvas", null, typeof(Canvas));
+        var button = Ui("Help", canvas.transform, typeof(Image), typeof(Button), typeof(LocalizedTooltip));
+        ((RectTransform)button.transform).sizeDelta = new Vector2(200, 100);
+        button.GetComponent<LocalizedTooltip>().translationPath = "ok";
+        UnityHost.SetPointer(new Vector2(5, 5));
+        UnityHost.Step();
+
+        UnityHost.PointerEnter(button);
+        UnityHost.RunSeconds(0.4f);
+        var tips = Only<Tooltips>();
+        var graphics = tips.transform.Find("Tooltip").GetComponent<CanvasGroup>();
+        Assert.Equal(0f, graphics.alpha);
+        UnityHost.RunSeconds(0.4f);
+        Assert.Equal("OK", TextOf(tips, "Tooltip/Text"));
+        Assert.Equal(1f, graphics.alpha);
+        Assert.True(Find(tips, "Tooltip Camera").activeSelf);
+
+        UnityHost.PointerExit(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(0f, graphics.alpha);
+        Assert.False(Find(tips, "Tooltip Camera").activeSelf);
+    }
+
+    [Fact]
+    public void B13_SlidersScrollTheirScrollRect_TooltipsManagerShowsAndHides_PanelsResizeWithTheSlider()
+    {
+        BootMuji();
+        var canvas = Ui("Canvas", null, typeof(Canvas));
+        var view = Ui("Scroll View", canvas.transform, typeof(ScrollRect));
+        view.SetActive(false);
+        var scroll = view.GetComponent<ScrollRect>();
+        scroll.viewport = (RectTransform)Ui("Viewport", view.transform).transform;
+        scroll.content = (RectTransform)Ui("Content", scroll.viewport).transform;
+        scroll.viewport.sizeDelta = new Vector2(100, 100);
+        scroll.content.sizeDelta = new Vector2(100, 300);
+        var extension = view.AddComponent<ScrollRectSliderExtension>();
+        extension.VerticalSlider = Ui("Vertical", canvas.transform, typeof(Slider)).GetComponent<Slider>();
+        extension.HorizontalSlider = Ui("Horizontal", canvas.transform, typeof(Slider)).GetComponent<Slider>();
+        view.SetActive(true);
+        UnityHost.Step();
+        Assert.True(extension.VerticalSlider.gameObject.activeSelf);
+        Assert.False(extension.HorizontalSlider.gameObject.activeSelf);
+        extension.VerticalSlider.value = 0.25f;
+        Assert.Equal(0.25f, scroll.verticalNormalizedPosition, 3);
+
+        var manager = Ui("Tooltips", canvas.transform);
+        manager.SetActive(false);
+        var tips = manager.AddComponent<TooltipsManager>();
+        var tip = Ui("Tooltip", manager.transform, typeof(CanvasGroup));
+        Set(tips, "tooltipRectTransform", tip.transform);
+        Set(tips, "tooltipText", Ui("Text", tip.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+        Set(tips, "canvas", canvas.GetComponent<Canvas>());
+        canvas.GetComponent<Canvas>().worldCamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
+        manager.SetActive(true);
+        TooltipsManager.Show(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(10, 10) }, "Scroll me");
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(("Scroll me", 1f), (tip.GetComponentInChildren<TextMeshProUGUI>().text, tip.GetComponent<CanvasGroup>().alpha));
+        TooltipsManager.Hide();
+        UnityHost.RunSeconds(0.2f);
+        Assert.False(GameObject.Find("UI Camera") != null);
+
+        var panel = Ui("Panel", canvas.transform);
+        panel.SetActive(false);
+        var events = panel.AddComponent<HorizontalSliderEvents>();
+        Set(events, "enabledSize", new Vector2(100, 80));
+        Set(events, "disabledSize", new Vector2(100, 100));
+        Set(events, "viewport", scroll.viewport);
+        Set(events, "background", Ui("Background", canvas.transform).transform);
+        panel.SetActive(true);
+        Assert.Equal(new Vector2(100, 80), scroll.viewport.sizeDelta);
+        panel.SetActive(false);
+        Assert.Equal(new Vector2(100, 100), scroll.viewport.sizeDelta);
+
+        var background = Ui("Background Image", canvas.transform, typeof(Image));
+        background.SetActive(false);
+        background.AddComponent<BackgroundColorSetter>();
+        background.GetComponent<Image>().color = Color.black;
+        background.SetActive(true);
+        Assert.Equal(Color.white, background.GetComponent<Image>().color);
+    }
+
+    // ---- B14 input widgets ----
+
+    static GameObject KeyButton(Transform panel, Type mapping, List<string> clicks, params KeyCode[] keys)
+    {
+        var button = Ui(panel.name + " OK", panel, typeof(Image), typeof(Button));
+        button.SetActive(false);
+        Set(button.AddComponent(mapping), "keys", keys.ToList());
+        button.GetComponent<Button>().onClick.AddListener(() => clicks.Add(panel.name));
+        button.SetActive(true);
+        return button;
+    }
+
+    [Fact]
+    public void B14_KeysPressTheButtonsOfTheFocusedPanel_NotWhileTyping()
+    {
+        BootMuji();
+        var clicks = new List<string>();
+        var back = Ui("Back Panel", null, typeof(FocusableObject));
+        KeyButton(back.transform, typeof(KeyboardToButtonMapping), clicks, KeyCode.Return);
+        var front = Ui("Front Panel", null, typeof(FocusableObject));
+        var okButton = KeyButton(front.transform, typeof(KeyboardToButtonMapping_InputFields), clicks, KeyCode.Return, KeyCode.KeypadEnter);
+        var field = Ui("Name", front.transform, typeof(Image), typeof(TMP_InputField));
+        Set(okButton.GetComponent<KeyboardToButtonMapping_InputFields>(), "inputFields", new List<TMP_InputField> { field.GetComponent<TMP_InputField>() });
+        KeyButton(Ui("Anywhere", null).transform, typeof(KeyboardToButtonMappingWithoutFocusDepth), clicks, KeyCode.Space);
+        UnityHost.Step();
+
+        UnityHost.PressKey(KeyCode.KeypadEnter);
+        UnityHost.RunFrames(2);
+        Assert.Equal(new[] { "Front Panel" }, clicks);
+        UnityHost.Click(field);
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.RunFrames(2);
+        Assert.Single(clicks);
+
+        front.SetActive(false);
+        UnityHost.PressKey(KeyCode.Return);
+        UnityHost.RunFrames(2);
+        UnityHost.PressKey(KeyCode.Space);
+        UnityHost.RunFrames(2);
+        Assert.Equal(new[] { "Front Panel", "Back Panel", "Anywhere" }, clicks);
+    }
+
+    [Fact]
+    public void B14_ToggleGroupKeepsOneOn_ButtonsScaleOnHoverAndPress_EventsPassOn_ScrollAndDrag()
+    {
+        BootMuji();
+        var canvas = Ui("Canvas", null, typeof(Canvas));
+        var group = Ui("Group", canvas.transform, typeof(AwesomeToggleGroup)).GetComponent<AwesomeToggleGroup>();
+        var toggles = new[] { "Do", "Re" }.Select(n =>
+        {
+            var go = Ui(n, group.transform, typeof(Image));
+            go.SetActive(false);
+            var t = go.AddComponent<AwesomeToggle>();
+            Set(t, "_group", group);
+            go.SetActive(true);
+            return t;
+        }).ToArray();
+        toggles[0].isOn = true;
+        var changes = new List<bool>();
+        toggles[0].onValueChanged.AddListener(changes.Add);
+        UnityHost.Click(toggles[1].gameObject);
+        UnityHost.Click(toggles[1].gameObject);
+        Assert.Equal((false, true), (toggles[0].isOn, toggles[1].isOn));
+        Assert.Equal(new[] { false }, changes);
+
+        var button = Ui("Big", canvas.transform, typeof(Image), typeof(Button), typeof(ButtonScale));
+        button.GetComponent<ButtonScale>().tweenTarget = button.transform;
+        UnityHost.Step();
+        UnityHost.PointerEnter(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1.1f, button.transform.localScale.x, 3);
+        UnityHost.PointerDown(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1.05f, button.transform.localScale.x, 3);
+        UnityHost.PointerUp(button);
+        UnityHost.PointerExit(button);
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1f, button.transform.localScale.x, 3);
+
+        int clicked = 0;
+        button.GetComponent<Button>().onClick.AddListener(() => clicked++);
+        var cover = Ui("Cover", canvas.transform, typeof(Image), typeof(PointerEventsDispatcher));
+        cover.GetComponent<PointerEventsDispatcher>().Target = button;
+        UnityHost.Click(cover);
+        Assert.Equal(1, clicked);
+
+        var strip = Ui("Strip", canvas.transform, typeof(Image));
+        strip.SetActive(false);
+        var scroll = strip.AddComponent<ScrollRectWithDragEvents>();
+        scroll.viewport = (RectTransform)strip.transform;
+        scroll.content = (RectTransform)Ui("Content", strip.transform).transform;
+        ((RectTransform)strip.transform).sizeDelta = new Vector2(200, 100);
+        scroll.content.sizeDelta = new Vector2(1000, 100);
+        scroll.vertical = false;
+        int drags = 0;
+        scroll.OnBeginDragAction = () => drags++;
+        scroll.OnEndDragAction = () => drags += 10;
+        strip.SetActive(true);
+        UnityHost.Step();
+        float start = scroll.content.anchoredPosition.x;
+        UnityHost.ScrollOn(strip, new Vector2(0, -1));
+        Assert.True(scroll.content.anchoredPosition.x < start);
+        UnityHost.Drag(strip, new Vector2(-50, 0));
+        Assert.Equal(11, drags);
+    }
+
+    // ---- B15 utilities ----
+
+    sealed class SquareCache : CachedLoader<int, int>
+    {
+        public int Loads;
+        protected override int load(int key) { Loads++; return key * key; }
+    }
+
+    [Fact]
+    public void B15_EventsReachTheirListenersUntilRemoved_APackRemovesItsOwnOnDestroy()
+    {
+        var heard = new List<string>();
+        Action<InstrumentChangeEvent> listener = e => heard.Add("a" + e.Value);
+        Events.AddListener(listener);
+        var holder = new GameObject("Listener").AddComponent<ButtonScale>();
+        Events.AddListenersPack(holder).AddListener<InstrumentChangeEvent>(e => heard.Add("b" + e.Value));
+        Events.Raise(new InstrumentChangeEvent { Value = Instrument.Drum });
+        UnityEngine.Object.Destroy(holder.gameObject);
+        UnityHost.Step();
+        Events.Raise(new InstrumentChangeEvent { Value = Instrument.Claves });
+        Events.RemoveListener(listener);
+        Events.Raise(new InstrumentChangeEvent { Value = Instrument.Maracas });
+        Assert.Equal(new[] { "aDrum", "bDrum", "aClaves" }, heard);
+        Assert.Throws<Exception>(() => Events.RemoveListener(listener));
+        Assert.Equal(("v1.00.03", "2.10.07"), (Version.AsString, Version.GetVersionAsString(21007)));
+    }
+
+    [Fact]
+    public void B15_SlicesSortsHistoryCachesScalesAndTheTimeService()
+    {
+        var list = new List<int> { 9, 1, 2, 3, 4 };
+        var slice = list.GetListSlice(1, 4);
+        Assert.Equal((3, 1, 3), (slice.Count, slice.IndexOf(2), slice[2]));
+        slice.Remove(2);
+        Assert.Equal(new[] { 9, 1, 3, 4 }, list);
+        Assert.Equal(new[] { 1, 3 }, slice);
+        Assert.Equal(3, list.WrapIndex(-1));
+
+        var pairs = new List<(int key, string tag)> { (2, "a"), (1, "b"), (2, "c"), (1, "d") };
+        pairs.StableInsertionSort((x, y) => x.key.CompareTo(y.key));
+        Assert.Equal("bdac", string.Concat(pairs.Select(p => p.tag)));
+
+        var history = new HistoryGeneric<string>();
+        history.Add("A"); history.Add("B"); history.Add("C");
+        Assert.Equal("B", history.Back());
+        history.Add("D");
+        Assert.False(history.CanGoForward());
+        Assert.Equal(("B", "A"), (history.Back(), history.Back()));
+
+        var cache = new SquareCache();
+        Assert.Equal((9, 9, 1), (cache.Load(3), cache.Load(3), cache.Loads));
+        cache.Clear();
+        cache.Load(3);
+        Assert.Equal(2, cache.Loads);
+
+        Assert.Equal(new[] { 0, 2, 4, 5, 7, 9, 11, 12 }, Scales.DiatonicUntil(12));
+        Assert.Equal(17, Scales.DiatonicNoteOf(10));
+        Assert.Equal("zebra", StringEncryption.Xor(StringEncryption.Xor("zebra", "k3y"), "k3y"));
+        var filled = new int[3];
+        filled.Fill(1);
+        Assert.Equal(new[] { 1, 1, 1 }, filled);
+
+        UnityHost.RunFrames(3);
+        Assert.Equal((Time.frameCount, Time.time), (UnityService.frameCount, UnityService.time));
     }
 }
