@@ -22,12 +22,22 @@ public class MujiAppTests : HostTest
     static Button BackButton => GameObject.Find("[Application]").transform.Find("Anchoring Panel/Back Button").GetComponent<Button>();
 
     /// <summary>What an earlier run leaves: the version file and the default user's settings.</summary>
-    static void ReturningUser()
+    static void ReturningUser(Action<UserSettings> settings = null)
     {
         Directory.CreateDirectory(Path.Combine(UnityHost.DataFolder, "Internal"));
         File.WriteAllText(Path.Combine(UnityHost.DataFolder, "Internal", "version.json"), "{\"Value\": 10003}");
-        UserSettings.GetDefault().Save();
+        var saved = UserSettings.GetDefault();
+        settings?.Invoke(saved);
+        saved.Save();
         UserSettings.Active = null;
+    }
+
+    /// <summary>A 2 s song the user keeps in a folder of their own.</summary>
+    static string SongFile(string name)
+    {
+        string path = Path.Combine(UnityHost.DataFolder, "My Songs", name + ".wav");
+        SavWav.Save(path, UnityHost.CreateToneClip(330, 2));
+        return path;
     }
 
     /// <summary>First run up to the unlock offer: English, policy accepted.</summary>
@@ -72,6 +82,9 @@ public class MujiAppTests : HostTest
         root.AddComponent<BarsController>();
         var music = root.AddComponent<MusicController>();
         root.SetActive(true);
+        // The music sources start silent: the music fades in.
+        foreach (var source in music.GetComponentsInChildren<AudioSource>())
+            source.volume = 0f;
         // The scene's toggles are in no group: UIController switches them itself.
         foreach (var toggle in toggles.GetComponentsInChildren<AwesomeToggle>())
             Set(toggle, "_group", null);
@@ -80,9 +93,9 @@ public class MujiAppTests : HostTest
     }
 
     /// <summary>A returning user through the intro (demo offer: trial, logos skipped) into Game.</summary>
-    static void ToGame()
+    static void ToGame(Action<UserSettings> settings = null)
     {
-        ReturningUser();
+        ReturningUser(settings);
         UnityHost.RegisterScene("Game", BuildGame);
         BootMuji();
         UnityHost.RunSeconds(0.5f);
@@ -140,6 +153,17 @@ public class MujiAppTests : HostTest
     }
 
     static void Sing() => UnityHost.SetMicrophoneInput(UnityHost.CreateToneClip(440, 2), true);
+
+    /// <summary>The Muji starts dancing to the singing it hears.</summary>
+    static void StartDancing(Animator animator)
+    {
+        Sing();
+        GameController.EnableDisableBeatSystem(true, 1);
+        animator.SetBool("ShouldDance", true);
+        UnityHost.GoToAnimatorState(animator, "StartStopDancing");
+    }
+
+    static AudioSource Source(string field) => Get<AudioSource>(Find<MusicController>(), field);
 
     static bool Playing(string clip) =>
         UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
@@ -351,5 +375,60 @@ public class MujiAppTests : HostTest
         Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) != "Sleepy", 3f));
         Assert.NotEqual("Sleeping", UnityHost.AnimatorStateName(animator));
         Assert.Equal(1f, GameObject.Find("Game/Toggles").GetComponent<CanvasGroup>().alpha, 2);
+    }
+
+    // ---- H4 music ----
+
+    [Fact]
+    public void H4_TheMujiDancesToItsCustomSongThroughTheInstrumentsMixer()
+    {
+        string song = SongFile("La Song");
+        ToGame(settings => { settings.Instrument = Instrument.Drum; settings.SetCustomSongPathForMuji(MujiType.La, song); });
+        UnityHost.Click(Toggle(MujiType.La));
+        var animator = GiveTheMujiItsStates();
+
+        StartDancing(animator);
+        UnityHost.RunSeconds(2f);
+        var loop = Source("dancingMusicSourceLoop");
+        Assert.True(loop.isPlaying);
+        Assert.Equal("La Song", loop.clip.name);
+        Assert.False(Source("dancingMusicSourceStart").isPlaying);
+        Assert.Equal(0.2f, loop.volume, 1);
+        Assert.Equal(Instrument.Drum.LoadAudioMixer().audioMixer.name, loop.outputAudioMixerGroup.audioMixer.name);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H4_WithoutACustomSong_OrWhenItsFileIsGone_TheMujisOwnSongPlaysItsStartThenItsLoop()
+    {
+        ToGame(settings => settings.SetCustomSongPathForMuji(MujiType.Do, Path.Combine(UnityHost.DataFolder, "gone.wav")));
+        var animator = GiveTheMujiItsStates();
+
+        StartDancing(animator);
+        UnityHost.Step();
+        Assert.Equal("Music Do Start", Source("dancingMusicSourceStart").clip.name);
+        Assert.True(Source("dancingMusicSourceStart").isPlaying);
+        Assert.Equal(0f, Source("dancingMusicSourceLoop").time);
+        UnityHost.RunSeconds(0.2f);
+        Assert.True(Source("dancingMusicSourceLoop").time > 0f);
+        Assert.Equal("Music Do Loop", Source("dancingMusicSourceLoop").clip.name);
+    }
+
+    [Fact]
+    public void H4_StoppingTheDanceFadesItsMusicOutAndTheIdleMusicIn()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        StartDancing(animator);
+        UnityHost.RunSeconds(1f);
+
+        UnityHost.ClearMicrophoneInput();
+        GameController.EnableDisableBeatSystem(true, 0);
+        UnityHost.RunSeconds(1.5f);
+        Assert.True(Source("idleMusicSource").isPlaying);
+        Assert.Equal(0.4f, Source("idleMusicSource").volume, 1);
+        UnityHost.RunSeconds(1f);
+        Assert.False(Source("dancingMusicSourceLoop").isPlaying);
+        Assert.True(Source("idleMusicSource").isPlaying);
     }
 }
