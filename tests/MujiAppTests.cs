@@ -81,6 +81,7 @@ public class MujiAppTests : HostTest
         Set(ui, "parentsAreaButton", parents.GetComponent<Button>());
         root.AddComponent<BarsController>();
         var music = root.AddComponent<MusicController>();
+        root.AddComponent<KaraokeController>();
         root.SetActive(true);
         // The music sources start silent: the music fades in.
         foreach (var source in music.GetComponentsInChildren<AudioSource>())
@@ -164,6 +165,8 @@ public class MujiAppTests : HostTest
     }
 
     static AudioSource Source(string field) => Get<AudioSource>(Find<MusicController>(), field);
+
+    static string Lyrics => Get<TextMeshProUGUI>(Find<KaraokeController>(), "textObj").text;
 
     static bool Playing(string clip) =>
         UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
@@ -395,6 +398,7 @@ public class MujiAppTests : HostTest
         Assert.False(Source("dancingMusicSourceStart").isPlaying);
         Assert.Equal(0.2f, loop.volume, 1);
         Assert.Equal(Instrument.Drum.LoadAudioMixer().audioMixer.name, loop.outputAudioMixerGroup.audioMixer.name);
+        Assert.Equal("", Lyrics);
         Assert.Empty(UnityHost.Errors);
     }
 
@@ -430,5 +434,42 @@ public class MujiAppTests : HostTest
         UnityHost.RunSeconds(1f);
         Assert.False(Source("dancingMusicSourceLoop").isPlaying);
         Assert.True(Source("idleMusicSource").isPlaying);
+    }
+
+    // ---- H5 karaoke ----
+
+    [Fact]
+    public void H5_TheMujisSongShowsItsLinesWordByWordInTime_ToTheLastLine()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        StartDancing(animator);
+        UnityHost.Step();
+        Assert.Equal("", Lyrics);
+
+        UnityHost.RunSeconds(2.5f);
+        Assert.Matches("^<color=#[0-9A-F]{8}>Do re</color> mi$", Lyrics);
+        UnityHost.RunSeconds(1f);
+        Assert.Equal("", Lyrics);
+        UnityHost.RunSeconds(0.9f);
+        Assert.Matches("^<color=#[0-9A-F]{8}>fa</color> sol(</color>)? la$", Lyrics);
+        UnityHost.RunSeconds(2f);
+        Assert.Equal("", Lyrics);
+    }
+
+    [Fact]
+    public void H5_AOneLineSongShowsInTheUsersLanguage_AndGoesWhenTheDanceStops()
+    {
+        ToGame(settings => settings.Language = LanguageType.German);
+        UnityHost.Click(Toggle(MujiType.Re));
+        var animator = GiveTheMujiItsStates();
+        StartDancing(animator);
+        UnityHost.RunSeconds(1f);
+        Assert.Matches("^<color=#[0-9A-F]{8}>D</color> E$", Lyrics);
+
+        animator.SetBool("ShouldDance", false);
+        UnityHost.GoToAnimatorState(animator, "StartStopDancing");
+        UnityHost.Step();
+        Assert.Equal("", Lyrics);
     }
 }

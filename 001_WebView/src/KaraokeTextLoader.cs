@@ -58,9 +58,8 @@ public static class KaraokeTextLoader
 				break;
 		}
 
-		// Example: header at row 5 and the loop stops at row 9 gives length 3, which counts rows 5
-		// to 7. Row 8 is left out because of the extra -1.
-		length = j - 1 - index;
+		// Example: header at row 5 and the loop stops at row 9 gives length 4, rows 5 to 8.
+		length = j - index;
 		
 		return index;
 	}
