@@ -79,10 +79,13 @@ public class MujiAppTests : HostTest
         parents.SetActive(false);
         parents.GetComponent<Button>().onClick.AddListener(ui.OnParentsAreaButtonClick);
         Set(ui, "parentsAreaButton", parents.GetComponent<Button>());
-        root.AddComponent<BarsController>();
+        var bars = root.AddComponent<BarsController>();
         var music = root.AddComponent<MusicController>();
         root.AddComponent<KaraokeController>();
         root.SetActive(true);
+        // The microphone bar and the clock's white shine come in when the Muji wakes.
+        Get<CanvasGroup>(bars, "microphoneCanvasGroup").alpha = 0f;
+        Get<SpriteRenderer>(bars, "alarmClockWhiteThing").color = new Color(1f, 1f, 1f, 0f);
         // The music sources start silent: the music fades in.
         foreach (var source in music.GetComponentsInChildren<AudioSource>())
             source.volume = 0f;
@@ -167,6 +170,9 @@ public class MujiAppTests : HostTest
     static AudioSource Source(string field) => Get<AudioSource>(Find<MusicController>(), field);
 
     static string Lyrics => Get<TextMeshProUGUI>(Find<KaraokeController>(), "textObj").text;
+
+    /// <summary>Equal within a frame's change.</summary>
+    static void Near(float expected, float actual, float tolerance = 0.02f) => Assert.InRange(actual, expected - tolerance, expected + tolerance);
 
     static bool Playing(string clip) =>
         UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
@@ -306,6 +312,8 @@ public class MujiAppTests : HostTest
     {
         ToGame();
         UnityHost.Click(Toggle(MujiType.Mi));
+        // A shake begun before the choice ends first.
+        UnityHost.RunSeconds(0.6f);
         float chosen = 0, others = 0;
         for (int frame = 0; frame < 300; frame++)
         {
@@ -471,5 +479,68 @@ public class MujiAppTests : HostTest
         UnityHost.GoToAnimatorState(animator, "StartStopDancing");
         UnityHost.Step();
         Assert.Equal("", Lyrics);
+    }
+
+    // ---- H6 bars ----
+
+    [Fact]
+    public void H6_TheAlarmBarFillsWithTheSinging_ThenTheMicrophoneBarFollowsTheWakingAndTheBeat()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        var bars = Find<BarsController>();
+        var mask = Get<Transform>(bars, "alarmFillerMask");
+        var fill = Get<Image>(bars, "microphoneFillerImage");
+        Assert.Equal(-6.59f, mask.localPosition.y, 2);
+        Assert.Equal(ColorUtility.ToHtmlStringRGBA(MujiType.Do.MujiTypeToColor()),
+            ColorUtility.ToHtmlStringRGBA(Get<SpriteRenderer>(bars, "alarmFillerSpriteRenderer").color));
+
+        Sing();
+        UnityHost.RunSeconds(0.6f);
+        float value = GameController.GetBeatSystemValue();
+        Assert.InRange(value, 0.1f, 0.9f);
+        Near(-6.59f + value * 6.19f, mask.localPosition.y, 0.05f);
+        Assert.True(UnityHost.RunUntil(() => animator.GetBool("ShouldWakeUp"), 3f));
+        Assert.True(Get<Animator>(bars, "alarmClockAnimator").GetBool("ShouldWakeUp"));
+
+        // Waking: the bar follows the waking animation, with a burst at the first separator.
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 3f));
+        UnityHost.RunSeconds(1.2f);
+        Near(animator.GetCurrentAnimatorStateInfo(0).normalizedTime, fill.fillAmount);
+        Assert.True(Get<ParticleSystem>(bars, "microphoneParticleSystem").particleCount > 0 || Get<ParticleSystem>(bars, "microphoneParticleSystem").isPlaying);
+        UnityHost.RunSeconds(1f);
+        Assert.False(Get<Transform>(bars, "alarmClockTransform").gameObject.activeSelf);
+        Assert.Equal(1f, Get<CanvasGroup>(bars, "microphoneCanvasGroup").alpha, 2);
+
+        // Awake: the bar shows the beat value, the upper half of it above the second separator.
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) != "Awakening", 3f));
+        UnityHost.ClearMicrophoneInput();
+        foreach (float seconds in new[] { 1f, 14f })
+        {
+            UnityHost.RunSeconds(seconds);
+            value = GameController.GetBeatSystemValue();
+            float expected = value < 0.5f ? value / 0.5f * 0.603f : 0.603f + (value - 0.5f) / 0.5f * 0.397f;
+            Near(expected, fill.fillAmount);
+        }
+        Assert.True(value < 0.5f);
+    }
+
+    [Fact]
+    public void H6_FallingAsleepAgainBringsBackTheAlarmBar()
+    {
+        ToGame();
+        var animator = GiveTheMujiItsStates();
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Idle", 12f));
+        var bars = Find<BarsController>();
+        Assert.False(Get<Transform>(bars, "alarmClockTransform").gameObject.activeSelf);
+
+        UnityHost.ClearMicrophoneInput();
+        GameController.EnableDisableBeatSystem(true, 0);
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Sleeping", 8f));
+        Assert.True(Get<Transform>(bars, "alarmClockTransform").gameObject.activeSelf);
+        UnityHost.RunSeconds(2.5f);
+        Assert.Equal(0f, Get<CanvasGroup>(bars, "microphoneCanvasGroup").alpha, 2);
+        Near(-6.59f + GameController.GetBeatSystemValue() * 6.19f, Get<Transform>(bars, "alarmFillerMask").localPosition.y, 0.05f);
     }
 }
