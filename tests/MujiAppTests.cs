@@ -177,6 +177,61 @@ public class MujiAppTests : HostTest
     static bool Playing(string clip) =>
         UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
 
+    /// <summary>
+    /// The Parents Area scene: the settings rows (buttons wired to the controller as the
+    /// inspector's On Click calls), the sensitivity slider (0 to 100), the microphone level bar.
+    /// </summary>
+    static void BuildParentsArea()
+    {
+        var root = Ui("Parents Area", null, typeof(Canvas));
+        root.SetActive(false);
+        var area = root.AddComponent<ParentsAreaController>();
+        var content = Ui("Content", root.transform, typeof(CanvasGroup));
+        Set(area, "parentsAreaParentObject", content);
+        Set(area, "parentsAreaCanvasGroup", content.GetComponent<CanvasGroup>());
+        Set(area, "canvasTransform", root.transform);
+        var rows = Ui("Rows", content.transform);
+        Set(area, "rowButtonsParent", rows.transform);
+        foreach (var (name, click) in new (string, UnityEngine.Events.UnityAction)[] {
+            ("Language Left", area.OnLanguageLeftButtonClick), ("Language Right", area.OnLanguageRightButtonClick),
+            ("Instrument Left", area.OnInstrumentLeftButtonClick), ("Instrument Right", area.OnInstrumentRightButtonClick),
+            ("Note Names Left", area.OnNoteNamesLeftButtonClick), ("Note Names Right", area.OnNoteNamesRightButtonClick),
+            ("Reset", area.OnResetButtonClick), ("Credits", area.OnCreditsButtonClick),
+            ("Studio Website", area.OnCyroliaWebsiteButtonClick), ("Publisher Website", area.OnLanvelioWebsiteButtonClick) })
+            Ui(name, rows.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(click);
+        var slider = Ui("Sensitivity", content.transform, typeof(Slider)).GetComponent<Slider>();
+        slider.maxValue = 100f;
+        slider.onValueChanged.AddListener(area.OnMicrophoneSensitivitySliderValueChanged);
+        Set(area, "microphoneSensitivitySlider", slider);
+        root.SetActive(true);
+    }
+
+    static ParentsAreaController Area => Find<ParentsAreaController>();
+
+    static string AreaText(string field) => Get<TextMeshProUGUI>(Area, field).text;
+
+    static void ClickRow(string name) => GameObject.Find("Parents Area/Content/Rows/" + name).GetComponent<Button>().onClick.Invoke();
+
+    /// <summary>Reads the child-proof sequence and presses its figures in that order.</summary>
+    static void PassTheGate()
+    {
+        var gate = Find<ChildProofSystemDialog>();
+        var figures = new[] { "square", "triangle", "circle", "star" };
+        foreach (var word in gate.transform.Find("Sequence").GetComponent<TextMeshProUGUI>().text.Split(",  "))
+            gate.transform.Find("Figures").GetChild(Array.FindIndex(figures, f => Language.Get(f) == word)).GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+    }
+
+    /// <summary>From the Game's parents button into the Parents Area, behind its gate.</summary>
+    static void ToParentsArea(Action<UserSettings> settings = null)
+    {
+        ToGame(settings);
+        UnityHost.RegisterScene("Parents Area", BuildParentsArea);
+        GameObject.Find("Game/Parents Area Button").GetComponent<Button>().onClick.Invoke();
+        Assert.True(UnityHost.RunUntil(() => Find<ChildProofSystemDialog>() != null, 2f));
+        UnityHost.RunSeconds(0.3f);
+    }
+
     static void BootMuji()
     {
         UnityHost.RegisterScene("Intro", BuildIntro);
@@ -542,5 +597,79 @@ public class MujiAppTests : HostTest
         UnityHost.RunSeconds(2.5f);
         Assert.Equal(0f, Get<CanvasGroup>(bars, "microphoneCanvasGroup").alpha, 2);
         Near(-6.59f + GameController.GetBeatSystemValue() * 6.19f, Get<Transform>(bars, "alarmFillerMask").localPosition.y, 0.05f);
+    }
+
+    // ---- H8 parents area ----
+
+    [Fact]
+    public void H8_PastTheGateAParentChangesLanguageInstrumentAndSensitivity_SavedOnTheWayBackToGame()
+    {
+        ToParentsArea();
+        PassTheGate();
+        Assert.Null(Find<ChildProofSystemDialog>());
+        Assert.Equal("English (en-GB)", AreaText("languageValue"));
+        Assert.Equal("Hello Music v1.00.03", AreaText("versionLabel"));
+        Assert.True(Get<GameObject>(Area, "unlockButtonObject").activeSelf);
+
+        ClickRow("Language Right");
+        ClickRow("Instrument Right");
+        Get<Slider>(Area, "microphoneSensitivitySlider").value = 42.6f;
+        Assert.Equal("(43)", AreaText("microphoneSensitivityValue"));
+        ClickRow("Publisher Website");
+        Assert.Equal("http://www.music-publisher.example/index.php/home.html", UnityHost.OpenedUrls.Last());
+
+        Sing();
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(Get<Image>(Area, "microphoneIntensityBar").fillAmount > 0.5f);
+
+        BackButton.onClick.Invoke();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
+        UserSettings.Load(UserSettings.DEFAULT_USER_NAME);
+        Assert.Equal(LanguageType.German, UserSettings.Active.Language);
+        Assert.Equal(Instrument.Drum, UserSettings.Active.Instrument);
+        Assert.Equal(0.43f, UserSettings.Active.GetSensitivityForInstrument(), 3);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H8_TheNoteNamesStepOnlyThroughTheLanguagesOwnSystems()
+    {
+        ToParentsArea();
+        PassTheGate();
+        var seen = new System.Collections.Generic.List<NoteNames>();
+        ClickRow("Language Right");
+        Assert.Equal(LanguageType.German, UserSettings.Active.Language);
+        for (int i = 0; i < 3; i++) { seen.Add(UserSettings.Active.NoteNames); ClickRow("Note Names Right"); }
+        ClickRow("Language Right");
+        Assert.Equal(LanguageType.Spanish, UserSettings.Active.Language);
+        for (int i = 0; i < 3; i++) { seen.Add(UserSettings.Active.NoteNames); ClickRow("Note Names Left"); }
+        Assert.Equal(new[] { NoteNames.CDEFGAB, NoteNames.CDEFGAH, NoteNames.CDEFGAB,
+            NoteNames.DoReMiFaSolLaTi, NoteNames.DoReMiFaSolLaSi, NoteNames.DoReMiFaSolLaTi }, seen);
+        Assert.Equal(UserSettings.Active.NoteNames.ToLocalizedName(), AreaText("noteNamesValue"));
+    }
+
+    [Fact]
+    public void H8_ResetAsksFirstThenPutsTheSensitivityBack_AndCancellingTheGateGoesBackToGame()
+    {
+        ToParentsArea();
+        PassTheGate();
+        Get<Slider>(Area, "microphoneSensitivitySlider").value = 20f;
+        ClickRow("Reset");
+        UnityHost.RunSeconds(0.3f);
+        var confirm = Find<ConfirmationDialog>();
+        Assert.Equal(Language.Get("question-reset-settings-to-default"), confirm.transform.Find("Question").GetComponent<TextMeshProUGUI>().text);
+        confirm.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(75f, Get<Slider>(Area, "microphoneSensitivitySlider").value);
+        Assert.Equal("(75)", AreaText("microphoneSensitivityValue"));
+
+        BackButton.onClick.Invoke();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
+        GameObject.Find("Game/Parents Area Button").GetComponent<Button>().onClick.Invoke();
+        Assert.True(UnityHost.RunUntil(() => Find<ChildProofSystemDialog>() != null, 2f));
+        UnityHost.RunSeconds(0.3f);
+        BackButton.onClick.Invoke();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
+        Assert.Equal(new[] { "Game", "Parents Area", "Game", "Parents Area", "Game" }, UnityHost.ScenesLoaded.Skip(2));
     }
 }
