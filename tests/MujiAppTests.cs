@@ -672,4 +672,53 @@ public class MujiAppTests : HostTest
         Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
         Assert.Equal(new[] { "Game", "Parents Area", "Game", "Parents Area", "Game" }, UnityHost.ScenesLoaded.Skip(2));
     }
+
+    // ---- H9 credits ----
+
+    [Fact]
+    public void H9_CreditsScrollInPlaceOfTheParentsArea_AndBackBringsTheAreaBack()
+    {
+        ToParentsArea();
+        PassTheGate();
+        ClickRow("Credits");
+        UnityHost.RunSeconds(0.5f);
+        var credits = Find<CreditsController>();
+        Assert.False(Get<GameObject>(Area, "parentsAreaParentObject").activeSelf);
+        Assert.Equal(0, credits.transform.GetSiblingIndex());
+        string text = Get<TextMeshProUGUI>(credits, "scrollContent").text;
+        Assert.StartsWith("<color=#1E1E1E><size=105>Hello Music</size></color>", text);
+        Assert.Contains("<size=75>" + Language.Get("credits-director") + "</size>", text);
+        Assert.Contains("<sprite=\"Cyrolia Sprite Asset\" name=Cyrolia>", text);
+
+        var scroller = credits.GetComponentInChildren<CreditsScroller>();
+        UnityHost.RunSeconds(3f);
+        Near(1f - 3f * 100f / 1500f, scroller.verticalNormalizedPosition, 0.03f);
+
+        BackButton.onClick.Invoke();
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(credits == null);
+        Assert.True(Get<GameObject>(Area, "parentsAreaParentObject").activeSelf);
+        Assert.Equal(1f, Get<CanvasGroup>(Area, "parentsAreaCanvasGroup").alpha, 2);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H9_ADragHoldsTheCredits_TheEndOfTheScrollLeavesThemByItself()
+    {
+        ToParentsArea();
+        PassTheGate();
+        ClickRow("Credits");
+        UnityHost.RunSeconds(1f);
+        var scroller = Find<CreditsScroller>();
+
+        UnityHost.PointerDown(scroller.gameObject);
+        UnityHost.PointerMove(new Vector2(0, 20));
+        float held = scroller.verticalNormalizedPosition;
+        UnityHost.RunSeconds(1f);
+        Assert.Equal(held, scroller.verticalNormalizedPosition, 3);
+        UnityHost.PointerUp(scroller.gameObject);
+
+        Assert.True(UnityHost.RunUntil(() => Find<CreditsController>() == null, 20f));
+        Assert.True(Get<GameObject>(Area, "parentsAreaParentObject").activeSelf);
+    }
 }
