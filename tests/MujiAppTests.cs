@@ -203,7 +203,43 @@ public class MujiAppTests : HostTest
         slider.maxValue = 100f;
         slider.onValueChanged.AddListener(area.OnMicrophoneSensitivitySliderValueChanged);
         Set(area, "microphoneSensitivitySlider", slider);
+
+        // The custom songs window: a row per Muji and the previewer.
+        var window = Ui("Custom Songs", root.transform, typeof(CanvasGroup));
+        var chooser = window.AddComponent<ChooseCustomSongsWindow>();
+        Set(chooser, "thisCanvasGroup", window.GetComponent<CanvasGroup>());
+        Set(chooser, "disableWhenOpen", new[] { content.GetComponent<CanvasGroup>() });
+        Ui("Custom Songs", rows.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(chooser.ShowCustomSongChooser);
+        var previewer = Ui("Previewer", window.transform, typeof(AudioSource), typeof(SongPreviewer)).GetComponent<SongPreviewer>();
+        Set(previewer, "audioSource", previewer.GetComponent<AudioSource>());
+        foreach (var muji in Mujis)
+        {
+            var row = Ui(muji.ToString(), window.transform);
+            var field = row.AddComponent<SongImportField>();
+            Set(field, "mujiType", muji);
+            Set(field, "songPreviewer", previewer);
+            foreach (var (name, click) in new (string, UnityEngine.Events.UnityAction)[] { ("Select", field.OnSelectButtonClick), ("Reset", field.OnResetButtonClick) })
+            {
+                var button = Ui(name, row.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+                button.onClick.AddListener(click);
+                Set(field, name.ToLower() + "Button", button);
+            }
+            Set(field, "pathText", Ui("Path", row.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+        }
         root.SetActive(true);
+    }
+
+    static SongImportField SongRow(MujiType muji) => GameObject.Find("Parents Area/Custom Songs/" + muji).GetComponent<SongImportField>();
+
+    static void ClickIn(Component row, string name) => row.transform.Find(name).GetComponent<Button>().onClick.Invoke();
+
+    /// <summary>Picks the file in the file browser by typing its path as the file's name.</summary>
+    static void ChooseFile(string path)
+    {
+        var browser = Find<FileBrowserDialog>();
+        browser.transform.Find("File Name").GetComponent<TMP_InputField>().text = path;
+        browser.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
+        UnityHost.RunSeconds(0.3f);
     }
 
     static ParentsAreaController Area => Find<ParentsAreaController>();
@@ -720,5 +756,76 @@ public class MujiAppTests : HostTest
 
         Assert.True(UnityHost.RunUntil(() => Find<CreditsController>() == null, 20f));
         Assert.True(Get<GameObject>(Area, "parentsAreaParentObject").activeSelf);
+    }
+
+    // ---- H7 custom songs ----
+
+    [Fact]
+    public void H7_AParentGivesSolASongOfTheirOwn_HearsItsStart_AndCanGoBackToTheOriginal()
+    {
+        string song = SongFile("Sol Song");
+        ToParentsArea();
+        PassTheGate();
+        ClickRow("Custom Songs");
+        Assert.Equal(1f, GameObject.Find("Parents Area/Custom Songs").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(0f, Get<CanvasGroup>(Area, "parentsAreaCanvasGroup").alpha);
+        var row = SongRow(MujiType.Sol);
+        Assert.Equal(Language.Get("original"), row.transform.Find("Path").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(row.transform.Find("Reset").gameObject.activeSelf);
+
+        ClickIn(row, "Select");
+        UnityHost.RunSeconds(0.3f);
+        ChooseFile(song);
+        Assert.Null(Find<FileBrowserDialog>());
+        var preview = Find<SongPreviewer>().GetComponent<AudioSource>();
+        Assert.True(preview.isPlaying);
+        Assert.Equal("Sol Song", preview.clip.name);
+        Assert.Equal(song, row.transform.Find("Path").GetComponent<TextMeshProUGUI>().text);
+        Assert.True(row.transform.Find("Reset").gameObject.activeSelf);
+        UnityHost.RunSeconds(3f);
+        Assert.False(preview.isPlaying);
+        UserSettings.Load(UserSettings.DEFAULT_USER_NAME);
+        Assert.Equal(song, UserSettings.Active.GetCustomSongPathForMuji(MujiType.Sol));
+
+        ClickIn(row, "Reset");
+        Assert.Equal(Language.Get("original"), row.transform.Find("Path").GetComponent<TextMeshProUGUI>().text);
+        UserSettings.Load(UserSettings.DEFAULT_USER_NAME);
+        Assert.Null(UserSettings.Active.GetCustomSongPathForMuji(MujiType.Sol));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void H7_AFileThatIsNoSoundIsRefusedAndTheBrowserStays_ASongWhoseFileIsGoneIsForgotten()
+    {
+        string notes = Path.Combine(UnityHost.DataFolder, "notes.wav");
+        File.WriteAllText(notes, "not a sound");
+        ToParentsArea(settings => settings.SetCustomSongPathForMuji(MujiType.Si, Path.Combine(UnityHost.DataFolder, "gone.wav")));
+        PassTheGate();
+        Assert.Null(UserSettings.Active.GetCustomSongPathForMuji(MujiType.Si));
+
+        ClickRow("Custom Songs");
+        var row = SongRow(MujiType.La);
+        ClickIn(row, "Select");
+        UnityHost.RunSeconds(0.3f);
+        ChooseFile(notes);
+        Assert.NotNull(Find<FileBrowserDialog>());
+        Assert.Equal(Language.Get("original"), row.transform.Find("Path").GetComponent<TextMeshProUGUI>().text);
+        Assert.Null(UserSettings.Active.GetCustomSongPathForMuji(MujiType.La));
+        Assert.False(Find<SongPreviewer>().GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
+    public void H7_BackClosesTheSongsWindowFirst_ThenLeavesTheParentsArea()
+    {
+        ToParentsArea();
+        PassTheGate();
+        ClickRow("Custom Songs");
+        BackButton.onClick.Invoke();
+        Assert.Equal(0f, GameObject.Find("Parents Area/Custom Songs").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1f, Get<CanvasGroup>(Area, "parentsAreaCanvasGroup").alpha);
+        Assert.Equal("Parents Area", UnityHost.ActiveScene);
+
+        BackButton.onClick.Invoke();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Game", 2f));
     }
 }
