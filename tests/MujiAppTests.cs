@@ -351,7 +351,7 @@ public class MujiAppTests : HostTest
     }
 
     [Fact]
-    public void H1_BackOnTheUnlockOfferReopensTheLanguageChoice()
+    public void H1_BackOnTheUnlockOfferReopensTheLanguageChoice_ItalianTakesInternationalNames()
     {
         FirstRunToUnlockOffer();
         Assert.NotNull(Find<UnlockFullVersionDialog>());
@@ -363,6 +363,11 @@ public class MujiAppTests : HostTest
         Assert.Null(Find<UnlockFullVersionDialog>());
         Assert.True(Find<LanguageDialog>().gameObject.activeSelf);
         Assert.Null(Find<InstrumentDialog>());
+
+        // Italian takes the international note names.
+        ButtonNamed(Find<LanguageDialog>(), "Italiano (it-IT)").onClick.Invoke();
+        Assert.Equal(LanguageType.Italian, UserSettings.Active.Language);
+        Assert.Equal(NoteNames.CDEFGAB, UserSettings.Active.NoteNames);
     }
 
     // ---- H2 selector ----
@@ -434,6 +439,9 @@ public class MujiAppTests : HostTest
 
         Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Dancing", 8f));
         Assert.True(UnityHost.PointerCanReach(Toggle(MujiType.Re)));
+        var note = Get<TextMeshProUGUI>(Find<UIController>(), "togglesText");
+        Assert.Equal(MujiType.Do.MujiTypeToLocalizedName(UserSettings.Active.NoteNames), note.text);
+        Assert.Equal(1f, note.color.a);
         Assert.True(Playing("Music Do Loop"));
 
         UnityHost.ClearMicrophoneInput();
