@@ -314,7 +314,10 @@ public class MujiAppTests : HostTest
 
         var instruments = Find<InstrumentDialog>();
         Assert.Equal(Language.Get("choose-instrument"), instruments.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
-        ButtonNamed(instruments, Instrument.Maracas.ToLocalizedName()).onClick.Invoke();
+        var maracas = ButtonNamed(instruments, Instrument.Maracas.ToLocalizedName());
+        Assert.Equal(Instrument.Maracas.ToInstrumentImage(), maracas.transform.GetChild(0).GetComponent<Image>().sprite);
+        Assert.NotNull(Instrument.Maracas.ToInstrumentImage());
+        maracas.onClick.Invoke();
         UnityHost.RunSeconds(1f);
         Assert.True(Microphone.IsRecording(null));
         Assert.Equal(new[] { "InitialSetup", "Intro" }, UnityHost.ScenesLoaded);
