@@ -32,10 +32,6 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
-
-    public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
-
     public sealed partial class AudioClip : Object
     {
         internal float[] data = Array.Empty<float>();
@@ -48,11 +44,6 @@ namespace UnityEngine
         public int frequency => m_frequency;
         public int samples => m_channels == 0 ? 0 : data.Length / m_channels;
         public float length => m_frequency == 0 ? 0 : samples / (float)m_frequency;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public AudioClipLoadType loadType => AudioClipLoadType.DecompressOnLoad;
-        public bool preloadAudioData => true;
-        public bool LoadAudioData() => true;
-        public bool UnloadAudioData() => true;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             Create(name, lengthSamples, channels, frequency, stream, null, null);
@@ -126,18 +117,12 @@ namespace UnityEngine
         }
     }
 
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public sealed partial class Texture2D : Texture
@@ -147,8 +132,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
-
-        public void Apply() { }
 
         /// <summary>Takes the size from a PNG or JPEG header; no pixels are decoded.</summary>
         internal static bool ReadSize(byte[] data, out int w, out int h)
@@ -180,8 +163,6 @@ namespace UnityEngine
             return false;
         }
     }
-
-    public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
     public sealed partial class Sprite : Object
     {

@@ -15,12 +15,6 @@ namespace UnityEngine
 
     public enum FFTWindow { Rectangular = 0, Triangle = 1, Hamming = 2, Hanning = 3, Blackman = 4, BlackmanHarris = 5 }
 
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
-
-    public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
-
-    public enum AudioSpeakerMode { Mono = 1, Stereo = 2, Quad = 3, Surround = 4, Mode5point1 = 5, Mode7point1 = 6, Prologic = 7 }
-
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_audioClip;
@@ -31,16 +25,7 @@ namespace UnityEngine
         [SerializeField] bool m_Loop;
         [SerializeField] bool m_Mute;
         [SerializeField] int m_Priority = 128;
-        [SerializeField] float m_PanStereo;
-        [SerializeField] float m_SpatialBlend;
-        [SerializeField] float m_ReverbZoneMix = 1f;
-        [SerializeField] float m_DopplerLevel = 1f;
-        [SerializeField] float m_Spread;
-        [SerializeField] float m_MinDistance = 1f;
-        [SerializeField] float m_MaxDistance = 500f;
-        [SerializeField] AudioRolloffMode m_RolloffMode;
-        [SerializeField] bool m_BypassEffects, m_BypassListenerEffects, m_BypassReverbZones;
-        [SerializeField] bool m_IgnoreListenerVolume, m_IgnoreListenerPause;
+        [SerializeField] bool m_IgnoreListenerPause;
 
         internal enum State { Stopped, Playing, Paused, Scheduled }
 
@@ -81,26 +66,11 @@ namespace UnityEngine
         public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool mute { get => m_Mute; set => m_Mute = value; }
         public int priority { get => m_Priority; set => m_Priority = Mathf.Clamp(value, 0, 256); }
-        public float panStereo { get => m_PanStereo; set => m_PanStereo = Mathf.Clamp(value, -1f, 1f); }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
-        public float reverbZoneMix { get => m_ReverbZoneMix; set => m_ReverbZoneMix = Mathf.Clamp(value, 0f, 1.1f); }
-        public float dopplerLevel { get => m_DopplerLevel; set => m_DopplerLevel = Mathf.Clamp(value, 0f, 5f); }
-        public float spread { get => m_Spread; set => m_Spread = Mathf.Clamp(value, 0f, 360f); }
-        public float minDistance { get => m_MinDistance; set => m_MinDistance = Mathf.Max(0f, value); }
-        public float maxDistance { get => m_MaxDistance; set => m_MaxDistance = Mathf.Max(0f, value); }
-        public AudioRolloffMode rolloffMode { get => m_RolloffMode; set => m_RolloffMode = value; }
-        public bool bypassEffects { get => m_BypassEffects; set => m_BypassEffects = value; }
-        public bool bypassListenerEffects { get => m_BypassListenerEffects; set => m_BypassListenerEffects = value; }
-        public bool bypassReverbZones { get => m_BypassReverbZones; set => m_BypassReverbZones = value; }
-        public bool ignoreListenerVolume { get => m_IgnoreListenerVolume; set => m_IgnoreListenerVolume = value; }
-        public bool ignoreListenerPause { get => m_IgnoreListenerPause; set => m_IgnoreListenerPause = value; }
 
         // ---- state ----
 
         /// <summary>True while the clip plays, is scheduled (PlayDelayed) or a one-shot sounds; false when paused or stopped.</summary>
         public bool isPlaying => state == State.Playing || state == State.Scheduled || state != State.Paused && oneShots.Count > 0;
-
-        public bool isVirtual => false;
 
         /// <summary>The play position in seconds (0 without a clip); setting it seeks, within the clip.</summary>
         public float time
@@ -165,9 +135,6 @@ namespace UnityEngine
             state = delay > 0 ? State.Scheduled : State.Playing;
             delayLeft = Math.Max(0, delay);
         }
-
-        /// <summary>Plays when AudioSettings.dspTime reaches the time.</summary>
-        public void PlayScheduled(double time) => PlayDelayed((float)Math.Max(0, time - AudioSettings.dspTime));
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
@@ -331,8 +298,6 @@ namespace UnityEngine
         /// <summary>Pauses every source (but those ignoring the listener's pause).</summary>
         public static bool pause { get; set; }
 
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-
         void OnEnable() => AudioEngine.Ensure();
 
         /// <summary>The last samples.Length samples of the mix (at the output rate) for a channel.</summary>
@@ -355,16 +320,6 @@ namespace UnityEngine
 
         /// <summary>Seconds of audio mixed since the world began (advances with the host's frames).</summary>
         public static double dspTime => AudioEngine.framesMixed / (double)AudioEngine.outputRate;
-
-        public static AudioSpeakerMode speakerMode { get; set; } = AudioSpeakerMode.Stereo;
-
-        public static AudioSpeakerMode driverCapabilities => AudioSpeakerMode.Stereo;
-
-        public static void GetDSPBufferSize(out int bufferLength, out int numBuffers)
-        {
-            bufferLength = AudioEngine.blockFrames;
-            numBuffers = 4;
-        }
     }
 
     /// <summary>

@@ -63,8 +63,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine, null);
 
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -95,14 +93,10 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => World.AddInvoke(this, methodName, time, -1f);
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => World.AddInvoke(this, methodName, time, repeatRate);
-
         public void CancelInvoke() => World.CancelInvoke(this, null);
 
         public void CancelInvoke(string methodName) => World.CancelInvoke(this, methodName);
 
         public bool IsInvoking(string methodName) => World.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

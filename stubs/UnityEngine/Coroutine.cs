@@ -17,8 +17,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -61,7 +59,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         bool m_isDone;
-        internal Action onActivate;
         Action<AsyncOperation> m_completed;
 
         public bool isDone => m_isDone;

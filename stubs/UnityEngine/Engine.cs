@@ -52,16 +52,10 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WSAPlayerX64 = 19 }
 
-    public enum SystemLanguage { English = 10, German = 15, Portuguese = 28, Spanish = 34, Italian = 21, Unknown = 42 }
-
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
     public static class Application
     {
         public static string persistentDataPath => UnityHost.DataFolder;
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(UnityHost.DataFolder, "Temp");
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static bool isMobilePlatform => false;
         public static bool isEditor => false;
@@ -71,17 +65,12 @@ namespace UnityEngine
         public static string productName => UnityHost.ProductName;
         public static string companyName => UnityHost.CompanyName;
         public static string identifier => "com." + companyName + "." + productName;
-        public static string unityVersion => "2019.4.0f1";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
         public static void OpenURL(string url) => UnityHost.RecordOpenUrl(url);
 
         public static void Quit() => UnityHost.RecordQuit();
-
-        public static void Quit(int exitCode) => UnityHost.RecordQuit();
 
         internal static void Reset() { targetFrameRate = -1; runInBackground = false; }
     }
@@ -94,33 +83,14 @@ namespace UnityEngine
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
 
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
-
-    public struct Resolution
-    {
-        public int width, height, refreshRate;
-    }
-
     public static class Screen
     {
         public static int width => UnityHost.ScreenWidth;
         public static int height => UnityHost.ScreenHeight;
         public static float dpi => 96f;
         public static bool fullScreen { get; set; }
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Rect safeArea => new Rect(0, 0, width, height);
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            UnityHost.ScreenWidth = width; UnityHost.ScreenHeight = height; fullScreen = fullscreen;
-        }
 
         internal static void Reset() { fullScreen = false; sleepTimeout = SleepTimeout.SystemSetting; orientation = ScreenOrientation.Landscape; }
     }
@@ -150,13 +120,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Values[key] = value; Save(); }
         public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
-        public static void SetString(string key, string value) { Values[key] = value; Save(); }
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {
@@ -171,17 +137,12 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => false;
-
         public static void Log(object message) => UnityHost.AddLog(LogType.Log, Text(message));
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => UnityHost.AddLog(LogType.Warning, Text(message));
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => UnityHost.AddLog(LogType.Error, Text(message));
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => UnityHost.AddLog(LogType.Exception, exception.ToString());
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void LogAssertion(object message) => UnityHost.AddLog(LogType.Assert, Text(message));
@@ -192,7 +153,6 @@ namespace UnityEngine
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void Break() { }
 
         static string Text(object message) => message == null ? "Null" : message.ToString();
     }
@@ -201,9 +161,6 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier => UnityHost.DeviceId;
         public static string deviceName => Environment.MachineName;
-        public static string deviceModel => "PC";
-        public static string operatingSystem => "Windows 10 (10.0.0) 64bit";
-        public static int systemMemorySize => 16384;
     }
 
     public class UnityException : Exception
@@ -215,8 +172,6 @@ namespace UnityEngine
     // ---- attributes the scripts carry ----
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeReference : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 
     public abstract class PropertyAttribute : Attribute
     {

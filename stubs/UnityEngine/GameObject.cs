@@ -46,8 +46,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool isStatic { get; set; }
-
         public bool activeSelf => m_activeSelf;
 
         public bool activeInHierarchy
@@ -171,11 +169,6 @@ namespace UnityEngine
             }
             return World.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) =>
-            World.LiveObjects().FirstOrDefault(g => g.m_tag == tag && g.activeInHierarchy);
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             World.LiveObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray();

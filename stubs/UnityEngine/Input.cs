@@ -28,9 +28,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
     }
@@ -44,9 +42,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; internal set; }
-        public static bool touchSupported => false;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool mousePresent => true;
         public static int touchCount => touches.Count;
         public static string inputString { get; private set; } = "";
         public static bool anyKey => held.Count > 0;
@@ -163,7 +158,6 @@ namespace UnityEngine
         public Vector2 mousePosition { get; set; }
         public char character => keyCode >= KeyCode.A && keyCode <= KeyCode.Z ? (char)keyCode : '\0';
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag || type == EventType.MouseMove;
         public bool shift => (modifiers & EventModifiers.Shift) != 0;
         public bool control => (modifiers & EventModifiers.Control) != 0;
         public bool alt => (modifiers & EventModifiers.Alt) != 0;

@@ -64,8 +64,5 @@ namespace UnityEngine
             JsonConvert.PopulateObject(json, obj, settings);
             return obj;
         }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
     }
 }

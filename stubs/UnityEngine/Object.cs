@@ -8,8 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0 }
-
     public class Object
     {
         static int nextInstanceId;
@@ -18,8 +16,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => m_name; set => m_name = value; }
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
 

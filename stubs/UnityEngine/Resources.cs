@@ -14,11 +14,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
     public static class Resources
     {
         static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".srt", ".bytes", ".xml", ".html", ".htm", ".yaml" };
@@ -62,13 +57,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            var request = new ResourceRequest { asset = Load<T>(path) };
-            request.Finish();
-            return request;
-        }
-
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
 
         public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
@@ -86,15 +74,6 @@ namespace UnityEngine
                     if (asset != null) result.Add(asset);
                 }
             return result.ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Finish();
-            return op;
         }
 
         static Object LoadFile(string file, Type wanted)

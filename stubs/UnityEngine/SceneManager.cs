@@ -2,7 +2,6 @@
 // DontDestroyOnLoad, sets the active scene, raises sceneLoaded, then runs the scene's builder if
 // the host registered one), LoadSceneAsync, GetActiveScene. Part of the Unity stand-in.
 using System;
-using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -17,16 +16,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => m_name;
         public string path => m_name;
-        public int buildIndex => -1;
-        public bool isLoaded => handle != 0;
-        public int handleValue => handle;
-        public bool IsValid() => handle != 0;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return World.Roots().Where(g => g.sceneHandle == h).ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
@@ -39,8 +28,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-
-        public static int sceneCount => 1;
 
         public static Scene GetActiveScene() =>
             new Scene(World.activeSceneHandle, World.sceneNames.TryGetValue(World.activeSceneHandle, out var n) ? n : "");

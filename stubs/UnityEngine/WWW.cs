@@ -130,8 +130,6 @@ namespace UnityEngine
 
         public byte[] bytes => request.isDone ? request.downloadHandler?.data ?? Array.Empty<byte>() : Array.Empty<byte>();
 
-        public int bytesDownloaded => (int)request.downloadedBytes;
-
         public float progress => request.downloadProgress < 0 ? 0 : request.downloadProgress;
 
         public float uploadProgress => request.uploadProgress < 0 ? 0 : request.uploadProgress;
