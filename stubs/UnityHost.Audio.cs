@@ -1,10 +1,9 @@
 // The host's part (not Unity API) for audio: the microphone devices and their input (a WAV file or
-// a clip the host sets; it plays from its start while anything records), the devices' rate range,
-// the output rate, audio mixers and test tones. A fresh world (Reset) puts all of it back to the
-// defaults: one device "Host Microphone", no input (silence), any rate, 48000 Hz output.
+// a clip the host sets; it plays from its start while anything records), the devices' rate range
+// and test tones. A fresh world (Reset) puts all of it back to the
+// defaults: one device "Host Microphone", no input (silence), any rate.
 using System;
 using UnityEngine;
-using UnityEngine.Audio;
 
 public static partial class UnityHost
 {
@@ -37,23 +36,6 @@ public static partial class UnityHost
 
     /// <summary>The microphone hears silence.</summary>
     public static void ClearMicrophoneInput() => Microphone.SetInput((AudioClip)null, false);
-
-    /// <summary>AudioSettings.outputSampleRate, the rate of the mix handed to OnAudioFilterRead.</summary>
-    public static int AudioOutputSampleRate
-    {
-        get => AudioSettings.outputSampleRate;
-        set { AudioEngine.Ensure(); AudioEngine.outputRate = value; }
-    }
-
-    /// <summary>Frames per block handed to OnAudioFilterRead (two channels each).</summary>
-    public static int AudioBlockFrames
-    {
-        get => AudioEngine.blockFrames;
-        set { AudioEngine.Ensure(); AudioEngine.blockFrames = value; }
-    }
-
-    /// <summary>A mixer asset (as Resources or a scene would give one) with a Master group and the given group paths under it.</summary>
-    public static AudioMixer CreateAudioMixer(string name, params string[] groupPaths) => AudioMixer.Create(name, groupPaths);
 
     /// <summary>A mono sine clip: a test tone for the microphone or a source.</summary>
     public static AudioClip CreateToneClip(float frequency, float seconds, int sampleRate = 44100, float amplitude = 0.5f)

@@ -31,9 +31,6 @@ public static partial class UnityHost
     /// <summary>Queues what the user picks in the next dialog: one or more paths, or none to cancel.</summary>
     public static void AnswerFileDialog(params string[] paths) => fileDialogAnswers.Enqueue(paths ?? new string[0]);
 
-    /// <summary>The answers not yet taken, in order.</summary>
-    public static Queue<string[]> FileDialogAnswers => fileDialogAnswers;
-
     /// <summary>The dialogs opened since the world was reset.</summary>
     public static IReadOnlyList<FileDialogShown> FileDialogsShown => fileDialogsShown;
 

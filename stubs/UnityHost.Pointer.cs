@@ -18,7 +18,6 @@ public static partial class UnityHost
 {
     static PointerEventData pointer;
     static EventSystem pointerSystem;
-    static GameObject pointerOver;
     static readonly List<string> typedPending = new List<string>(), typedThisFrame = new List<string>();
     static bool pointerHooked;
 
@@ -30,7 +29,6 @@ public static partial class UnityHost
         {
             pointer = null;
             pointerSystem = null;
-            pointerOver = null;
             typedPending.Clear();
             typedThisFrame.Clear();
         };
@@ -42,12 +40,6 @@ public static partial class UnityHost
             typedPending.Clear();
         };
     }
-
-    /// <summary>The object the pointer is over (entered and not left), or null.</summary>
-    public static GameObject PointerOverObject => pointerOver != null ? pointerOver : null;
-
-    /// <summary>The event data of the pointer (its press, drag and enter state), or null before it is used.</summary>
-    public static PointerEventData PointerData => pointer;
 
     /// <summary>The pointer's event data; made anew (keeping what it is over) when the EventSystem changed between presses.</summary>
     static PointerEventData Data()
@@ -157,7 +149,6 @@ public static partial class UnityHost
             if (newEnter == null)
             {
                 data.pointerEnter = null;
-                pointerOver = null;
                 return;
             }
         }
@@ -174,7 +165,6 @@ public static partial class UnityHost
             }
         }
         data.pointerEnter = newEnter;
-        pointerOver = newEnter;
         for (var t = newEnter.transform; t != null && t != common; t = t.parent)
         {
             ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);

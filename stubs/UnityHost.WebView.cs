@@ -20,7 +20,4 @@ public static partial class UnityHost
 
     /// <summary>The URLs the web view has been at, in order (GoBack moves back along it).</summary>
     public static IReadOnlyList<string> WebViewHistory(IWebView webView) => (webView as HostWebView)?.History ?? new string[0];
-
-    /// <summary>The HTML last given to LoadHtml, or null.</summary>
-    public static string WebViewHtml(IWebView webView) => (webView as HostWebView)?.Html;
 }

@@ -50,9 +50,6 @@ namespace TMPro
 
         protected TMP_Dropdown() { }
 
-        public TMP_Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get => m_CaptionImage; set { m_CaptionImage = value; RefreshShownValue(); } }
-
         public List<OptionData> options
         {
             get => m_Options.options;

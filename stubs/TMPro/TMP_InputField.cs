@@ -38,19 +38,14 @@ namespace TMPro
 
         protected TMP_InputField() { }
 
-        public TMP_Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
-        public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
 
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
         public SelectionEvent onSelect { get => m_OnSelect; set => m_OnSelect = value; }
         public SelectionEvent onDeselect { get => m_OnDeselect; set => m_OnDeselect = value; }
 
         public string text { get => m_Text; set => SetText(value, true); }
-
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         /// <summary>Whether it takes the keyboard now.</summary>
         public bool isFocused => m_AllowInput;

@@ -12,7 +12,6 @@ namespace TMPro
     {
         [SerializeField] protected string m_text = "";
         [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected float m_fontSizeMin = 18f;
         [SerializeField] protected float m_fontSizeMax = 72f;
         [SerializeField] protected bool m_enableAutoSizing;
 
@@ -37,7 +36,6 @@ namespace TMPro
         }
 
         public float fontSize { get => m_fontSize; set => m_fontSize = value; }
-        public float fontSizeMin { get => m_fontSizeMin; set => m_fontSizeMin = value; }
         public float fontSizeMax { get => m_fontSizeMax; set => m_fontSizeMax = value; }
         public bool enableAutoSizing { get => m_enableAutoSizing; set => m_enableAutoSizing = value; }
     }

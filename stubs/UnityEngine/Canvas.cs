@@ -13,16 +13,12 @@ namespace UnityEngine
     {
         [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] Camera m_Camera;
-        [SerializeField] bool m_OverrideSorting;
         [SerializeField] int m_SortingOrder;
-        [SerializeField] float m_ReferencePixelsPerUnit = 100f;
         [SerializeField] float m_ScaleFactor = 1f;
 
         public RenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
         public Camera worldCamera { get => m_Camera; set => m_Camera = value; }
-        public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
 
         /// <summary>The root canvas's scale; a nested canvas answers its root's.</summary>
         public float scaleFactor

@@ -44,11 +44,6 @@ namespace UnityEngine
             max = new Vector2(pts.Max(p => p.x), pts.Max(p => p.y));
         }
 
-        /// <summary>Whether a world point lies inside the collider.</summary>
-        public bool OverlapPoint(Vector2 point) => Physics2DWorld.Inside(WorldOutline(), point);
-
-        public bool IsTouching(Collider2D collider) => collider != null && Physics2DWorld.Overlap(this, collider);
-
         void OnEnable() => Physics2DWorld.Add(this);
 
         /// <summary>Disabling or destroying a collider ends its contacts at once (both sides hear OnTriggerExit2D while it still has its name).</summary>
@@ -63,8 +58,6 @@ namespace UnityEngine
         [SerializeField] float m_EdgeRadius;
 
         public Vector2 size { get => m_Size; set => m_Size = value; }
-        public float edgeRadius { get => m_EdgeRadius; set => m_EdgeRadius = Mathf.Max(0f, value); }
-        public bool autoTiling { get; set; }
 
         internal override Vector2[] LocalOutline()
         {
@@ -173,8 +166,6 @@ namespace UnityEngine
                 if (!c.destroyed) World.CallMessage(c, message, other);
         }
 
-        internal static bool Overlap(Collider2D a, Collider2D b) => Overlap(a.WorldOutline(), b.WorldOutline());
-
         /// <summary>Convex polygons overlap when no edge normal of either separates them (touching edges do not count).</summary>
         static bool Overlap(Vector2[] p, Vector2[] q)
         {
@@ -204,16 +195,6 @@ namespace UnityEngine
                 if (d < min) min = d;
                 if (d > max) max = d;
             }
-        }
-
-        internal static bool Inside(Vector2[] poly, Vector2 point)
-        {
-            bool inside = false;
-            for (int i = 0, j = poly.Length - 1; i < poly.Length; j = i++)
-                if ((poly[i].y > point.y) != (poly[j].y > point.y) &&
-                    point.x < (poly[j].x - poly[i].x) * (point.y - poly[i].y) / (poly[j].y - poly[i].y) + poly[i].x)
-                    inside = !inside;
-            return inside;
         }
     }
 }

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
-
     public abstract class AbstractEventData
     {
         protected bool m_Used;
@@ -21,15 +19,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-
-        public GameObject selectedObject
-        {
-            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     /// <summary>What a raycast hit: the object and where.</summary>
@@ -39,15 +29,7 @@ namespace UnityEngine.EventSystems
 
         public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
         public BaseRaycaster module;
-        public float distance;
-        public float index;
-        public int depth;
-        public int sortingLayer;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public int displayIndex;
 
         public bool isValid => !ReferenceEquals(m_GameObject, null) && m_GameObject != null;
 
@@ -59,8 +41,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
-        public enum FramePressState { Pressed = 0, Released = 1, PressedAndReleased = 2, NotChanged = 3 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -114,9 +94,6 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveVector = Vector2.zero; moveDir = MoveDirection.None; }
-
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 }

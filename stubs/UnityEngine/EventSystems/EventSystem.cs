@@ -60,11 +60,6 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
-        /// <summary>Whether the host's pointer is over a UI object (one it entered and has not left).</summary>
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-
-        public bool IsPointerOverGameObject(int pointerId) => UnityHost.PointerOverObject != null;
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -85,8 +80,5 @@ namespace UnityEngine.EventSystems
     public abstract class BaseRaycaster : UIBehaviour
     {
         public abstract Camera eventCamera { get; }
-
-        public virtual int sortOrderPriority => int.MinValue;
-        public virtual int renderOrderPriority => int.MinValue;
     }
 }

@@ -68,8 +68,6 @@ namespace UnityEngine.Events
         protected void SetArgs(params object[] args) => eventArgs = args;
 
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        internal int ListenerCount => listeners.Count;
     }
 
     [Serializable]

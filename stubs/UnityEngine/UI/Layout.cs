@@ -38,18 +38,13 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
     }
 
     [DefaultPlaceholder(typeof(VerticalLayoutGroup))]
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField] protected float m_Spacing;
-
-        public float spacing { get => m_Spacing; set => m_Spacing = value; }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -64,13 +59,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-
         protected GridLayoutGroup() { }
-
-        public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -94,23 +83,16 @@ namespace UnityEngine.UI
     {
         /// <summary>No layout is solved here, so there is nothing to rebuild.</summary>
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
     [RequireComponent(typeof(Canvas))]
     [DisallowMultipleComponent]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-
-        [SerializeField] ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
         [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        [SerializeField] float m_MatchWidthOrHeight;
 
         protected CanvasScaler() { }
 
-        public ScaleMode uiScaleMode { get => m_UiScaleMode; set => m_UiScaleMode = value; }
         public Vector2 referenceResolution
         {
             get => m_ReferenceResolution;
@@ -120,7 +102,6 @@ namespace UnityEngine.UI
                 m_ReferenceResolution = new Vector2(Mathf.Max(value.x, minimum), Mathf.Max(value.y, minimum));
             }
         }
-        public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set => m_MatchWidthOrHeight = value; }
     }
 
     [RequireComponent(typeof(Canvas))]

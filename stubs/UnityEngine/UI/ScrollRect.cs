@@ -46,18 +46,13 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
         public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
         public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
         /// <summary>The viewport, or this object's rectangle when none is set.</summary>
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
-
-        public void StopMovement() => m_Velocity = Vector2.zero;
 
         // ---- normalized position ----
 

@@ -129,10 +129,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-
-        protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
-
         protected override void OnEnable()
         {
             base.OnEnable();

@@ -12,12 +12,9 @@ namespace UnityEngine.UI
 {
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None = 0, Fade = 1 }
-
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
@@ -149,8 +146,6 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
 
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
-
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
 
         public void SetAllTogglesOff(bool sendCallback = true)
         {
