@@ -113,8 +113,6 @@ namespace Vuplex.WebView
 
         internal IReadOnlyList<string> History => history;
 
-        internal string Html { get; private set; }
-
         public string Url { get; private set; } = "";
 
         public event EventHandler<UrlChangedEventArgs> UrlChanged;
@@ -131,7 +129,7 @@ namespace Vuplex.WebView
         public void LoadHtml(string html)
         {
             if (IsDisposed) return;
-            Schedule(() => { Html = html; Navigate("about:blank", true); });
+            Schedule(() => Navigate("about:blank", true));
         }
 
         public void GoBack()
