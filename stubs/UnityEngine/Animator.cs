@@ -15,8 +15,6 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-
     public class RuntimeAnimatorController : Object
     {
     }
@@ -24,20 +22,14 @@ namespace UnityEngine
     /// <summary>What the animator reports of the state it plays.</summary>
     public struct AnimatorStateInfo
     {
-        int m_Name, m_FullPath, m_Tag;
         float m_NormalizedTime, m_Length, m_Speed, m_SpeedMultiplier;
         bool m_Loop;
 
-        internal AnimatorStateInfo(int shortHash, int fullHash, int tagHash, float normalizedTime, float length, float speed, float speedMultiplier, bool loop)
+        internal AnimatorStateInfo(float normalizedTime, float length, float speed, float speedMultiplier, bool loop)
         {
-            m_Name = shortHash; m_FullPath = fullHash; m_Tag = tagHash; m_NormalizedTime = normalizedTime;
+            m_NormalizedTime = normalizedTime;
             m_Length = length; m_Speed = speed; m_SpeedMultiplier = speedMultiplier; m_Loop = loop;
         }
-
-        public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_Name;
-        public int nameHash => m_FullPath;
-        public int tagHash => m_Tag;
 
         /// <summary>Time in the state over its length: the whole part counts the loops done.</summary>
         public float normalizedTime => m_NormalizedTime;
@@ -47,15 +39,6 @@ namespace UnityEngine
         public float speed => m_Speed;
         public float speedMultiplier => m_SpeedMultiplier;
         public bool loop => m_Loop;
-
-        /// <summary>Matches the state's name or its full path ("Base Layer.Name").</summary>
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == m_FullPath || h == m_Name;
-        }
-
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -63,10 +46,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
     }
 
     public class Animator : Behaviour, ICopiedByInstantiate
@@ -76,7 +55,7 @@ namespace UnityEngine
         internal sealed class StateDef
         {
             public string name;
-            public int shortHash, fullHash, tagHash;
+            public int shortHash, fullHash;
             public float length;
             public bool loop = true;
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
@@ -90,9 +69,7 @@ namespace UnityEngine
         }
 
         [SerializeField] RuntimeAnimatorController m_Controller;
-        [SerializeField] bool m_ApplyRootMotion;
         [SerializeField] AnimatorUpdateMode m_UpdateMode;
-        [SerializeField] AnimatorCullingMode m_CullingMode;
 
         static readonly HashSet<Animator> animators = new HashSet<Animator>(ReferenceEqualityComparer.Instance);
         static bool hooked;
@@ -105,19 +82,13 @@ namespace UnityEngine
         StateDef pending;
         float pendingNormalizedTime;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
-        public bool applyRootMotion { get => m_ApplyRootMotion; set => m_ApplyRootMotion = value; }
         public AnimatorUpdateMode updateMode { get => m_UpdateMode; set => m_UpdateMode = value; }
-        public AnimatorCullingMode cullingMode { get => m_CullingMode; set => m_CullingMode = value; }
 
         /// <summary>Playback speed factor of every state (1 = normal).</summary>
         public float speed { get; set; } = 1f;
 
         public bool isInitialized => m_Controller != null;
-        public bool hasBoundPlayables => states.Count > 0;
-        public int layerCount => 1;
         public bool keepAnimatorStateOnDisable { get; set; }
-        public bool fireEvents { get; set; } = true;
 
         // ---- parameters ----
 
@@ -169,18 +140,6 @@ namespace UnityEngine
         /// <summary>The state played on the layer (only layer 0 exists); all zero before the first state is entered.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(current);
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-
-        public bool IsInTransition(int layerIndex) => false;
-
-        public string GetLayerName(int layerIndex) => layerIndex == 0 ? LayerName : null;
-
-        public int GetLayerIndex(string layerName) => layerName == LayerName ? 0 : -1;
-
-        public float GetLayerWeight(int layerIndex) => 1f;
-
-        public void SetLayerWeight(int layerIndex, float weight) { }
-
         public T GetBehaviour<T>() where T : StateMachineBehaviour => states.SelectMany(s => s.behaviours).OfType<T>().FirstOrDefault();
 
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour => states.SelectMany(s => s.behaviours).OfType<T>().ToArray();
@@ -189,7 +148,7 @@ namespace UnityEngine
         {
             if (s == null) return default;
             float normalized = s.length > 0 ? (float)(stateTime / s.length) : 0f;
-            return new AnimatorStateInfo(s.shortHash, s.fullHash, s.tagHash, normalized, s.length, 1f, 1f, s.loop);
+            return new AnimatorStateInfo(normalized, s.length, 1f, 1f, s.loop);
         }
 
         StateDef Find(string stateName)
@@ -218,17 +177,9 @@ namespace UnityEngine
             pendingNormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
         }
 
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f)
-        {
-            var s = Find(stateName);
-            Play(stateName, layer, s != null && s.length > 0 ? fixedTime / s.length : 0f);
-        }
-
         public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
 
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
-
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
 
         /// <summary>Back to the default state at its start (entered at the next update); parameters stay.</summary>
         public void Rebind()
@@ -252,7 +203,7 @@ namespace UnityEngine
             states.Add(new StateDef
             {
                 name = stateName, length = length, loop = loop,
-                shortHash = StringToHash(stateName), fullHash = StringToHash(LayerName + "." + stateName), tagHash = StringToHash(""),
+                shortHash = StringToHash(stateName), fullHash = StringToHash(LayerName + "." + stateName),
                 behaviours = behaviours?.Where(b => b != null).ToList() ?? new List<StateMachineBehaviour>(),
             });
         }

@@ -95,27 +95,20 @@ namespace UnityEngine
 
     public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
 
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
-
-    public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
-
     public sealed class ParticleSystem : Component
     {
         [Serializable]
         public struct MinMaxCurve
         {
             [SerializeField] ParticleSystemCurveMode m_Mode;
-            [SerializeField] float m_ConstantMin, m_ConstantMax, m_CurveMultiplier;
+            [SerializeField] float m_ConstantMin, m_ConstantMax;
 
-            public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = 0; m_ConstantMax = constant; m_CurveMultiplier = 1; }
+            public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = 0; m_ConstantMax = constant; }
 
-            public MinMaxCurve(float min, float max) { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; m_CurveMultiplier = 1; }
+            public MinMaxCurve(float min, float max) { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; }
 
             public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
             public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
-            public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float curveMultiplier { get => m_CurveMultiplier; set => m_CurveMultiplier = value; }
 
             /// <summary>The value; between two constants it is lerpFactor of the way from min to max.</summary>
             public float Evaluate(float time, float lerpFactor) =>
@@ -146,11 +139,7 @@ namespace UnityEngine
 
             public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
             public Color color { get => m_ColorMax; set => m_ColorMax = value; }
-            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
-            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
             public Gradient gradient { get => m_GradientMax; set => m_GradientMax = value; }
-            public Gradient gradientMin { get => m_GradientMin; set => m_GradientMin = value; }
-            public Gradient gradientMax { get => m_GradientMax; set => m_GradientMax = value; }
 
             public Color Evaluate(float time) => Evaluate(time, 1f);
 
@@ -183,24 +172,8 @@ namespace UnityEngine
 
             public float duration { get => ps.m_Duration; set => ps.m_Duration = Mathf.Max(0.05f, value); }
             public bool loop { get => ps.m_Looping; set => ps.m_Looping = value; }
-            public bool prewarm { get => ps.m_Prewarm; set => ps.m_Prewarm = value; }
-            public MinMaxCurve startDelay { get => ps.m_StartDelay; set => ps.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => ps.m_StartLifetime; set => ps.m_StartLifetime = value; }
-            public float startLifetimeMultiplier { get => ps.m_StartLifetime.constant; set => ps.m_StartLifetime.constant = value; }
-            public MinMaxCurve startSpeed { get => ps.m_StartSpeed; set => ps.m_StartSpeed = value; }
-            public float startSpeedMultiplier { get => ps.m_StartSpeed.constant; set => ps.m_StartSpeed.constant = value; }
-            public MinMaxCurve startSize { get => ps.m_StartSize; set => ps.m_StartSize = value; }
-            public float startSizeMultiplier { get => ps.m_StartSize.constant; set => ps.m_StartSize.constant = value; }
-            public MinMaxCurve startRotation { get => ps.m_StartRotation; set => ps.m_StartRotation = value; }
             public MinMaxGradient startColor { get => ps.m_StartColor; set => ps.m_StartColor = value; }
-            public MinMaxCurve gravityModifier { get => ps.m_GravityModifier; set => ps.m_GravityModifier = value; }
-            public float simulationSpeed { get => ps.m_SimulationSpeed; set => ps.m_SimulationSpeed = value; }
-            public ParticleSystemSimulationSpace simulationSpace { get => ps.m_SimulationSpace; set => ps.m_SimulationSpace = value; }
-            public ParticleSystemScalingMode scalingMode { get => ps.m_ScalingMode; set => ps.m_ScalingMode = value; }
-            public bool useUnscaledTime { get => ps.m_UseUnscaledTime; set => ps.m_UseUnscaledTime = value; }
             public bool playOnAwake { get => ps.m_PlayOnAwake; set => ps.m_PlayOnAwake = value; }
-            public int maxParticles { get => ps.m_MaxParticles; set => ps.m_MaxParticles = Math.Max(0, value); }
-            public ParticleSystemStopAction stopAction { get => ps.m_StopAction; set => ps.m_StopAction = value; }
         }
 
         public struct EmissionModule
@@ -210,10 +183,6 @@ namespace UnityEngine
 
             public bool enabled { get => ps.m_EmissionEnabled; set => ps.m_EmissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => ps.m_RateOverTime; set => ps.m_RateOverTime = value; }
-            public float rateOverTimeMultiplier { get => ps.m_RateOverTime.constant; set => ps.m_RateOverTime.constant = value; }
-            public MinMaxCurve rateOverDistance { get => ps.m_RateOverDistance; set => ps.m_RateOverDistance = value; }
-            public float rateOverDistanceMultiplier { get => ps.m_RateOverDistance.constant; set => ps.m_RateOverDistance.constant = value; }
-            public int burstCount => 0;
         }
 
         public struct ColorOverLifetimeModule
@@ -227,24 +196,15 @@ namespace UnityEngine
 
         [SerializeField] float m_Duration = 5f;
         [SerializeField] bool m_Looping = true;
-        [SerializeField] bool m_Prewarm;
-        [SerializeField] MinMaxCurve m_StartDelay = 0f;
         [SerializeField] MinMaxCurve m_StartLifetime = 5f;
-        [SerializeField] MinMaxCurve m_StartSpeed = 5f;
-        [SerializeField] MinMaxCurve m_StartSize = 1f;
-        [SerializeField] MinMaxCurve m_StartRotation = 0f;
         [SerializeField] MinMaxGradient m_StartColor = Color.white;
-        [SerializeField] MinMaxCurve m_GravityModifier = 0f;
         [SerializeField] float m_SimulationSpeed = 1f;
-        [SerializeField] ParticleSystemSimulationSpace m_SimulationSpace;
-        [SerializeField] ParticleSystemScalingMode m_ScalingMode = ParticleSystemScalingMode.Local;
         [SerializeField] bool m_UseUnscaledTime;
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] int m_MaxParticles = 1000;
         [SerializeField] ParticleSystemStopAction m_StopAction;
         [SerializeField] bool m_EmissionEnabled = true;
         [SerializeField] MinMaxCurve m_RateOverTime = 10f;
-        [SerializeField] MinMaxCurve m_RateOverDistance = 0f;
         [SerializeField] bool m_ColorOverLifetimeEnabled;
         [SerializeField] MinMaxGradient m_ColorOverLifetime = new Gradient();
 
@@ -263,7 +223,6 @@ namespace UnityEngine
         public bool isPlaying => playing && !paused;
         public bool isPaused => paused;
         public bool isEmitting => isPlaying && !stoppedEmitting && m_EmissionEnabled && (m_Looping || m_time < m_Duration);
-        public bool isStopped => !playing && !paused && ages.Count == 0;
         public int particleCount => ages.Count;
 
         /// <summary>Seconds into the current cycle of the system.</summary>

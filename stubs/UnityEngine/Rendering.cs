@@ -16,13 +16,9 @@ namespace UnityEngine
         [SerializeField] bool m_RendererEnabled = true;
         [SerializeField] Material m_SharedMaterial;
         [SerializeField] int m_SortingOrder;
-        [SerializeField] string m_SortingLayerName = "Default";
         Material m_instanceMaterial;
 
         public bool enabled { get => m_RendererEnabled; set => m_RendererEnabled = value; }
-
-        /// <summary>Enabled, on an active object and with something to draw (no culling here).</summary>
-        public bool isVisible => m_RendererEnabled && gameObject != null && gameObject.activeInHierarchy;
 
         public Material sharedMaterial { get => m_SharedMaterial; set { m_SharedMaterial = value; m_instanceMaterial = null; } }
 
@@ -42,15 +38,7 @@ namespace UnityEngine
             set { m_SharedMaterial = value; m_instanceMaterial = value; }
         }
 
-        public Material[] materials { get => new[] { material }; set => material = value != null && value.Length > 0 ? value[0] : null; }
-
-        public Material[] sharedMaterials { get => new[] { m_SharedMaterial }; set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-
-        public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
-
-        public int sortingLayerID { get; set; }
 
         /// <summary>World-space box around what the renderer draws.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -74,8 +62,6 @@ namespace UnityEngine
 
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
 
-    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
-
     public sealed class SpriteRenderer : Renderer
     {
         [SerializeField] Sprite m_Sprite;
@@ -95,10 +81,6 @@ namespace UnityEngine
         }
 
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
-        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
-        public SpriteMaskInteraction maskInteraction { get; set; }
 
         /// <summary>The drawn size in local units: the sprite's in Simple mode, else as set.</summary>
         public Vector2 size
@@ -133,8 +115,6 @@ namespace UnityEngine
             if (!shaders.TryGetValue(name, out var s)) shaders[name] = s = new Shader { name = name };
             return s;
         }
-
-        public static int PropertyToID(string name) => name.GetHashCode();
     }
 
     public class Material : Object
@@ -158,8 +138,6 @@ namespace UnityEngine
         Material() : this(Shader.Find("Standard")) { }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public int renderQueue { get; set; } = 2000;
 
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : name == "_Color" ? Color.white : default;
@@ -169,7 +147,6 @@ namespace UnityEngine
         public int GetInt(string name) => (int)GetFloat(name);
         public void SetTexture(string name, Texture value) => textures[name] = value;
         public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
-        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name) || name == "_Color" || name == "_MainTex";
 
         internal override Object CloneAsset() => new Material(this);
     }
@@ -195,28 +172,16 @@ namespace UnityEngine
         RenderTexture() : this(256, 256, 24) { }
 
         public bool Create() { m_created = true; return true; }
-        public bool IsCreated() => m_created;
         public void Release() => m_created = false;
-        public void DiscardContents() { }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
-        public static void ReleaseTemporary(RenderTexture temp) => temp?.Release();
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {
         [SerializeField] bool m_Orthographic = true;
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] float m_FieldOfView = 60f;
-        [SerializeField] float m_NearClipPlane = 0.3f;
-        [SerializeField] float m_FarClipPlane = 1000f;
-        [SerializeField] Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
         [SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
         [SerializeField] float m_Depth;
-        [SerializeField] int m_CullingMask = -1;
         [SerializeField] RenderTexture m_TargetTexture;
         float? m_aspect;
 
@@ -224,23 +189,13 @@ namespace UnityEngine
         public static Camera main =>
             World.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
-        public static Camera[] allCameras => World.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
-
-        public static int allCamerasCount => allCameras.Length;
-
         public static Camera current => null;
 
         /// <summary>Orthographic by default here: every camera of these 2D apps is.</summary>
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
-        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
         public Rect rect { get => m_Rect; set => m_Rect = value; }
         public float depth { get => m_Depth; set => m_Depth = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
 
         public Rect pixelRect
@@ -253,19 +208,12 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
-
         /// <summary>Width over height of the camera's pixels (the screen's unless set).</summary>
         public float aspect
         {
             get => m_aspect ?? (pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f);
             set => m_aspect = value;
         }
-
-        public void ResetAspect() => m_aspect = null;
 
         /// <summary>Half the view's height and width at a distance in front of the camera.</summary>
         void HalfExtents(float distance, out float halfW, out float halfH)
@@ -295,22 +243,6 @@ namespace UnityEngine
             float ny = hh != 0 ? local.y / hh : 0f;
             return new Vector3(px.x + (nx + 1f) * 0.5f * px.width, px.y + (ny + 1f) * 0.5f * px.height, local.z);
         }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            var px = pixelRect;
-            return new Vector3(px.width > 0 ? (position.x - px.x) / px.width : 0f, px.height > 0 ? (position.y - px.y) / px.height : 0f, position.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            var px = pixelRect;
-            return new Vector3(px.x + position.x * px.width, px.y + position.y * px.height, position.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(ViewportToScreenPoint(position));
-
-        public Vector3 WorldToViewportPoint(Vector3 position) => ScreenToViewportPoint(WorldToScreenPoint(position));
 
         public void Render() { }
     }

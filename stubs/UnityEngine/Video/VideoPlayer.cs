@@ -16,11 +16,7 @@ namespace UnityEngine.Video
 
     public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
 
-    public enum VideoAudioOutputMode { None = 0, AudioSource = 1, Direct = 2, APIOnly = 3 }
-
     public enum VideoAspectRatio { NoScaling = 0, FitVertically = 1, FitHorizontally = 2, FitInside = 3, FitOutside = 4, Stretch = 5 }
-
-    public enum VideoTimeReference { Freerun = 0, InternalTime = 1, ExternalTime = 2 }
 
     public sealed class VideoClip : Object
     {
@@ -30,7 +26,6 @@ namespace UnityEngine.Video
         public uint width { get; internal set; } = 1920;
         public uint height { get; internal set; } = 1080;
         public ushort audioTrackCount { get; internal set; } = 1;
-        public string originalPath { get; internal set; } = "";
 
         internal VideoClip() { }
 
@@ -154,7 +149,6 @@ namespace UnityEngine.Video
         public delegate void EventHandler(VideoPlayer source);
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
         public delegate void FrameReadyEventHandler(VideoPlayer source, long frameIdx);
-        public delegate void TimeEventHandler(VideoPlayer source, double seconds);
 
         [SerializeField] VideoClip m_VideoClip;
         [SerializeField] string m_Url = "";
@@ -163,23 +157,15 @@ namespace UnityEngine.Video
         [SerializeField] bool m_Looping;
         [SerializeField] float m_PlaybackSpeed = 1f;
         [SerializeField] bool m_WaitForFirstFrame = true;
-        [SerializeField] bool m_SkipOnDrop = true;
         [SerializeField] VideoRenderMode m_RenderMode = VideoRenderMode.RenderTexture;
         [SerializeField] RenderTexture m_TargetTexture;
-        [SerializeField] Camera m_TargetCamera;
-        [SerializeField] float m_TargetCameraAlpha = 1f;
         [SerializeField] VideoAspectRatio m_AspectRatio = VideoAspectRatio.FitHorizontally;
-        [SerializeField] VideoAudioOutputMode m_AudioOutputMode = VideoAudioOutputMode.Direct;
-        [SerializeField] VideoTimeReference m_TimeReference;
 
         enum State { Stopped, Playing, Paused }
 
         static readonly HashSet<VideoPlayer> players = new HashSet<VideoPlayer>(ReferenceEqualityComparer.Instance);
         static bool hooked;
 
-        readonly Dictionary<ushort, AudioSource> targetAudio = new Dictionary<ushort, AudioSource>();
-        readonly Dictionary<ushort, bool> trackEnabled = new Dictionary<ushort, bool>();
-        readonly Dictionary<ushort, float> directVolume = new Dictionary<ushort, float>();
         State state;
         bool prepared, preparing;
         int prepareFrame;
@@ -194,10 +180,8 @@ namespace UnityEngine.Video
         public event EventHandler started;
         public event EventHandler loopPointReached;
         public event EventHandler seekCompleted;
-        public event EventHandler frameDropped;
         public event FrameReadyEventHandler frameReady;
         public event ErrorEventHandler errorReceived;
-        public event TimeEventHandler clockResyncOccurred;
 
         // ---- what it plays ----
 
@@ -218,30 +202,16 @@ namespace UnityEngine.Video
         }
 
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public bool isLooping { get => m_Looping; set => m_Looping = value; }
-        public float playbackSpeed { get => m_PlaybackSpeed; set => m_PlaybackSpeed = Math.Max(0f, value); }
-        public bool waitForFirstFrame { get => m_WaitForFirstFrame; set => m_WaitForFirstFrame = value; }
-        public bool skipOnDrop { get => m_SkipOnDrop; set => m_SkipOnDrop = value; }
         public VideoRenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
-        public Camera targetCamera { get => m_TargetCamera; set => m_TargetCamera = value; }
-        public float targetCameraAlpha { get => m_TargetCameraAlpha; set => m_TargetCameraAlpha = Mathf.Clamp01(value); }
         public VideoAspectRatio aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
-        public VideoAudioOutputMode audioOutputMode { get => m_AudioOutputMode; set => m_AudioOutputMode = value; }
-        public VideoTimeReference timeReference { get => m_TimeReference; set => m_TimeReference = value; }
         public bool sendFrameReadyEvents { get; set; }
-        public double externalReferenceTime { get; set; }
 
         // ---- state ----
 
         public bool isPrepared => prepared;
         public bool isPlaying => prepared && state == State.Playing;
         public bool isPaused => state == State.Paused;
-        public bool canSetTime => true;
-        public bool canSetPlaybackSpeed => true;
-        public bool canSetSkipOnDrop => true;
-        public bool canSetTimeSource => true;
-        public bool canStep => true;
 
         /// <summary>The content's length in seconds (0 until prepared from a URL).</summary>
         public double length => prepared ? m_length : m_DataSource == VideoSource.VideoClip && m_VideoClip != null ? m_VideoClip.length : 0;
@@ -249,7 +219,6 @@ namespace UnityEngine.Video
         public float frameRate => (float)(prepared ? m_frameRate : m_DataSource == VideoSource.VideoClip && m_VideoClip != null ? m_VideoClip.frameRate : 0);
         public uint width => prepared ? m_width : m_VideoClip?.width ?? 0;
         public uint height => prepared ? m_height : m_VideoClip?.height ?? 0;
-        public double clockTime => m_time;
 
         /// <summary>The play position in seconds; setting it seeks (within the content) and a new frame is ready after.</summary>
         public double time
@@ -269,21 +238,6 @@ namespace UnityEngine.Video
             get => frameRate > 0 ? (long)Math.Floor(m_time * frameRate + 1e-9) : 0;
             set { if (frameRate > 0) time = value / (double)frameRate; }
         }
-
-        // ---- audio tracks (no sound here; kept for the callers) ----
-
-        public ushort audioTrackCount => m_VideoClip?.audioTrackCount ?? 0;
-        public ushort controlledAudioTrackCount { get; set; } = 1;
-        public static ushort controlledAudioTrackMaxCount => 64;
-
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => targetAudio[trackIndex] = source;
-        public AudioSource GetTargetAudioSource(ushort trackIndex) => targetAudio.TryGetValue(trackIndex, out var s) ? s : null;
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) => trackEnabled[trackIndex] = enabled;
-        public bool IsAudioTrackEnabled(ushort trackIndex) => !trackEnabled.TryGetValue(trackIndex, out var e) || e;
-        public void SetDirectAudioVolume(ushort trackIndex, float volume) => directVolume[trackIndex] = Mathf.Clamp01(volume);
-        public float GetDirectAudioVolume(ushort trackIndex) => directVolume.TryGetValue(trackIndex, out var v) ? v : 1f;
-        public void SetDirectAudioMute(ushort trackIndex, bool mute) { }
-        public bool GetDirectAudioMute(ushort trackIndex) => false;
 
         // ---- control ----
 
@@ -325,14 +279,6 @@ namespace UnityEngine.Video
             m_time = 0;
             lastFrameIndex = -1;
             Unprepare();
-        }
-
-        /// <summary>One frame on (pauses the player).</summary>
-        public void StepForward()
-        {
-            if (!prepared) return;
-            state = State.Paused;
-            frame = frame + 1;
         }
 
         void Unprepare()
