@@ -4,7 +4,7 @@
 // AddAnimatorTransition, GoToAnimatorState). Each frame (after Update, as Unity does) the animator
 // enters its default state (OnStateEnter), or advances the state's time by deltaTime * speed and
 // calls OnStateUpdate, then takes the first transition whose condition holds (OnStateExit, then
-// OnStateEnter). Parameters (bool, int, float, trigger) are kept by name. Part of the Unity
+// OnStateEnter). Parameters (bool, int) are kept by name. Part of the Unity
 // stand-in (see README, "Stand-ins").
 using System;
 using System.Collections.Generic;
@@ -22,13 +22,12 @@ namespace UnityEngine
     /// <summary>What the animator reports of the state it plays.</summary>
     public struct AnimatorStateInfo
     {
-        float m_NormalizedTime, m_Length, m_Speed, m_SpeedMultiplier;
-        bool m_Loop;
+        float m_NormalizedTime, m_Length;
 
-        internal AnimatorStateInfo(float normalizedTime, float length, float speed, float speedMultiplier, bool loop)
+        internal AnimatorStateInfo(float normalizedTime, float length)
         {
             m_NormalizedTime = normalizedTime;
-            m_Length = length; m_Speed = speed; m_SpeedMultiplier = speedMultiplier; m_Loop = loop;
+            m_Length = length;
         }
 
         /// <summary>Time in the state over its length: the whole part counts the loops done.</summary>
@@ -36,9 +35,6 @@ namespace UnityEngine
 
         /// <summary>The state's length in seconds.</summary>
         public float length => m_Length;
-        public float speed => m_Speed;
-        public float speedMultiplier => m_SpeedMultiplier;
-        public bool loop => m_Loop;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -82,12 +78,9 @@ namespace UnityEngine
         StateDef pending;
         float pendingNormalizedTime;
 
-        public AnimatorUpdateMode updateMode { get => m_UpdateMode; set => m_UpdateMode = value; }
-
         /// <summary>Playback speed factor of every state (1 = normal).</summary>
         public float speed { get; set; } = 1f;
 
-        public bool isInitialized => m_Controller != null;
         public bool keepAnimatorStateOnDisable { get; set; }
 
         // ---- parameters ----
@@ -116,39 +109,20 @@ namespace UnityEngine
         }
 
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
-        public bool GetBool(int id) => Get<bool>(id);
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => parameters[id] = value;
         public int GetInteger(string name) => Get<int>(StringToHash(name));
-        public int GetInteger(int id) => Get<int>(id);
         public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => parameters[id] = value;
-        public float GetFloat(string name) => Get<float>(StringToHash(name));
-        public float GetFloat(int id) => Get<float>(id);
-        public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => parameters[id] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
-
-        /// <summary>A trigger is a bool that stays set until ResetTrigger (or a transition that uses it).</summary>
-        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
-        public void SetTrigger(int id) => parameters[id] = true;
-        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => parameters[id] = false;
 
         // ---- states ----
 
         /// <summary>The state played on the layer (only layer 0 exists); all zero before the first state is entered.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(current);
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => states.SelectMany(s => s.behaviours).OfType<T>().FirstOrDefault();
-
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => states.SelectMany(s => s.behaviours).OfType<T>().ToArray();
-
         AnimatorStateInfo Info(StateDef s)
         {
             if (s == null) return default;
             float normalized = s.length > 0 ? (float)(stateTime / s.length) : 0f;
-            return new AnimatorStateInfo(normalized, s.length, 1f, 1f, s.loop);
+            return new AnimatorStateInfo(normalized, s.length);
         }
 
         StateDef Find(string stateName)
@@ -158,29 +132,6 @@ namespace UnityEngine
             return states.FirstOrDefault(s => s.shortHash == h || s.fullHash == h);
         }
 
-        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
-
-        /// <summary>Goes to the state at the next animator update (from the normalized time given, else the start).</summary>
-        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
-
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            var s = states.FirstOrDefault(x => x.shortHash == stateNameHash || x.fullHash == stateNameHash);
-            if (s == null)
-            {
-                Debug.LogWarning("Animator.GotoState: State could not be found");
-                return;
-            }
-            pending = s;
-            pendingNormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
-
         /// <summary>Back to the default state at its start (entered at the next update); parameters stay.</summary>
         public void Rebind()
         {
@@ -189,9 +140,6 @@ namespace UnityEngine
             pending = null;
             stateTime = 0;
         }
-
-        /// <summary>Advances the animator by deltaTime (seconds, scaled by speed) now, as Unity's manual update does.</summary>
-        public void Update(float deltaTime) => Step(deltaTime);
 
         // ---- the host's part ----
 

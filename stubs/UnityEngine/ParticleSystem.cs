@@ -1,8 +1,8 @@
-// Stand-in for Unity's ParticleSystem (Play/Stop/Pause/Clear/Emit, its main, emission and
+// Stand-in for Unity's ParticleSystem (Play/Stop, its main, emission and
 // colour-over-lifetime modules that write through to the system, as Unity's module structs do),
 // MinMaxCurve, MinMaxGradient, Gradient and its keys. Nothing is drawn: the system counts its
 // particles (born at the emission rate while it emits, gone after their lifetime) over the host's
-// frames, so isPlaying, isEmitting, particleCount and the stop action behave as in Unity. Part of
+// frames, so isPlaying, particleCount and the stop action behave as in Unity. Part of
 // the Unity stand-in (see README, "Stand-ins").
 using System;
 using System.Collections.Generic;
@@ -56,29 +56,6 @@ namespace UnityEngine
             this.alphaKeys = alphaKeys;
         }
 
-        /// <summary>The colour at a time in 0..1: blended between keys, or (Fixed) the first key at or after it.</summary>
-        public Color Evaluate(float time)
-        {
-            var c = Sample(m_ColorKeys.Select(k => (k.time, (Vector4)k.color)).ToArray(), time);
-            var a = Sample(m_AlphaKeys.Select(k => (k.time, new Vector4(k.alpha, 0, 0, 0))).ToArray(), time);
-            return new Color(c.x, c.y, c.z, a.x);
-        }
-
-        Vector4 Sample((float time, Vector4 value)[] keys, float t)
-        {
-            if (keys.Length == 0) return new Vector4(1, 1, 1, 1);
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-            {
-                if (t > keys[i].time) continue;
-                if (m_Mode == GradientMode.Fixed) return keys[i].value;
-                float span = keys[i].time - keys[i - 1].time;
-                float f = span > 0 ? (t - keys[i - 1].time) / span : 1f;
-                return Vector4.Lerp(keys[i - 1].value, keys[i].value, f);
-            }
-            return keys[keys.Length - 1].value;
-        }
-
         public bool Equals(Gradient other) =>
             other != null && m_Mode == other.m_Mode && m_ColorKeys.SequenceEqual(other.m_ColorKeys) && m_AlphaKeys.SequenceEqual(other.m_AlphaKeys);
 
@@ -105,17 +82,6 @@ namespace UnityEngine
 
             public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = 0; m_ConstantMax = constant; }
 
-            public MinMaxCurve(float min, float max) { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; }
-
-            public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
-            public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
-
-            /// <summary>The value; between two constants it is lerpFactor of the way from min to max.</summary>
-            public float Evaluate(float time, float lerpFactor) =>
-                m_Mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Lerp(m_ConstantMin, m_ConstantMax, lerpFactor) : m_ConstantMax;
-
-            public float Evaluate(float time) => Evaluate(time, 1f);
-
             /// <summary>The mean value (what the counting simulation uses).</summary>
             internal float Mean => m_Mode == ParticleSystemCurveMode.TwoConstants ? (m_ConstantMin + m_ConstantMax) / 2f : m_ConstantMax;
 
@@ -126,38 +92,12 @@ namespace UnityEngine
         public struct MinMaxGradient
         {
             [SerializeField] ParticleSystemGradientMode m_Mode;
-            [SerializeField] Gradient m_GradientMin, m_GradientMax;
-            [SerializeField] Color m_ColorMin, m_ColorMax;
+            [SerializeField] Gradient m_GradientMax;
+            [SerializeField] Color m_ColorMax;
 
             public MinMaxGradient(Color color) : this() { m_Mode = ParticleSystemGradientMode.Color; m_ColorMax = color; }
 
             public MinMaxGradient(Gradient gradient) : this() { m_Mode = ParticleSystemGradientMode.Gradient; m_GradientMax = gradient; }
-
-            public MinMaxGradient(Color min, Color max) : this() { m_Mode = ParticleSystemGradientMode.TwoColors; m_ColorMin = min; m_ColorMax = max; }
-
-            public MinMaxGradient(Gradient min, Gradient max) : this() { m_Mode = ParticleSystemGradientMode.TwoGradients; m_GradientMin = min; m_GradientMax = max; }
-
-            public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
-            public Color color { get => m_ColorMax; set => m_ColorMax = value; }
-            public Gradient gradient { get => m_GradientMax; set => m_GradientMax = value; }
-
-            public Color Evaluate(float time) => Evaluate(time, 1f);
-
-            public Color Evaluate(float time, float lerpFactor)
-            {
-                switch (m_Mode)
-                {
-                    case ParticleSystemGradientMode.Gradient:
-                    case ParticleSystemGradientMode.RandomColor:
-                        return m_GradientMax?.Evaluate(time) ?? Color.white;
-                    case ParticleSystemGradientMode.TwoColors:
-                        return Color.Lerp(m_ColorMin, m_ColorMax, lerpFactor);
-                    case ParticleSystemGradientMode.TwoGradients:
-                        return Color.Lerp(m_GradientMin?.Evaluate(time) ?? Color.white, m_GradientMax?.Evaluate(time) ?? Color.white, lerpFactor);
-                    default:
-                        return m_ColorMax;
-                }
-            }
 
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 
@@ -221,16 +161,7 @@ namespace UnityEngine
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
         public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
-        public bool isEmitting => isPlaying && !stoppedEmitting && m_EmissionEnabled && (m_Looping || m_time < m_Duration);
         public int particleCount => ages.Count;
-
-        /// <summary>Seconds into the current cycle of the system.</summary>
-        public float time { get => m_time; set => m_time = Mathf.Max(0f, value); }
-
-        public bool IsAlive() => IsAlive(true);
-
-        public bool IsAlive(bool withChildren) => Systems(withChildren).Any(s => s.playing || s.ages.Count > 0);
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) =>
             withChildren && gameObject != null ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -256,8 +187,6 @@ namespace UnityEngine
 
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
 
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-
         /// <summary>Stops emitting (the particles live on, unless cleared); isPlaying turns false.</summary>
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
@@ -269,41 +198,6 @@ namespace UnityEngine
                 s.m_time = 0;
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) s.ages.Clear();
                 s.stopping = s.ages.Count > 0;
-            }
-        }
-
-        public void Pause() => Pause(true);
-
-        public void Pause(bool withChildren)
-        {
-            foreach (var s in Systems(withChildren)) if (s.playing) s.paused = true;
-        }
-
-        public void Clear() => Clear(true);
-
-        public void Clear(bool withChildren)
-        {
-            foreach (var s in Systems(withChildren)) s.ages.Clear();
-        }
-
-        /// <summary>Adds particles at once.</summary>
-        public void Emit(int count)
-        {
-            Hook();
-            for (int i = 0; i < count && ages.Count < m_MaxParticles; i++) ages.Add(0f);
-        }
-
-        /// <summary>Runs the system on by t seconds now.</summary>
-        public void Simulate(float t) => Simulate(t, true, true);
-
-        public void Simulate(float t, bool withChildren, bool restart)
-        {
-            foreach (var s in Systems(withChildren))
-            {
-                if (restart) { s.ages.Clear(); s.m_time = 0; s.emitCarry = 0; }
-                s.playing = true;
-                s.Advance(t);
-                s.paused = true;
             }
         }
 

@@ -1,5 +1,5 @@
-// Stand-in for Unity's rendering types: Renderer and SpriteRenderer (sprite, colour, flip, size,
-// sorting; bounds from the sprite's size and the transform), Camera (main is the enabled camera
+// Stand-in for Unity's rendering types: Renderer and SpriteRenderer (sprite, colour; bounds from
+// the sprite's size and the transform), Camera (main is the enabled camera
 // tagged MainCamera; orthographic or perspective projection between screen and world points),
 // Material, Shader, RenderTexture and Cursor. Nothing is drawn. Part of the Unity stand-in (see
 // README, "Stand-ins").
@@ -14,31 +14,8 @@ namespace UnityEngine
     public abstract class Renderer : Component
     {
         [SerializeField] bool m_RendererEnabled = true;
-        [SerializeField] Material m_SharedMaterial;
-        [SerializeField] int m_SortingOrder;
-        Material m_instanceMaterial;
 
         public bool enabled { get => m_RendererEnabled; set => m_RendererEnabled = value; }
-
-        public Material sharedMaterial { get => m_SharedMaterial; set { m_SharedMaterial = value; m_instanceMaterial = null; } }
-
-        /// <summary>The renderer's own copy of its shared material, made on first use, as Unity does.</summary>
-        public Material material
-        {
-            get
-            {
-                if (m_instanceMaterial == null)
-                {
-                    m_instanceMaterial = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material(Shader.Find("Sprites/Default"));
-                    m_instanceMaterial.name = (m_SharedMaterial != null ? m_SharedMaterial.name : "Default") + " (Instance)";
-                    m_SharedMaterial = m_instanceMaterial;
-                }
-                return m_instanceMaterial;
-            }
-            set { m_SharedMaterial = value; m_instanceMaterial = value; }
-        }
-
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
 
         /// <summary>World-space box around what the renderer draws.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -81,13 +58,6 @@ namespace UnityEngine
         }
 
         public Color color { get => m_Color; set => m_Color = value; }
-
-        /// <summary>The drawn size in local units: the sprite's in Simple mode, else as set.</summary>
-        public Vector2 size
-        {
-            get => m_DrawMode == SpriteDrawMode.Simple && m_Sprite != null ? (Vector2)m_Sprite.bounds.size : m_Size;
-            set => m_Size = value;
-        }
 
         /// <summary>The sprite's box (its pivot offset and size, flipped as drawn) under the transform; empty without a sprite.</summary>
         public override Bounds bounds
@@ -153,14 +123,11 @@ namespace UnityEngine
 
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9 }
 
-    /// <summary>A render target: its size, and whether it holds a created surface (Create/Release).</summary>
+    /// <summary>A render target: its size.</summary>
     public class RenderTexture : Texture
     {
-        bool m_created;
-
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public static RenderTexture active { get; set; }
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
@@ -171,8 +138,7 @@ namespace UnityEngine
 
         RenderTexture() : this(256, 256, 24) { }
 
-        public bool Create() { m_created = true; return true; }
-        public void Release() => m_created = false;
+        public void Release() { }
     }
 
     public sealed class Camera : Behaviour
@@ -181,7 +147,6 @@ namespace UnityEngine
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] float m_FieldOfView = 60f;
         [SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
-        [SerializeField] float m_Depth;
         [SerializeField] RenderTexture m_TargetTexture;
         float? m_aspect;
 
@@ -189,14 +154,10 @@ namespace UnityEngine
         public static Camera main =>
             World.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
-        public static Camera current => null;
-
         /// <summary>Orthographic by default here: every camera of these 2D apps is.</summary>
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public Rect rect { get => m_Rect; set => m_Rect = value; }
-        public float depth { get => m_Depth; set => m_Depth = value; }
-        public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
 
         public Rect pixelRect
         {
@@ -243,21 +204,14 @@ namespace UnityEngine
             float ny = hh != 0 ? local.y / hh : 0f;
             return new Vector3(px.x + (nx + 1f) * 0.5f * px.width, px.y + (ny + 1f) * 0.5f * px.height, local.z);
         }
-
-        public void Render() { }
     }
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-
-    /// <summary>The mouse cursor: the texture and hotspot last set, visibility and lock (nothing is drawn).</summary>
+    /// <summary>The mouse cursor: the texture and hotspot last set (nothing is drawn).</summary>
     public static class Cursor
     {
         static Cursor() { World.Resetting += Reset; }
-
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
 
         internal static Texture2D texture { get; private set; }
         internal static Vector2 hotspot { get; private set; }
@@ -270,7 +224,7 @@ namespace UnityEngine
 
         static void Reset()
         {
-            visible = true; lockState = CursorLockMode.None; texture = null; hotspot = default; mode = CursorMode.Auto;
+            texture = null; hotspot = default; mode = CursorMode.Auto;
         }
     }
 }

@@ -16,8 +16,6 @@ namespace UnityEngine.Video
 
     public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
 
-    public enum VideoAspectRatio { NoScaling = 0, FitVertically = 1, FitHorizontally = 2, FitInside = 3, FitOutside = 4, Stretch = 5 }
-
     public sealed class VideoClip : Object
     {
         public double length { get; internal set; }
@@ -159,7 +157,6 @@ namespace UnityEngine.Video
         [SerializeField] bool m_WaitForFirstFrame = true;
         [SerializeField] VideoRenderMode m_RenderMode = VideoRenderMode.RenderTexture;
         [SerializeField] RenderTexture m_TargetTexture;
-        [SerializeField] VideoAspectRatio m_AspectRatio = VideoAspectRatio.FitHorizontally;
 
         enum State { Stopped, Playing, Paused }
 
@@ -173,8 +170,6 @@ namespace UnityEngine.Video
         long lastFrameIndex = -1;
         bool frameDirty, seekPending;
         double m_length, m_frameRate = 30;
-        ulong m_frameCount;
-        uint m_width, m_height;
 
         public event EventHandler prepareCompleted;
         public event EventHandler started;
@@ -184,8 +179,6 @@ namespace UnityEngine.Video
         public event ErrorEventHandler errorReceived;
 
         // ---- what it plays ----
-
-        public VideoSource source { get => m_DataSource; set { if (m_DataSource != value) { m_DataSource = value; Unprepare(); } } }
 
         /// <summary>Setting a clip makes it the source; the player has to prepare again.</summary>
         public VideoClip clip
@@ -201,10 +194,7 @@ namespace UnityEngine.Video
             set { m_Url = value ?? ""; m_DataSource = VideoSource.Url; Unprepare(); }
         }
 
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public VideoRenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
-        public VideoAspectRatio aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
         public bool sendFrameReadyEvents { get; set; }
 
         // ---- state ----
@@ -215,10 +205,7 @@ namespace UnityEngine.Video
 
         /// <summary>The content's length in seconds (0 until prepared from a URL).</summary>
         public double length => prepared ? m_length : m_DataSource == VideoSource.VideoClip && m_VideoClip != null ? m_VideoClip.length : 0;
-        public ulong frameCount => prepared ? m_frameCount : m_DataSource == VideoSource.VideoClip && m_VideoClip != null ? m_VideoClip.frameCount : 0;
         public float frameRate => (float)(prepared ? m_frameRate : m_DataSource == VideoSource.VideoClip && m_VideoClip != null ? m_VideoClip.frameRate : 0);
-        public uint width => prepared ? m_width : m_VideoClip?.width ?? 0;
-        public uint height => prepared ? m_height : m_VideoClip?.height ?? 0;
 
         /// <summary>The play position in seconds; setting it seeks (within the content) and a new frame is ready after.</summary>
         public double time
@@ -420,9 +407,6 @@ namespace UnityEngine.Video
             }
             m_length = content.length;
             m_frameRate = content.frameRate;
-            m_frameCount = content.frameCount;
-            m_width = content.width;
-            m_height = content.height;
             return true;
         }
 
