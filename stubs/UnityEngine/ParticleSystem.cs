@@ -1,8 +1,8 @@
-// Stand-in for Unity's ParticleSystem (Play/Stop/Pause/Clear/Emit, its main, emission and
+// Stand-in for Unity's ParticleSystem (Play/Stop, its main, emission and
 // colour-over-lifetime modules that write through to the system, as Unity's module structs do),
 // MinMaxCurve, MinMaxGradient, Gradient and its keys. Nothing is drawn: the system counts its
 // particles (born at the emission rate while it emits, gone after their lifetime) over the host's
-// frames, so isPlaying, isEmitting, particleCount and the stop action behave as in Unity. Part of
+// frames, so isPlaying, particleCount and the stop action behave as in Unity. Part of
 // the Unity stand-in (see README, "Stand-ins").
 using System;
 using System.Collections.Generic;
@@ -56,29 +56,6 @@ namespace UnityEngine
             this.alphaKeys = alphaKeys;
         }
 
-        /// <summary>The colour at a time in 0..1: blended between keys, or (Fixed) the first key at or after it.</summary>
-        public Color Evaluate(float time)
-        {
-            var c = Sample(m_ColorKeys.Select(k => (k.time, (Vector4)k.color)).ToArray(), time);
-            var a = Sample(m_AlphaKeys.Select(k => (k.time, new Vector4(k.alpha, 0, 0, 0))).ToArray(), time);
-            return new Color(c.x, c.y, c.z, a.x);
-        }
-
-        Vector4 Sample((float time, Vector4 value)[] keys, float t)
-        {
-            if (keys.Length == 0) return new Vector4(1, 1, 1, 1);
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-            {
-                if (t > keys[i].time) continue;
-                if (m_Mode == GradientMode.Fixed) return keys[i].value;
-                float span = keys[i].time - keys[i - 1].time;
-                float f = span > 0 ? (t - keys[i - 1].time) / span : 1f;
-                return Vector4.Lerp(keys[i - 1].value, keys[i].value, f);
-            }
-            return keys[keys.Length - 1].value;
-        }
-
         public bool Equals(Gradient other) =>
             other != null && m_Mode == other.m_Mode && m_ColorKeys.SequenceEqual(other.m_ColorKeys) && m_AlphaKeys.SequenceEqual(other.m_AlphaKeys);
 
@@ -95,33 +72,15 @@ namespace UnityEngine
 
     public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
 
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
-
-    public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
-
     public sealed class ParticleSystem : Component
     {
         [Serializable]
         public struct MinMaxCurve
         {
             [SerializeField] ParticleSystemCurveMode m_Mode;
-            [SerializeField] float m_ConstantMin, m_ConstantMax, m_CurveMultiplier;
+            [SerializeField] float m_ConstantMin, m_ConstantMax;
 
-            public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = 0; m_ConstantMax = constant; m_CurveMultiplier = 1; }
-
-            public MinMaxCurve(float min, float max) { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; m_CurveMultiplier = 1; }
-
-            public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
-            public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
-            public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float curveMultiplier { get => m_CurveMultiplier; set => m_CurveMultiplier = value; }
-
-            /// <summary>The value; between two constants it is lerpFactor of the way from min to max.</summary>
-            public float Evaluate(float time, float lerpFactor) =>
-                m_Mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Lerp(m_ConstantMin, m_ConstantMax, lerpFactor) : m_ConstantMax;
-
-            public float Evaluate(float time) => Evaluate(time, 1f);
+            public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = 0; m_ConstantMax = constant; }
 
             /// <summary>The mean value (what the counting simulation uses).</summary>
             internal float Mean => m_Mode == ParticleSystemCurveMode.TwoConstants ? (m_ConstantMin + m_ConstantMax) / 2f : m_ConstantMax;
@@ -133,42 +92,12 @@ namespace UnityEngine
         public struct MinMaxGradient
         {
             [SerializeField] ParticleSystemGradientMode m_Mode;
-            [SerializeField] Gradient m_GradientMin, m_GradientMax;
-            [SerializeField] Color m_ColorMin, m_ColorMax;
+            [SerializeField] Gradient m_GradientMax;
+            [SerializeField] Color m_ColorMax;
 
             public MinMaxGradient(Color color) : this() { m_Mode = ParticleSystemGradientMode.Color; m_ColorMax = color; }
 
             public MinMaxGradient(Gradient gradient) : this() { m_Mode = ParticleSystemGradientMode.Gradient; m_GradientMax = gradient; }
-
-            public MinMaxGradient(Color min, Color max) : this() { m_Mode = ParticleSystemGradientMode.TwoColors; m_ColorMin = min; m_ColorMax = max; }
-
-            public MinMaxGradient(Gradient min, Gradient max) : this() { m_Mode = ParticleSystemGradientMode.TwoGradients; m_GradientMin = min; m_GradientMax = max; }
-
-            public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
-            public Color color { get => m_ColorMax; set => m_ColorMax = value; }
-            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
-            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
-            public Gradient gradient { get => m_GradientMax; set => m_GradientMax = value; }
-            public Gradient gradientMin { get => m_GradientMin; set => m_GradientMin = value; }
-            public Gradient gradientMax { get => m_GradientMax; set => m_GradientMax = value; }
-
-            public Color Evaluate(float time) => Evaluate(time, 1f);
-
-            public Color Evaluate(float time, float lerpFactor)
-            {
-                switch (m_Mode)
-                {
-                    case ParticleSystemGradientMode.Gradient:
-                    case ParticleSystemGradientMode.RandomColor:
-                        return m_GradientMax?.Evaluate(time) ?? Color.white;
-                    case ParticleSystemGradientMode.TwoColors:
-                        return Color.Lerp(m_ColorMin, m_ColorMax, lerpFactor);
-                    case ParticleSystemGradientMode.TwoGradients:
-                        return Color.Lerp(m_GradientMin?.Evaluate(time) ?? Color.white, m_GradientMax?.Evaluate(time) ?? Color.white, lerpFactor);
-                    default:
-                        return m_ColorMax;
-                }
-            }
 
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 
@@ -183,24 +112,8 @@ namespace UnityEngine
 
             public float duration { get => ps.m_Duration; set => ps.m_Duration = Mathf.Max(0.05f, value); }
             public bool loop { get => ps.m_Looping; set => ps.m_Looping = value; }
-            public bool prewarm { get => ps.m_Prewarm; set => ps.m_Prewarm = value; }
-            public MinMaxCurve startDelay { get => ps.m_StartDelay; set => ps.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => ps.m_StartLifetime; set => ps.m_StartLifetime = value; }
-            public float startLifetimeMultiplier { get => ps.m_StartLifetime.constant; set => ps.m_StartLifetime.constant = value; }
-            public MinMaxCurve startSpeed { get => ps.m_StartSpeed; set => ps.m_StartSpeed = value; }
-            public float startSpeedMultiplier { get => ps.m_StartSpeed.constant; set => ps.m_StartSpeed.constant = value; }
-            public MinMaxCurve startSize { get => ps.m_StartSize; set => ps.m_StartSize = value; }
-            public float startSizeMultiplier { get => ps.m_StartSize.constant; set => ps.m_StartSize.constant = value; }
-            public MinMaxCurve startRotation { get => ps.m_StartRotation; set => ps.m_StartRotation = value; }
             public MinMaxGradient startColor { get => ps.m_StartColor; set => ps.m_StartColor = value; }
-            public MinMaxCurve gravityModifier { get => ps.m_GravityModifier; set => ps.m_GravityModifier = value; }
-            public float simulationSpeed { get => ps.m_SimulationSpeed; set => ps.m_SimulationSpeed = value; }
-            public ParticleSystemSimulationSpace simulationSpace { get => ps.m_SimulationSpace; set => ps.m_SimulationSpace = value; }
-            public ParticleSystemScalingMode scalingMode { get => ps.m_ScalingMode; set => ps.m_ScalingMode = value; }
-            public bool useUnscaledTime { get => ps.m_UseUnscaledTime; set => ps.m_UseUnscaledTime = value; }
             public bool playOnAwake { get => ps.m_PlayOnAwake; set => ps.m_PlayOnAwake = value; }
-            public int maxParticles { get => ps.m_MaxParticles; set => ps.m_MaxParticles = Math.Max(0, value); }
-            public ParticleSystemStopAction stopAction { get => ps.m_StopAction; set => ps.m_StopAction = value; }
         }
 
         public struct EmissionModule
@@ -210,10 +123,6 @@ namespace UnityEngine
 
             public bool enabled { get => ps.m_EmissionEnabled; set => ps.m_EmissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => ps.m_RateOverTime; set => ps.m_RateOverTime = value; }
-            public float rateOverTimeMultiplier { get => ps.m_RateOverTime.constant; set => ps.m_RateOverTime.constant = value; }
-            public MinMaxCurve rateOverDistance { get => ps.m_RateOverDistance; set => ps.m_RateOverDistance = value; }
-            public float rateOverDistanceMultiplier { get => ps.m_RateOverDistance.constant; set => ps.m_RateOverDistance.constant = value; }
-            public int burstCount => 0;
         }
 
         public struct ColorOverLifetimeModule
@@ -227,24 +136,15 @@ namespace UnityEngine
 
         [SerializeField] float m_Duration = 5f;
         [SerializeField] bool m_Looping = true;
-        [SerializeField] bool m_Prewarm;
-        [SerializeField] MinMaxCurve m_StartDelay = 0f;
         [SerializeField] MinMaxCurve m_StartLifetime = 5f;
-        [SerializeField] MinMaxCurve m_StartSpeed = 5f;
-        [SerializeField] MinMaxCurve m_StartSize = 1f;
-        [SerializeField] MinMaxCurve m_StartRotation = 0f;
         [SerializeField] MinMaxGradient m_StartColor = Color.white;
-        [SerializeField] MinMaxCurve m_GravityModifier = 0f;
         [SerializeField] float m_SimulationSpeed = 1f;
-        [SerializeField] ParticleSystemSimulationSpace m_SimulationSpace;
-        [SerializeField] ParticleSystemScalingMode m_ScalingMode = ParticleSystemScalingMode.Local;
         [SerializeField] bool m_UseUnscaledTime;
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] int m_MaxParticles = 1000;
         [SerializeField] ParticleSystemStopAction m_StopAction;
         [SerializeField] bool m_EmissionEnabled = true;
         [SerializeField] MinMaxCurve m_RateOverTime = 10f;
-        [SerializeField] MinMaxCurve m_RateOverDistance = 0f;
         [SerializeField] bool m_ColorOverLifetimeEnabled;
         [SerializeField] MinMaxGradient m_ColorOverLifetime = new Gradient();
 
@@ -261,17 +161,7 @@ namespace UnityEngine
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
         public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
-        public bool isEmitting => isPlaying && !stoppedEmitting && m_EmissionEnabled && (m_Looping || m_time < m_Duration);
-        public bool isStopped => !playing && !paused && ages.Count == 0;
         public int particleCount => ages.Count;
-
-        /// <summary>Seconds into the current cycle of the system.</summary>
-        public float time { get => m_time; set => m_time = Mathf.Max(0f, value); }
-
-        public bool IsAlive() => IsAlive(true);
-
-        public bool IsAlive(bool withChildren) => Systems(withChildren).Any(s => s.playing || s.ages.Count > 0);
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) =>
             withChildren && gameObject != null ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -297,8 +187,6 @@ namespace UnityEngine
 
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
 
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-
         /// <summary>Stops emitting (the particles live on, unless cleared); isPlaying turns false.</summary>
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
@@ -310,41 +198,6 @@ namespace UnityEngine
                 s.m_time = 0;
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) s.ages.Clear();
                 s.stopping = s.ages.Count > 0;
-            }
-        }
-
-        public void Pause() => Pause(true);
-
-        public void Pause(bool withChildren)
-        {
-            foreach (var s in Systems(withChildren)) if (s.playing) s.paused = true;
-        }
-
-        public void Clear() => Clear(true);
-
-        public void Clear(bool withChildren)
-        {
-            foreach (var s in Systems(withChildren)) s.ages.Clear();
-        }
-
-        /// <summary>Adds particles at once.</summary>
-        public void Emit(int count)
-        {
-            Hook();
-            for (int i = 0; i < count && ages.Count < m_MaxParticles; i++) ages.Add(0f);
-        }
-
-        /// <summary>Runs the system on by t seconds now.</summary>
-        public void Simulate(float t) => Simulate(t, true, true);
-
-        public void Simulate(float t, bool withChildren, bool restart)
-        {
-            foreach (var s in Systems(withChildren))
-            {
-                if (restart) { s.ages.Clear(); s.m_time = 0; s.emitCarry = 0; }
-                s.playing = true;
-                s.Advance(t);
-                s.paused = true;
             }
         }
 
