@@ -1,7 +1,7 @@
 // Stand-in for Unity's rendering types: Renderer and SpriteRenderer (sprite, colour; bounds from
 // the sprite's size and the transform), Camera (main is the enabled camera
 // tagged MainCamera; orthographic or perspective projection between screen and world points),
-// Material, Shader, RenderTexture and Cursor. Nothing is drawn. Part of the Unity stand-in (see
+// RenderTexture and Cursor. Nothing is drawn. Part of the Unity stand-in (see
 // README, "Stand-ins").
 using System;
 using System.Collections.Generic;
@@ -74,51 +74,6 @@ namespace UnityEngine
                 return WorldBox(transform, center, sz);
             }
         }
-    }
-
-    public sealed class Shader : Object
-    {
-        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-
-        public static Shader Find(string name)
-        {
-            if (!shaders.TryGetValue(name, out var s)) shaders[name] = s = new Shader { name = name };
-            return s;
-        }
-    }
-
-    public class Material : Object
-    {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-
-        public Shader shader { get; set; }
-
-        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-
-        public Material(Material source)
-        {
-            shader = source.shader; name = source.name;
-            foreach (var p in source.colors) colors[p.Key] = p.Value;
-            foreach (var p in source.floats) floats[p.Key] = p.Value;
-            foreach (var p in source.textures) textures[p.Key] = p.Value;
-        }
-
-        Material() : this(Shader.Find("Standard")) { }
-
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-
-        public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : name == "_Color" ? Color.white : default;
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void SetInt(string name, int value) => floats[name] = value;
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
-
-        internal override Object CloneAsset() => new Material(this);
     }
 
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9 }
