@@ -10,15 +10,12 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Audio
 {
-    public enum AudioMixerUpdateMode { Normal = 0, UnscaledTime = 1 }
-
     public class AudioMixer : Object
     {
         readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
         readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public AudioMixerUpdateMode updateMode { get; set; }
 
         /// <summary>A blank mixer (as a placeholder): its Master group only.</summary>
         internal AudioMixer()
