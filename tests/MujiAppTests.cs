@@ -19,8 +19,6 @@ public class MujiAppTests : HostTest
     static Button ButtonNamed(Component root, string text) =>
         root.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.text == text).transform.parent.GetComponentInChildren<Button>();
 
-    static Button BackButton => GameObject.Find("[Application]").transform.Find("Anchoring Panel/Back Button").GetComponent<Button>();
-
     /// <summary>What an earlier run leaves: the version file and the default user's settings.</summary>
     static void ReturningUser(Action<UserSettings> settings = null)
     {

@@ -34,8 +34,6 @@ public class SupportLayerTests : HostTest
 
     static T Only<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Single();
 
-    static Button BackButton => GameObject.Find("[Application]").transform.Find("Anchoring Panel/Back Button").GetComponent<Button>();
-
     /// <summary>The parental gate answered as an adult does: the shapes pressed in the order it names.</summary>
     static void AnswerGate(ChildProofSystemDialog gate, bool right = true)
     {
