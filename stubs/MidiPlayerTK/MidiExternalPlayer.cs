@@ -291,22 +291,6 @@ namespace MidiPlayerTK
                     ev.Velocity = on.Velocity;
                     ev.Duration = on.OffEvent != null ? (long)Math.Round(MsAt(on.OffEvent.AbsoluteTime) - ev.RealTime) : 0;
                     return ev;
-                case NAudio.Midi.ControlChangeEvent cc:
-                    ev.Command = MPTKCommand.ControlChange;
-                    ev.Value = cc.ControllerValue;
-                    return ev;
-                case NAudio.Midi.PatchChangeEvent patch:
-                    ev.Command = MPTKCommand.PatchChange;
-                    ev.Value = patch.Patch;
-                    return ev;
-                case NAudio.Midi.PitchWheelChangeEvent wheel:
-                    ev.Command = MPTKCommand.PitchWheelChange;
-                    ev.Value = wheel.Pitch;
-                    return ev;
-                case NAudio.Midi.ChannelAfterTouchEvent touch:
-                    ev.Command = MPTKCommand.ChannelAfterTouch;
-                    ev.Value = touch.AfterTouchPressure;
-                    return ev;
                 default:
                     return null;
             }
