@@ -293,7 +293,8 @@ public class HubWorldTests : HostTest
     {
         LoadProfile("{\"userType\":\"Student\"}");
         OpenWorld();
-        UnityHost.Click(Preview("buttonFluteMaster").transform.Find("expandButton").gameObject);
+        var preview = Preview("buttonFluteMaster");
+        UnityHost.Click(preview.transform.Find("expandButton").gameObject);
 
         Assert.Equal("Dialogs/App Info Dialog", UnityHost.Instantiated.Last());
         var info = UnityEngine.Object.FindObjectOfType<AppInfoDialogController>();
@@ -314,6 +315,10 @@ public class HubWorldTests : HostTest
         Assert.False(playVideo.activeSelf);
         UnityHost.Click(info.transform.Find("videoLessonsButton").gameObject);
         Assert.Equal(new[] { "http://www.studio-lessons.example/videolessons-flutemaster" }, UnityHost.OpenedUrls);
+        UnityHost.Click(info.transform.Find("Close Button").gameObject);
+        UnityHost.Click(preview.transform.Find("Close Button").gameObject);
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(preview == null);
         Assert.Empty(UnityHost.Errors);
     }
 

@@ -453,22 +453,42 @@ public class MujiAppTests : HostTest
         Assert.Empty(UnityHost.Errors);
     }
 
-    [Fact]
-    public void H3_AMujiWokenOnceWakesFromItsNextSleepToo()
+    /// <summary>The Muji woken by singing, then put back to sleep with the beat system on.</summary>
+    static Animator WokenOnceThenAsleep()
     {
         ToGame();
         var animator = GiveTheMujiItsStates();
         Sing();
         Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
-
         UnityHost.ClearMicrophoneInput();
         UnityHost.GoToAnimatorState(animator, "Sleeping");
         GameController.EnableDisableBeatSystem(true, 0);
         UnityHost.RunSeconds(3f);
+        return animator;
+    }
+
+    [Fact]
+    public void H3_AMujiWokenOnceWakesFromItsNextSleepToo()
+    {
+        var animator = WokenOnceThenAsleep();
         Assert.Equal("Sleeping", UnityHost.AnimatorStateName(animator));
 
         Sing();
         Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
+    }
+
+    [Fact]
+    public void H3_AMujiChosenInItsSleepShowsItsNameWhenItWakes()
+    {
+        WokenOnceThenAsleep();
+        UnityHost.Click(Toggle(MujiType.Re));
+        UnityHost.RunSeconds(0.5f);
+        var animator = GiveTheMujiItsStates();
+        Sing();
+        Assert.True(UnityHost.RunUntil(() => UnityHost.AnimatorStateName(animator) == "Awakening", 8f));
+        var note = Get<TextMeshProUGUI>(Find<UIController>(), "togglesText");
+        Assert.Equal(MujiType.Re.MujiTypeToLocalizedName(UserSettings.Active.NoteNames), note.text);
+        Assert.Equal(1f, note.color.a);
     }
 
     [Fact]

@@ -56,11 +56,11 @@ public class AppPreDialog : Dialog
 
         Debug.Log(appName.ToString());
 
-        // Find looks the blocker up by name when the button is clicked. If no active object has
-        // that name, Find returns null and the SetActive call throws.
+        // Find looks the blocker up by name when the button is clicked; the info dialog may have
+        // hidden it already, and then there is nothing to hide.
         dialog.closeButton.onClick.AddListener(delegate
         {
-            GameObject.Find("Wom Click Blocker").SetActive(false);
+            GameObject.Find("Wom Click Blocker")?.SetActive(false);
         });
 
         // Display names are matched as exact literal strings. A name that matches no case leaves

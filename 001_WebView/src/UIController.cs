@@ -48,11 +48,14 @@ public class UIController : MonoBehaviour {
 
     /// <summary>
     /// The toggles fade out as a group while the Muji sleeps; the note name fades in over the
-    /// chosen toggle when the Muji wakes.
+    /// chosen toggle when the Muji wakes; each wake completes the note text sequence, and a new
+    /// one is built for the next wake.
     /// </summary>
     void Start() {
         mujiTogglesGroupTween = canvasGroup.DOFade(0f, noteTextFadeDuration).SetAutoKill(false).Pause();
-        noteTextSequence = DOTween.Sequence().Append(togglesText.DOFade(1f, noteTextFadeDuration)).SetAutoKill(false).Pause();
+        void buildNoteTextSequence() =>
+            noteTextSequence = DOTween.Sequence().Append(togglesText.DOFade(1f, noteTextFadeDuration)).Pause().OnComplete(buildNoteTextSequence);
+        buildNoteTextSequence();
         textParticleSystemSound = Resources.Load<AudioClip>("Audio/Emotions/Muji Particle System");
         setMujiToggles();
         startMujiTogglesAnimation();
