@@ -617,7 +617,7 @@ public class ExtraToolsTests : HostTest
     static string HintText(object controller, string field = "textHint") => Get<Text>(controller, field).text;
 
     [Fact]
-    public void T7_LongPressOpensAnInstrumentThatPAndTheArrowsPlayAndBrowse()
+    public void T7_LongPressOpensAnInstrumentThatAPressOrPPlaysAndTheArrowsBrowse()
     {
         BootWorld();
         var library = OpenPercussion();
@@ -628,6 +628,9 @@ public class ExtraToolsTests : HostTest
         Assert.Equal("Maracas", Text(library, "instrumentCurrentName"));
         Assert.Equal("Click the instrument or press P to play it. Use the arrows to see the others.", HintText(library));
 
+        UnityHost.Click(Get<Image>(library, "instrumentCurrentSprite").gameObject);
+        Assert.True(Get<AudioSource>(library, "audioSource").isPlaying);
+        UnityHost.RunSeconds(0.3f);
         UnityHost.PressKey(KeyCode.P);
         UnityHost.Step();
         Assert.True(Get<AudioSource>(library, "audioSource").isPlaying);
@@ -679,6 +682,14 @@ public class ExtraToolsTests : HostTest
         Assert.True(tubes.AudioSource.isPlaying);
         UnityHost.RunSeconds(5f);
         Assert.Equal("Drag the window to move it.", HintText(tubes, "hintText"));  // the online tip is skipped
+        var keys = Get<GameObject[]>(tubes, "Keys");
+        UnityHost.PointerDown(keys[1]);
+        Assert.True(tubes.AudioSource.isPlaying);
+        UnityHost.RunSeconds(0.3f);
+        Assert.False(tubes.AudioSource.isPlaying);
+        UnityHost.PointerEnter(keys[2]);  // dragged on to the next tube
+        Assert.True(tubes.AudioSource.isPlaying);
+        UnityHost.PointerUp();
 
         var xylo = Open<XyloJammerController>(() => XyloJammerDialog.Create());
         UnityHost.PressKey(KeyCode.I);

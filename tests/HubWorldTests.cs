@@ -695,8 +695,8 @@ public class HubWorldTests : HostTest
         var lessons = LessonsDialog.Create();
         UnityHost.RunFrames(2);
         string Shown(Component dialog, string child) => In(dialog, child).GetComponent<TextMeshProUGUI>().text;
-        Assert.Equal(("Saved.", "Sure?", "Delete the recording?", "Done."),
-            (Shown(message, "Message"), Shown(confirmation, "Text"), Shown(confirm, "Message"), Shown(info, "Message")));
+        Assert.Equal(("Saved.", "OK", "Sure?", "Delete the recording?", "Done."),
+            (Shown(message, "Message"), Shown(message, "Button/Text"), Shown(confirmation, "Text"), Shown(confirm, "Message"), Shown(info, "Message")));
 
         foreach (var (dialog, button) in new (Component, string)[] { (message, "Button"), (message, "Button"), (confirmation, "Cancel Button"),
             (confirmation, "Confirm Button"), (confirm, "Confirm Button"), (info, "Button"), (lessons, "OK Button") })

@@ -543,6 +543,7 @@ public class SupportLayerTests : HostTest
 
         Assert.Equal(root, dialog.transform.Find("Path Input").GetComponent<TMP_InputField>().text);
         Assert.Equal(new[] { "Old", "a.wav", "b.mp3" }, Names(dialog));
+        Assert.Equal(new[] { "Folder", "Wav", "File" }, Lines(dialog).Select(l => l.transform.Find("Icon").GetComponent<Image>().sprite.name));
         Assert.Equal("2KB", TextOf(Lines(dialog)[2], "Size"));
         Assert.False(Lines(dialog)[0].transform.Find("Size").GetComponent<TextMeshProUGUI>().enabled);
 
@@ -606,8 +607,8 @@ public class SupportLayerTests : HostTest
         // Dragging the Size header onto Modified swaps the two columns of every line.
         var size = dialog.transform.Find("Header/Size").GetComponent<FileBrowserHeaderColumn>();
         DragHeader(new Vector2(1160, 540), new Vector2(990, 540), () => size.OnBeginDrag(null), () => size.OnEndDrag(null));
-        Assert.Equal(new[] { "Name", "Size", "Modified" }, Lines(dialog)[1].Columns.Select(c => c.name));
-        Assert.Equal(new[] { "Highlight", "Name", "Size", "Modified" }, Lines(dialog)[1].transform.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "Icon", "Name", "Size", "Modified" }, Lines(dialog)[1].Columns.Select(c => c.name));
+        Assert.Equal(new[] { "Highlight", "Icon", "Name", "Size", "Modified" }, Lines(dialog)[1].transform.Cast<Transform>().Select(t => t.name));
         Assert.False(dialog.transform.Find("Header/Name/Arrow").gameObject.activeSelf);
 
         File.WriteAllText(Path.Combine(root, "c.wav"), "new");

@@ -135,7 +135,8 @@ namespace UnityEngine
     /// names], "children":[same shape], "active", "tag", "fields":{"Type.field": value}}. A field
     /// of an object type takes a path from the prefab's root ("" or "." for the root itself), or
     /// "@path" for a Resources asset; an event field (e.g. "Button.onClick") takes the calls the
-    /// prefab wires: [{"target": path, "method": "Type.Method", "argument": optional}].
+    /// prefab wires: [{"target": path, "method": "Type.Method", "argument": optional, "@path" for
+    /// an asset}]; an object of a plain class (e.g. an EventTrigger entry) takes its fields by name.
     /// </summary>
     internal static class PrefabLoader
     {
@@ -220,7 +221,10 @@ namespace UnityEngine
                     string method = (string)call["method"];
                     int dot = method.LastIndexOf('.');
                     var target = ((Transform)Convert(call["target"] ?? "", typeof(Transform), root)).GetComponent(FindType(method.Substring(0, dot)));
-                    ev.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = method.Substring(dot + 1), argument = (string)call["argument"] });
+                    string argument = (string)call["argument"];
+                    bool asset = argument != null && argument.StartsWith("@");
+                    ev.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = method.Substring(dot + 1),
+                        argument = asset ? null : argument, objectArgument = asset ? Resources.Load(argument.Substring(1)) : null });
                 }
                 return ev;
             }
@@ -233,6 +237,12 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return t.gameObject;
                 if (type == typeof(Transform) || type == typeof(RectTransform)) return t;
                 return t.GetComponent(type);
+            }
+            if (value is JObject members && !type.IsValueType)
+            {
+                var item = Activator.CreateInstance(type, true);
+                foreach (var pair in members) SetMember(item, pair.Key, pair.Value, root);
+                return item;
             }
             return value.ToObject(type);
         }

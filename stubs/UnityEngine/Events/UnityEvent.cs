@@ -14,13 +14,14 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
-    /// <summary>A call wired in a scene or prefab: the target's method, with a fixed argument or none.</summary>
+    /// <summary>A call wired in a scene or prefab: the target's method, with a fixed argument (a value or an asset) or none.</summary>
     [Serializable]
     public class PersistentCall
     {
         public Object target;
         public string methodName;
         public string argument;
+        public Object objectArgument;
 
         internal void Invoke(object[] eventArgs)
         {
@@ -29,11 +30,11 @@ namespace UnityEngine.Events
                 .Where(m => m.Name == methodName).ToArray();
             MethodInfo method;
             object[] args;
-            if (argument != null)
+            if (argument != null || objectArgument != null)
             {
                 method = methods.First(m => m.GetParameters().Length == 1);
                 var type = method.GetParameters()[0].ParameterType;
-                args = new[] { type.IsEnum ? Enum.Parse(type, argument) : Convert.ChangeType(argument, type, System.Globalization.CultureInfo.InvariantCulture) };
+                args = new[] { objectArgument ?? (type.IsEnum ? Enum.Parse(type, argument) : Convert.ChangeType(argument, type, System.Globalization.CultureInfo.InvariantCulture)) };
             }
             else
             {
