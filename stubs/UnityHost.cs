@@ -68,6 +68,7 @@ public static partial class UnityHost
         UnityEngine.SceneManagement.SceneManager.Reset();
         DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "unity-host-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataFolder);
+        ResetWindows();
         ResetProgramStatics();
         System.Threading.SynchronizationContext.SetSynchronizationContext(World.context);
     }

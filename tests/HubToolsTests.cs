@@ -1020,14 +1020,13 @@ public class HubToolsTests : HostTest
         typeof(StandaloneTouchKeyboard).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
 
     /// <summary>
-    /// Under touch, focus on a text field asks Windows for its touch keyboard (TabTip under the
-    /// 64-bit Program Files); here the launch fails and is caught, so the keyboard stays closed and
-    /// closing it never reaches user32.
+    /// Under touch, focus on a text field starts Windows' touch keyboard (TabTip under Program
+    /// Files) and a focus elsewhere closes it through user32; ForceLandscape asks user32 for both
+    /// landscape ways.
     /// </summary>
     [Fact]
-    public void W21_UnderTouchFocusOnATextFieldAsksForTheTouchKeyboard()
+    public void W21_UnderTouchFocusOnATextFieldOpensTheTouchKeyboard()
     {
-        Environment.SetEnvironmentVariable("ProgramFiles", @"C:\Program Files (x86)");
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         new GameObject("Touch Keyboard").AddComponent<StandaloneTouchKeyboardVisibilityManager>();
         var input = Ui("Name Input", null, typeof(Image), typeof(TMP_InputField));
@@ -1035,19 +1034,22 @@ public class HubToolsTests : HostTest
 
         UnityHost.Click(input);
         UnityHost.Step();
-        Assert.Null(KeyboardStatic("programFiles"));
+        Assert.Equal(0, UnityHost.TouchKeyboard);
 
         UnityHost.SetTouches(new Touch { position = new Vector2(960, 540), phase = TouchPhase.Began });
         UnityHost.Click(Ui("Elsewhere", null, typeof(Image), typeof(Button)));
         UnityHost.Step();
         UnityHost.Click(input);
         UnityHost.Step();
-        Assert.Equal(@"C:\Program Files", KeyboardStatic("programFiles"));
-        Assert.False((bool)KeyboardStatic("isKeyboardOpen"));
+        Assert.NotEqual(0, UnityHost.TouchKeyboard);
+        Assert.True((bool)KeyboardStatic("isKeyboardOpen"));
         UnityHost.Click(GameObject.Find("Elsewhere"));
         UnityHost.Step();
+        Assert.Equal(0, UnityHost.TouchKeyboard);
+        Assert.False((bool)KeyboardStatic("isKeyboardOpen"));
         Assert.Empty(UnityHost.Errors);
-        Assert.Throws<DllNotFoundException>(() => ForceLandscape.SetScreenOrientationToLandscape());
+        ForceLandscape.SetScreenOrientationToLandscape();
+        Assert.Equal(5, UnityHost.DisplayAutoRotationPreferences);
     }
 
     [Fact]
