@@ -12,26 +12,17 @@ using Xunit;
 /// </summary>
 public class HubWorldTests : HostTest
 {
-    static readonly string HostPath = Environment.GetEnvironmentVariable("PATH");
-
     public override void Dispose()
     {
-        Environment.SetEnvironmentVariable("PATH", HostPath);
         Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", null);
         base.Dispose();
     }
 
-    /// <summary>
-    /// The programs started (their path and arguments), as the stand-in programs note them; an
-    /// explorer.exe stand-in (a copy of one) is put on the PATH first.
-    /// </summary>
+    /// <summary>The programs started (their path and arguments), as the stand-in programs note them.</summary>
     static Func<int, string[]> RecordLaunches()
     {
-        string log = Path.Combine(UnityHost.DataFolder, "launched.txt"), host = Path.Combine(UnityHost.DataFolder, "host");
+        string log = Path.Combine(UnityHost.DataFolder, "launched.txt");
         Environment.SetEnvironmentVariable("HUB_LAUNCH_LOG", log);
-        Directory.CreateDirectory(host);
-        File.Copy(Path.Combine(Application.streamingAssetsPath, "cyrolia-apps", "hello-music", "Hello Music.exe"), Path.Combine(host, "explorer.exe"));
-        Environment.SetEnvironmentVariable("PATH", host + Path.PathSeparator + HostPath);
         return count =>
         {
             string[] lines() => File.Exists(log) ? File.ReadAllLines(log) : new string[0];

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -20,9 +18,10 @@ public class SupportLayerTests : HostTest
 {
     static string UserdataPath => Path.Combine(UnityHost.DataFolder, "Internal", "userdata");
 
-    /// <summary>Starts the Muji app as the player does, up to its first scene, with the user's settings.</summary>
+    /// <summary>Starts the Muji app as the player does (its licence server stand-in too), up to its first scene, with the user's settings.</summary>
     static void BootMuji()
     {
+        LicenceServer.Start();
         UnityHost.Boot(typeof(InitialSetup).Assembly, "InitialSetup", () => new GameObject("InitialSetup").AddComponent<InitialSetup>());
         UnityHost.RunFrames(2);
         UserSettings.Initialize();
@@ -43,46 +42,8 @@ public class SupportLayerTests : HostTest
             UnityHost.Click(Find(gate, "Figures/" + char.ToUpper(shape[0]) + shape.Substring(1)));
     }
 
-    /// <summary>A licence server on this machine that refuses every key, recording what it was sent.</summary>
-    sealed class RefusingServer : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public readonly List<string> Requests = new List<string>();
-        public readonly string Url;
-
-        public RefusingServer(string reply = "{\"Result\":\"DoesNotExist\"}")
-        {
-            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listener.GetContext(); } catch (Exception) { return; }
-                    using (var body = new StreamReader(context.Request.InputStream))
-                        lock (Requests) Requests.Add(context.Request.Url.AbsolutePath + "?" + body.ReadToEnd());
-                    var bytes = Encoding.UTF8.GetBytes(reply);
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => listener.Close();
-    }
-
-    /// <summary>Points the app's licence URLs (the [Application] settings) at a server.</summary>
-    static void PointLicenceUrlsAt(string url)
-    {
-        var data = Only<ProtectedData>();
-        Set(data, "webserverCheckURL", url + "license/check");
-        Set(data, "webserverConfirmURL", url + "license/confirm");
-    }
+    /// <summary>Points the app's licence check (an [Application] setting) elsewhere.</summary>
+    static void PointLicenceCheckAt(string url) => Set(Only<ProtectedData>(), "webserverCheckURL", url);
 
     static InsertLicenseDialog TypeLicence(string id, string key)
     {
@@ -134,8 +95,6 @@ public class SupportLayerTests : HostTest
     public void B2_TheLicenceServerRefusesTheKey_TheDialogSaysSoAndNothingIsStored()
     {
         BootMuji();
-        using var server = new RefusingServer();
-        PointLicenceUrlsAt(server.Url);
         byte[] before = File.ReadAllBytes(UserdataPath);
 
         var dialog = TypeLicence(" ana ", "ABCD-1234");
@@ -147,7 +106,7 @@ public class SupportLayerTests : HostTest
         Assert.Equal("This licence key is not valid.", TextOf(dialog, "Status"));
         Assert.Equal(Color.red, dialog.transform.Find("Status").GetComponent<TextMeshProUGUI>().color);
         Assert.True(Find(dialog, "Confirm Button/Check").GetComponent<Image>().enabled);
-        var request = server.Requests.Single();
+        var request = Assert.Single(LicenceServer.Requests);
         Assert.StartsWith("/license/check?UserId=ana&UserKey=ABCD-1234&LanguageZone=en-GB&ProductVersion=10003&Platform=Windows", request);
         Assert.Matches("DeviceId=[0-9a-f]{10}$", request);
         Assert.Null(Userdata.Instance.LicenseID);
@@ -159,14 +118,15 @@ public class SupportLayerTests : HostTest
     public void B2_NoServer_AnUnreadableAnswer_OrAnEmptyField()
     {
         BootMuji();
-        PointLicenceUrlsAt("http://127.0.0.1:9/");
+        PointLicenceCheckAt("http://127.0.0.1:9/");
         var dialog = TypeLicence("ana", "key");
         UnityHost.Click(Find(dialog, "Confirm Button"));
         Assert.True(UnityHost.RunUntil(() => TextOf(dialog, "Status") != "Connecting...", 5f));
         Assert.StartsWith("The licence key could not be checked. Please check your internet connection.\nError: ", TextOf(dialog, "Status"));
 
-        using var server = new RefusingServer("<html>busy</html>");
-        PointLicenceUrlsAt(server.Url);
+        string busy = Path.Combine(UnityHost.DataFolder, "busy.html");
+        File.WriteAllText(busy, "<html>busy</html>");
+        PointLicenceCheckAt(new Uri(busy).AbsoluteUri);
         UnityHost.Click(Find(dialog, "Confirm Button"));
         Assert.True(UnityHost.RunUntil(() => TextOf(dialog, "Status") != "Connecting...", 5f));
         Assert.Equal("The server's answer could not be read. Please try again later.", TextOf(dialog, "Status"));
@@ -177,9 +137,10 @@ public class SupportLayerTests : HostTest
         UnityHost.PressKey(KeyCode.Tab);
         UnityHost.RunFrames(2);
         Assert.True(dialog.transform.Find("Key Input").GetComponent<TMP_InputField>().isFocused);
+        int sent = UnityHost.RequestedUrls.Count;
         UnityHost.Click(Find(dialog, "Confirm Button"));
         UnityHost.RunFrames(3);
-        Assert.Single(server.Requests);
+        Assert.Equal(sent, UnityHost.RequestedUrls.Count);
         Assert.Null(Userdata.Instance.LicenseID);
     }
 
