@@ -141,17 +141,17 @@ public static partial class UnityHost
 
     public static void RunSeconds(float seconds)
     {
-        float end = Time.realtimeSinceStartup + seconds - FrameTime / 2f;
-        while (Time.realtimeSinceStartup < end) Step();
+        float end = Time.unscaledTime + seconds - FrameTime / 2f;
+        while (Time.unscaledTime < end) Step();
     }
 
     /// <summary>Runs frames until the condition holds or the time is up; tells which.</summary>
     public static bool RunUntil(Func<bool> condition, float maxSeconds)
     {
-        float end = Time.realtimeSinceStartup + maxSeconds;
+        float end = Time.unscaledTime + maxSeconds;
         while (!condition())
         {
-            if (Time.realtimeSinceStartup >= end) return false;
+            if (Time.unscaledTime >= end) return false;
             Step();
         }
         return true;

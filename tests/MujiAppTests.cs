@@ -431,6 +431,7 @@ public class MujiAppTests : HostTest
         var animator = GiveTheMujiItsStates();
         UnityHost.RunSeconds(2f);
         Assert.Equal("Sleeping", UnityHost.AnimatorStateName(animator));
+        Assert.True(Playing("Microphone"));
 
         Sing();
         Assert.True(UnityHost.RunUntil(() => animator.GetBool("ShouldWakeUp"), 8f));

@@ -649,15 +649,7 @@ public class SupportLayerTests : HostTest
 
     // ---- B10 microphone ----
 
-    static MicrophoneManager Microphone(MicrophoneManager.MicrophoneStartupWaitType wait = MicrophoneManager.MicrophoneStartupWaitType.WhileTrue)
-    {
-        var go = new GameObject("Microphone");
-        go.SetActive(false);
-        var manager = go.AddComponent<MicrophoneManager>();
-        Set(manager, "microphoneStartupWaitType", wait);
-        go.SetActive(true);
-        return manager;
-    }
+    static MicrophoneManager Microphone() => new GameObject("Microphone").AddComponent<MicrophoneManager>();
 
     [Fact]
     public void B10_StartsTheMicrophone_UpdatesWhileListening_PauseResumeStop()
@@ -693,7 +685,8 @@ public class SupportLayerTests : HostTest
     {
         BootMuji();
         UnityHost.MicrophoneDevices = new string[0];
-        var mic = Microphone(MicrophoneManager.MicrophoneStartupWaitType.Yield);
+        var mic = Microphone();
+        Set(mic, "microphoneStartTimeout", 0.3f);
         int started = 0;
         var errors = new List<MicrophoneManager.StartListeningError>();
         mic.StartListening("USB Mic", () => started++, errors.Add);
@@ -703,10 +696,10 @@ public class SupportLayerTests : HostTest
 
         UnityHost.MicrophoneDevices = new[] { "Built-in", "USB Mic" };
         UnityHost.MicrophoneAnswers = false;
+        var clock = System.Diagnostics.Stopwatch.StartNew();
         UnityHost.Click(Find(ask, "Yes Button"));
-        UnityHost.RunSeconds(4.5f);
-        Assert.True(UnityEngine.Microphone.IsRecording("USB Mic"));
-        UnityHost.RunSeconds(1f);
+        UnityHost.RunFrames(8); // the default wait holds the frame until the timeout, in real time
+        Assert.True(clock.Elapsed.TotalSeconds >= 0.3);
         Assert.False(UnityEngine.Microphone.IsRecording("USB Mic"));
         Assert.Equal(0, started);
         ask = Only<ConfirmationDialog>();
@@ -1023,8 +1016,7 @@ public class SupportLayerTests : HostTest
         Assert.Equal((false, true), (toggles[0].isOn, toggles[1].isOn));
         Assert.Equal(new[] { false }, changes);
 
-        var button = Ui("Big", canvas.transform, typeof(Image), typeof(Button), typeof(ButtonScale));
-        button.GetComponent<ButtonScale>().tweenTarget = button.transform;
+        var button = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Dialogs/Note Color Button"), canvas.transform);
         UnityHost.Step();
         UnityHost.PointerEnter(button);
         UnityHost.RunSeconds(0.2f);

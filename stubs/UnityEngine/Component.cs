@@ -11,6 +11,10 @@ namespace UnityEngine
     {
         internal GameObject m_gameObject;
         internal bool hostAwoken, hostStarted, enabledState;
+        // Unity leaves these null: all fields of a component the program's own code adds, and the
+        // fields a prefab states as null (World.FillPlaceholders gives them no placeholder).
+        internal bool addedByOwnCode;
+        internal HashSet<string> statedNull;
 
         public GameObject gameObject { get => m_gameObject; internal set => m_gameObject = value; }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine services: Time (advanced only by the host's frames), Application
+// Stand-in for Unity's engine services: Time (advanced only by the host's frames, but
+// realtimeSinceStartup is wall-clock time since the start, as in Unity), Application
 // (paths, platform, version, OpenURL and Quit recorded for the host), Screen, PlayerPrefs,
 // Debug (to the console and the host's log), SystemInfo, the attributes the scripts carry, and
 // UnityException. Part of the Unity stand-in (see README, "Stand-ins").
@@ -15,7 +16,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
         public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -36,7 +38,6 @@ namespace UnityEngine
             frameCount++;
             unscaledDeltaTime = dt;
             unscaledTime += dt;
-            realtimeSinceStartup += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
@@ -45,7 +46,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;
+            clock.Restart();
             frameCount = 0; timeScale = 1f; captureFramerate = 0;
         }
     }

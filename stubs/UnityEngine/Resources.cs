@@ -189,6 +189,7 @@ namespace UnityEngine
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
                 var f = t.GetField(member, AnyInstance | BindingFlags.DeclaredOnly);
+                if (f != null && value.Type == JTokenType.Null && target is Component c) (c.statedNull ??= new HashSet<string>()).Add(member); // Unity's null: no placeholder
                 if (f != null) { f.SetValue(target, Convert(value, f.FieldType, root)); return; }
                 var p = t.GetProperty(member, AnyInstance | BindingFlags.DeclaredOnly);
                 if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, root)); return; }

@@ -107,9 +107,27 @@ namespace UnityEngine
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = go;
+            c.addedByOwnCode = AddedByOwnCode(type);
             go.components.Add(c);
             Refresh(go);
             return c;
+        }
+
+        /// <summary>
+        /// Whether the code that adds the component is in the component type's own assembly (the
+        /// program's scripts), not the host building a scene, a prefab or a placeholder.
+        /// </summary>
+        static bool AddedByOwnCode(Type type)
+        {
+            if (IsStubType(type)) return false;
+            foreach (var frame in new System.Diagnostics.StackTrace().GetFrames())
+            {
+                var m = frame.GetMethod();
+                if (m == null || m.DeclaringType == typeof(GameObject)
+                    || m.DeclaringType == typeof(World) && (m.Name == nameof(AddComponent) || m.Name == nameof(AddedByOwnCode))) continue;
+                return m.DeclaringType?.Assembly == type.Assembly;
+            }
+            return false;
         }
 
         static void EnsureRectTransform(GameObject go)
@@ -248,12 +266,13 @@ namespace UnityEngine
         /// What a scene would have set: each serialized reference still null gets a blank
         /// placeholder (a project component binds to the one already in the scene, else a child
         /// named after the field carries it; an engine component or GameObject is a new child; an
-        /// asset a blank one). Arrays and lists stay empty.
+        /// asset a blank one). Arrays and lists stay empty. A component the program's own code
+        /// added gets none, nor does a field its prefab states as null: Unity leaves them null.
         /// </summary>
         static void FillPlaceholders(Component c)
         {
             FillSerializedDefaults(c);
-            if (placeholderDepth > 8) return;
+            if (placeholderDepth > 8 || c.addedByOwnCode) return;
             placeholderDepth++;
             try
             {
@@ -262,7 +281,7 @@ namespace UnityEngine
                     var t = f.FieldType;
                     if (!typeof(Object).IsAssignableFrom(t)) continue;
                     var current = f.GetValue(c) as Object;
-                    if (!ReferenceEquals(current, null)) continue;
+                    if (!ReferenceEquals(current, null) || c.statedNull?.Contains(f.Name) == true) continue;
                     var value = Placeholder(c, f.Name, t);
                     if (value != null) f.SetValue(c, value);
                 }
@@ -377,6 +396,7 @@ namespace UnityEngine
             foreach (var f in SerializedFields(src.GetType()))
                 f.SetValue(dst, CopyValue(f.GetValue(src), map));
             if (src is Behaviour sb) ((Behaviour)dst).m_Enabled = sb.m_Enabled;
+            if (src is Component sc) (((Component)dst).addedByOwnCode, ((Component)dst).statedNull) = (sc.addedByOwnCode, sc.statedNull);
             if (src is ICopiedByInstantiate copied) copied.CopyTo(dst, o => (Object)CopyValue(o, map));
         }
 
