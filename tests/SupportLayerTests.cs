@@ -96,6 +96,7 @@ public class SupportLayerTests : HostTest
     {
         BootMuji();
         byte[] before = File.ReadAllBytes(UserdataPath);
+        int sent = LicenceServer.Requests.Count;
 
         var dialog = TypeLicence(" ana ", "ABCD-1234");
         Assert.Equal("Enter your licence key:", TextOf(dialog, "Description"));
@@ -106,7 +107,7 @@ public class SupportLayerTests : HostTest
         Assert.Equal("This licence key is not valid.", TextOf(dialog, "Status"));
         Assert.Equal(Color.red, dialog.transform.Find("Status").GetComponent<TextMeshProUGUI>().color);
         Assert.True(Find(dialog, "Confirm Button/Check").GetComponent<Image>().enabled);
-        var request = Assert.Single(LicenceServer.Requests);
+        var request = Assert.Single(LicenceServer.Requests.Skip(sent));
         Assert.StartsWith("/license/check?UserId=ana&UserKey=ABCD-1234&LanguageZone=en-GB&ProductVersion=10003&Platform=Windows", request);
         Assert.Matches("DeviceId=[0-9a-f]{10}$", request);
         Assert.Null(Userdata.Instance.LicenseID);
