@@ -3,7 +3,6 @@
 // refuses every check with the answer that the code reads as an invalid key ("DoesNotExist"), and
 // never answers Ok: no key is made and nothing passes. The host (the player, the tests) starts it
 // once a process; it keeps what it was sent for the host.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -23,23 +22,18 @@ public static class LicenceServer
         get { lock (requests) return requests.ToArray(); }
     }
 
-    /// <summary>
-    /// Listens at <see cref="Url"/> unless it already does; false when another program holds the
-    /// address (that one answers instead).
-    /// </summary>
-    public static bool Start()
+    /// <summary>Listens at <see cref="Url"/> unless it already does.</summary>
+    public static void Start()
     {
         lock (requests)
         {
-            if (listener != null) return true;
+            if (listener != null) return;
             var starting = new HttpListener();
             starting.Prefixes.Add(Url);
-            try { starting.Start(); }
-            catch (HttpListenerException) { return false; }
+            starting.Start();
             listener = starting;
         }
         new Thread(Serve) { IsBackground = true, Name = "Licence server" }.Start();
-        return true;
     }
 
     static void Serve()
