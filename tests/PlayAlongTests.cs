@@ -278,6 +278,13 @@ public class PlayAlongTests : HostTest
         Assert.Equal(new[] { "Dialogs/AppMessageDialog" }, UnityHost.Instantiated.Where(p => p.StartsWith("Dialogs/")));
         Assert.Equal("This track has no notes. The next track will be played.", UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
         Assert.Equal(2, MidiValues.trackNumber);
+
+        UnityHost.Reset();
+        AppConfig.importedFilePath = Midi("silent.mid", ("Silence", 1, 0, new int[0]));
+        Enter(false);
+        UnityHost.RunSeconds(2.5f);
+        Assert.Equal("This MIDI file has no notes.", UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal(1, MidiValues.trackNumber);
     }
 
     // ---- A2 library tracks ----
@@ -384,7 +391,7 @@ public class PlayAlongTests : HostTest
     }
 
     [Fact]
-    public void A3_AFileThatIsNoMidiIsRefused_AndTheSceneGoesBackToTheFirstLibraryTrack()
+    public void A3_AFileThatIsNoMidiOrIsGoneIsRefused_AndTheSceneGoesBackToTheFirstLibraryTrack()
     {
         Enter();
         string path = Path.Combine(UnityHost.DataFolder, "notes.mid");
@@ -393,13 +400,19 @@ public class PlayAlongTests : HostTest
         Click("buttonImportFile");
         UnityHost.RunSeconds(2.5f);
         var dialog = UnityEngine.Object.FindObjectOfType<AppMessageDialog>();
-        Assert.Equal("This MIDI file is not supported.", dialog.GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal("This file is not a valid MIDI file.", dialog.GetComponentInChildren<TextMeshProUGUI>().text);
 
         dialog.OnConfirmButtonClick();
         Reloaded(4);
-        Assert.Single(UnityHost.OpenedUrls);
+        Assert.Empty(UnityHost.OpenedUrls);
         Assert.Equal(Track(1), AppConfig.midiFile);
         Assert.Equal("<i>Now playing:</i> <b>A Space Odissey - Richard Strauss</b>", FileNameText);
+
+        UnityHost.Reset();
+        AppConfig.importedFilePath = Path.Combine(UnityHost.DataFolder, "gone.mid");
+        Enter(false);
+        UnityHost.Step();
+        Assert.Equal("This file is not a valid MIDI file.", UnityEngine.Object.FindObjectOfType<AppMessageDialog>().GetComponentInChildren<TextMeshProUGUI>().text);
     }
 
     // ---- A4 part, speed, transpose and seek ----
@@ -479,6 +492,15 @@ public class PlayAlongTests : HostTest
         Assert.True(AppConfig.gameMode);
         App.SliderPointerDown();
         Assert.False(AppConfig.isSongSeeking);
+
+        UnityHost.Reset();
+        AppConfig.transposeValue = 12;
+        AppConfig.importedFilePath = Midi("high.mid", ("Lead", 1, 0, new[] { 120, 60 }));
+        Enter();
+        Click("buttonPlay");
+        UnityHost.RunSeconds(1.5f);
+        Assert.Equal(new[] { "Note0" }, GameObject.FindGameObjectsWithTag("MidiNoteBall").Select(n => n.name));
+        Assert.Empty(UnityHost.Errors);
     }
 
     [Fact]
@@ -631,6 +653,12 @@ public class PlayAlongTests : HostTest
         Assert.Equal(2, MidiValues.channelNumber);
         Assert.Equal(9, getter.GetTrackChannel(path, 2));
         Assert.Equal("6/8", getter.GetTimeSignature(path, 2));
+        Assert.Equal(120f, getter.GetBpm(path));
+        File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+
+        var untimed = new NAudio.Midi.MidiEventCollection(0, 480);
+        untimed.AddTrack().Add(new NAudio.Midi.MetaEvent(NAudio.Midi.MetaEventType.EndTrack, 0, 0));
+        NAudio.Midi.MidiFile.Export(path, untimed);
         Assert.Equal(120f, getter.GetBpm(path));
     }
 

@@ -140,13 +140,11 @@ public class MidiNotesCheck : MonoBehaviour
 
     private IEnumerator Start()
     {
-        // This read sits outside the try, so a missing or unreadable file throws here and never
-        // reaches the invalid-MIDI dialog.
-        byte[] bytes = File.ReadAllBytes(AppConfig.midiFile);
-        // StartCoroutine runs PreloadMidiFile only up to its first yield, so this catch sees
-        // nothing that happens after that point.
+        // A missing or unreadable file throws in the read and reaches the invalid-MIDI dialog.
+        // PreloadMidiFile shows the same dialog for a file that is not MIDI.
         try
         {
+            byte[] bytes = File.ReadAllBytes(AppConfig.midiFile);
             StartCoroutine(PreloadMidiFile(bytes));
         }
         catch
@@ -163,14 +161,18 @@ public class MidiNotesCheck : MonoBehaviour
     {
         try
         {
-            // If loading fails, the error is swallowed and song keeps its previous value.
-            // ResetAndPlay then fails and shows the unsupported-MIDI dialog.
+            // A file that is not MIDI shows the invalid-MIDI dialog, and the song is not played.
             song = MidiFileLoaderSmf.Load(songFile);
             MidiValues.tracksCount = song.tracks.Count();
             Debug.Log("Track Count: " + song.tracks.Count);
         }
         catch
         {
+            AppMessageDialog.Create(Language.Get("error-invalid-midi"), null, delegate
+            {
+                RestoreSceneAfterError(false);
+            }, null);
+            yield break;
         }
         // Waits 0.1 s before the sequencer is built from the loaded song.
         yield return new WaitForSeconds(0.1f);
@@ -276,7 +278,8 @@ public class MidiNotesCheck : MonoBehaviour
                     appController.RefreshScene();
                 }, null);
             }
-            else if (MidiValues.trackNumber - 1 >= 0)
+            // Track 0 holds the tempo, not a part, so a previous part exists from track 2 on.
+            else if (MidiValues.trackNumber - 1 >= 1)
             {
                 MidiValues.trackNumber--;
                 AppMessageDialog.Create(Language.Get("error-midi-track-zero-notes-previous"), null, delegate
@@ -287,7 +290,7 @@ public class MidiNotesCheck : MonoBehaviour
                 // callback.
                 appController.RefreshScene();
             }
-            else if (song.tracks.Count == MidiValues.trackNumber)
+            else if (song.tracks.Count == MidiValues.trackNumber + 1)
             {
                 AppMessageDialog.Create(Language.Get("error-midi-file-zero-notes"), null, delegate
                 {

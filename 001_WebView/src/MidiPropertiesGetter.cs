@@ -1,7 +1,6 @@
 using NAudio.Midi;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -29,17 +28,18 @@ public class MidiPropertiesGetter : MonoBehaviour
     public float GetBpm(string midiFile)
     {
         bool strictParsing = false;
-        MidiFile midiF = new MidiFile(File.OpenRead(midiFile), strictParsing);
+        MidiFile midiF = new MidiFile(midiFile, strictParsing);
         tempos = new List<TempoEvent>(MidiEventT<TempoEvent>(midiF));
 
-        // Takes the first tempo event of track 0. A file with no tempo event there throws.
-        return (float)tempos[0].Tempo;
+        // Takes the first tempo event of track 0. A file with no tempo event there has the MIDI
+        // default tempo of 120 bpm.
+        return tempos.Count > 0 ? (float)tempos[0].Tempo : 120f;
     }
 
     public string GetTrackName(string midiFile, int trackId)
     {
         bool strictParsing = false;
-        MidiFile midiF = new MidiFile(File.OpenRead(midiFile), strictParsing);
+        MidiFile midiF = new MidiFile(midiFile, strictParsing);
         trackName = "";
 
         try
@@ -71,7 +71,7 @@ public class MidiPropertiesGetter : MonoBehaviour
     public string GetTimeSignature(string midiFile, int trackId)
     {
         bool strictParsing = false;
-        MidiFile midiF = new MidiFile(File.OpenRead(midiFile), strictParsing);
+        MidiFile midiF = new MidiFile(midiFile, strictParsing);
 
         try
         {
@@ -104,7 +104,7 @@ public class MidiPropertiesGetter : MonoBehaviour
     public int GetTrackChannel(string midiFile, int trackIndex)
     {
         bool strictParsing = false;
-        MidiFile midiF = new MidiFile(File.OpenRead(midiFile), strictParsing);
+        MidiFile midiF = new MidiFile(midiFile, strictParsing);
         try
         {
             foreach (var midiEvent in midiF.Events.GetTrackEvents(trackIndex))

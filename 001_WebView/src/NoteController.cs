@@ -119,15 +119,15 @@ public class NoteController : MonoBehaviour
             if (!gameObject.name.StartsWith("Ref") && !collider.name.StartsWith("Ref") && !collider.name.StartsWith("Note"))
             {
                 // In game mode, leaving any collider that is not a note or a Ref object schedules
-                // destruction 2 s later.
-                StartCoroutine(AnimateAndDestroy(collider.gameObject, noteNum));
+                // destruction 2 s later; the first tube left cancels its own.
+                Coroutine animateAndDestroy = StartCoroutine(AnimateAndDestroy(collider.gameObject, noteNum));
 
                 if (collider.tag == "TubeButton")
                 {
                     if (!enteredTube)
                     {
                         enteredTube = true;
-                        StopCoroutine("AnimateAndDestroy");
+                        StopCoroutine(animateAndDestroy);
                     }
 
                     // Leaving the tube clears this note's on-time flag.

@@ -361,8 +361,7 @@ public class TracksController : MonoBehaviour
     /// <summary>
     /// Picks the tube for a note by pitch class. When a class has more than one pitch and its
     /// upper-octave tube is active, any pitch above the first listed one goes to the second tube.
-    /// If no list holds the note, notesObj stays null and InstantiateNote fails reading its
-    /// position.
+    /// A note that no list holds (transposed out of the MIDI range) has no tube and spawns nothing.
     /// </summary>
     void CreateNote(int noteNumber)
     {
@@ -503,7 +502,7 @@ public class TracksController : MonoBehaviour
         }
         // Notes are spawned only while playing or seeking, so events arriving in other states
         // leave no note behind.
-        if (AppConfig.isSongPlaying || AppConfig.isSongSeeking)
+        if ((AppConfig.isSongPlaying || AppConfig.isSongSeeking) && notesObj != null)
         {
             InstantiateNote(noteName, notesObj, noteNumber);
         }
