@@ -383,6 +383,12 @@ public class HubSetupTests : HostTest
         double pausedAt = player.time;
         UnityHost.RunSeconds(1f);
         Assert.Equal(pausedAt, player.time);
+        // Leaving the app and coming back keeps it paused.
+        var focus = typeof(VideoDialog).GetMethod("OnApplicationFocus", BindingFlags.Instance | BindingFlags.NonPublic);
+        focus.Invoke(dialog, new object[] { false });
+        focus.Invoke(dialog, new object[] { true });
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(player.isPaused);
         UnityHost.PressKey(KeyCode.P);
         UnityHost.RunSeconds(0.5f);
         Assert.True(player.isPlaying);

@@ -345,11 +345,22 @@ public class HubWorldTests : HostTest
         Assert.False(AppExecutor.SearchAppInstallInfo(AppName.HarmonyCity, AppInstallType.UWPNormal).IsInstalled);
         Assert.Throws<Exception>(() => AppExecutor.ExecuteApp(AppName.FluteMaster, AppInstallType.MacAppStoreSchool));
 
-        // Not in /Applications: the store page, the schools listing for an educator.
+        // Not in /Applications: the store page, the schools listing for an educator (the normal one
+        // for a game with no schools edition).
         AppExecutor.ExecuteApp(AppName.CorneliusComposer, AppInstallType.MacAppStore);
+        AppExecutor.ExecuteApp(AppName.FluteMaster, AppInstallType.MacAppStore);
         typeof(AppExecutor).GetMethod("RedirectToLinkInstallVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
             .Invoke(null, new object[] { AppName.HelloMusic, AppInstallType.UWPNormal });
-        Assert.Equal(new[] { "https://apps.apple.com/app/apple-store-id/id1483073255", "ms-windows-store://pdp/?PFN=Cyrolia.HelloMusic_avrvw92ebwzvp" }, UnityHost.OpenedUrls);
+        Assert.Equal(new[] { "https://apps.apple.com/app/apple-store-id/id1483073255", "https://apps.apple.com/app/apple-store-id/id1473417794",
+            "ms-windows-store://pdp/?PFN=Cyrolia.HelloMusic_avrvw92ebwzvp" }, UnityHost.OpenedUrls);
+
+        // The search walks every branch and hands back an open key.
+        UnityHost.SetRegistryValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Vendor\Other", "Version", "1");
+        UnityHost.SetRegistryValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Vendor\Apps\Hub", "Path", @"C:\Hub");
+        // (the test project also sees the framework's Microsoft.Win32.Registry, so the stand-in's key is reached by reflection)
+        dynamic machine = typeof(UnityHost).Assembly.GetType("Microsoft.Win32.Registry").GetField("LocalMachine").GetValue(null);
+        dynamic key = typeof(RegistryEditorSearcher).GetMethod("SearchPath").Invoke(null, new object[] { machine.OpenSubKey(@"SOFTWARE\Vendor"), @"HKEY_LOCAL_MACHINE\SOFTWARE\Vendor\Apps\Hub" });
+        Assert.Equal(@"C:\Hub", (string)key?.GetValue("Path"));
     }
 
     // ---- W10 sidebar ----
@@ -469,6 +480,14 @@ public class HubWorldTests : HostTest
         UnityHost.PointerExit(GameObject.Find("Sidebar/Options"));
         UnityHost.RunSeconds(0.6f);
         Assert.True(Label("Options").color.a <= 0 && Label("Exit").color.a <= 0);
+
+        // Back over a label that began to fade: it stays shown.
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Exit"));
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Options"));
+        UnityHost.RunSeconds(0.3f);
+        UnityHost.PointerEnter(GameObject.Find("Sidebar/Exit"));
+        UnityHost.RunSeconds(0.3f);
+        Assert.Equal(1f, Label("Exit").color.a);
     }
 
     [Fact]

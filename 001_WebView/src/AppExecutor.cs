@@ -172,12 +172,13 @@ public static class AppExecutor
                     var appArguments = appInfo.MacExecutableName.ToString().Split(new char[] { '.' });
                     Debug.Log(appArguments[0]);
                     var process = new Process();
-                    // Baby Composer is started through its .app path itself, while every other
-                    // game runs the binary inside the bundle.
+                    // Baby Composer is started through its .app path itself (by macOS's "open"),
+                    // while every other game runs the binary inside the bundle.
                     switch (appArguments[0])
                     {
                         case "Baby Composer":
-                            process.StartInfo.FileName = "/Applications/" + appInfo.MacExecutableName;
+                            process.StartInfo.FileName = "open";
+                            process.StartInfo.ArgumentList.Add("/Applications/" + appInfo.MacExecutableName);
                             break;
                         default:
                             process.StartInfo.FileName = "/Applications/" + appInfo.MacExecutableName +
@@ -186,7 +187,7 @@ public static class AppExecutor
                     }
 
                     // With shell execution off, the file name must be an executable file, which is
-                    // why the inner MacOS binary path is built.
+                    // why the inner MacOS binary path (or "open" for the bundle) is run.
                     process.StartInfo.UseShellExecute = false;
                     process.Start();
                 }
@@ -338,11 +339,11 @@ public static class AppExecutor
             case AppInstallType.MacAppStore:
                 if (appName.ToString() != "HarmonyCity")
                 {
-                    // Educator profiles are sent to the school listing; for games with a null
-                    // school ID this opens the store address with no ID.
+                    // Educator profiles are sent to the school listing; games with a null school
+                    // ID send them to the normal listing.
                     if (ProfileHandler.loadedProfileData.userType == "Educator")
                         Application.OpenURL("https://apps.apple.com/app/apple-store-id/" +
-                                            appInfo.MacStoreSchoolId);
+                                            (appInfo.MacStoreSchoolId ?? appInfo.MacStoreId));
                     else
                         Application.OpenURL("https://apps.apple.com/app/apple-store-id/" +
                                             appInfo.MacStoreId);

@@ -276,13 +276,13 @@ public class AppInfoDialog : Dialog
     }
 
     /// <summary>
-    /// Stopping by name only affects coroutines started by name. The one started here is started by
-    /// reference, so an earlier check is not cancelled.
+    /// Stopping by name only affects coroutines started by name, so the check is started by name
+    /// too and an earlier check is cancelled.
     /// </summary>
     public IEnumerator HandleMobileAppOpening(AppName appName)
     {
         StopCoroutine("CheckAppRun");
-        StartCoroutine(CheckAppRun(appName));
+        StartCoroutine("CheckAppRun", appName);
         yield return null;
     }
 

@@ -281,10 +281,10 @@ public class AppPreDialog : Dialog
 
     public IEnumerator HandleMobileAppOpening(AppName appName)
     {
-        // Stopping by string name only ends coroutines started by string name, while CheckAppRun
-        // is started from an IEnumerator on the next line.
+        // Stopping by string name only ends coroutines started by string name, so CheckAppRun is
+        // started by name on the next line.
         StopCoroutine("CheckAppRun");
-        StartCoroutine(CheckAppRun(appName));
+        StartCoroutine("CheckAppRun", appName);
 
         yield return null;
     }

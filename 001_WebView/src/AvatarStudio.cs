@@ -102,8 +102,8 @@ public class AvatarStudio : MonoBehaviour
 	private string elementsRootPath = "Avatar Studio";
 	
 	/// <summary>
-	/// Any direction other than "Next" or "Previous", including null, keeps the variant number and
-	/// only reloads and saves it.
+	/// Any direction other than "Next" or "Previous", including null, keeps the variant number (the
+	/// last one of a type folder that has fewer) and only reloads and saves it.
 	/// </summary>
 	public void AvatarElementChange(string direction)
 	{
@@ -139,6 +139,11 @@ public class AvatarStudio : MonoBehaviour
 				// gives 0.
 				elementNumber = resourcesElementFolder.Length;
 			}
+		}
+		else if (elementNumber > resourcesElementFolder.Length)
+		{
+			// A type folder with fewer variants gives its last one.
+			elementNumber = resourcesElementFolder.Length;
 		}
 
         Debug.Log(elementNumber);
@@ -221,8 +226,7 @@ public class AvatarStudio : MonoBehaviour
 			{
 				elementType = 1;
 			}
-			// A null direction keeps the variant number, which may not exist in the new type
-			// folder.
+			// A null direction keeps the variant number, or the new type folder's last one.
 			AvatarElementChange(null);
 		}
 	}

@@ -37,7 +37,7 @@ public class ButtonLabelController : MonoBehaviour, IPointerEnterHandler, IPoint
 
     public void StopFadeCoroutine()
     {
-        StopCoroutine(HideLabel(0));
+        StopAllCoroutines();
     }
 
     /// <summary>

@@ -33,9 +33,9 @@ public class LabelsController : MonoBehaviour
                 if (labelsMain[i].gameObject != highlightedLabel)
                 {
                     labelsMain[i].transform.parent.GetComponent<ButtonLabelController>().StopAllCoroutines();
-                    // The fade runs on this object's coroutine list, so the button's own
-                    // StopAllCoroutines can't halt it, and overlapping fades can run.
-                    StartCoroutine(labelsMain[i].transform.parent.GetComponent<ButtonLabelController>().HideLabel(0));
+                    // The fade runs on the button's own coroutine list, so its StopAllCoroutines
+                    // halts it when the label is hovered again.
+                    labelsMain[i].transform.parent.GetComponent<ButtonLabelController>().StartCoroutine(labelsMain[i].transform.parent.GetComponent<ButtonLabelController>().HideLabel(0));
                 }
                 else if (labelsMain[i].gameObject == highlightedLabel)
                 {
@@ -51,7 +51,7 @@ public class LabelsController : MonoBehaviour
                 if (labelsTools[i].gameObject != highlightedLabel)
                 {
                     labelsTools[i].transform.parent.GetComponent<ButtonLabelController>().StopAllCoroutines();
-                    StartCoroutine(labelsTools[i].transform.parent.GetComponent<ButtonLabelController>().HideLabel(0));
+                    labelsTools[i].transform.parent.GetComponent<ButtonLabelController>().StartCoroutine(labelsTools[i].transform.parent.GetComponent<ButtonLabelController>().HideLabel(0));
                 }
                 else if (labelsTools[i].gameObject == highlightedLabel)
                 {

@@ -61,8 +61,6 @@ public static class RegistryEditorSearcher
         }
 
 
-        // Only the first subkey that opens is explored, because both branches return from inside
-        // the loop.
         foreach (string name in root.GetSubKeyNames())
         {
             try
@@ -72,14 +70,16 @@ public static class RegistryEditorSearcher
                     if (rk.Name == search_key)
                     {
                         Debug.Log("Key Found at the path : " + rk.Name);
-                        return rk;
+                        // rk is disposed when this using block ends, so the caller gets a key of
+                        // its own.
+                        return root.OpenSubKey(name, false);
                     }
                     else
                     {
                         Debug.Log("not found at " + name);
-                        // The returned key was opened in this using block and is disposed before
-                        // the caller receives it.
-                        return SearchPath(rk, search_key);
+                        Microsoft.Win32.RegistryKey found = SearchPath(rk, search_key);
+                        if (found != null)
+                            return found;
                     }
                 }
             }

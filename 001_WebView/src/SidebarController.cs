@@ -314,6 +314,8 @@ public class SidebarController : MonoBehaviour
                 {
                     sideBarExtraTools.SetActive(false);
                     isExtraToolsVisible = false;
+
+                    RestoreExtraButtonsState();
                 }
 
                 if(ExtraToolsController.isLessonsBarVisible)

@@ -205,7 +205,8 @@ public class VideoDialog : Dialog {
     }
 
     /// <summary>
-    /// Pauses on focus loss and resumes on return, except in the editor and on Android.
+    /// Pauses on focus loss and resumes on return unless the user paused, except in the editor and
+    /// on Android.
     /// </summary>
     private void OnApplicationFocus(bool focus) {
         if (Application.isEditor) {
@@ -219,7 +220,7 @@ public class VideoDialog : Dialog {
             videoPlayer.Pause();
             videoAudioSource.Pause();
             voiceoverAudioSource.Pause();
-        } else {
+        } else if (!isPaused) {
             videoPlayer.Play();
             isWaitingForFrameReady = true;
         }
