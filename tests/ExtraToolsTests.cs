@@ -176,6 +176,16 @@ public class ExtraToolsTests : HostTest
         UnityHost.RunSeconds(1.2f);
         Assert.False(row.isThisAudioPlaying);
         Assert.Empty(UnityHost.Errors);
+
+        // A file that gives no clip: its row ignores play, and clicks anywhere throw nothing.
+        File.WriteAllText(Path.Combine(Recordings, "broken.wav"), "not audio");
+        Get<AudiofileLister>(recorder, "audiofileLister").InstantiateAudioFiles(false);
+        UnityHost.RunSeconds(0.2f);
+        var broken = Rows(recorder).Single(r => r.textFilename.text == "broken.wav");
+        Click(broken, "buttonPlay");
+        UnityHost.RunSeconds(0.2f);
+        Assert.False(broken.isThisAudioPlaying);
+        Assert.DoesNotContain(UnityHost.Errors, e => e.Type == LogType.Exception);
     }
 
     [Fact]
@@ -390,7 +400,7 @@ public class ExtraToolsTests : HostTest
         Assert.Equal("Guitar", Get<TextMeshProUGUI>(tuner, "currentInstrumentText").text);
         UnityHost.RunSeconds(0.6f);
         Assert.Equal("Guitar", ProfileHandler.loadedProfileData.tuner);
-        TuneStrings(tuner, 164.81f, 110f);  // the low E an octave up, as its window takes it
+        TuneStrings(tuner, 82.41f, 110f);  // the low E and the A
         Assert.Empty(UnityHost.Errors);
     }
 
@@ -621,6 +631,7 @@ public class ExtraToolsTests : HostTest
     {
         BootWorld();
         var library = OpenPercussion();
+        Assert.Equal("Claves", Text(library, "instrumentCurrentName"));
         Assert.True(UnityHost.PointerDown(Room(library).transform.Find("Maracas").gameObject));
         UnityHost.RunSeconds(2.1f);
         UnityHost.PointerUp();
@@ -637,6 +648,11 @@ public class ExtraToolsTests : HostTest
         UnityHost.PressKey(KeyCode.RightArrow);
         UnityHost.Step();
         Assert.Equal("Tambourine", Text(library, "instrumentCurrentName"));
+        UnityHost.PressKey(KeyCode.LeftArrow);
+        UnityHost.RunFrames(2);
+        UnityHost.PressKey(KeyCode.LeftArrow);
+        UnityHost.Step();
+        Assert.Equal("Handclaps", Text(library, "instrumentCurrentName"));
 
         Click(library, "buttonBack");
         Assert.True(Room(library).activeSelf);
@@ -645,7 +661,7 @@ public class ExtraToolsTests : HostTest
     }
 
     [Fact]
-    public void ShortPressesOpenNothingAndTheArrowsWrapByPlayingOnly()
+    public void ShortPressesOpenNothingAndTheArrowsWrapToShowAndPlay()
     {
         BootWorld();
         var library = OpenPercussion();
@@ -656,15 +672,17 @@ public class ExtraToolsTests : HostTest
         Assert.True(Room(library).activeSelf);
 
         var sources = Get<AudioSource[]>(library, "instrumentAudioSources");
-        UnityHost.PressKey(KeyCode.LeftArrow);  // from the first: the last one sounds
+        UnityHost.PressKey(KeyCode.LeftArrow);  // from the first: the last one shows and sounds
         UnityHost.Step();
         Assert.True(sources[15].isPlaying);
         Assert.Equal(15, Get<int>(library, "currentInstrument"));
-        UnityHost.PressKey(KeyCode.RightArrow);  // past the last: the first sounds
+        Assert.Equal("Timpani", Text(library, "instrumentCurrentName"));
+        UnityHost.PressKey(KeyCode.RightArrow);  // past the last: the first shows and sounds
         UnityHost.Step();
         Assert.True(sources[0].isPlaying);
         Assert.Equal(0, Get<int>(library, "currentInstrument"));
-        Assert.True(Room(library).activeSelf);
+        Assert.Equal("Claves", Text(library, "instrumentCurrentName"));
+        Assert.False(Room(library).activeSelf);
     }
 
     // ---- T8 ----

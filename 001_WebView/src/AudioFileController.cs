@@ -45,6 +45,10 @@ public class AudioFileController : MonoBehaviour
         // the row when the clip ends.
         buttonPlay.onClick.AddListener(delegate
         {
+            if (audioClip == null)
+            {
+                return;
+            }
             if (!isThisAudioPlaying)
             {
                 buttonPlay.gameObject.GetComponent<Image>().sprite = spriteStop;
@@ -99,12 +103,11 @@ public class AudioFileController : MonoBehaviour
     {
         if (isThisAudioPlaying && !Input.GetMouseButtonDown(0))
         {
-            // audioClip stays null until GetAudioClip finishes, so reading its length before then
-            // throws.
+            // Play does nothing until GetAudioClip has loaded the clip, so audioClip is set here.
             float progress = audioSource.time / audioClip.length;
             progressBar.value = progress;
         }
-        else if (Input.GetMouseButtonDown(0))
+        else if (Input.GetMouseButtonDown(0) && audioClip != null)
         {
             // This runs on any left click anywhere on screen, not only clicks on this slider.
             audioSource.time = progressBar.value * audioClip.length;

@@ -55,7 +55,7 @@ public class PercussionLibraryController : MonoBehaviour
         // share the same ordering.
         audioSource.clip = instrumentSounds[0];
         instrumentCurrentSprite.sprite = instrumentSpriteUp[0];
-        instrumentCurrentName.text = instrumentNames[0];
+        instrumentCurrentName.text = Language.Get(instrumentNames[0]);
 
         buttonBack.onClick.AddListener(() =>
         {
@@ -136,8 +136,7 @@ public class PercussionLibraryController : MonoBehaviour
         if (currentInstrument + 1 <= 15)
         {
             // Stepping forward shows the instrument's details without playing it, while the wrap
-            // and the backward path only play the sound and leave the displayed instrument
-            // unchanged.
+            // and the backward path show it and play its sound.
             InstrumentInfo(currentInstrument + 1);
         }
         else
@@ -156,7 +155,7 @@ public class PercussionLibraryController : MonoBehaviour
         }
         else
         {
-            // Stepping back from 0 wraps to 15 and plays that sound.
+            // Stepping back from 0 wraps to 15, shows it and plays its sound.
             currentInstrument = 15;
             SetInstrument(15);
         }
@@ -164,6 +163,7 @@ public class PercussionLibraryController : MonoBehaviour
     }
     public void SetInstrument(int instrumentNumber)
     {
+        InstrumentInfo(instrumentNumber);
         instrumentAudioSources[instrumentNumber].Play();
     }
 

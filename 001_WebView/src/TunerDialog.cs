@@ -47,7 +47,7 @@ public class TunerDialog : Dialog
     /// expected string are considered. Index must line up with guitarTuning.
     /// </summary>
     private readonly List<(float min, float max)> GuitarStringMinMaxFrequencyRange = new List<(float min, float max)>
-        {(123, 220), (82, 146), (110, 196), (146, 246), (196, 329), (246, 466)};
+        {(61, 110), (82, 146), (110, 196), (146, 246), (196, 329), (246, 466)};
 
     /// <summary>
     /// Same as the guitar ranges, but four entries to match ukuleleTuning.
