@@ -270,6 +270,15 @@ public class HubToolsTests : HostTest
             UnityHost.Click(UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>().transform.Find("Confirm Button").gameObject);
             Assert.False(audio.isPlaying);
         }
+
+        // A stop asked before zero and confirmed while the end alarm plays ends the alarm too.
+        UnityHost.Click(startStop);
+        Assert.True(UnityHost.RunUntil(() => audio.isPlaying, 52f));
+        UnityHost.Click(startStop);
+        Assert.True(UnityHost.RunUntil(() => audio.clip == Get<AudioClip>(countdown, "audioClockFinish"), 11f));
+        UnityHost.Click(UnityEngine.Object.FindObjectOfType<AppConfirmationDialog>().transform.Find("Confirm Button").gameObject);
+        Assert.True(ButtonOf(countdown, "buttonMain").interactable);
+        Assert.Same(Get<Sprite>(countdown, "clockNormal"), Get<GameObject>(countdown, "clockObj").GetComponent<Image>().sprite);
         Assert.Empty(UnityHost.Errors);
     }
 
@@ -436,6 +445,11 @@ public class HubToolsTests : HostTest
         Assert.False(overlay.gameObject.activeSelf);
         Assert.Equal(0f, overlay.color.a, 2);
         Assert.Equal(Vector3.zero, area.localPosition);
+
+        // A later run shows the overlay again.
+        feedback.StartCoroutine(feedback.BadFeedback());
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(overlay.gameObject.activeSelf);
     }
 
     // ---- W17 educator tour and notifications ----
@@ -910,6 +924,14 @@ public class HubToolsTests : HostTest
         UnityHost.RunSeconds(1f);
         Assert.Empty(UnityHost.ScenesLoaded);
 
+        // With the lessons bar open, a short tap still ends the press.
+        Get<ExtraToolsController>(avatar.GetComponent<AvatarClickHandler>(), "extraToolsController").isLessonsBarVisible = true;
+        UnityHost.PointerDown(avatar);
+        UnityHost.RunSeconds(0.5f);
+        UnityHost.PointerUp();
+        UnityHost.RunSeconds(2f);
+        Assert.Empty(UnityHost.ScenesLoaded);
+
         UnityHost.PointerDown(avatar);
         UnityHost.RunSeconds(1.1f);
         Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Avatar Studio", 1f));
@@ -1043,6 +1065,16 @@ public class HubToolsTests : HostTest
         UnityHost.Step();
         Assert.NotEqual(0, UnityHost.TouchKeyboard);
         Assert.True((bool)KeyboardStatic("isKeyboardOpen"));
+
+        // The user closes the keyboard; focus on another field opens it again.
+        using (var keyboard = System.Diagnostics.Process.GetProcessById(UnityHost.TouchKeyboard))
+        {
+            keyboard.Kill();
+            keyboard.WaitForExit();
+        }
+        UnityHost.Click(Ui("Class Input", null, typeof(Image), typeof(TMP_InputField)));
+        UnityHost.Step();
+        Assert.NotEqual(0, UnityHost.TouchKeyboard);
         UnityHost.Click(GameObject.Find("Elsewhere"));
         UnityHost.Step();
         Assert.Equal(0, UnityHost.TouchKeyboard);

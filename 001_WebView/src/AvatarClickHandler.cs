@@ -19,11 +19,11 @@ public class AvatarClickHandler : MonoBehaviour, IPointerDownHandler, IEventSyst
 
 	public void OnPointerUp(PointerEventData pointerEventData)
 	{
-		// While the lessons bar is visible, releases are ignored entirely; isPointerUp stays
-		// false, so a held press still becomes long.
+		// While the lessons bar is visible, a release only ends the press: no tap actions run, and
+		// it cannot become long.
+		this.isPointerUp = true;
 		if (!this.extraToolsController.isLessonsBarVisible)
 		{
-			this.isPointerUp = true;
 			if (!this.longPress)
 			{
 				// Toggling enabled makes the labels controller run its disable and enable

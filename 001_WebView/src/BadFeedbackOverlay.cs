@@ -15,6 +15,7 @@ public class BadFeedbackOverlay : MonoBehaviour
 		ShortcutExtensions.DOKill(this.anchoringArea.transform, false);
 		ShortcutExtensions.DORestart(this.anchoringArea.transform, true);
 		this.anchoringArea.transform.localPosition = new Vector3(0f, 0f, 0f);
+		this.imageOverlay.gameObject.SetActive(true);
 		Sequence sequence = DOTween.Sequence();
 		Tween shake = ShortcutExtensions.DOShakePosition(this.anchoringArea.transform, 1f, 20f, 20, 60f, false, true);
 		TweenSettingsExtensions.Append(sequence, shake);

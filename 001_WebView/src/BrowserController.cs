@@ -88,6 +88,7 @@ public class BrowserController : MonoBehaviour
 			webViewWithPopups.PopupRequested += (webView, eventArgs) => {
 				mainWebViewPrefab.WebView.LoadUrl(initialUrl);
 				popupPrefab = CanvasWebViewPrefab.Instantiate(eventArgs.WebView);
+				var popup = popupPrefab;
 				this._focusedPrefab = popupPrefab;
 				popupPrefab.transform.SetParent(webBrowserParent.transform, false);
 				popupPrefab.name = "WebViewPopup";
@@ -106,18 +107,19 @@ public class BrowserController : MonoBehaviour
 
 					loadingImage.gameObject.SetActive(true);
 					loadingText.SetActive(true);
-						HideLoadingImage(popupPrefab);
+						HideLoadingImage(popup);
 
-					popupPrefab.WebView.UrlChanged += (a, b) => {
-						AddAlternativeButtonsCode(popupPrefab);
+					popup.WebView.UrlChanged += (a, b) => {
+						AddAlternativeButtonsCode(popup);
 					};
 
-					// Destroying the popup leaves popupPrefab pointing at a destroyed object,
-					// which Unity's bool check treats as false.
-					popupPrefab.WebView.CloseRequested += (popupWebView, closeEventArgs) => {
+					// Each popup's handlers act on that popup, not on a newer one. Destroying the
+					// latest popup leaves popupPrefab pointing at a destroyed object, which Unity's
+					// bool check treats as false.
+					popup.WebView.CloseRequested += (popupWebView, closeEventArgs) => {
 						// Focus back on Main Webview if you close the popup.
 						this._focusedPrefab = mainWebViewPrefab;
-						popupPrefab.Destroy();
+						popup.Destroy();
 					};
 					
 				};

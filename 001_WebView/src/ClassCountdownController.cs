@@ -71,13 +71,13 @@ public class ClassCountdownController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // A scene that contains its own copy of the canvas adds a second tagged object; only
-        // objs[1] is removed, so a third copy would survive.
+        // A scene that contains its own copy of the canvas adds a second tagged object; Start runs
+        // only on that newer copy, so it removes its own canvas and the running one stays.
         GameObject[] objs = GameObject.FindGameObjectsWithTag("CountdownCanvas");
 
         if (objs.Length > 1)
         {
-            Destroy(objs[1]);
+            Destroy(canvasParent);
         }
 
         CheckCoundownByScene();
@@ -304,8 +304,11 @@ public class ClassCountdownController : MonoBehaviour
 
         isCountdownRunning = false;
         startedClockTicking = false;
+        startedEndAlarm = false;
 
         countdownText.text = "00:00:00";
+        clockObj.GetComponent<Image>().sprite = clockNormal;
+        buttonMain.interactable = true;
 
         buttonStartStop.GetComponent<Image>().sprite = buttonGreen;
         buttonStartStop.GetComponentInChildren<TextMeshProUGUI>().text = "Start";

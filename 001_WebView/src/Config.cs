@@ -61,7 +61,7 @@ public class Config {
     }
 
     private static async Task LoadFromServer_Routine(string url) {
-        UnityWebRequest uw = UnityWebRequest.Get(url);
+        using UnityWebRequest uw = UnityWebRequest.Get(url);
         await uw.SendWebRequest();
 
         // Any failure, a non-200 status, or an empty body leaves Instance as it was.

@@ -21,7 +21,7 @@ public class InternetConnectionCheck : MonoBehaviour
     /// </summary>
     public System.Collections.IEnumerator CheckInternetAccess()
     {
-        UnityWebRequest request = new UnityWebRequest("http://youtube.com");
+        using UnityWebRequest request = new UnityWebRequest("http://youtube.com");
         yield return request.SendWebRequest();
 
         // Every referenced object is optional, so this check works in scenes that have only some

@@ -13,8 +13,9 @@ public class StandaloneTouchKeyboard {
 
     public static void OpenTouchKeyboard() {
         // The open flag is only set once the process has started; if starting fails, the exception
-        // is ignored and the next call tries again.
-        if (isKeyboardOpen) {
+        // is ignored and the next call tries again. The flag counts only while the keyboard's window
+        // is there, so one the user closed opens again.
+        if (isKeyboardOpen && FindWindow("IPTip_Main_Window", null) != IntPtr.Zero) {
             return;
         }
 

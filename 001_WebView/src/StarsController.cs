@@ -126,10 +126,11 @@ public class StarsController : MonoBehaviour
 		this.isStarsWinActive = true;
 		this.blocker.interactable = false;
 		this.yellowGlow.gameObject.SetActive(false);
+		base.StopCoroutine("GlowFade");
 		if (ProfileHandler.loadedProfileData.behaviourControllerLightEffects)
 		{
 			this.yellowGlow.gameObject.SetActive(true);
-			base.StartCoroutine(this.GlowFade());
+			base.StartCoroutine("GlowFade");
 		}
 		if (!this.orbitingStarsParent.activeSelf)
 		{
