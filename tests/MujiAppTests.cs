@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -591,8 +592,11 @@ public class MujiAppTests : HostTest
         ToGame(settings => settings.Language = LanguageType.German);
         UnityHost.Click(Toggle(MujiType.Re));
         var animator = GiveTheMujiItsStates();
-        StartDancing(animator);
-        UnityHost.RunSeconds(1f);
+        // On a device whose locale writes decimals with a comma, the sheet's "0.5" still reads so.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { StartDancing(animator); UnityHost.RunSeconds(1f); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Matches("^<color=#[0-9A-F]{8}>D</color> E$", Lyrics);
 
         animator.SetBool("ShouldDance", false);

@@ -38,8 +38,8 @@ public class ChordDegree : IEquatable<ChordDegree>
 
 	public override bool Equals(object other)
 	{
-		// The cast throws InvalidCastException when other is not a ChordDegree.
-		return Equals((ChordDegree) other);
+		// Null or any other type is not equal.
+		return other is ChordDegree && Equals((ChordDegree) other);
 	}
 
 	public override int GetHashCode()

@@ -76,7 +76,7 @@ public class ChordFingeringsCreator
         {
             //if there's not enough space, collapse into remaining finger space
             if (secondaryIndex + (fingerIndex - 1) > 4)
-                secondaryIndex -= 4 - (fingerIndex - 1);
+                secondaryIndex = 4 - (fingerIndex - 1);
 
             for (int i = 0; i < chordLayout.FretsInStrings.Length; i++)
             {

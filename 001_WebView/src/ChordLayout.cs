@@ -55,8 +55,10 @@ public class ChordLayout: IEquatable<ChordLayout>
 
     public bool Equals(ChordLayout other)
     {
-        // Compares frets only, not StartingFretIndex, while GetHashCode mixes StartingFretIndex
-        // in; assumes equal string counts.
+        // Compares StartingFretIndex and the frets, as GetHashCode mixes both in; assumes equal
+        // string counts.
+        if (StartingFretIndex != other.StartingFretIndex)
+            return false;
         for (int i = 0; i < FretsInStrings.Length; i++)
         {
             if (FretsInStrings[i] != other.FretsInStrings[i])
@@ -69,7 +71,7 @@ public class ChordLayout: IEquatable<ChordLayout>
 
     public override bool Equals(object other)
     {
-        if (other.GetType() != GetType())
+        if (other == null || other.GetType() != GetType())
             return false;
         return Equals((ChordLayout)other);
     }

@@ -1740,9 +1740,9 @@ public class ChordNameParser
             Chord bestChord = firstChord;
             TreePath bestChordTreePath = firstTreePath;
 
-            // Starts at int.MaxValue, so the first tie on degree count compares against this
-            // sentinel and not against the first chord's real count of altered degrees.
-            int bestChordNumberOfAlters = int.MaxValue;
+            // Starts at the first chord's count of altered degrees, so a tie on degree count
+            // compares real counts.
+            int bestChordNumberOfAlters = CountAlters(firstChord);
 
             void SaveChordAsBest(Chord chord, TreePath treePath, int numberOfAlters)
             {

@@ -160,8 +160,8 @@ public class ChordNameTokenizer
 			else if (c == 'm' || c == 'M')
 			{
 				// Matches "maj", "majo" and "major" in any case as Major. "mad" and "mau" yield
-				// Minor without advancing, so the following "add" or "aug" is read on the next
-				// pass.
+				// Minor ("Mad" and "Mau" Major) without advancing, so the following "add" or "aug"
+				// is read on the next pass.
 				char nc = GetChar(chordName, i + 1);
 				if (nc == 'a' || nc == 'A')
 				{
@@ -194,11 +194,11 @@ public class ChordNameTokenizer
 						char nnnc = GetChar(chordName, i + 3);
 						if (nnc == 'd' && nnnc == 'd')
 						{
-							tokens.Add(ParserToken.Minor);
+							tokens.Add(c == 'm' ? ParserToken.Minor : ParserToken.Major);
 						}
 						else if (nnc == 'u' && nnnc == 'g')
 						{
-							tokens.Add(ParserToken.Minor);
+							tokens.Add(c == 'm' ? ParserToken.Minor : ParserToken.Major);
 						}
 						else
 						{

@@ -7,8 +7,8 @@ using UnityEngine;
 public class CreditsDialogAnimation : DialogAnimation
 	{
 		/// <summary>
-		/// The background fade runs from alpha 0 to 0 and is paused until PlayOpen, which calls
-		/// OnEndOpenAnimation when it finishes.
+		/// The background fade runs from alpha 0 to the background's own alpha and is paused until
+		/// PlayOpen, which calls OnEndOpenAnimation when it finishes.
 		/// </summary>
 		public override void SetupAnimations(System.Action onEndOpenAnimation, System.Action onEndCloseAnimation)
 		{
@@ -16,13 +16,13 @@ public class CreditsDialogAnimation : DialogAnimation
 			this.onEndCloseAnimation = onEndCloseAnimation;
 
 			alphaTween = BackgroundImage.DOFade(0, alphaAnimationTime)
-				.From(0)
+				.From()
 				.SetEase(Ease.InSine)
-				.SetAutoKill();
+				.SetAutoKill(false);
 
 			openAnimation = DOTween.Sequence()
 				.Join(alphaTween)
-				.SetAutoKill()
+				.SetAutoKill(false)
 				.Pause()
 				.OnComplete(OnEndOpenAnimation);
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Ideafixxxer.CsvParser;
 using UnityEngine;
 
@@ -100,15 +101,14 @@ public static class KaraokeTextLoader
 	private static float GetTime(string[] line, int zoneIndex)
 	{
 		int timeIndex = zoneIndex + 1;
-		// float.Parse uses the current culture, so on a comma-decimal locale "1.5" fails or parses
-		// differently.
-		return float.Parse(line[timeIndex]);
+		// The sheet writes times with a dot, whatever the device's locale.
+		return float.Parse(line[timeIndex], CultureInfo.InvariantCulture);
 	}
 
 	private static float GetDuration(string[] line, int zoneIndex)
 	{
 		int durationIndex = zoneIndex + 2;
-		return float.Parse(line[durationIndex]);
+		return float.Parse(line[durationIndex], CultureInfo.InvariantCulture);
 	}
 
 	private static float[] GetTimesForWords(string[] line, int zoneIndex)
@@ -119,7 +119,7 @@ public static class KaraokeTextLoader
 		var floats = new float[colTimes.Length];
 		for (int i = 0; i < colTimes.Length; i++)
 		{
-			floats[i] = float.Parse(colTimes[i]);
+			floats[i] = float.Parse(colTimes[i], CultureInfo.InvariantCulture);
 		}
 		return floats;
 	}
