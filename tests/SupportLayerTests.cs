@@ -292,6 +292,7 @@ public class SupportLayerTests : HostTest
         int confirmed = 0;
         var dialog = LanguageDialog.Create(() => confirmed++);
         UnityHost.RunFrames(2);
+        Assert.Equal((LanguageType.enGB, "en-GB"), (UserSettings.Active.Language, Language.Zone));
 
         Assert.Equal(new[] { "Choose your language", "Wähle deine Sprache", "Elige tu idioma", "Scegli la tua lingua" },
             dialog.transform.Find("Texts").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
@@ -461,6 +462,9 @@ public class SupportLayerTests : HostTest
         Assert.False(UserSettings.Initialize(false));
         Assert.Equal(("Default", 1f, VoiceType.Glockenspiel), (UserSettings.Active.Name, UserSettings.Active.EffectsVolume, UserSettings.Active.Voice));
         Assert.Equal("{ broken", File.ReadAllText(SettingsPath("Default")));
+        File.WriteAllText(SettingsPath("Default"), "");
+        Assert.False(UserSettings.Initialize(false));
+        Assert.Equal("Default", UserSettings.Active.Name);
     }
 
     // ---- B9 file browser ----
@@ -515,6 +519,9 @@ public class SupportLayerTests : HostTest
         Assert.Equal("a.wav", dialog.transform.Find("File Name Input").GetComponent<TMP_InputField>().text);
         var separator = dialog.GetComponentInChildren<FileBrowserHeaderSeparator>();
         DragHeader(new Vector2(500, 500), new Vector2(560, 510), () => separator.OnPointerDown(null), () => separator.OnPointerUp(null));
+        Assert.All(Lines(dialog), l => Assert.Equal(260f, l.transform.Find("Name").GetComponent<LayoutElement>().preferredWidth, 2));
+        UnityHost.ChooseOption(Find(dialog, "File Types"), 1);
+        Assert.Equal(4, Lines(dialog).Length);
         Assert.All(Lines(dialog), l => Assert.Equal(260f, l.transform.Find("Name").GetComponent<LayoutElement>().preferredWidth, 2));
 
         UnityHost.Click(Find(dialog, "Confirm Button"));
@@ -604,6 +611,12 @@ public class SupportLayerTests : HostTest
         UnityHost.RunSeconds(0.3f);
         Assert.Equal(new[] { Path.Combine(root, "a.wav") }, saves);
         Assert.True(dialog != null && dialog.gameObject.activeSelf);
+        string deep = Path.Combine(root, "Old", "Deep");
+        Directory.CreateDirectory(deep);
+        dialog.PathInputEndEdit(deep);
+        Directory.Delete(Path.Combine(root, "Old"), true);
+        UnityHost.ChooseOption(Find(dialog, "File Types"), 1);
+        Assert.Equal(root, dialog.transform.Find("Path Input").GetComponent<TMP_InputField>().text);
 
         Assert.Equal("1024B", FileBrowserColumn_Text.BytesToReadableString(1024));
         Assert.Equal("3GB", FileBrowserColumn_Text.BytesToReadableString(3L << 30));
@@ -722,6 +735,21 @@ public class SupportLayerTests : HostTest
         SoundsPlayer.StopSoundsWithId("voice");
         UnityHost.RunSeconds(0.6f);
         Assert.DoesNotContain(Sources, s => s.isPlaying);
+
+        // A second fade replaces the first; a fade ends with its sound; a paused sound keeps its source.
+        SoundsPlayer.PlaySound(tone, 1f, "voice");
+        SoundsPlayer.FadeSoundsWithId("voice", 0f, 2f);
+        SoundsPlayer.FadeSoundsWithId("voice", 0f, 2f);
+        UnityHost.RunSeconds(0.4f);
+        Assert.InRange(Sources.Single(s => s.isPlaying).volume, 0.75f, 0.85f);
+        UnityHost.RunSeconds(0.2f);
+        SoundsPlayer.PlaySound(tone, 1f, "music");
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal(1f, Sources.Single(s => s.isPlaying).volume);
+        SoundsPlayer.PauseSoundsWithId("music");
+        SoundsPlayer.PlaySound(tone, 1f);
+        SoundsPlayer.UnPauseSoundsWithId("music");
+        Assert.Equal(2, Sources.Count(s => s.isPlaying));
     }
 
     // ---- B12 scene transitions and overlay buttons ----
@@ -808,6 +836,7 @@ public class SupportLayerTests : HostTest
         BootMuji();
         var orientations = new List<ScreenOrientation>();
         Events.AddListener<ScreenOrientationChangeEvent>(e => orientations.Add(e.Orientation));
+        Assert.True(ScreenChangesDispatcher.IsOrientationLandscape());
         var canvas = Ui("Canvas", null, typeof(Canvas), typeof(CanvasScaler), typeof(UIScaler)).GetComponent<CanvasScaler>();
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(SpriteScaler)).GetComponent<Camera>();
         UnityHost.Step();
@@ -978,6 +1007,11 @@ public class SupportLayerTests : HostTest
         UnityHost.Click(toggles[1].gameObject);
         Assert.Equal((false, true), (toggles[0].isOn, toggles[1].isOn));
         Assert.Equal(new[] { false }, changes);
+        var other = Ui("Other", canvas.transform, typeof(AwesomeToggleGroup)).GetComponent<AwesomeToggleGroup>();
+        other.allowSwitchOff = true;
+        toggles[1].group = other;
+        UnityHost.Click(toggles[0].gameObject);
+        Assert.Equal((true, true), (toggles[0].isOn, toggles[1].isOn));
 
         var button = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Dialogs/Note Color Button"), canvas.transform);
         UnityHost.Step();

@@ -49,10 +49,9 @@ public partial class AwesomeToggle : Selectable, IToggle, IPointerClickHandler, 
         }
         set
         {
-            _group = value;
             // Assigning through the property re-registers with the new group; writing _group
             // directly skips registration.
-            setToggleGroup(_group, true);
+            setToggleGroup(value, true);
         }
     }
     /// <summary>

@@ -61,6 +61,7 @@ public class ButtonScale : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
 	/// </summary>
 	public void Reset() 
 	{
+		if (!mStarted) Start();
 		tweenTarget.DOComplete();
 		tweenTarget.localScale = mScale;
 		mStarted = false;

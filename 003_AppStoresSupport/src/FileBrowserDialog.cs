@@ -536,12 +536,16 @@ public class FileBrowserDialog : Dialog
         {
             if (!accessDenied)
             {
-                // If the folder disappeared, for example after a watcher event, the parent is
-                // opened. OpenDirectory refreshes again and climbs further up until a folder
-                // exists.
+                // If the folder disappeared, for example after a watcher event, the nearest folder
+                // above it that still exists is opened.
                 if (!Directory.Exists(currentDirectory.FullName))
                 {
-                    OpenDirectory(currentDirectory.Parent);
+                    DirectoryInfo parent = currentDirectory.Parent;
+                    while (parent != null && !Directory.Exists(parent.FullName))
+                    {
+                        parent = parent.Parent;
+                    }
+                    OpenDirectory(parent);
                     return;
                 }
 
@@ -632,10 +636,11 @@ public class FileBrowserDialog : Dialog
         foreach (FileSystemInfo fileSystemInfo in currentDirectory_Infos)
         {
             // Lines are pooled: new lines are only made when the folder has more entries than
-            // before, and extra lines are hidden, never destroyed.
+            // before, and extra lines are hidden, never destroyed. A new line copies the first
+            // one, so it takes the columns' current widths and order.
             if (i >= fileBrowserLines.Count)
             {
-                FileBrowserLine lineInstance = Instantiate(lineTemplate, contentTransform, worldPositionStays: false);
+                FileBrowserLine lineInstance = Instantiate(i > 0 ? fileBrowserLines[0] : lineTemplate, contentTransform, worldPositionStays: false);
                 fileBrowserLines.Add(lineInstance);
                 SetupLine(lineInstance);
             }

@@ -44,7 +44,7 @@ public class FileBrowserHeader : MonoBehaviour
 	[Header("Columns & Separators"), SerializeField]
 	private List<FileBrowserHeaderColumn> columns;
 	/// <summary>
-	/// A list of the header separators. There's one less separator than there are columns.
+	/// A list of the header separators, one per column (at its right edge), in the columns' order.
 	/// </summary>
 	[SerializeField, Space]
 	private List<FileBrowserHeaderSeparator> separators;

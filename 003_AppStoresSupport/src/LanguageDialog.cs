@@ -27,6 +27,7 @@ public class LanguageDialog : Dialog
 
     private void setUpDialog()
     {
+        LanguageType chosenLanguage = UserSettings.Active.Language;
         foreach (LanguageType language in (LanguageType[])Enum.GetValues(typeof(LanguageType)))
         {
             // Switch to each language so the prompt below is shown in that language
@@ -47,5 +48,7 @@ public class LanguageDialog : Dialog
                 OnConfirm?.Invoke();
             });
         }
+        // Back to the user's language until a button is clicked
+        UserSettings.Active.Language = chosenLanguage;
     }
 }

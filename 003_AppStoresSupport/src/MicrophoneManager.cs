@@ -146,7 +146,9 @@ public class MicrophoneManager : MonoBehaviour
             startMicrophoneRoutine = null;
         }
 
-        if (!isInitialized)
+        // A start cancelled after Microphone.Start has its clip but is not initialized yet; its
+        // recording is ended too.
+        if (!isInitialized && audioSource.clip == null)
         {
             return;
         }

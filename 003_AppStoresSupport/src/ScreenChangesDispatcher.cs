@@ -96,9 +96,11 @@ public class ScreenChangesDispatcher : MonoBehaviour
 
     private void onSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        // Only the size event is re-raised, so listeners in the new scene get the current aspect
-        // ratio.
+        // The size event is re-raised, so listeners in the new scene get the current aspect
+        // ratio. The orientation is checked too (raised only when it changed), since storing the
+        // size below keeps Update from doing it.
         processNewScreenSize();
+        processNewOrientation();
         lastScreenWidth = Screen.width;
         lastScreenHeight = Screen.height;
     }

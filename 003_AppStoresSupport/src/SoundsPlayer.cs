@@ -55,8 +55,11 @@ public partial class SoundsPlayer : MonoBehaviour {
     public static void FadeSoundsWithId(string id, float volumeTarget, float duration) {
         foreach (var audioSourceWithID in instance.audioSources) {
             if (audioSourceWithID.ID == id && audioSourceWithID.AudioSource.isPlaying) {
-                // The routine is stored so Stop can cancel it; a new fade starts without stopping
-                // an older one on the same source.
+                // The routine is stored so Stop can cancel it; a new fade stops an older one on
+                // the same source.
+                if (audioSourceWithID.FadeRoutine != null) {
+                    instance.StopCoroutine(audioSourceWithID.FadeRoutine);
+                }
                 audioSourceWithID.FadeRoutine = instance.fadeSound(audioSourceWithID, volumeTarget, duration);
                 instance.StartCoroutine(audioSourceWithID.FadeRoutine);
             }
@@ -94,11 +97,14 @@ public partial class SoundsPlayer : MonoBehaviour {
     public static void UnPauseSoundsWithId(string id) {
         actOnSoundsWithId(id, source => {
             source.AudioSource.UnPause();
+            source.IsPaused = false;
         });
     }
 
     public static void PauseSoundsWithId(string id) {
         actOnSoundsWithId(id, source => {
+            // A paused source is kept for its sound, not taken as unused.
+            source.IsPaused |= source.AudioSource.isPlaying;
             source.AudioSource.Pause();
         });
     }
@@ -132,6 +138,10 @@ public partial class SoundsPlayer : MonoBehaviour {
         // Takes the first source not playing, and adds a new one when all are busy; the pool never
         // shrinks.
         AudioSourceWithID source = instance.getUnusedAudioSource();
+        // A fade left from the source's last sound would act on this one.
+        if (source.FadeRoutine != null) {
+            StopCoroutine(source.FadeRoutine);
+        }
 
         source.AudioSource.pitch = pitch;
         source.AudioSource.clip = clip;
@@ -151,7 +161,7 @@ public partial class SoundsPlayer : MonoBehaviour {
 
     AudioSourceWithID getUnusedAudioSource() {
         foreach (var audioSource in audioSources) {
-            if (!audioSource.AudioSource.isPlaying) {
+            if (!audioSource.AudioSource.isPlaying && !audioSource.IsPaused) {
                 return audioSource;
             }
         }
@@ -177,6 +187,7 @@ public partial class SoundsPlayer : MonoBehaviour {
         public AudioSource AudioSource;
         public IEnumerator FadeRoutine;
         public bool ForcePlayUntilFinish;
+        public bool IsPaused;
 
         /// <summary>
         /// Sources marked ForcePlayUntilFinish ignore Stop and StopAllSounds and keep their fade
@@ -190,6 +201,7 @@ public partial class SoundsPlayer : MonoBehaviour {
                 instance.StopCoroutine(FadeRoutine);
             }
             AudioSource.Stop();
+            IsPaused = false;
         }
     }
 }

@@ -245,6 +245,10 @@ public class UserSettings {
 			string relPath = $"{USERS_FOLDER}/{username}/{USER_FILE}";
 			string json = File.ReadText(relPath);
 			Active = JsonConvert.DeserializeObject<UserSettings>(json, new StringEnumConverter());
+			if (Active == null) {
+				// An empty file reads as null
+				return false;
+			}
 		} catch (Exception e) {
 			Debug.LogException(e);
 			Active = null;
