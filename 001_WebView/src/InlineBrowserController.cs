@@ -127,6 +127,7 @@ public class InlineBrowserController : MonoBehaviour
 			webViewWithPopups.PopupRequested += (webView, eventArgs) => {
 				mainWebViewPrefab.WebView.LoadUrl(initialUrl);
 				popupPrefab = CanvasWebViewPrefab.Instantiate(eventArgs.WebView);
+				var popup = popupPrefab;
 				this._focusedPrefab = popupPrefab;
 				popupPrefab.transform.SetParent(webBrowserParent.transform, false);
 				popupPrefab.name = "WebViewPopup";
@@ -146,16 +147,17 @@ public class InlineBrowserController : MonoBehaviour
 					urlBackButton.interactable = false;
 					loadingImage.gameObject.SetActive(true);
 					loadingText.SetActive(true);
-					HideLoadingImage(popupPrefab);
+					HideLoadingImage(popup);
 
-					popupPrefab.WebView.CloseRequested += (popupWebView, closeEventArgs) => {
+					// Each popup's handlers act on that popup, not on a newer one.
+					popup.WebView.CloseRequested += (popupWebView, closeEventArgs) => {
 						// Focus back on Main Webview if you close the popup.
 						this._focusedPrefab = mainWebViewPrefab;
-						popupPrefab.Destroy();
+						popup.Destroy();
 					};
 
-					popupPrefab.WebView.UrlChanged += (a, b) => {
-						StartCoroutine(CheckGoBack(popupPrefab));
+					popup.WebView.UrlChanged += (a, b) => {
+						StartCoroutine(CheckGoBack(popup));
 					};
 				};
 			};
