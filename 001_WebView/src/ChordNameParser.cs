@@ -71,17 +71,17 @@ public class ChordNameParser
         const ParserToken Nb = ParserToken.DoubleFlatten;
 
         const ParserToken M = ParserToken.Major;
-        const ParserToken m1 = ParserToken.Major7;
+        const ParserToken M7 = ParserToken.Major7;
         const ParserToken A = ParserToken.Augmented;
         const ParserToken _A = ParserToken.AugmentedOrSharpen;
         const ParserToken m = ParserToken.Minor;
         const ParserToken _m = ParserToken.MinorOrFlatten;
         const ParserToken d = ParserToken.Diminished;
-        const ParserToken Ah = ParserToken.HalfDiminished;
+        const ParserToken Hd = ParserToken.HalfDiminished;
 
         const ParserToken Su = ParserToken.Suspended;
 
-        const ParserToken Dot = ParserToken.Dominant;
+        const ParserToken Dom = ParserToken.Dominant;
 
         const ParserToken Alt = ParserToken.Altered;
 
@@ -91,8 +91,8 @@ public class ChordNameParser
 
         const ParserToken Com = ParserToken.Comma;
 
-        const ParserToken Nnn = ParserToken.NoteC;
-        const ParserToken Nnt = ParserToken.NoteD;
+        const ParserToken Nnc = ParserToken.NoteC;
+        const ParserToken Nnd = ParserToken.NoteD;
         const ParserToken Nne = ParserToken.NoteE;
         const ParserToken Nnf = ParserToken.NoteF;
         const ParserToken Nng = ParserToken.NoteG;
@@ -110,7 +110,7 @@ public class ChordNameParser
         const ParserToken Slh = ParserToken.Slash;
 
         List<ParserToken> noteGroup =
-            new List<ParserToken>() { Nnn, Nnt, Nne, Nnf, Nng, Nna, Nnb };
+            new List<ParserToken>() { Nnc, Nnd, Nne, Nnf, Nng, Nna, Nnb };
         List<ParserToken> noteLowerGroup =
             new List<ParserToken>() { Nlc, Nld, Nle, Nlf, Nlg, Nla, Nlb };
         List<ParserToken> numberGroup =
@@ -232,7 +232,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{12} HalfDim",
-               Tokens = new List<ParserToken>() { Ah },
+               Tokens = new List<ParserToken>() { Hd },
                UpdateChord = (chord, _, __) => chord.Kind = ChordKindType.HalfDiminished
            },
            new NodeInfo
@@ -249,7 +249,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{14} Dom",
-               Tokens = new List<ParserToken>() { Dot },
+               Tokens = new List<ParserToken>() { Dom },
                UpdateChord = (chord, _, __) => chord.Kind = ChordKindType.Dominant7
            },
            new NodeInfo
@@ -278,7 +278,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{17} Maj",
-               Tokens = new List<ParserToken>() { M, m1 }
+               Tokens = new List<ParserToken>() { M, M7 }
            },
            new NodeInfo
            {
@@ -302,7 +302,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{20} Maj",
-               Tokens = new List<ParserToken>() { M, m1, _A },
+               Tokens = new List<ParserToken>() { M, M7, _A },
                UpdateChord = (chord, tokens, i) => chord.Kind = GetSeventhishKind(tokens[i-1], ChordKindType.Major7)
            }
         });
@@ -312,7 +312,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{21} Tri",
-               Tokens = new List<ParserToken>() { m1 },
+               Tokens = new List<ParserToken>() { M7 },
                UpdateChord = (chord,  _, __) => chord.Kind = ChordKindType.Major7
            }
         });
@@ -466,7 +466,7 @@ public class ChordNameParser
             new NodeInfo
           {
               Name = $"{42} Maj",
-              Tokens = new List<ParserToken>() { m1 },
+              Tokens = new List<ParserToken>() { M7 },
               UpdateChord = (chord, _, __) => chord.Kind = ChordKindType.MinorMajor7
           },
             new NodeInfo
@@ -493,7 +493,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{46} Maj",
-               Tokens = new List<ParserToken>() { M, m1 }
+               Tokens = new List<ParserToken>() { M, M7 }
            },
            new NodeInfo
            {
@@ -559,7 +559,7 @@ public class ChordNameParser
            new NodeInfo
            {
                Name = $"{56} Maj",
-               Tokens = new List<ParserToken>() { M, m1 },
+               Tokens = new List<ParserToken>() { M, M7 },
                UpdateChord = (chord,  _, __) => chord.Kind = ChordKindType.AugmentedMajor7
            },
            new NodeInfo
