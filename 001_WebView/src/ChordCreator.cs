@@ -62,11 +62,11 @@ public static class ChordCreator
 
         // These flags carry intervals whose naming depends on later blocks (the 7th, 11th and
         // 13th), so they are resolved after the quality is known.
-        bool nine = false, minorNine = false, sharpNine = false, sharpEleven = false;
+        bool nine = false, minorNine = false, sharpNine = false, eleven = false;
         // Set when neither minor third nor major third is present; a fourth turns it into sus4,
         // otherwise it ends up as "no 3".
-        bool major = false;
-        bool flatThirteen = false;
+        bool noThird = false;
+        bool thirteen = false;
 
         // C5 (Power chord)
         if (bits == 129)
@@ -113,7 +113,7 @@ public static class ChordCreator
             if((bits & (1 << 4)) != 0)
                 chord.Kind = ChordKindType.Major;
             else
-                major = true;
+                noThird = true;
         }
 
         // sus4
@@ -121,13 +121,13 @@ public static class ChordCreator
         {
             // A fourth replaces the missing third only when no third was found; with a third it is
             // kept as an added 11th.
-            if (major)
+            if (noThird)
             {
                 chord.Kind = ChordKindType.Suspended4;
-                major = false;
+                noThird = false;
             }
             else
-                sharpEleven = true;
+                eleven = true;
         }
 
         // 5
@@ -183,10 +183,10 @@ public static class ChordCreator
                 else if (chord.Kind == ChordKindType.Major)
                     chord.Kind = ChordKindType.Major6;
                 else
-                    flatThirteen = true;
+                    thirteen = true;
             }
             else
-                flatThirteen = true;
+                thirteen = true;
         }
 
         // 7
@@ -329,7 +329,7 @@ public static class ChordCreator
         }
 
         // 11, #11
-        if (sharpEleven && nine)
+        if (eleven && nine)
         {
             // The 11th is only folded into the name when a 9th is also present, matching the usual
             // stacking of extensions.
@@ -372,11 +372,11 @@ public static class ChordCreator
                     break;
             }
         }
-        else if (sharpEleven)
+        else if (eleven)
             chord.Degrees.Add(new ChordDegree(11, 0, ChordDegreeType.Add));
 
         // b13
-        if (flatThirteen)
+        if (thirteen)
         {
             // Only the eleventh kinds become thirteenths; the flag set by the 13 block means a 6th
             // interval, not a flattened one.
@@ -420,7 +420,7 @@ public static class ChordCreator
         }
 
         // no 3rd and isn't a sus4 or sus2
-        if (major && chord.Kind != ChordKindType.Suspended2 && chord.Kind != ChordKindType.Suspended4)
+        if (noThird && chord.Kind != ChordKindType.Suspended2 && chord.Kind != ChordKindType.Suspended4)
         {
             // No third and no sus kind, so the name marks the third as removed.
             chord.Degrees.Add(new ChordDegree(3, 0, ChordDegreeType.Remove));
