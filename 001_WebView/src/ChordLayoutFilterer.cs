@@ -68,11 +68,11 @@ public static class ChordLayoutFilterer
 
         // Fewest fingers found so far. A barre counts as one finger however many strings it
         // covers, and open or muted strings count as none.
-        int theNumberOfStrings = int.MaxValue;
+        int fewestFingers = int.MaxValue;
 
         foreach (ChordLayout layout in filteredChordList)
         {
-            int hashSetCount = 0;
+            int fingerCount = 0;
             bool foundbarre = false;
 
             // Example: {1,3,3,2,1,1} marks strings 0, 4 and 5 as a barre at fret 1, so its six
@@ -83,20 +83,20 @@ public static class ChordLayoutFilterer
             {
                 if (layout.FretsInStrings[k] > 0)
                 {
-                    if (barreChords[k] == -1) hashSetCount++;
+                    if (barreChords[k] == -1) fingerCount++;
                     else if (!foundbarre)
                     {
                         foundbarre = true;
-                        hashSetCount++;
+                        fingerCount++;
                     }
                 }
             }
 
             // With "<=" a later layout wins a tie, so "result" is the last one with the fewest
             // fingers. It is returned only if the later rounds return nothing.
-            if (hashSetCount <= theNumberOfStrings)
+            if (fingerCount <= fewestFingers)
             {
-                theNumberOfStrings = hashSetCount;
+                fewestFingers = fingerCount;
                 result = layout;
             }
         }
@@ -109,7 +109,7 @@ public static class ChordLayoutFilterer
 
         for (int i = 0; i < filteredChordList.Count; i++)
         {
-            int hashSetCount = 0;
+            int fingerCount = 0;
             bool foundbarre = false;
 
             int[] barreChords = GetBarreChords(filteredChordList[i]);
@@ -118,17 +118,17 @@ public static class ChordLayoutFilterer
             {
                 if (filteredChordList[i].FretsInStrings[k] > 0)
                 {
-                    if (barreChords[k] == -1) hashSetCount++;
+                    if (barreChords[k] == -1) fingerCount++;
                     else if (!foundbarre)
                     {
                         foundbarre = true;
-                        hashSetCount++;
+                        fingerCount++;
                     }
                 }
             }
 
             // Only layouts that tie on the fewest fingers go on to the span round.
-            if (hashSetCount <= theNumberOfStrings)
+            if (fingerCount <= fewestFingers)
             {
                 chordlayoutlist.Add(filteredChordList[i]);
                 int maxFret = 0;
@@ -273,7 +273,7 @@ public static class ChordLayoutFilterer
 
             if (result)
             {
-                bool flag = false;
+                bool passedLowerFret = false;
                 // Walking back towards index 0, reaching the same fret again after a lower pressed
                 // fret means the finger would have to skip that string, so the candidate is
                 // dropped.
@@ -281,11 +281,11 @@ public static class ChordLayoutFilterer
                 {
                     if (chordLayout.FretsInStrings[k] == chordLayout.FretsInStrings[i])
                     {
-                        if (flag) { result = false; break; }
+                        if (passedLowerFret) { result = false; break; }
                         continue;
                     }
 
-                    if (chordLayout.FretsInStrings[k] < chordLayout.FretsInStrings[i] && chordLayout.FretsInStrings[k] != -1) flag = true;
+                    if (chordLayout.FretsInStrings[k] < chordLayout.FretsInStrings[i] && chordLayout.FretsInStrings[k] != -1) passedLowerFret = true;
                 }
 
             }
@@ -313,16 +313,16 @@ public static class ChordLayoutFilterer
         {
             if (barreResult[i] != -1)
             {
-                bool flag = false;
+                bool hasSameFret = false;
                 for (int j = 0; j < stringSize; j++)
                 {
                     if (i != j && barreResult[i] == barreResult[j])
                     {
-                        flag = true;
+                        hasSameFret = true;
                         break;
                     }
                 }
-                if (flag == false)
+                if (hasSameFret == false)
                 {
                     barreResult[i] = -1;
                 }
