@@ -257,23 +257,23 @@ public class TunerDialog : Dialog
         if (currentStringIndex >= currentInstrument.Length)
             return;
 
-        var currentAnalysisIndex = 0;
+        var outOfRange = 0;
         var pitchDetected = 0.0F;
 
         // The tuning is identified by reference equality with the arrays, so currentInstrument
         // must be one of these two fields.
         if (currentInstrument == guitarTuning)
             pitchDetected = pitchesRecognizer.AnalyzeSoundTuner(microphoneManager.AudioSource,
-                out currentAnalysisIndex, GuitarStringMinMaxFrequencyRange[currentStringIndex].min,
+                out outOfRange, GuitarStringMinMaxFrequencyRange[currentStringIndex].min,
                 GuitarStringMinMaxFrequencyRange[currentStringIndex].max);
 
         if (currentInstrument == ukuleleTuning)
             pitchDetected = pitchesRecognizer.AnalyzeSoundTuner(microphoneManager.AudioSource,
-                out currentAnalysisIndex, UkuleleStringMinMaxFrequencyRange[currentStringIndex].min,
+                out outOfRange, UkuleleStringMinMaxFrequencyRange[currentStringIndex].min,
                 UkuleleStringMinMaxFrequencyRange[currentStringIndex].max);
 
         if (!hasCompletedTuning)
-            ProcessTuning(pitchDetected, currentAnalysisIndex);
+            ProcessTuning(pitchDetected, outOfRange);
     }
 
     private int needleDirection = 1;
