@@ -194,13 +194,13 @@ public class TubeHit : MonoBehaviour, IPointerDownHandler
         // stream note here.
         midiStreamPlayer.MPTK_ChannelForcedPresetSet(0, 1, 127);
 
-        var note60 = new MPTKEvent()
+        var noteEvent = new MPTKEvent()
         {
             Command = MPTKCommand.NoteOn,
             Value = note,
             Channel = 0,
             Duration = 2000
         };
-        midiStreamPlayer.MPTK_PlayEvent(note60);
+        midiStreamPlayer.MPTK_PlayEvent(noteEvent);
     }
 }
