@@ -730,9 +730,9 @@ public class AppController : MonoBehaviour
 
             if (Event.current.modifiers == EventModifiers.Alt)
             {
-                KeyCode keyModifiers = Event.current.keyCode;
+                KeyCode keyCode = Event.current.keyCode;
 
-                if (keyModifiers == KeyCode.I)
+                if (keyCode == KeyCode.I)
                 {
                     buttonImportBackground.gameObject.SetActive(true);
                 }
