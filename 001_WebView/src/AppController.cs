@@ -114,7 +114,7 @@ public class AppController : MonoBehaviour
 
             // TimeSpan.Seconds is only the 0–59 part, so minutes and seconds are formatted
             // separately; e.g. 125000 ms gives 2 and 5, shown as "02:05".
-            var totalSeconds = Mathf.RoundToInt((float)TimeSpan.FromMilliseconds(songMidiPlayer.MPTK_DurationMS).Seconds);
+            var totalSeconds = Mathf.RoundToInt(TimeSpan.FromMilliseconds(songMidiPlayer.MPTK_DurationMS).Seconds);
             // TimeSpan.Minutes is the 0–59 minute part only, so a song of an hour or more loses
             // its hours here; 3725000 ms shows as "02:05".
             var totalMinutes = TimeSpan.FromMilliseconds(songMidiPlayer.MPTK_DurationMS).Minutes;

@@ -315,7 +315,7 @@ public class TracksController : MonoBehaviour
     /// </summary>
     void SetProgressTime(float time)
     {
-        int currentTimeSeconds = Mathf.RoundToInt((float)System.TimeSpan.FromMilliseconds(time).Seconds);
+        int currentTimeSeconds = Mathf.RoundToInt(System.TimeSpan.FromMilliseconds(time).Seconds);
         int currentTimeMinutes = System.TimeSpan.FromMilliseconds(time).Minutes;
 
         //set minutes text
