@@ -62,7 +62,7 @@ public class ChooseCustomSongsWindow : MonoBehaviour {
 		canvasGroup.blocksRaycasts = active;
 	}
 
-	//Auto-populate the \"parentsArea\" and \"thisCanvasGroup\" fields
+	//Auto-populate the "parentsArea" and "thisCanvasGroup" fields
 	void OnValidate() {
 		if (parentsArea == null)
 			parentsArea = FindObjectOfType<ParentsAreaController>();
