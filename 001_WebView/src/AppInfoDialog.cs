@@ -237,9 +237,9 @@ public class AppInfoDialog : Dialog
         // Master" becomes "flutemaster".
         dialog.videoLessonsButton.onClick.AddListener(() =>
         {
-            var appName_ = appName.ToString().ToLower();
-            appName_ = appName_.Replace(" ", "");
-            Application.OpenURL("http://www.studio-lessons.example/videolessons-" + appName_);
+            var slug = appName.ToString().ToLower();
+            slug = slug.Replace(" ", "");
+            Application.OpenURL("http://www.studio-lessons.example/videolessons-" + slug);
         });
 
         // Layout is rebuilt a frame later so the tag row sizes itself to the tag texts set above.
