@@ -22,7 +22,7 @@ public class SearchController : MonoBehaviour
     private string[] searchableFluteMaster = new string[]{"Flute Master", "FluteMaster", "Bisel"};
     private string[] searchableCorneliusComposer = new string[]{"Cornelius Composer", "CorneliusComposer", "Sheet Music", "Score", "Notes"};
     private string[] searchableHarmonyCity = new string[]{"Harmony City", "HarmonyCity", "Guitar", "Ukulele", "Chords", "Tabs"};
-    private string[] searchableTubeJammer = new string[]{"Astro Whacker", "AstroWhacker", "Astro", "Whacker", "BoomWhackers", "AstroWaker", "Midi"};
+    private string[] searchableAstroWhacker = new string[]{"Astro Whacker", "AstroWhacker", "Astro", "Whacker", "BoomWhackers", "AstroWaker", "Midi"};
     private string[] searchableXyloJammer = new string[]{"Xylo Jammer", "XyloJammer", "Xylophone", "Xilofone", "Xilo"};
     /// <summary>
     /// Row order must match appButtons: rows 0 to 6 invoke appButtons at the same index, row 7
@@ -41,7 +41,7 @@ public class SearchController : MonoBehaviour
         searchableElements[3] = searchableFluteMaster;
         searchableElements[4] = searchableCorneliusComposer;
         searchableElements[5] = searchableHarmonyCity;
-        searchableElements[6] = searchableTubeJammer;
+        searchableElements[6] = searchableAstroWhacker;
         searchableElements[7] = searchableXyloJammer;
 
         // Focuses the input so typing works without clicking the field first.
