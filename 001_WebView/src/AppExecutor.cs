@@ -160,7 +160,7 @@ public static class AppExecutor
                 // install location recorded in the registry.
                 var appPath = Path.Combine(Application.streamingAssetsPath, "cyrolia-apps", appNameLower, appInfo.WindowsExecutableName);
                 Debug.Log("Path: " + appPath);
-                var myAppProcess = Process.Start(appPath);
+                Process.Start(appPath);
                 return true;
 
             case AppInstallType.MacAppStore:

@@ -96,8 +96,6 @@ public class BannerController : MonoBehaviour {
 		Sequence mySequence = DOTween.Sequence();
 		
 		mySequence.Append(bannerObj.transform.DOMoveY(positionBanner.position.y, 0.50f));
-		
-		bool isActive = bannerObj.activeSelf;
 	}
 
 }

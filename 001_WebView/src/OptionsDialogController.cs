@@ -184,7 +184,7 @@ public class OptionsDialogController : MonoBehaviour
 		// Deploy credits dialog box
 		creditsButton.onClick.AddListener(delegate
 		{
-			CreditsDialog optionsCreditsOpen = CreditsDialog.Create(null);
+			CreditsDialog.Create(null);
 		});
 
 		// Button to enter the Apps Configurator subarea
