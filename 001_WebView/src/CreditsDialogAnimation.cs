@@ -43,7 +43,7 @@ public class CreditsDialogAnimation : DialogAnimation
 			// of opening gives a 0.2 second close.
 			var closeAnimation = DOTween.Sequence()
 				.Join(BackgroundImage
-					.DOFade(0, (float) alphaTween.Elapsed(true) * 0.5f)
+					.DOFade(0, alphaTween.Elapsed(true) * 0.5f)
 					.SetEase(Ease.InSine))
 				.OnComplete(OnEndCloseAnimation);
 
