@@ -26,8 +26,8 @@ public class SceneTransitions : MonoBehaviour
         
         var sequence = DG.Tweening.DOTween.Sequence();
 
-        DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> tween3 = overlayObject.GetComponent<Image>().DOFade(0, transitionDuration);
-        DG.Tweening.TweenSettingsExtensions.Append(sequence, tween3);
+        DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> fadeTween = overlayObject.GetComponent<Image>().DOFade(0, transitionDuration);
+        DG.Tweening.TweenSettingsExtensions.Append(sequence, fadeTween);
         
 
         DG.Tweening.TweenSettingsExtensions.OnComplete(sequence, () =>
@@ -53,13 +53,13 @@ public class SceneTransitions : MonoBehaviour
         if (closeAnchoringArea)
         {
             var sequence = DG.Tweening.DOTween.Sequence();
-            DG.Tweening.Core.TweenerCore<Vector3, Vector3, DG.Tweening.Plugins.Options.VectorOptions> tween1 = anchoringArea.transform.DOScale(new Vector3(0.6f, 0.6f, 0.6f), 0.3f);
-            DG.Tweening.Core.TweenerCore<Quaternion,Vector3,DG.Tweening.Plugins.Options.QuaternionOptions> tween2 = anchoringArea.transform.DORotate(new Vector3(90, 0, 0), 0.3f);
-            DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> tween3 = overlayObject.GetComponent<Image>().DOFade(1, transitionDuration);
-            DG.Tweening.TweenSettingsExtensions.Append(sequence, tween1);
-            DG.Tweening.TweenSettingsExtensions.Join(sequence, tween2);
+            DG.Tweening.Core.TweenerCore<Vector3, Vector3, DG.Tweening.Plugins.Options.VectorOptions> scaleTween = anchoringArea.transform.DOScale(new Vector3(0.6f, 0.6f, 0.6f), 0.3f);
+            DG.Tweening.Core.TweenerCore<Quaternion,Vector3,DG.Tweening.Plugins.Options.QuaternionOptions> rotateTween = anchoringArea.transform.DORotate(new Vector3(90, 0, 0), 0.3f);
+            DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> fadeTween = overlayObject.GetComponent<Image>().DOFade(1, transitionDuration);
+            DG.Tweening.TweenSettingsExtensions.Append(sequence, scaleTween);
+            DG.Tweening.TweenSettingsExtensions.Join(sequence, rotateTween);
             DG.Tweening.TweenSettingsExtensions.AppendInterval(sequence, 1.0f);
-            DG.Tweening.TweenSettingsExtensions.Join(sequence, tween3);
+            DG.Tweening.TweenSettingsExtensions.Join(sequence, fadeTween);
             DG.Tweening.TweenSettingsExtensions.OnComplete(sequence, () =>
             {
                 SceneManager.LoadScene(nextScene);
@@ -69,8 +69,8 @@ public class SceneTransitions : MonoBehaviour
         else
         {
             var sequence = DG.Tweening.DOTween.Sequence();
-            DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> tween2 = overlayObject.GetComponent<Image>().DOFade(1, transitionDuration);
-            DG.Tweening.TweenSettingsExtensions.Append(sequence, tween2);
+            DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> fadeTween = overlayObject.GetComponent<Image>().DOFade(1, transitionDuration);
+            DG.Tweening.TweenSettingsExtensions.Append(sequence, fadeTween);
             DG.Tweening.TweenSettingsExtensions.OnComplete(sequence, () =>
             {
                 // A null scene name falls back to "WorldOfMusic", but only on this path.
