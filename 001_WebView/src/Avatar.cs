@@ -22,8 +22,8 @@ public class Avatar : MonoBehaviour
         // screens opened directly.
         if (!GameObject.Find("Profile"))
         {
-            GameObject gameController = new GameObject("Profile");
-            gameController.AddComponent<ProfileHandler>();
+            GameObject profileObject = new GameObject("Profile");
+            profileObject.AddComponent<ProfileHandler>();
             
         }
         ProfileHandler = GameObject.Find("Profile").GetComponent<ProfileHandler>();

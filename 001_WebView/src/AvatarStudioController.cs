@@ -45,8 +45,8 @@ public class AvatarStudioController : MonoBehaviour
         // Creates a Profile object holding a ProfileHandler if none exists in the scene, so that
         // the Find call below succeeds.
         if(GameObject.Find("Profile") == false) {
-            GameObject obj = new GameObject("Profile");
-            obj.AddComponent<ProfileHandler>();
+            GameObject profileObject = new GameObject("Profile");
+            profileObject.AddComponent<ProfileHandler>();
         }
         ProfileHandler = GameObject.Find("Profile").GetComponent<ProfileHandler>();
         // Reloading replaces the static profile with the file contents, so unsaved changes in

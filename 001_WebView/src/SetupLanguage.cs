@@ -35,8 +35,8 @@ public class SetupLanguage : MonoBehaviour
         // the Find call below succeeds.
         if (GameObject.Find("Profile") == false)
         {
-            GameObject Obj = new GameObject("Profile");
-            Obj.AddComponent<ProfileHandler>();
+            GameObject profileObject = new GameObject("Profile");
+            profileObject.AddComponent<ProfileHandler>();
         }
         ProfileHandler = GameObject.Find("Profile").GetComponent<ProfileHandler>();
         ProfileHandler.LoadData();
