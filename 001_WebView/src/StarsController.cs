@@ -208,7 +208,7 @@ public class StarsController : MonoBehaviour
 			this.audioSourceStarsPop.Play();
 		}
 		this.blocker.interactable = true;
-		yield return new WaitForSeconds((float)this.finalWaitTime);
+		yield return new WaitForSeconds(this.finalWaitTime);
 		// The count is incremented only at the end, so earlier indices in this coroutine still
 		// refer to the star being added.
 		this.starsConquered++;
@@ -240,7 +240,7 @@ public class StarsController : MonoBehaviour
 
 	public IEnumerator HideAfterSeconds(GameObject gameObject, int seconds)
 	{
-		yield return new WaitForSeconds((float)seconds);
+		yield return new WaitForSeconds(seconds);
 		// At an alarm count of 3 the alarm object is left active, so the crash sequence keeps
 		// showing.
 		if (this.alarmController.alarmCount != 3)
