@@ -12,8 +12,6 @@ public class AudioRecorderDialog : Dialog
     public static AudioRecorderDialog Create(System.Action onExit = null)
     {
         // The cast requires the prefab at this path to carry an AudioRecorderDialog component.
-        AudioRecorderDialog dialog = (AudioRecorderDialog)Dialog.Create("Dialogs/MiniApps/AudioRecorder", onExit);
-
-        return dialog;
+        return (AudioRecorderDialog)Dialog.Create("Dialogs/MiniApps/AudioRecorder", onExit);
     }
 }

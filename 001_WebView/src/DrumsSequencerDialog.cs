@@ -10,8 +10,6 @@ public class DrumsSequencerDialog : Dialog
 
     public static DrumsSequencerDialog Create(System.Action onExit = null)
     {
-        DrumsSequencerDialog dialog = (DrumsSequencerDialog)Dialog.Create("Dialogs/MiniApps/DrumsSequencer", onExit);
-
-        return dialog;
+        return (DrumsSequencerDialog)Dialog.Create("Dialogs/MiniApps/DrumsSequencer", onExit);
     }
 }

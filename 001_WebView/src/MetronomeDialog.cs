@@ -10,8 +10,6 @@ public class MetronomeDialog : Dialog
 
     public static MetronomeDialog Create(System.Action onExit = null)
     {
-        MetronomeDialog dialog = (MetronomeDialog)Dialog.Create("Dialogs/MiniApps/Metronome", onExit);
-
-        return dialog;
+        return (MetronomeDialog)Dialog.Create("Dialogs/MiniApps/Metronome", onExit);
     }
 }

@@ -11,8 +11,6 @@ public class PercussionLibraryDialog : Dialog
 
     public static PercussionLibraryDialog Create(System.Action onExit = null)
     {
-        PercussionLibraryDialog dialog = (PercussionLibraryDialog)Dialog.Create("Dialogs/MiniApps/PercussionLibrary", onExit);
-
-        return dialog;
+        return (PercussionLibraryDialog)Dialog.Create("Dialogs/MiniApps/PercussionLibrary", onExit);
     }
 }

@@ -17,8 +17,6 @@ public class TubeJammerDialog : Dialog
 
     public static TubeJammerDialog Create(System.Action onExit = null)
     {
-        TubeJammerDialog dialog = (TubeJammerDialog)Dialog.Create("Dialogs/MiniApps/TubeJammer", onExit);
-
-        return dialog;
+        return (TubeJammerDialog)Dialog.Create("Dialogs/MiniApps/TubeJammer", onExit);
     }
 }

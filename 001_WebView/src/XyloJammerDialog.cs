@@ -17,8 +17,6 @@ public class XyloJammerDialog : Dialog
 
     public static XyloJammerDialog Create(System.Action onExit = null)
     {
-        XyloJammerDialog dialog = (XyloJammerDialog)Dialog.Create("Dialogs/MiniApps/XyloJammer", onExit);
-
-        return dialog;
+        return (XyloJammerDialog)Dialog.Create("Dialogs/MiniApps/XyloJammer", onExit);
     }
 }
