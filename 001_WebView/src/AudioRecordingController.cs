@@ -194,7 +194,7 @@ public class AudioRecordingController : MonoBehaviour
         byte[] bytes = new byte[samples.Length*2];
         for(int i = 0;i<samples.Length;i++){
             // Values outside -1..1 overflow the short cast instead of clamping.
-            short tempShot = (short)(samples[i] * (float)short.MaxValue);     
+            short tempShot = (short)(samples[i] * short.MaxValue);     
             int byteArrayIndex = i * 2;
             bytes[byteArrayIndex    ] = (byte)(tempShot & 0xff);
             bytes[byteArrayIndex + 1] = (byte)((tempShot >> 8) & 0xff);

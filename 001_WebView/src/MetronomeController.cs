@@ -84,13 +84,13 @@ public class MetronomeController : MonoBehaviour
         globalBpmValue = CommonProjectVariables.projectTempo;
         // Animator speed is beats per second, so 120 BPM plays the stick animation at speed 2.
         speed = globalBpmValue / 60;
-        sliderMetronome.value = (float)globalBpmValue;
+        sliderMetronome.value = globalBpmValue;
     }
 
     void Start()
     {
 
-        animatorStick.speed = (float)speed;
+        animatorStick.speed = speed;
         textBPM.text = sliderMetronome.value.ToString();
 
         buttonStartStop.onClick.AddListener(() =>
