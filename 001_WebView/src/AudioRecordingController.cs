@@ -93,8 +93,7 @@ public class AudioRecordingController : MonoBehaviour
     {
         const string compositionPlaceholder = "composition";
         string dateTimeFileName = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
-        string defaultFileNameWithoutExtension = string.Format("{0} ({1})", Language.Get(compositionPlaceholder), dateTimeFileName);
-        return defaultFileNameWithoutExtension;
+        return string.Format("{0} ({1})", Language.Get(compositionPlaceholder), dateTimeFileName);
     }
 
     private static string getSavePath_StandaloneFileBrowser(string suggestedFileName){
@@ -116,8 +115,7 @@ public class AudioRecordingController : MonoBehaviour
         float[] samples = getSamplesArray(audioListenerSamples);
         samples = trimSilence(samples, 0f);
 
-        byte[] bytes = convertSamplesToBytes(samples);
-        return bytes;
+        return convertSamplesToBytes(samples);
     }
 
     private static string getExtensionFromFilePath(string filePath)
