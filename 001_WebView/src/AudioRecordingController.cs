@@ -93,8 +93,7 @@ public class AudioRecordingController : MonoBehaviour
     {
         const string compositionPlaceholder = "composition";
         string dateTimeFileName = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
-        string defaultFileNameWithoutExtension = string.Format("{0} ({1})", Language.Get(compositionPlaceholder), dateTimeFileName);
-        return defaultFileNameWithoutExtension;
+        return string.Format("{0} ({1})", Language.Get(compositionPlaceholder), dateTimeFileName);
     }
 
     private static string getSavePath_StandaloneFileBrowser(string suggestedFileName){
@@ -116,8 +115,7 @@ public class AudioRecordingController : MonoBehaviour
         float[] samples = getSamplesArray(audioListenerSamples);
         samples = trimSilence(samples, 0f);
 
-        byte[] bytes = convertSamplesToBytes(samples);
-        return bytes;
+        return convertSamplesToBytes(samples);
     }
 
     private static string getExtensionFromFilePath(string filePath)
@@ -194,7 +192,7 @@ public class AudioRecordingController : MonoBehaviour
         byte[] bytes = new byte[samples.Length*2];
         for(int i = 0;i<samples.Length;i++){
             // Values outside -1..1 overflow the short cast instead of clamping.
-            short tempShot = (short)(samples[i] * (float)short.MaxValue);     
+            short tempShot = (short)(samples[i] * short.MaxValue);     
             int byteArrayIndex = i * 2;
             bytes[byteArrayIndex    ] = (byte)(tempShot & 0xff);
             bytes[byteArrayIndex + 1] = (byte)((tempShot >> 8) & 0xff);
