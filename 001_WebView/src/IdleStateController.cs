@@ -35,7 +35,7 @@ public class IdleStateController : StateMachineBehaviour
     /// </summary>
     public override void OnStateUpdate (Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        bool vSt = GameController.IsBeatSystemValueBelowThreshold(stateThresholdToSleep);
+        bool isBelowSleepThreshold = GameController.IsBeatSystemValueBelowThreshold(stateThresholdToSleep);
 
         // Dancing takes priority over the sleep checks in the same frame.
         if (GameController.IsBeatSystemValueInTopHalf() && !shouldDance)
@@ -44,12 +44,12 @@ public class IdleStateController : StateMachineBehaviour
             animator.GetComponent<MujiController>().DisableEyebrowsRenderers();
             shouldDance = true;
         }
-        else if (vSt && !shouldSleep)
+        else if (isBelowSleepThreshold && !shouldSleep)
         {
             animator.SetBool("ShouldSleep", true);
             shouldSleep = true;
         }
-        else if (!vSt && shouldSleep)
+        else if (!isBelowSleepThreshold && shouldSleep)
         {
             animator.SetBool("ShouldSleep", false);
             shouldSleep = false;
@@ -59,17 +59,17 @@ public class IdleStateController : StateMachineBehaviour
         // numberCycles goes up with it.
         if (stateInfo.normalizedTime >= numberCycles)
         {
-            int v = Random.Range(0, numberOfIdleStates);
+            int idleAnimation = Random.Range(0, numberOfIdleStates);
             // After the same idle animation has played twice, a different one is forced and the
             // repeat count restarts.
-            if (numberTimesAnimationPlayed == maxNumberTimesAnimationCanRepeat && lastAnimation == v)
+            if (numberTimesAnimationPlayed == maxNumberTimesAnimationCanRepeat && lastAnimation == idleAnimation)
             {
-                while (lastAnimation == v)
-                    v = Random.Range(0, numberOfIdleStates);
+                while (lastAnimation == idleAnimation)
+                    idleAnimation = Random.Range(0, numberOfIdleStates);
                 numberTimesAnimationPlayed = 0;
             }
 
-            animator.SetInteger("IdleAnimation", v);
+            animator.SetInteger("IdleAnimation", idleAnimation);
             numberTimesAnimationPlayed++;
             numberCycles++;
         }
