@@ -33,16 +33,15 @@ public class DancingStateController : StateMachineBehaviour
     /// </summary>
     public override void OnStateUpdate (Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        // The negation inverts the name: this is true when the value is not in the top half, which
-        // stops the dance.
-        var isBeatSystemInTopHalf = !GameController.IsBeatSystemValueInTopHalf();
-        if (!isBeatSystemInTopHalf && isShouldDanceFalse)
+        // Below the top half the dance stops.
+        var isBeatSystemBelowTopHalf = !GameController.IsBeatSystemValueInTopHalf();
+        if (!isBeatSystemBelowTopHalf && isShouldDanceFalse)
         {
             // has to start dancing again
             animator.SetBool("ShouldDance", true);
             isShouldDanceFalse = false;
         }
-        else if (isBeatSystemInTopHalf && !isShouldDanceFalse) 
+        else if (isBeatSystemBelowTopHalf && !isShouldDanceFalse) 
         {
             animator.SetBool("ShouldDance", false);
             isShouldDanceFalse = true;
