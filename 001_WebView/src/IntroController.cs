@@ -171,11 +171,11 @@ public class IntroController : MonoBehaviour
 
 			if (isSkipInputReceived) {
 				// Elapsed(true) is seconds including loops, not a normalized value.
-				float normalizedTime = logosSequence.Elapsed(true);
+				float elapsedTime = logosSequence.Elapsed(true);
 				float logoTime = logosSequence.Duration(true) / logosParent.childCount;
 				// Jumps to the start of the next logo; with 3 logos of 2 s, a tap at 2.5 s goes to
 				// 4 s, and a tap during the last logo completes the sequence.
-				float skipTime = (int)(normalizedTime / logoTime + 1) * logoTime;
+				float skipTime = (int)(elapsedTime / logoTime + 1) * logoTime;
 				if (skipTime < logosSequence.Duration(true)) {
 					logosSequence.Goto(skipTime, true);
 				}
