@@ -36,7 +36,7 @@ public class UIController : MonoBehaviour {
     const float mujiToggleShakingStrength = -10f;
     const int mujiToggleShakingVibrato = 6;
     const float mujiToggleShakingElasticity = 1f;
-    const float mujiMuttonScaleDuration = mujiToggleShakingDuration;
+    const float mujiToggleScaleDuration = mujiToggleShakingDuration;
     const float mujiToggleScaleStrength = 0.2f;
     const int mujiToggleScaleVibrato = 3;
     const float mujiToggleScaleElasticity = 0f;
@@ -134,7 +134,7 @@ public class UIController : MonoBehaviour {
 
                 MujiToggleData mujiTypeData = mujiTogglesDataArray[mujiTypeIndex];
                 mujiTypeData.ShakeTween.Restart();
-                mujiTypeData.ToggleRectTransform.DOPunchScale(new Vector2(mujiToggleScaleStrength, mujiToggleScaleStrength), mujiMuttonScaleDuration, mujiToggleScaleVibrato, mujiToggleScaleElasticity);
+                mujiTypeData.ToggleRectTransform.DOPunchScale(new Vector2(mujiToggleScaleStrength, mujiToggleScaleStrength), mujiToggleScaleDuration, mujiToggleScaleVibrato, mujiToggleScaleElasticity);
 
                 // Shakes are staggered 0.2 s apart, then the whole cycle pauses 3 s.
                 yield return Yielders.WaitForSeconds(timeBetweenShakes);
