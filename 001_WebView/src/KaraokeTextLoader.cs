@@ -41,7 +41,7 @@ public static class KaraokeTextLoader
 		// Rows 0 and 1 are headers, so the search starts at row 2.
 		for (int k = 2; k < sheet.Length; k++)
 		{
-			if (sheet[k][0] == songName)
+			if (sheet[k][SONG_NAME_COLUMN_INDEX] == songName)
 			{
 				index = k;
 				break;
