@@ -72,7 +72,7 @@ public class ParentsAreaController : MonoBehaviour
         setMicrophoneValue();
 
 		// Built once, paused and not auto-killed, so every detected beat can Restart it. It
-		// punches the scale while tinting to the colour of MujiType 1, then fades back to the
+		// punches the scale while tinting to the colour of MujiType.Re, then fades back to the
 		// colour read in Start.
 		tweenBeatDetectorImageSequence = DOTween.Sequence()
 			.SetAutoKill(false)
@@ -81,7 +81,7 @@ public class ParentsAreaController : MonoBehaviour
 				beatDetectorImage.transform.DOPunchScale(new Vector3(0.35f, 0.35f, 1), 0.35f, 1)
 			)
 			.Join(
-				beatDetectorImage.DOColor(((MujiType)1).MujiTypeToColor(), 0.35f)
+				beatDetectorImage.DOColor(MujiType.Re.MujiTypeToColor(), 0.35f)
 			)
 			.Append(
 				beatDetectorImage.DOColor(beatDetectorOriginalColor, 0.35f)
