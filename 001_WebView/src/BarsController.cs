@@ -90,7 +90,7 @@ public class BarsController : MonoBehaviour {
 
 	private void initializeMicrophoneBoundsSequence (DG.Tweening.Sequence sequence, DG.Tweening.Tween tween, bool isLowerBound)
 	{
-		System.Func<bool> chooseBool = () => {
+		System.Func<bool> isBoundStopped = () => {
 			return isLowerBound ? stopMicrophoneLowerBound : stopMicrophoneUpperBound;
 		};
 
@@ -98,7 +98,7 @@ public class BarsController : MonoBehaviour {
 		// the first ends; the interval leaves a 1 s pause after both.
 		sequence.AppendCallback(() =>
 		{
-			if (chooseBool())
+			if (isBoundStopped())
 				return;
 
 			tween.Restart();
@@ -106,13 +106,13 @@ public class BarsController : MonoBehaviour {
 			tween.OnComplete(() => {
 				tween.OnComplete(() => { });
 
-				if (chooseBool())
+				if (isBoundStopped())
 					return;
 
 				tween.Restart();
 			});
 		})
-			.AppendInterval(1f + (tween.Duration() * 2f))
+			.AppendInterval(timeBetweenPunches + (tween.Duration() * 2f))
 			.Pause()
 			.SetAutoKill(false)
 			.SetLoops(-1);
