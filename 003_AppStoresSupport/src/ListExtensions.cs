@@ -136,7 +136,7 @@ public static class ListExtensions
 
     public static string ToStringAllElements<T>(this IList<T> list, string separator = ", ", Func<T, string> mapper = null)
     {
-        if (mapper == null) { mapper = cr; }
+        if (mapper == null) { mapper = defaultMapper; }
         var strings = new List<string>(list.Count);
         for (var i = 0; i < list.Count; i++)
         {
@@ -150,7 +150,7 @@ public static class ListExtensions
     }
     #endregion
 
-    static string cr<T>(T item) { return item.ToString(); }
+    static string defaultMapper<T>(T item) { return item.ToString(); }
 }
 
 
