@@ -16,20 +16,20 @@ public class ApplicationInitializer
     {
         DOTween.Init();
         var eventSystemPrefab = Resources.Load<GameObject>("Prefabs/[Event System]");
-        var instance = MonoBehaviour.Instantiate(eventSystemPrefab);
-        instance.name = "[Event System]";
-        MonoBehaviour.DontDestroyOnLoad(instance);
+        var eventSystemInstance = MonoBehaviour.Instantiate(eventSystemPrefab);
+        eventSystemInstance.name = "[Event System]";
+        MonoBehaviour.DontDestroyOnLoad(eventSystemInstance);
 
         var applicationPrefab = Resources.Load<GameObject>("Prefabs/[Application]");
-        var instance2 = MonoBehaviour.Instantiate(applicationPrefab);
-        instance2.name = "[Application]";
-        MonoBehaviour.DontDestroyOnLoad(instance2);
+        var applicationInstance = MonoBehaviour.Instantiate(applicationPrefab);
+        applicationInstance.name = "[Application]";
+        MonoBehaviour.DontDestroyOnLoad(applicationInstance);
 
         var sceneTransitioner = Resources.Load<GameObject>("Prefabs/Scene Transitioner");
-        var instance4 = MonoBehaviour.Instantiate(sceneTransitioner);
-        instance4.name = "Scene Transitioner";
+        var sceneTransitionerInstance = MonoBehaviour.Instantiate(sceneTransitioner);
+        sceneTransitionerInstance.name = "Scene Transitioner";
         // It has no DontDestroyOnLoad call of its own; it survives scene loads only through its
         // [Application] parent.
-        instance4.transform.SetParent(instance2.transform, false);
+        sceneTransitionerInstance.transform.SetParent(applicationInstance.transform, false);
     }
 }

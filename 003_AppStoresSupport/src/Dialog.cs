@@ -225,7 +225,7 @@ public class Dialog : MonoBehaviour {
             return;
         }
 
-        float alphaAlreadyElapsedProportion = (float) alphaTween.Elapsed(true) / (float) alphaTween.Duration(true);
+        float alphaAlreadyElapsedProportion = alphaTween.Elapsed(true) / alphaTween.Duration(true);
 
         DOTween.Sequence().Join(
             canvasGroup.DOFade(0, alphaAlreadyElapsedProportion * animationDuration).SetEase(Ease.Linear)

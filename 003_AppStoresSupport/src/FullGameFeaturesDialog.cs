@@ -36,14 +36,14 @@ public class FullGameFeaturesDialog : Dialog
 	}
 
 	private static void onChildProofDialogConfirm(Action onConfirm, Action onCancel) {
-		Dialog d = UnlockFullVersionDialogBase.Create(false, () => {
+		Dialog unlockDialog = UnlockFullVersionDialogBase.Create(false, () => {
 			onConfirm?.Invoke();
 			AnchoringPanelController.HideBackButton();
 		}, () => {
 			onCancel?.Invoke();
 			AnchoringPanelController.HideBackButton();
 		});
-		AnchoringPanelController.ShowBackButton(d.OnCancelButtonClick);
+		AnchoringPanelController.ShowBackButton(unlockDialog.OnCancelButtonClick);
 	}
 
 	/// <summary>

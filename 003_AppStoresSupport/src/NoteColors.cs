@@ -91,7 +91,7 @@ public class NoteColors {
 	{
 		// Converts 0–255 channel values to Unity's 0–1 range, e.g. 233 becomes about 0.914. Alpha
 		// defaults to 1.
-		return new Color((float)r / 255f, (float)g / 255f, (float)b / 255f);
+		return new Color(r / 255f, g / 255f, b / 255f);
 	}
 	#endregion
 }

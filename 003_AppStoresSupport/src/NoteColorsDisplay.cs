@@ -115,9 +115,9 @@ public class NoteColorsDisplay : MonoBehaviour {
                 noteOutlineGraphic.sprite = Resources.Load<Sprite>(string.Format("Sprites/Muji Outlines/{0} Outline", noteName));
             } else {
                 // The lock sprite gets a fixed 100 height while keeping the outline's width.
-                Vector2 key = noteOutlineGraphic.rectTransform.sizeDelta;
-                key.y = lockSize;
-                noteOutlineGraphic.rectTransform.sizeDelta = key;
+                Vector2 lockSizeDelta = noteOutlineGraphic.rectTransform.sizeDelta;
+                lockSizeDelta.y = lockSize;
+                noteOutlineGraphic.rectTransform.sizeDelta = lockSizeDelta;
                 noteOutlineGraphic.sprite = lockSprite;
             }
 

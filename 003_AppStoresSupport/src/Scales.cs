@@ -12,8 +12,8 @@ public static class Scales {
 	}
 
 	public static int DiatonicNoteOf(int index) {
-		int semitoneStep = index / 7;
-		int octave = semitoneStep * 12;
+		int octaveNumber = index / 7;
+		int octave = octaveNumber * 12;
 		switch (index % 7) {
 			case 0: return octave;
 			case 1: return octave + 2;
