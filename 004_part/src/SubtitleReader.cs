@@ -28,21 +28,21 @@ public class SubtitleReader : MonoBehaviour
     {
         // Only "H:M:S,ms" splits into three parts. A stray ":" or missing hour field returns -1,
         // which callers treat as a parse failure.
-        string[] sp = timestamp.Split(':');
-        if (sp.Length != 3) return -1;
+        string[] timeParts = timestamp.Split(':');
+        if (timeParts.Length != 3) return -1;
 
         var result = 0f;
 
         try
         {
-            result += int.Parse(sp[0]) * 3600;
-            result += int.Parse(sp[1]) * 60;
-            // A timestamp with no comma throws on sp2[1]; the catch turns that into -1.
-            string[] sp2 = sp[2].Split(',');//example: 30,243
-            result += int.Parse(sp2[0]);
+            result += int.Parse(timeParts[0]) * 3600;
+            result += int.Parse(timeParts[1]) * 60;
+            // A timestamp with no comma throws on secondsParts[1]; the catch turns that into -1.
+            string[] secondsParts = timeParts[2].Split(',');//example: 30,243
+            result += int.Parse(secondsParts[0]);
             // The part after the comma counts as thousandths, so "30,243" adds 30 + 0.243 seconds.
             // A two-digit fraction such as "30,24" would add only 0.024.
-            result += int.Parse(sp2[1]) * 0.001f;
+            result += int.Parse(secondsParts[1]) * 0.001f;
 
             return result;
         }
@@ -85,10 +85,10 @@ public class SubtitleReader : MonoBehaviour
             }
             else
             {
-                int num;
+                int parsedIndex;
                 if (!readingIndex)
                 {
-                    if(!int.TryParse(line, out num))
+                    if(!int.TryParse(line, out parsedIndex))
                     {
                         Debug.LogError("Error in subtitle, expecting subtitle index but got: " + line);
                         return null;
