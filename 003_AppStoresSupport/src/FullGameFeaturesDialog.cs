@@ -36,14 +36,14 @@ public class FullGameFeaturesDialog : Dialog
 	}
 
 	private static void onChildProofDialogConfirm(Action onConfirm, Action onCancel) {
-		Dialog unlockDialog = UnlockFullVersionDialogBase.Create(false, () => {
+		Dialog d = UnlockFullVersionDialogBase.Create(false, () => {
 			onConfirm?.Invoke();
 			AnchoringPanelController.HideBackButton();
 		}, () => {
 			onCancel?.Invoke();
 			AnchoringPanelController.HideBackButton();
 		});
-		AnchoringPanelController.ShowBackButton(unlockDialog.OnCancelButtonClick);
+		AnchoringPanelController.ShowBackButton(d.OnCancelButtonClick);
 	}
 
 	/// <summary>
